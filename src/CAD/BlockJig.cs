@@ -1,0 +1,95 @@
+using System;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.ApplicationServices;
+using FSCommon;
+
+namespace ZenleVio.CAD
+{
+    public partial class BlockJig : EntityJig
+    {
+        /// <summary>
+        /// Looks up a block definition by name in the working database's block table. Returns
+        /// ObjectId.Null when the name is absent, so callers must check before inserting.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static ObjectId GetBlr(string blockname)
+        {
+            Database db = null;
+            string strBlockName = null;
+            ObjectId btrId = ObjectId.Null;
+            bool isHas = false;
+            db = HostApplicationServices.WorkingDatabase as Database;
+            strBlockName = blockname;
+            // The block table is opened for read only; this method never adds a definition.
+            BlockTable blockTable = db.BlockTableId.GetObject(OpenMode.ForRead) as BlockTable;//获取块表
+            isHas = blockTable.Has(strBlockName);
+            if (isHas)
+            {
+                btrId = blockTable[strBlockName];
+            }
+            return btrId;
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        override protected bool Update()//更新
+        {
+            return true;
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        override protected SamplerStatus Sampler(JigPrompts prompts)
+        {
+            JigPromptPointOptions opt;
+            opt = new JigPromptPointOptions("\n请选择位置:");
+            opt.UserInputControls = UserInputControls.Accept3dCoordinates;
+
+            PromptPointResult ppr = prompts.AcquirePoint(opt);
+            Point3d cursorInfoPosition = ppr.Value;
+            // A value exactly at the world origin is treated as no usable sample, so a block can
+            // never be dragged onto 0,0,0.
+            bool flag5 = (cursorInfoPosition == Point3d.Origin);
+            if (flag5)
+            {
+                return SamplerStatus.NoChange;
+            }
+            // Samples taken while the cursor is outside the drawing area leave the block where it
+            // was.
+            bool notInArea = !CADUtilities.CursorIsInArea(BaseTools.ActiveDocment);
+            if (notInArea)
+            {
+                return SamplerStatus.NoChange;
+            }
+            // Cancel is tested after the origin and area checks, so a cancel that reports the
+            // origin or comes outside the area yields NoChange instead.
+            if (ppr.Status == PromptStatus.Cancel)
+            {
+                return SamplerStatus.Cancel;
+            }
+            // Returning NoChange for an unchanged point keeps the host from redrawing on every
+            // identical sample.
+            bool hasToUpdate = (baseposition != cursorInfoPosition);
+            if (hasToUpdate)
+            {
+                try
+                {
+                    baseposition = cursorInfoPosition;
+                    ((BlockReference)this.Entity).Position = baseposition;
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.Message);
+                    // A failure while moving the block ends the jig instead of leaving it
+                    // half-updated.
+                    return SamplerStatus.Cancel;
+                }
+                return SamplerStatus.OK;
+            }
+            return SamplerStatus.NoChange;
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public Entity GetEntity()
+        {
+            return this.Entity;
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Geometry;
+using ZenleVio.Model;
+using System.Collections.Generic;
+using FSCommon;
+
+namespace ZenleVio.CAD.DrawingTools
+{
+    public partial class AxisDrawingTools : MakeDrawingBase
+    {
+        /// <summary>
+        /// 绘制一层其他轴号
+        /// </summary>
+        public static void MakeOtherLeftAxis(Transaction trans, ObjectId oid)
+        {
+            var doc = Application.DocumentManager.MdiActiveDocument;
+            var editor = doc.Editor;
+            var db = doc.Database;
+            var blkref = trans.GetObject(oid, OpenMode.ForRead) as BlockReference;
+            if (blkref == null) return;
+            // The new reference line's length is the source block's height less 2400, so a block
+            // 10000 tall gives a line from (-7600,0) to the origin. A block shorter than 2400
+            // gives a line pointing right instead.
+            double X = blkref.GeometricExtents.MaxPoint.Y - blkref.GeometricExtents.MinPoint.Y - 2400;
+            //打开图块表，读取
+            var bt = (BlockTable)db.BlockTableId.GetObject(OpenMode.ForRead);
+            //定义图块表记录，用于放置图块表记录的ID
+            var blkrec = new BlockTableRecord();
+            //构造图块的名称
+            blkrec.Name = "*U";
+
+            var line = new Line();
+            line.StartPoint = new Point3d(-X, 0, 0);
+            line.EndPoint = new Point3d(0, 0, 0);
+            line.ColorIndex = 7;
+
+            blkrec.AppendEntity(line);
+
+            //向图块表添加图块表记录并且将其添加到事务中
+            if (!bt.IsWriteEnabled)
+            {
+                // The block table is opened for read, so it must be upgraded before a record can
+                // be added.
+                bt.UpgradeOpen();
+            }
+            bt.Add(blkrec);
+            trans.AddNewlyCreatedDBObject(blkrec, true);
+            // The name is read after the record is added to the table, since "*U" is an anonymous
+            // prefix and the name is assigned when the record is added.
+            var blockName = blkrec.Name;
+
+            var br = new BlockReference(Point3d.Origin, blkrec.ObjectId);
+
+            //将移动对象放入列表
+            var entList = new EntityList(new Entity[0]);
+            entList.Add(br);
+            var etMo = new EntsMoveJig(entList);
+            var deo = editor.Drag(etMo);
+            // A cancelled drag returns before anything reaches model space, but the new block
+            // definition is already in the table.
+            if (deo.Status != PromptStatus.OK)
+            {
+                return;
+            }
+
+            //打开模型空间
+            var btr = (BlockTableRecord)trans.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
+
+            var bgPoint = etMo.OldPosition;
+            var basePoint = blkref.Position;
+            var newId = btr.AppendEntity(etMo.EntityList[0]);
+            trans.AddNewlyCreatedDBObject(etMo.EntityList[0], true);
+
+            // This is cast straight to AxisOtherAttr with no null check, so the source block must
+            // carry that entity data.
+            var otherAttr = (AxisOtherAttr)GetXData(oid, trans);
+            otherAttr.EntityStyle = emEntityStyle.Left;
+            otherAttr.BlockName = blockName;
+            otherAttr.EntityHandle = newId.Handle.Value;
+            otherAttr.EntIdList = "";
+
+            // Only block references inside the source block's extents that are tagged as axis
+            // numbers are copied.
+            var points = FilterTools.ExecuteByPolygon(trans, "", blkref.GeometricExtents.MinPoint, blkref.GeometricExtents.MaxPoint);
+            var doubleIds = new List<string>();
+            foreach (var point in points)
+            {
+                var baseAttr = (BaseAttr)GetXData(point.ObjectId, trans);
+                if (baseAttr == null || baseAttr.EntityType != emEntityType.AxisNum)
+                {
+                    continue;
+                }
+                var groupName = point.GetAttributeStringValue("GroupName");
+                var position = point.Position;
+                var mirrored = point.ScaleFactors.X < 0;
+                var rotation = point.Rotation;
+                var entityAttr = (EntityAttr)baseAttr;
+                var offset = entityAttr.OffsetY;
+                var style = GetEntityStyle(mirrored, rotation);
+                var targetName = groupName + style.ToString();
+                // The label's vertical distance from the source base becomes a leftward horizontal
+                // distance from the dragged point, and its OffsetY becomes the vertical shift.
+                var insertPoint = new Point3d(bgPoint.X - (position.Y - basePoint.Y), bgPoint.Y + offset, 0);
+
+                var blkrecInc = PutTargetObject(trans, targetName, groupName, point, insertPoint, 0);
+                entityAttr.EntityStyle = emEntityStyle.Left;
+                entityAttr.EntityHandle = blkrecInc.Handle.Value;
+                entityAttr.BlockName = GetBlockName(blkrecInc);
+                // Each copy stores its original's handle, and line 107 stores the copies' handles
+                // on the new line, separated by semicolons.
+                entityAttr.EntIdList = point.ObjectId.Handle.Value.ToString();
+                SetXData(blkrecInc, entityAttr);
+                CopyAttributes(blkrecInc, point.ObjectId);
+                SetAttributes(blkrecInc, entityAttr);
+                doubleIds.Add(blkrecInc.Handle.Value.ToString());
+            }
+
+            otherAttr.EntIdList = string.Join(";", doubleIds);
+            SetXData(newId, otherAttr);
+        }
+    }
+}

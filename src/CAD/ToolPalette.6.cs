@@ -1,0 +1,552 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Drawing;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Colors;
+using Autodesk.AutoCAD.Geometry;
+using FSCommon;
+using FSConfig;
+using System.Data;
+using ManagedRX;
+using ZenleVio.UserCtrl;
+using MelmeBex.CommonLibrary.DataBaseService;
+
+namespace ZenleVio.CAD
+{
+    /// <summary>
+    /// 工具选项板类
+    /// 2020-02-08
+    /// </summary>
+    public partial class ToolPalette : PaletteBase
+    {
+        #region 控件
+
+        #region 电气系统
+
+        TreeNode m_nodeHiAirPressureSys;
+        TreeNode m_nodeAirPressureSys;
+        TreeNode m_nodeLowAirPressureSys;
+        TreeNode m_nodeCommSys;
+        TreeNode m_nodeCommSys2;
+        TreeNode m_nodeContrl;
+        TreeNode m_nodeInstrum;
+
+        #endregion
+
+        #endregion
+
+        #region 变量
+
+        #region 常变量
+
+        /// <summary>
+        /// Static, so every palette instance shares one command table, and each call to InitCommand
+        /// replaces it for all of them. A null or empty table makes InitFunction stop early.
+        /// </summary>
+        static Dictionary<string, DataTable> m_tblCmd = null;
+
+        #endregion
+
+        #region 静态变量
+
+        #endregion
+
+        #endregion
+
+        #region 初始化方法
+
+        /// <summary>
+        /// 初始化命令列表
+        /// </summary>
+        void InitCommand()
+        {
+            m_tblCmd = DBHandler.CreateDB().DBCommand;
+        }
+
+        #region 分组
+
+        #region 电气分组
+
+        /// <summary>
+        /// 构建分组电气
+        /// </summary>
+        private void BuildGroupElec()
+        {
+            TreeNode node;
+            //低压气源系统
+            node = new TreeNode(ResStr.strNode_LowAir);
+            node.SelectedImageIndex = ResStr.nImgIndex_NavE;
+            node.ImageIndex = ResStr.nImgIndex_NavE;
+            // Top-level group nodes use the navigation image and leaf nodes use the node image.
+            // Only leaves carry a category Tag.
+            treeTs.Nodes.Add(node);
+
+            m_nodeLowAirPressureSys = new TreeNode(ResStr.strNode_Low_Subs);
+            m_nodeLowAirPressureSys.SelectedImageIndex = ResStr.nImgIndex_Node;
+            m_nodeLowAirPressureSys.ImageIndex = ResStr.nImgIndex_Node;
+            m_nodeLowAirPressureSys.Tag = CtrlCatories.LowAirPressureSys;
+            node.Nodes.Add(m_nodeLowAirPressureSys);
+
+            //普通气源系统
+            node = new TreeNode(ResStr.strNode_Air);
+            node.SelectedImageIndex = ResStr.nImgIndex_NavE;
+            node.ImageIndex = ResStr.nImgIndex_NavE;
+            treeTs.Nodes.Add(node);
+
+            m_nodeAirPressureSys = new TreeNode(ResStr.strNode_Sub);
+            m_nodeAirPressureSys.SelectedImageIndex = ResStr.nImgIndex_Node;
+            m_nodeAirPressureSys.ImageIndex = ResStr.nImgIndex_Node;
+            m_nodeAirPressureSys.Tag = CtrlCatories.AirPressureSys;
+            node.Nodes.Add(m_nodeAirPressureSys);
+
+            //高压气源系统
+            node = new TreeNode(ResStr.strNode_High_Air);
+            node.SelectedImageIndex = ResStr.nImgIndex_NavE;
+            node.ImageIndex = ResStr.nImgIndex_NavE;
+            treeTs.Nodes.Add(node);
+
+            m_nodeHiAirPressureSys = new TreeNode(ResStr.strNode_High_Air_Subs);
+            m_nodeHiAirPressureSys.SelectedImageIndex = ResStr.nImgIndex_Node;
+            m_nodeHiAirPressureSys.ImageIndex = ResStr.nImgIndex_Node;
+            m_nodeHiAirPressureSys.Tag = CtrlCatories.HiAirPressureSys;
+            node.Nodes.Add(m_nodeHiAirPressureSys);
+            //通讯系统
+            node = new TreeNode(ResStr.strNode_Comm);
+            node.SelectedImageIndex = ResStr.nImgIndex_NavE;
+            node.ImageIndex = ResStr.nImgIndex_NavE;
+            treeTs.Nodes.Add(node);
+
+            m_nodeCommSys = new TreeNode(ResStr.strNode_CommSys);
+            m_nodeCommSys.SelectedImageIndex = ResStr.nImgIndex_Node;
+            m_nodeCommSys.ImageIndex = ResStr.nImgIndex_Node;
+            m_nodeCommSys.Tag = CtrlCatories.CommSys;
+            node.Nodes.Add(m_nodeCommSys);
+
+            m_nodeCommSys2 = new TreeNode(ResStr.strNode_NetSys);
+            m_nodeCommSys2.SelectedImageIndex = ResStr.nImgIndex_Node;
+            m_nodeCommSys2.ImageIndex = ResStr.nImgIndex_Node;
+            m_nodeCommSys2.Tag = CtrlCatories.CommSys2;
+            node.Nodes.Add(m_nodeCommSys2);
+
+            //控制元件
+            node = new TreeNode(ResStr.strNode_CtrlElec);
+            node.SelectedImageIndex = ResStr.nImgIndex_NavE;
+            node.ImageIndex = ResStr.nImgIndex_NavE;
+            treeTs.Nodes.Add(node);
+
+            m_nodeContrl = new TreeNode(ResStr.strNode_SubCtrl);
+            m_nodeContrl.SelectedImageIndex = ResStr.nImgIndex_Node;
+            m_nodeContrl.ImageIndex = ResStr.nImgIndex_Node;
+            m_nodeContrl.Tag = CtrlCatories.Contrl;
+            node.Nodes.Add(m_nodeContrl);
+
+            //检测控制元件
+            node = new TreeNode(ResStr.strNode_InstruEle );
+            node.SelectedImageIndex = ResStr.nImgIndex_NavE;
+            node.ImageIndex = ResStr.nImgIndex_NavE;
+            treeTs.Nodes.Add(node);
+
+
+            m_nodeInstrum = new TreeNode(ResStr.strNode_InstruArmys);
+            m_nodeInstrum.SelectedImageIndex = ResStr.nImgIndex_Node;
+            m_nodeInstrum.ImageIndex = ResStr.nImgIndex_Node;
+            m_nodeInstrum.Tag = CtrlCatories.Instrum;
+            node.Nodes.Add(m_nodeInstrum);
+
+
+            //绘图元件
+            node = new TreeNode(ResStr.strNode_DwEle);
+            node.SelectedImageIndex = ResStr.nImgIndex_NavE;
+            node.ImageIndex = ResStr.nImgIndex_NavE;
+            treeTs.Nodes.Add(node);
+
+            //管道绘制系统
+            TreeNode subnode;
+            // The drawing-aid children get no Tag, so they map to no element category.
+            subnode = new TreeNode(ResStr.strStat_DrawPipe);
+            subnode.SelectedImageIndex = ResStr.nImgIndex_Node;
+            subnode.ImageIndex = ResStr.nImgIndex_Node;
+            node.Nodes.Add(subnode);
+            //设备图形系统
+            subnode = new TreeNode(ResStr.strStat_DrawDeviceSys);
+            subnode.SelectedImageIndex = ResStr.nImgIndex_Node;
+            subnode.ImageIndex = ResStr.nImgIndex_Node;
+            node.Nodes.Add(subnode);
+        }
+
+        /// <summary>
+        /// 获取电气归属类别
+        /// </summary>
+        public TreeNode GetCatoryNode(emElementCategory eleType)
+        {
+            // Starts at the low-pressure air node, so any category without a case below, including
+            // the default branch, falls back to that node rather than null.
+            var nodeCatory = m_nodeLowAirPressureSys;
+            switch (eleType)
+            {
+                case emElementCategory.LowAirPressureSys:
+                    nodeCatory = m_nodeLowAirPressureSys;
+                    break;
+                case emElementCategory.AirPressureSys:
+                    nodeCatory = m_nodeAirPressureSys;
+                    break;
+                case emElementCategory.HiAirPressureSys:
+                    nodeCatory = m_nodeHiAirPressureSys;
+                    break;
+                case emElementCategory.Contrl:
+                    nodeCatory = m_nodeContrl;
+                    break;
+                case emElementCategory.Instrum:
+                    nodeCatory = m_nodeInstrum;
+                    break;
+                case emElementCategory.CommSys:
+                    nodeCatory = m_nodeCommSys;
+                    break;
+                case emElementCategory.CommSys2:
+                    nodeCatory = m_nodeCommSys2;
+                    break;
+                default:
+                    break;
+            }
+            return nodeCatory;
+        }
+        #endregion
+
+        #region 功能分组
+
+        private void InitFunction()
+        {
+            InitCommand();
+
+            // With no commands loaded, search and the palette menu are never initialised. Only the
+            // category tree, the usual list and the catalog tree get built.
+            if (null == m_tblCmd || m_tblCmd.Count == 0) return;
+
+            InitFunctionNew();
+
+            //初始化选择
+            InitSearch();
+
+            //初始化工具选项板菜单
+            InitMenu();
+        }
+
+        public int GetSelIndex()
+        {
+            // If the selected combo text is itself a command-table key, the combo is reset to its
+            // first entry before the mode is read.
+            string strName = Convert.ToString(CmbDash.SelectedItem);
+            if (m_tblCmd.ContainsKey(strName))
+            {
+                CmbDash.SelectedIndex = 0;
+            }
+
+            // The mode is the Tag of the first checked item in MnuUI. If nothing is checked, the
+            // result is 0.
+            foreach (ToolStripItem item in MnuUI.DropDownItems)
+            {
+                if (item is ToolStripMenuItem)
+                {
+                    var mnuItem = (ToolStripMenuItem)item;
+                    if (mnuItem.Checked)
+                    {
+                        return Convert.ToInt32(mnuItem.Tag);
+                    }
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// 从菜单更新
+        /// </summary>
+        public void UpdateFunction()
+        {
+            //Get Mode;
+            int mode = GetSelIndex();
+            // Remember the selection so it can be restored after the rebuild. It is only restored
+            // if the new list still has that many entries. For example, index 5 is dropped if only
+            // 4 items come back.
+            int index = CmbDash.SelectedIndex;
+            CmbDash.DropDownItems.Clear();
+            InitUsually(CmbDash, OnClickDashItem);
+            InitDash(CmbDash, OnClickDashItem, mode);
+
+            if (index < CmbDash.DropDownItems.Count)
+            {
+                CmbDash.SelectedIndex = index;
+            }
+        }
+
+        #endregion
+
+        #region 菜单
+
+        private void OnClickDashItem(object sender, EventArgs e)
+        {
+            if (!(sender is ToolStripItem)) return;
+
+            var item = (ToolStripItem)sender;
+
+            string strCatalog = Convert.ToString(item.Tag);
+
+            var btnCui = UICatalog.GetNavItem(_strFlag + strCatalog);
+
+            // An unknown catalog number leaves every piece of state untouched, including the
+            // palette index and the checked menu item.
+            if (null == btnCui) return;
+
+            DataTabPaletteIndex = CmbDash.SelectedIndex;
+
+            if (item is ToolStripMenuItem)
+            {
+                var mnuItem = (ToolStripMenuItem)item;
+                // The menu item's Tag is the image/display mode. It is also what GetSelIndex reads
+                // back later.
+                m_nImgMode = Convert.ToInt32(mnuItem.Tag);
+                mnuItem.Checked = true;
+                // Unchecks all the other menu items, so at most one mode stays checked.
+                foreach (ToolStripItem cntItem in MnuUI.DropDownItems)
+                {
+                    if (cntItem is ToolStripMenuItem && cntItem != item)
+                    {
+                        ((ToolStripMenuItem)cntItem).Checked = false;
+                    }
+                }
+
+
+                // Drops the menu just below the combo box, at its left edge.
+                MnuUI.Show(CmbDash.Control, new System.Drawing.Point(1, CmbDash.Height));
+            }
+        }
+
+        #endregion
+
+        #region 功能
+
+        string _strCatalog = string.Empty;
+        private string CatalogNo
+        {
+            get
+            {
+                // The getter adds the _strFlag prefix, but the setter stores the value without it.
+                // Assigning the getter's result back would add the prefix twice.
+                return _strFlag + _strCatalog;
+            }
+            set
+            {
+                _strCatalog = value;
+            }
+        }
+
+        public void InitUsually()
+        {
+            FSCommon.UIUtilities.InitCatalogMenu(ctUsually.DropDownItems, OnClickDashItem);
+        }
+
+        /// <summary>
+        /// 初始列表框
+        /// </summary>
+        void InitCmb2(ToolStripComboBox cmb, int mode)
+        {
+            cmb.DropDownItems.Clear();
+            InitNoticeGroup(CmbDash, OnClickDashItem);
+            InitDash(cmb, OnClickDashItem, mode);
+        }
+
+        /// <summary>
+        /// 初始图库目录
+        /// </summary>
+        void InitCatalog()
+        {
+            treeCatalog.Nodes.Clear();
+            //树不要这个高度就有bug
+            treeCatalog.ItemHeight = Convert.ToInt16(AdjustFont(treeCatalog, treeCatalog.Width, ResStr.strAir));
+            FSCommon.UIUtilities.InitCatalogTree(treeCatalog);
+        }
+
+        #endregion
+
+        #endregion
+
+        #endregion
+
+        #region 方法
+
+        /// <summary>
+        /// 获取ToolPalette
+        /// </summary>
+        new public ToolPalette GetPalette(emPaletteType paletteType)
+        {
+            // The cast throws if the palette registered for this type is not a ToolPalette.
+            return (ToolPalette)PaletteTools.GetPalette(paletteType);
+        }
+
+        /// <summary>
+        /// 获取ToolPalette
+        /// </summary>
+        public ToolPalette GetPalette(PalettePanel palettePanel)
+        {
+            return (ToolPalette)palettePanel.PaletteObj;
+        }
+
+        /// <summary>
+        /// 更新目录(要切换)
+        /// </summary>
+        public void UpdateCatalog(String strNo)
+        {
+            // Only the entries before the first separator are catalog items. Anything after a
+            // separator is not searched.
+            for (int i = 0; i < ctUsually.DropDownItems.Count; i++)
+            {
+                if (ctUsually.DropDownItems[i] is ToolStripSeparator) break;
+                if (ctUsually.DropDownItems[i].Tag.ToString() == strNo)
+                {
+                    SelectTool((ToolStripMenuItem)ctUsually.DropDownItems[i], OnClickDashItem);
+                    // A match ticks ChkBand and stops the search, so the dash menu is not scanned.
+                    ChkBand.Checked = true;
+                    return;
+                }
+            }
+
+            foreach (ToolStripItem dashItem in CmbDash.DropDownItems)
+            {
+                var item = dashItem as ToolStripMenuItem;
+                if (null == item) continue;
+
+                // An item with an empty Tag is a submenu holder, so its children are searched
+                // instead.
+                if (null == item.Tag || String.IsNullOrEmpty(item.Tag.ToString()))
+                {
+                  RecurseMenuDropDownItem(item, strNo);
+                }
+                else if (item.Tag.ToString() == strNo)
+                {
+                    SelectTool(item, OnClickDashItem);
+                    ChkBand.Checked = true;
+                    break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// 根据catalogNo,从菜单中选择对应项
+        /// </summary>
+        void RecurseMenuDropDownItem(ToolStripMenuItem menu, String strNo)
+        {
+            // Same rule as the top level: an empty Tag means descend into the children, and a
+            // matching Tag selects that item.
+            foreach (ToolStripItem subItem in menu.DropDownItems)
+            {
+                var item = subItem as ToolStripMenuItem;
+                if (null == item) continue;
+
+                if (null == item.Tag || String.IsNullOrEmpty(item.Tag.ToString()))
+                {
+                    RecurseMenuDropDownItem(item, strNo);
+                }
+                else if (item.Tag.ToString() == strNo)
+                {
+                    SelectTool(item, OnClickDashItem);
+                    ChkBand.Checked = true;
+                    break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// 刷新
+        /// </summary>
+        public override void RefreshFont()
+        {
+            for (int i = 0; i < ctUsually.DropDownItems.Count; i++)
+            {
+                if (ctUsually.DropDownItems[i] is ToolStripSeparator) break;
+                // Captions are looked up again by the prefixed catalog number, so a change of
+                // language or flag shows up here.
+                ctUsually.DropDownItems[i].Text = UICatalog.GetCatalogName(_strFlag + ctUsually.DropDownItems[i].Tag.ToString());
+            }
+
+            foreach (ToolStripItem dashItem in CmbDash.DropDownItems)
+            {
+                var item = dashItem as ToolStripMenuItem;
+                if (null == item) continue;
+
+                if (CmbDash.Font != item.Font)
+                {
+                    item.Font = CmbDash.Font;
+                }
+                RecurseMenuItemFont(item);
+            }
+
+            // History entries keep the catalog number in Tag, and their text is rebuilt from it
+            // the same way.
+            for (int i = 0; i < History.Items.Count; i++)
+            {
+                History.Items[i].Text = UICatalog.GetCatalogName(_strFlag + History.Items[i].Tag.ToString());
+            }
+        }
+
+        void RecurseMenuItemFont(ToolStripMenuItem menu )
+        {
+            if ( menu.DropDownItems.Count > 0 )
+            {
+
+                // Every child gets the combo's font. Children with a Tag get their caption from
+                // the catalog, and those without one are recursed into as groups.
+                foreach (ToolStripMenuItem item in menu.DropDownItems)
+                {
+                    if (CmbDash.Font != item.Font)
+                    {
+                        item.Font = CmbDash.Font;
+                    }
+
+                    if (String.IsNullOrEmpty(item.Tag.ToString() ))
+                      RecurseMenuItemFont(item);
+                    else
+                        item.Text = UICatalog.GetCatalogName(_strFlag + item.Tag.ToString());
+                }
+            }
+
+            // Group menus with an empty Tag keep their own caption.
+            if (String.IsNullOrEmpty(menu.Tag.ToString() ))
+            {
+                return;
+            }
+
+            menu.Text = UICatalog.GetCatalogName(_strFlag + menu.Tag.ToString());
+        }
+
+        new public void Clear()
+        {
+            // The category fields still point at the removed nodes until BuildGroupElec runs
+            // again.
+            History.Items.Clear();
+            treeTs.Nodes.Clear();
+        }
+
+        new public void Init()
+        {
+            // The category tree is built first, so GetCatoryNode has nodes to return even if
+            // InitFunction exits early.
+            BuildGroupElec();
+            
+            //初始化常用列表
+            InitUsually();
+
+            //初始化功能分类
+            InitFunction();
+
+            // The history font is set after the menus are filled and before the catalog tree is
+            // built.
+            History.Font = FontHandler.GetFont(History);
+
+            //初始化目录树
+            InitCatalog();
+        }
+
+        #endregion
+    }
+}

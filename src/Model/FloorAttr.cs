@@ -1,0 +1,17 @@
+using System.ComponentModel;
+using Newtonsoft.Json;
+
+namespace ZenleVio.Model
+{
+    /// <summary>
+    /// Tag is hidden, read-only and excluded from JSON output.
+    /// </summary>
+    public class FloorAttr : BaseAttr
+    {
+        [DisplayName("标记")]
+        [ReadOnly(true)]
+        [Browsable(false)]
+        [JsonIgnore]
+        public string FloorTag { get; set; }
+    }
+}
