@@ -1,0 +1,36 @@
+// Stand-in for the AutoCAD .NET API: Autodesk.AutoCAD.GraphicsInterface (drawables and the world-draw context).
+using System;
+using System.Collections.Generic;
+using Autodesk.AutoCAD.Runtime;
+
+namespace Autodesk.AutoCAD.GraphicsInterface
+{
+    /// <summary>Anything that can be drawn.</summary>
+    [Serializable]
+    public class Drawable : RXObject
+    {
+    }
+
+    /// <summary>Drawing context handed to a jig or drawable; records what is drawn.</summary>
+    public class WorldDraw : RXObject
+    {
+        private readonly WorldGeometry geometry = new WorldGeometry();
+
+        public WorldGeometry Geometry
+        {
+            get { return geometry; }
+        }
+    }
+
+    /// <summary>Geometry sink of a WorldDraw: keeps the drawables in drawing order.</summary>
+    public class WorldGeometry : RXObject
+    {
+        internal readonly List<Drawable> Drawn = new List<Drawable>();
+
+        public bool Draw(Drawable value)
+        {
+            Drawn.Add(value);
+            return true;
+        }
+    }
+}
