@@ -1,4 +1,6 @@
 using Autodesk.AutoCAD.Runtime;
+using FSCommon;
+using FSCommon.DB;
 
 namespace ZenleVio
 {
@@ -8,17 +10,19 @@ namespace ZenleVio
     public class PluginStart : IExtensionApplication
     {
         /// <summary>
-        /// 初始化插件
+        /// 初始化插件：打开本地数据库
         /// </summary>
         public void Initialize()
         {
+            AppInstance.localdb = DBHandler.CreateDB();
         }
 
         /// <summary>
-        /// 卸载插件
+        /// 卸载插件：关闭本地数据库
         /// </summary>
         public void Terminate()
         {
+            AppInstance.CloseDatabase();
         }
     }
 }

@@ -3,7 +3,6 @@ using Autodesk.AutoCAD.EditorInput;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static FSCommon.FSCommonUtils;
 using FSCommon;
 using System.Runtime.CompilerServices;
 

@@ -2,7 +2,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using MelmeBex.CommonLibrary.GeneralLibrary;
+using CZStudio.CommonLibrary.GeneralLibrary;
 using ZenleVio.Model.DB;
 using FSCommon;
 using FSCommon.DB;

@@ -4,7 +4,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using System.Diagnostics;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
-using FSCommon.CAD.Entity;
 using ZenleVio.CAD.DrawingTools;
 using ZenleVio.Model;
 using Geometry = Autodesk.AutoCAD.Geometry;

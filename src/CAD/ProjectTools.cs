@@ -2,7 +2,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using System.Collections.Generic;
 using FSCommon;
 using System;
-using FSConfig.Entity;
 
 namespace ZenleVio.CAD
 {

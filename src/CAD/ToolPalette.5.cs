@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using ZenleVio.Utilities;
 using System.Windows.Forms.VisualStyles;
 using System.IO;
-using CZStudio.CommonLibrary.GeneralLibrary.Utils;
 using Autodesk.AutoCAD.EditorInput;
 using System.Diagnostics.Eventing.Reader;
 

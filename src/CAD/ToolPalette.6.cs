@@ -11,7 +11,7 @@ using FSConfig;
 using System.Data;
 using ManagedRX;
 using ZenleVio.UserCtrl;
-using MelmeBex.CommonLibrary.DataBaseService;
+using CZStudio.CommonLibrary.DataBaseService;
 
 namespace ZenleVio.CAD
 {

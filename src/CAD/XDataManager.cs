@@ -1,4 +1,3 @@
-using FSConfig.TalraRen;
 using System.Runtime.CompilerServices;
 
 using Autodesk.AutoCAD.Runtime;

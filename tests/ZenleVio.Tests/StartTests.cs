@@ -1,7 +1,11 @@
 using System;
+using System.Data;
+using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.Runtime;
+using FSCommon;
 using Xunit;
+using ZenleVio.CAD;
 using AcApp = Autodesk.AutoCAD.ApplicationServices.Application;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -14,14 +18,25 @@ namespace ZenleVio.Tests
     public class StartTests
     {
         [Fact]
-        public void HostFindsTheStartAndRunsIt()
+        public void HostFindsTheStartWhichOpensTheLocalDatabaseCreatingItWhenMissing()
         {
+            string file = Path.Combine(Utilities.GetDllPath(), "Resources", "Data", "localdb.db");
+            File.Delete(file);
             AcApp.DocumentManager.Add("acad.dwt");
             Type startType = typeof(PluginStart).Assembly.GetTypes()
                 .Single(t => typeof(IExtensionApplication).IsAssignableFrom(t) && !t.IsAbstract);
             IExtensionApplication start = (IExtensionApplication)Activator.CreateInstance(startType);
             start.Initialize();
-            start.Terminate();
+            try
+            {
+                Assert.True(File.Exists(file));
+                DataRow row = CADUtilities.GetImageRow("D0001");
+                Assert.Equal("SB001", row["IMG_NAME"]);
+            }
+            finally
+            {
+                start.Terminate();
+            }
         }
     }
 }

@@ -15,7 +15,6 @@ using ZenleVio.Common.Func;
 using CyreTro;
 using Model.DwgEntity;
 
-using Serializor = MelmeBex.CommonLibrary.GeneralLibrary.Serializer.Serializer;
 
 namespace ZenleVio.CAD.DrawingTools
 {

@@ -7,7 +7,7 @@ using System.Data;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using MelmeBex.CommonLibrary.GeneralLibrary;
+using CZStudio.CommonLibrary.GeneralLibrary;
 
 
 namespace ZenleVio.CAD.DrawingTools

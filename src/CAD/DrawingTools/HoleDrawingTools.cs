@@ -12,7 +12,6 @@ using ZenleVio.UI;
 using ZenleVio.Common;
 
 using FSCommon;
-using FSCommon.Model;
 using System.Data;
 
 namespace ZenleVio.CAD.DrawingTools

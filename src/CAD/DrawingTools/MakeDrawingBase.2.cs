@@ -1,6 +1,5 @@
 using ZenleVio.CAD.DrawingTools.SketchUp;
 using FSCommon;
-using FSCommon.DrawingTools;
 using System;
 using System.Collections.Generic;
 using System.Linq;

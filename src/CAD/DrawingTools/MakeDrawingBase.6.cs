@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using MelmeBex.CommonLibrary.CADGeometric;
 using FSCADProxy;
 using ZenleVio.Model;
 using System;

@@ -19,7 +19,7 @@ namespace ZenleVio.Model.DB
             Dictionary<string, string> modelDict = base_dbtable.Model2Dict(this);
             // Only non-null entries are serialized, so columns left null are omitted from the
             // request rather than sent as empty.
-            string post_data = (string)MelmeBex.CommonLibrary.GeneralLibrary.Serializer.JsonHelper.SerializeNotNull(modelDict);
+            string post_data = (string)CZStudio.CommonLibrary.GeneralLibrary.Serializer.JsonHelper.SerializeNotNull(modelDict);
             // The dbHandle argument is never used; the outcome depends only on the server post to
             // the save URL.
             bool resultSave = PostSaveData(AppInstance.SaveImgUrl, post_data);
