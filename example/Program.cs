@@ -20,7 +20,17 @@ namespace ZenleVio.Example
         {
             AcApp.DocumentManager.Add("acad.dwt");
             Assembly plugin = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZenleVio.dll"));
-            Type startType = plugin.GetTypes().First(t => typeof(IExtensionApplication).IsAssignableFrom(t) && !t.IsAbstract);
+            Type[] types;
+            try
+            {
+                types = plugin.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                // Types that name WPF (the ribbon) do not load under Mono; the host skips them.
+                types = ex.Types;
+            }
+            Type startType = types.First(t => t != null && typeof(IExtensionApplication).IsAssignableFrom(t) && !t.IsAbstract);
             IExtensionApplication start = (IExtensionApplication)Activator.CreateInstance(startType);
             start.Initialize();
             Console.WriteLine("Loaded " + startType.FullName + "; type a command per line, end of input quits.");

@@ -26,6 +26,11 @@ namespace ZenleVio
         public string imgpath { get; set; }
 
         /// <summary>
+        /// 是否按钮式命令
+        /// </summary>
+        public bool IsBtn { get; set; }
+
+        /// <summary>
         /// XmlSerializer requires this parameterless constructor; removing it breaks
         /// deserialization.
         /// </summary>

@@ -84,5 +84,14 @@ namespace ZenleVio
             get;
             set;
         }
+
+        /// <summary>
+        /// 是否展开：工具页导航栏显示第一个展开的命令组
+        /// </summary>
+        public bool IsExpanded
+        {
+            get;
+            set;
+        }
     }
 }

@@ -83,6 +83,17 @@ namespace FSCommon
         }
 
         /// <summary>
+        /// 阿里云OSS服务地址
+        /// </summary>
+        public static string OssEndpoint
+        {
+            get
+            {
+                return GetSetting("OssEndpoint");
+            }
+        }
+
+        /// <summary>
         /// 关闭本地数据库，可重复调用
         /// </summary>
         public static void CloseDatabase()

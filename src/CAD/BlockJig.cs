@@ -10,6 +10,18 @@ namespace ZenleVio.CAD
     public partial class BlockJig : EntityJig
     {
         /// <summary>
+        /// 拖动到的插入点
+        /// </summary>
+        public Point3d baseposition;
+
+        /// <summary>
+        /// 拖动当前图纸中名为blockName的块
+        /// </summary>
+        public BlockJig(string blockName) : base(new BlockReference(Point3d.Origin, GetBlr(blockName)))
+        {
+        }
+
+        /// <summary>
         /// Looks up a block definition by name in the working database's block table. Returns
         /// ObjectId.Null when the name is absent, so callers must check before inserting.
         /// </summary>

@@ -32,7 +32,7 @@ namespace ZenleVio.CAD
                     // The object read from the xrecord is cast to BaseAttr on the next line;
                     // anything else throws InvalidCastException inside the open transaction, which
                     // is then disposed without committing.
-                    object attr = id.GetXrecord(trans);
+                    object attr = PropertyTools.GetProperty(id, trans);
                     // This overload starts its own transaction, nested inside the outer one, and
                     // commits it before the outer commit.
                     id.SetLayer((BaseAttr)attr);
@@ -106,31 +106,6 @@ namespace ZenleVio.CAD
 
         //
         // 摘要:
-        //     通过图块名称获取到图块表记录的ObjectId对象
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static ObjectId GetBlockTableRecordId(string blockName)
-        {
-            Database database = HostApplicationServices.WorkingDatabase;
-            ObjectId result;
-            // The object is opened outside any transaction, so a transaction must already be
-            // active on the working database.
-            BlockTable blockTable = (BlockTable)database.BlockTableId.GetObject(OpenMode.ForRead);
-            // A missing name returns ObjectId.Null instead of throwing, so callers must check for
-            // Null before using the result.
-            bool flag = !blockTable.Has(blockName);
-            if (flag)
-            {
-                result = ObjectId.Null;
-            }
-            else
-            {
-                result = blockTable[blockName];
-            }
-            return result;
-        }
-
-        //
-        // 摘要:
         //     通过图块名称获取到图块表记录
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static BlockTableRecord GetBlockTableRecord(string blockName)
@@ -138,8 +113,8 @@ namespace ZenleVio.CAD
             Database database = HostApplicationServices.WorkingDatabase;
             BlockTableRecord result;
             BlockTable blockTable = (BlockTable)database.BlockTableId.GetObject(OpenMode.ForRead);
-            // A missing name returns null here, unlike the id lookup above, which returns
-            // ObjectId.Null.
+            // A missing name returns null here, unlike the id lookup GetBlockTableRecordId, which
+            // returns ObjectId.Null.
             bool flag = !blockTable.Has(blockName);
             if (flag)
             {
@@ -212,7 +187,7 @@ namespace ZenleVio.CAD
             Autodesk.AutoCAD.Geometry.Vector3d vec = sourcePt.GetVectorTo(targetPt);
             var mat = Autodesk.AutoCAD.Geometry.Matrix3d.Displacement(vec);
             Entity ent2 = (Entity)ent.GetTransformedCopy(mat);
-            return id.Database.AppendEntity(ent2);
+            return ent2.AppendEntity();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -398,7 +398,7 @@ namespace ZenleVio.CAD
                         // Snapshots the model space before cloning so that only the newly cloned
                         // entities are picked out afterwards.
                         List<Entity> ents2 = new List<Entity>();
-                        ents2 = curdb.GetEntsInModelSpace();
+                        ents2 = curdb.GetEntsInModelSpace<Entity>();
                         if (ids.Count > 0)
                         {
                             IdMapping idMapping = new IdMapping();
@@ -410,7 +410,7 @@ namespace ZenleVio.CAD
                         }
 
                         List<Entity> ents3 = new List<Entity>();
-                        ents3 = curdb.GetEntsInModelSpace();
+                        ents3 = curdb.GetEntsInModelSpace<Entity>();
                         foreach (var ent in ents3)
                         {
                             // An entity already present before the clone is skipped, leaving ents
@@ -446,6 +446,41 @@ namespace ZenleVio.CAD
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// 粘贴图元：拖动确定放置位置（以来源图纸的基点为基准），再把粘贴进来的图元逐个复制到其所在空间
+        /// </summary>
+        /// <param name="trans">当前图纸的事务</param>
+        /// <param name="ents">粘贴进来的图元</param>
+        /// <param name="path">来源图纸文件</param>
+        /// <returns>复制的图元数；放弃放置时返回-5</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static int CopyCore(Transaction trans, List<Entity> ents, string path)
+        {
+            Point3d basePt;
+            using (Database sourceDb = new Database(false, true))
+            {
+                sourceDb.ReadDwgFile(path, FileShare.Read, true, "");
+                basePt = sourceDb.Insbase;
+            }
+
+            // 预览用的复制品随光标移动，确定后加入图纸
+            EntityList copies = new EntityList(ents.Select(ent => (Entity)ent.Clone()).ToArray());
+            EntsMoveJig jig = new EntsMoveJig(copies);
+            jig.OldPosition = basePt;
+            if (BaseTools.ActiveEditor.Drag(jig).Status != PromptStatus.OK)
+            {
+                return -5;
+            }
+
+            for (int i = 0; i < ents.Count; i++)
+            {
+                BlockTableRecord space = (BlockTableRecord)trans.GetObject(ents[i].OwnerId, OpenMode.ForWrite);
+                space.AppendEntity(copies[i]);
+                trans.AddNewlyCreatedDBObject(copies[i], true);
+            }
+            return copies.Count;
         }
     }
 }

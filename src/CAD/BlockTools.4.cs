@@ -2,8 +2,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using ZenleVio.Geometry;
-using ZenleVio.Helpers;
 using ZenleVio.Model;
 using System;
 using System.IO;
@@ -78,7 +76,7 @@ namespace ZenleVio.CAD
                                 // 块名加上文件名的后缀
                                 blockName = blockRecord.Name + blockName.Substring(index);
                                 // 如果块已经存在，直接返回
-                                if (blockTable.Has(blockName))
+                                if (((Autodesk.AutoCAD.DatabaseServices.BlockTable)destDb.BlockTableId.GetObject(OpenMode.ForRead)).Has(blockName))
                                     return str;
 
                                 // Renaming needs write access; the record was opened for read
@@ -268,7 +266,7 @@ namespace ZenleVio.CAD
             id = spaceId.InsertBlockReference(name, attr.GetBlockName(), basePoint, scale, rotate, 256);
             // The handle of the new reference is stored on attr, so attr is changed by every
             // insert.
-            attr.blkid = id.Handle.Value;
+            attr.Handle = id.Handle.Value;
             return id;
         }
 
@@ -315,20 +313,20 @@ namespace ZenleVio.CAD
             Line line = trans.GetObject(objectId1, OpenMode.ForWrite) as Line;
 
             bool flag;
-            // The value from GetId serves as the colour index; a negative id leaves the colour
-            // unchanged.
+            // The line type's ColorIndex serves as the colour index; a negative value leaves the
+            // colour unchanged.
             if (lineType == null)
                 flag = false;
             else
-                flag = lineType.GetId() > -1;
+                flag = lineType.ColorIndex > -1;
 
             if (flag)
-                line.ColorIndex = lineType.GetId();
+                line.ColorIndex = lineType.ColorIndex;
 
             // The linetype is loaded into the working database, which may differ from the database
             // of spaceId.
             if (lineType != null)
-                line.LinetypeId = HostApplicationServices.WorkingDatabase.LoadLineType(lineType.GetName());
+                line.LinetypeId = HostApplicationServices.WorkingDatabase.LoadLineType(lineType.Name);
 
             // The entity must be registered with the transaction after being appended, or it is
             // not kept when the transaction commits.

@@ -32,16 +32,6 @@ namespace ZenleVio.CAD
             return outstr;
         }
         /// <summary>
-        /// 判断当前文档是否已经导入该块
-        /// </summary>
-        /// <param name="blockName">块名</param>
-        /// <returns></returns>
-        public static bool IsHaveBlock(string blockName)
-        {
-            return BaseTools.IsHaveBlock(blockName);
-        }
-
-        /// <summary>
         /// 判断从CAD的外部数据表中读取属性值
         /// </summary>
         /// <param name="id"></param>
@@ -63,7 +53,7 @@ namespace ZenleVio.CAD
             {
                 orSetXData = XDataTools.GetXDataValue(id, key);
 
-                if (orSetXData == null)
+                if (string.IsNullOrEmpty(orSetXData))
                 {
                     orSetXData = DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
                 }
@@ -110,12 +100,12 @@ namespace ZenleVio.CAD
                 // while Insert copies from it.
                 database.CloseInput(true);
                 ObjectId objectId = ObjectId.Null;
-                using (Transaction transaction = Active.Database.TransactionManager.StartTransaction())
+                using (Transaction transaction = BaseTools.CADDB.TransactionManager.StartTransaction())
                 {
                     // Insert copies the whole source drawing into this document as a block
                     // definition named blockName, so a true result means the definition now
                     // exists, not merely that it was found.
-                    objectId = Active.Database.Insert(blockName, database, false);
+                    objectId = BaseTools.CADDB.Insert(blockName, database, false);
                     transaction.Commit();
                 }
                 // Any exception after the read also ends in false, through the empty catch below.
@@ -143,7 +133,7 @@ namespace ZenleVio.CAD
             // saved as they are.
             if (ucsorg != Point3d.Origin)
             {
-                ObjectIdCollection ids = LinqToCAD.GetDbModelSpaceEntities(db);
+                ObjectIdCollection ids = db.GetDbModelSpaceEntities();
                 // Wblock copies the model space entities into a new database with the origin as
                 // its base point; that new database is neither kept nor saved, so only the Insbase
                 // change below reaches the file.
@@ -380,7 +370,7 @@ namespace ZenleVio.CAD
 
             ObjectId objectId = ObjectId.Null;
 
-            Database WorkingDatabase = Active.Database;
+            Database WorkingDatabase = BaseTools.CADDB;
 
             // ObjectId is a struct, so this check always passes; an ObjectId.Null space fails at
             // GetObject instead.
@@ -396,16 +386,15 @@ namespace ZenleVio.CAD
                     {
                         using (BlockReference blockRef = new BlockReference(position, btrId))
                         {
-                            // Clayer is a layer id, so the "as LineType" cast gives null and the
-                            // colour index 0 branch would throw.
-                            LineType obj = Active.Database.Clayer.GetObject(OpenMode.ForRead) as LineType;
+                            // Colour index 0 (ByBlock) takes the colour of the current layer.
+                            LayerTableRecord obj = BaseTools.CADDB.Clayer.GetObject(OpenMode.ForRead) as LayerTableRecord;
                             // Colour 256 leaves the reference at its default ByLayer colour; any
                             // other value except 0 is applied as given.
                             if (colorindex != 256)
                             {
                                 if (colorindex == 0)
                                 {
-                                    blockRef.ColorIndex = obj.ColorIndex;
+                                    blockRef.ColorIndex = obj.Color.ColorIndex;
                                     blockRef.LinetypeId = LineTypeTools.LoadLineType(WorkingDatabase, obj.Name);
                                 }
                                 else
@@ -418,9 +407,8 @@ namespace ZenleVio.CAD
                             // the block is created with zero size.
                             blockRef.ScaleFactors = scale;
                             blockRef.Rotation = rotateAngle;
-                            BlockTableRecord blockTableRecord = (BlockTableRecord)btrId.GetObject(OpenMode.ForRead);
-                            // Setting Explodable on a definition opened only for read throws
-                            // unless it is upgraded first.
+                            // The definition is opened for write, since Explodable is set on it.
+                            BlockTableRecord blockTableRecord = (BlockTableRecord)btrId.GetObject(OpenMode.ForWrite);
                             blockTableRecord.Explodable = true;
 
                             if (blockTableRecord.HasAttributeDefinitions)
@@ -482,9 +470,9 @@ namespace ZenleVio.CAD
         /// <returns></returns>
         public static ObjectId GetBlockTableRecordId(string cBlockName)
         {
-            using (Transaction transaction = Active.Database.TransactionManager.StartTransaction())
+            using (Transaction transaction = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
             {
-                BlockTable blockTable = Active.Database.BlockTableId.GetObject(OpenMode.ForRead) as BlockTable;
+                BlockTable blockTable = HostApplicationServices.WorkingDatabase.BlockTableId.GetObject(OpenMode.ForRead) as BlockTable;
                 ObjectId objectId = ObjectId.Null;
                 // A null or empty block name goes straight to Has, so the caller must pass a valid
                 // name.
@@ -504,9 +492,9 @@ namespace ZenleVio.CAD
         public static void EraseByBlkName(string blockName)
         {
             ObjectId objectId = default;
-            using (Transaction transaction = Active.Database.TransactionManager.StartTransaction())
+            using (Transaction transaction = BaseTools.CADDB.TransactionManager.StartTransaction())
             {
-                SymbolTable blockTable = Active.Database.BlockTableId.GetObject(OpenMode.ForRead) as SymbolTable;
+                SymbolTable blockTable = BaseTools.CADDB.BlockTableId.GetObject(OpenMode.ForRead) as SymbolTable;
                 SymbolTableEnumerator enumerator = blockTable.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
@@ -521,10 +509,11 @@ namespace ZenleVio.CAD
                         break;
                     }
                 }
+                // Erased inside the transaction. When no block matches, Erase is called with the
+                // default ObjectId.
+                Erase(objectId);
                 transaction.Commit();
             }
-            // When no block matches, Erase is called with the default ObjectId.
-            Erase(objectId);
         }
         /// <summary>
         /// 批量替换块名
@@ -533,9 +522,9 @@ namespace ZenleVio.CAD
         /// <param name="newblockname"></param>
         public static void ReplaceBlockName(string blockName, string newblockname)
         {
-            using (Transaction transaction = Active.Database.TransactionManager.StartTransaction())
+            using (Transaction transaction = BaseTools.CADDB.TransactionManager.StartTransaction())
             {
-                SymbolTable blockTable = Active.Database.BlockTableId.GetObject(OpenMode.ForRead) as SymbolTable;
+                SymbolTable blockTable = BaseTools.CADDB.BlockTableId.GetObject(OpenMode.ForRead) as SymbolTable;
                 SymbolTableEnumerator enumerator = blockTable.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
@@ -575,7 +564,7 @@ namespace ZenleVio.CAD
                     Point3d TopRight = new Point3d(hr.MaxX + 100, hr.MaxY + 100, 0);
                     // The filter accepts only block references (INSERT); the window is taken from
                     // the range and the user is not asked to pick.
-                    PromptSelectionResult promptSelectionResult = Active.Editor.SelectCrossingWindow(BottomLeft, TopRight,
+                    PromptSelectionResult promptSelectionResult = BaseTools.ActiveEditor.SelectCrossingWindow(BottomLeft, TopRight,
                           new SelectionFilter(
                              new TypedValue[] {
                                 new TypedValue((int)DxfCode.Operator,"<AND"),
@@ -654,7 +643,7 @@ namespace ZenleVio.CAD
                                         attriref.TextString = "A" + v;
                                     else
                                         attriref.TextString=title;
-                                    attriref.AdjustAlignment(Active.Database);
+                                    attriref.AdjustAlignment(BaseTools.CADDB);
                                     attriref.DowngradeOpen();
                                     innum++;
                                 }

@@ -229,7 +229,8 @@ namespace ZenleVio.CAD
                 // exception gives null.
                 if (br == null)
                     return string.Empty;
-                return br.Name;
+                // 动态块取其动态块定义的名称（不取匿名块名*U）
+                return br.BlockName();
             }
             catch(Exception ex)
             {
@@ -339,6 +340,24 @@ namespace ZenleVio.CAD
                 pos = db.CreateBasePos(name);
             }
             return pos;
+        }
+
+        /// <summary>
+        /// 命名对象字典中名为name的字典，没有时新建
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static ObjectId GetNameDictionary(Database db, Transaction trans, string name)
+        {
+            DBDictionary nod = (DBDictionary)trans.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead);
+            if (nod.Contains(name))
+            {
+                return nod.GetAt(name);
+            }
+            nod.UpgradeOpen();
+            DBDictionary dict = new DBDictionary();
+            ObjectId id = nod.SetAt(name, dict);
+            trans.AddNewlyCreatedDBObject(dict, true);
+            return id;
         }
     }
 }

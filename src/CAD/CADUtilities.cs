@@ -60,11 +60,12 @@ namespace ZenleVio.CAD
             FSCommon.API.GetCursorPos(ref point);
             FSCommon.API.RECT lpRect = new FSCommon.API.RECT();
             System.IntPtr windowhandle = doc.Window.Handle;
-            // The window handle is narrowed to 32 bits before the call.
-            FSCommon.API.GetWindowRect(windowhandle.ToInt32(), ref lpRect);
+            // The window handle is narrowed to 32 bits before the call. Without a window rectangle
+            // (no native window) the cursor is not tested.
+            bool hasRect = FSCommon.API.GetWindowRect(windowhandle.ToInt32(), ref lpRect);
             // The test adds Left to Right and Top to Bottom, so Right and Bottom are used as if
             // they were width and height. A cursor exactly on an edge counts as outside.
-            if (point.X <= lpRect.Left || point.Y <= lpRect.Top || point.X >= lpRect.Left + lpRect.Right || point.Y >= lpRect.Top + lpRect.Bottom)
+            if (hasRect && (point.X <= lpRect.Left || point.Y <= lpRect.Top || point.X >= lpRect.Left + lpRect.Right || point.Y >= lpRect.Top + lpRect.Bottom))
                 flag = false;
 
             return flag;
@@ -190,20 +191,20 @@ namespace ZenleVio.CAD
             // 获取图块客户端保存路径
             string folder = GetDrawingFolder(emStyle);
 
-            // This checks only the unversioned name. Files written by SaveImageFromDB carry a
-            // "_version" suffix, so a cached copy under that name does not satisfy this check.
-            string filePath = folder + imgPath + ".dwg";
-
-            if (System.IO.File.Exists(filePath))
-                return filePath;
-
             // 从本地数据库获取图块并保存
             DataRow drawingRow = GetImageRowForGroupName(groupName, drawStyle);
             if (drawingRow == null)
                 return null;
 
-            // This is reached when the unversioned file is missing. SaveImageFromDB reuses or
-            // rewrites the versioned cache file.
+            // The cache file carries the drawing's version, "<IMG_NAME>_<version>.dwg", the same
+            // name SaveImageFromDB writes, so a cached copy of the current version is reused.
+            string filePath = folder + imgPath + "_" + drawingRow["DRAWING_VERSION"].ToString() + ".dwg";
+
+            if (System.IO.File.Exists(filePath))
+                return filePath;
+
+            // This is reached when the current version is not cached. SaveImageFromDB removes an
+            // older version and writes this one.
             return SaveImageFromDB(drawingRow);
 
         }

@@ -10,7 +10,25 @@ public class CompatibilityTools
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static object GetAcadDocument(Autodesk.AutoCAD.ApplicationServices.Document doc)
     {
-        return doc;
+        return new AcadDocument(doc);
+    }
+
+    /// <summary>
+    /// 文档的自动化对象：SendCommand把命令文本交给文档执行
+    /// </summary>
+    public class AcadDocument
+    {
+        private readonly Autodesk.AutoCAD.ApplicationServices.Document doc;
+
+        public AcadDocument(Autodesk.AutoCAD.ApplicationServices.Document doc)
+        {
+            this.doc = doc;
+        }
+
+        public void SendCommand(string command)
+        {
+            doc.SendStringToExecute(command, true, false, true);
+        }
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -46,7 +46,6 @@ namespace ZenleVio.CAD
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ComposePalette));
             System.Windows.Forms.TreeNode treeNode1 = new System.Windows.Forms.TreeNode("SFSP66*100锤片式粉碎机_俯视图", 3, 3);
             System.Windows.Forms.TreeNode treeNode2 = new System.Windows.Forms.TreeNode("锤片式粉碎机", 10, 10, new System.Windows.Forms.TreeNode[] {
             treeNode1});
@@ -69,7 +68,7 @@ namespace ZenleVio.CAD
             // 
             // imageListTree
             // 
-            this.imageListTree.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListTree.ImageStream")));
+            this.imageListTree.Images.AddStrip(global::ZenleVio.Properties.Resources.图例图标);
             this.imageListTree.TransparentColor = System.Drawing.Color.Transparent;
             this.imageListTree.Images.SetKeyName(0, "创建目录.png");
             this.imageListTree.Images.SetKeyName(1, "cad.png");
@@ -138,7 +137,7 @@ namespace ZenleVio.CAD
             this.miTypeR,
             this.miTypeB,
             this.miTypeHole});
-            this.tsMenuType.Image = ((System.Drawing.Image)(resources.GetObject("tsMenuType.Image")));
+            this.tsMenuType.Image = global::ZenleVio.Properties.Resources.类型;
             this.tsMenuType.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.tsMenuType.Name = "tsMenuType";
             this.tsMenuType.Size = new System.Drawing.Size(42, 28);

@@ -13,7 +13,7 @@ namespace ZenleVio.CAD
     public partial class ComposePalette : PaletteBase
     {
         DateTime m_beforeClickTime = DateTime.Now;          //上次点击时间
-        string m_ImageType;                                 //图例类型
+        string m_ImageType = "None";                        //图例类型（初始为菜单中勾选的“无”）
         /// <summary>
         /// 构造方法
         /// </summary>
@@ -98,9 +98,8 @@ namespace ZenleVio.CAD
                 string groupID = node.Tag.ToString();
                 string isNone = string.Empty;
                 emEntityStyle style = emEntityStyle.None;
-                // The style filter is skipped only when the type equals "None". Any other value,
-                // including an unset type, adds a DRAW_STYLE condition with that text, or an empty
-                // string when unset.
+                // The style filter is skipped only when the type equals "None". Any other value
+                // adds a DRAW_STYLE condition with that text.
                 if (!style.ToString().Equals(m_ImageType))
                 {
                     // Single quotes are doubled so the value stays inside the SQL string literal.
@@ -134,7 +133,7 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 刷新字体
         /// </summary>
-        public void RefreshFont()
+        public override void RefreshFont()
         {
             try
             {

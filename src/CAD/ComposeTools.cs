@@ -58,14 +58,13 @@ namespace ZenleVio.CAD
                     item = new dsbase_compose_item();
                     item.compose_item_id = Guid.NewGuid().ToString("N").ToUpper();
                     item.compose_id = compose.compose_id;
-                    // The CLR type name of ObjectId is stored here, not the entity's class name.
-                    // The block test below relies on that string.
-                    item.img_type = id.GetType().Name;
+                    // The entity's class name is stored, and the block test below relies on it.
+                    obj =trans.GetObject(id, OpenMode.ForRead, false);
+                    item.img_type = obj.GetType().Name;
                     item.seq = seq;
                     item.handle = id.Handle.Value.ToString();
                     item.iskey = emITorF.N.ToString();
                     item.status = "0";
-                    obj =trans.GetObject(id, OpenMode.ForRead, false);
                     //如果是块参照或者自定义图块
                     if (item.img_type.Contains(emEntityObjType.BlockReference.ToString()) || item.img_type.Contains(emEntityObjType.ObjectId.ToString()))
                     {
@@ -259,6 +258,13 @@ namespace ZenleVio.CAD
             if (ppr.Status == PromptStatus.OK)
             {
                 newPt = jig.OldPosition;
+                // 拖动确定后，组合的图元加入当前空间
+                BlockTableRecord space = (BlockTableRecord)trans.GetObject(BaseTools.CADDB.CurrentSpaceId, OpenMode.ForWrite);
+                foreach (Entity ent in ents)
+                {
+                    space.AppendEntity(ent);
+                    trans.AddNewlyCreatedDBObject(ent, true);
+                }
             }
             else
             {

@@ -5,7 +5,7 @@ using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Runtime;
-using BaseTools;
+using ZenleVio.CAD.Core;
 
 namespace ZenleVio.CAD
 {
@@ -156,7 +156,7 @@ namespace ZenleVio.CAD
         {
             Dictionary<string, string> res = new Dictionary<string, string>();
 
-            using (Transaction tran = CADDB.TransactionManager.StartTransaction())
+            using (Transaction tran = BaseTools.CADDB.TransactionManager.StartTransaction())
             {
                 try
                 {
@@ -234,6 +234,17 @@ namespace ZenleVio.CAD
                     transaction.Commit();
                 }
             }
+        }
+
+        /// <summary>
+        /// 在指定字典(异常表记录)上,获取key对应xrecord里第一个数据;字典为空或无此key时为null.
+        /// </summary>
+        /// <param name="dictId"></param>
+        /// <param name="searchKey"></param>
+        /// <returns>string</returns>
+        public static string GetYCXrecordFromDict(ObjectId dictId, string searchKey)
+        {
+            return GetXrecordByKey_value(dictId, searchKey);
         }
       
 

@@ -132,11 +132,18 @@ namespace  ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void End()
         {
-            // Only the quit handler is detached; the document-collection handlers attached in
-            // Begin stay attached. Calling End twice closes the template database twice, because
-            // it runs on quit and can also be called directly.
+            // Every handler attached in Begin is detached. Calling End twice closes the template
+            // database twice, because it runs on quit and can also be called directly.
             Autodesk.AutoCAD.ApplicationServices.Core.Application.QuitWillStart -=
                 new EventHandler(Application_QuitWillStart);
+            BaseTools.DocCollection.DocumentLockModeChanged -= DocCollcetion_DocumentLockModeChanged;
+            BaseTools.DocCollection.DocumentCreated -= DocumentManager_DocumentCreated;
+            BaseTools.DocCollection.DocumentDestroyed -= DocumentManager_DocumentDestroyed;
+            BaseTools.DocCollection.DocumentCreationCanceled -= DocumentManager_DocumentCreationCanceled;
+            BaseTools.DocCollection.DocumentActivated -= DocumentManager_DocumentActivated;
+            BaseTools.DocCollection.DocumentCreateStarted -= DocumentManager_DocumentCreateStarted;
+            BaseTools.DocCollection.DocumentToBeDestroyed -= DocumentCollection_DocumentToBeDestroyed;
+            BaseTools.DocCollection.DocumentLockModeChanged -= acDocMgr_DocumentLockModeChanged;
             FSCommon.AppInstance.CloseDatabase();
         }
 
@@ -276,7 +283,7 @@ namespace  ZenleVio.CAD
             // code that checks it can stop handling database events for a drawing that is closing.
             BaseTools.IsDBEventEnd = true;
 
-            var child = PaletteTools.GetPalette(FSCommon.emPaletteType.Child);
+            var child = PaletteTools.GetPalette(FSCommon.emPaletteType.CAD);
             child.PaletteObj.Clear();
 
             Debug.WriteLine("BeDocumentDestroyed:" + e.Document.Name);
@@ -284,6 +291,8 @@ namespace  ZenleVio.CAD
             // the document leaves the list and documentTools.End runs.
             BaseTools.DBTools.End(e.Document.Database);
             DocumentUnInit(e.Document);
+            // 关闭完成，其余图纸的数据库事件恢复处理
+            BaseTools.IsDBEventEnd = false;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

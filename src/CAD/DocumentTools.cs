@@ -12,7 +12,7 @@ namespace ZenleVio.CAD
 {
     /// <summary>
     /// Subscribes one open drawing's command and selection events and keeps linked device blocks,
-    /// floor data and the device statistics panel in step after each edit. Begin and End must be
+    /// floor data and the object-properties panel in step after each edit. Begin and End must be
     /// called on the same Document so every handler attached is later detached.
     /// </summary>
     public class DocumentTools
@@ -164,6 +164,7 @@ namespace ZenleVio.CAD
                                 break;
                             case "COPY":
                                 CADInstance.IsCopyStatus = false;
+                                AfterCopy();
                                 CADInstance.CopyNewObjs.Clear();
                                 break;
                             case "COPYCLIP":
@@ -266,7 +267,7 @@ namespace ZenleVio.CAD
         private void SelectObj()
         {
             List<ObjectId> impliedSelIds = BlockTools.GetSelectionObjectIds(BaseTools.CADDB, BaseTools.ActiveEditor, true);
-            PalettePanel famParamPanel = (PalettePanel)PaletteTools.GetPalette(FSCommon.emPaletteType.FloorDeviceStatistics);
+            PalettePanel famParamPanel = (PalettePanel)PaletteTools.GetPalette(FSCommon.emPaletteType.CAD);
             #region 设备
 
             // An empty selection or a hidden panel clears the panel rather than refreshing it with

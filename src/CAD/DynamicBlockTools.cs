@@ -46,9 +46,16 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 2.设置块为动态块
         /// </summary>
+        /// <param name="obj">块参照ID</param>
+        /// <param name="name">动态属性列表的JSON（GetDynPropertiesJson的格式），逐项写入块参照</param>
         public static void SetDynamic(this ObjectId obj, string name)
         {
-            obj.SetDynamic(name);
+            List<DynamicPropItem> items = GetDynPropertiesForJson(name);
+            if (items == null) return;
+            foreach (DynamicPropItem item in items)
+            {
+                obj.SetDynBlockValue(item.Name, item.Value);
+            }
         }
 
         /// <summary>

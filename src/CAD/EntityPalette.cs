@@ -34,6 +34,14 @@ namespace ZenleVio.CAD
         private ProdConfig prodConfig1;
 
         /// <summary>
+        /// 构造函数
+        /// </summary>
+        public EntityPalette()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
         /// 选中的项
         /// </summary>
         public ObjectId CurrentObject
@@ -371,7 +379,8 @@ namespace ZenleVio.CAD
             {
                 OldSelectItemIndex = cbIDs.SelectedIndex;
             }
-            // ids[SelectedIndex] is read without checking the index against -1.
+            // Clear empties the list, which raises this handler with index -1 and nothing to show.
+            if (cbIDs.SelectedIndex == -1) return;
             ObjectId id = ids[cbIDs.SelectedIndex];
             if (id == ObjectId.Null) return;
             using (Transaction trans = BaseTools.CADDB.TransactionManager.StartTransaction())
@@ -794,7 +803,7 @@ namespace ZenleVio.CAD
             this.tbBasic.TabIndex = 0;
             this.tbBasic.Text = "基本信息";
             this.tbBasic.UseVisualStyleBackColor = true;
-            this.tbBasic.Controls.Add(this.prodConfig1);
+            this.tbConfig.Controls.Add(this.prodConfig1);
             // 
             // tbConfig
             // 
@@ -810,6 +819,7 @@ namespace ZenleVio.CAD
             // 
             this.prodConfig1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.prodConfig1.Name = "prodConfig1";
+            this.prodConfig1.OnConfigComplete += new ZenleVio.UserCtrl.ConfigComplete(this.prodConfig1_SaveConfig);
             // 
             // propertyGrid1
             // 
@@ -818,6 +828,7 @@ namespace ZenleVio.CAD
             this.propertyGrid1.Name = "propertyGrid1";
             this.propertyGrid1.Size = new System.Drawing.Size(205, 643);
             this.propertyGrid1.TabIndex = 10;
+            this.propertyGrid1.PropertyValueChanged += new System.Windows.Forms.PropertyValueChangedEventHandler(this.propertyGrid1_PropertyValueChanged);
             // 
             // EntityPalette
             // 

@@ -2,22 +2,15 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using model;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
-using g1;
 using System.Windows.Forms;
-using BaseTools;
-using utils;
 using AD = Autodesk.AutoCAD.ApplicationServices.Application;
 using AcadDoc = Autodesk.AutoCAD.ApplicationServices.Document;
-using model.singleton;
-using interface1.component;
-using Pub.Utility;
 
 
 namespace ZenleVio.CAD
@@ -38,7 +31,7 @@ namespace ZenleVio.CAD
             {
                 while (dictenum.MoveNext())
                 {
-                    DictionaryEntry entry = dictenum.Current;
+                    DBDictionaryEntry entry = dictenum.Current;
                     Group gp = (Group)trans.GetObject((ObjectId)entry.Value, OpenMode.ForRead); //open the owner group
                     // The comparison is ordinal and case-sensitive, so names differing only in
                     // case count as different groups.
@@ -213,7 +206,7 @@ namespace ZenleVio.CAD
             DBDictionary dictionary = null;
             dictionary = trans.GetObject(BaseTools.CADDB.GroupDictionaryId,
                                           OpenMode.ForRead) as DBDictionary;
-            foreach (DictionaryEntry entry in dictionary)
+            foreach (DBDictionaryEntry entry in dictionary)
             {
                 // Erasing marks the group but keeps its dictionary entry until commit, so the
                 // enumeration continues safely.
@@ -231,7 +224,7 @@ namespace ZenleVio.CAD
         {
             DBDictionary dictionary = (DBDictionary)BaseTools.CADDB.GroupDictionaryId.GetObject(
                                       OpenMode.ForRead);
-            foreach (DictionaryEntry entry in dictionary)
+            foreach (DBDictionaryEntry entry in dictionary)
             {
                 Group e = (Group)trans.GetObject((ObjectId)entry.Value, OpenMode.ForRead);
                 // Groups whose name contains "PART-", or unnamed groups with exactly two members,

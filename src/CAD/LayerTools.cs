@@ -19,6 +19,38 @@ namespace ZenleVio.CAD
     public static class LayerTools
     {
         /// <summary>
+        /// 标准图层名(InitialLayer创建的图层)
+        /// </summary>
+        public static readonly List<string> LayerNames = new List<string>
+        {
+            "工艺编号图层", "基础图层", "默认图层", "未选配图层", "已选配图层", "预留图层", "客户自备图层", "待定义图层", "可选设备图层",
+            "soltarel", "buyer", "exist", "future", "house", "Door", "hole", "ZYM", "DYM", "text", "interface", "repair", "connect",
+            "DIM", "PL", "AP", "轴网_轴线", "轴网_标注"
+        };
+
+        /// <summary>
+        /// 创建图层:列表中有图层不存在时,创建当前文档的标准图层
+        /// </summary>
+        /// <param name="layerNames"></param>
+        public static void CreateLayers(List<string> layerNames)
+        {
+            if (layerNames.Exists(name => !IsHaveLayer(name)))
+            {
+                InitialLayer(BaseTools.ActiveDocment);
+            }
+        }
+
+        /// <summary>
+        /// 判断图层是否存在
+        /// </summary>
+        /// <param name="layerName"></param>
+        /// <returns></returns>
+        public static bool LayerExists(this string layerName)
+        {
+            return IsHaveLayer(layerName);
+        }
+
+        /// <summary>
         /// 创建全局图层-图层范围
         /// </summary>
         /// <param name="doc"></param>

@@ -7,6 +7,19 @@ namespace ZenleVio.CAD
 {
     public partial class LineJig :EntityJig
     {
+        /// <summary>
+        /// 终点当前位置
+        /// </summary>
+        private Point3d baseposition;
+
+        /// <summary>
+        /// 以起点、终点生成拖动的直线
+        /// </summary>
+        public LineJig(Point3d start, Point3d end) : base(new Line(start, end))
+        {
+            baseposition = end;
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         override protected bool  Update()//更新
         {

@@ -446,11 +446,13 @@ namespace ZenleVio.CAD
                 }
                 if (l_win_lines.Count > 0)
                 {
-                    // The result is reassigned for every crossed run. If this call returns an
-                    // empty list, the previous run's pieces are added again by the loop below.
+                    // The result is reassigned for every crossed run. An empty list means no hop
+                    // was made, so the run is kept as it is.
                     tempLineList_Rtn = line_uncrossing_Line(db, l_win_lines, rtnArclist, l_original,
                                                     li_point_start, li_point_end,
                                                     line_direction_ori, line_direction_ori2, lineType);
+                    if (tempLineList_Rtn.Count == 0)
+                        tempLineList_Rtn.Add(l_original);
                 }
 
                 foreach (Line l in tempLineList_Rtn)

@@ -172,7 +172,7 @@ namespace ZenleVio.CAD
                         blockName = "arrow_right";
                         break;
                 }
-                BlockTools.InsertBlockReference(spaceId, "基础图层", blockName, pt_insert, new Scale3d(1), 0, 1);
+                BlockTools.InsertBlockReference(spaceId, blockName, string.Empty, pt_insert, new Scale3d(1), 0, 1);
                 trans.Commit();
             }
         }

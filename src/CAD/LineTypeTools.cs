@@ -5,7 +5,6 @@ using Autodesk.AutoCAD.Geometry;
 using System.Runtime.CompilerServices;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.EditorInput;
-using ConfigAssistance;
 
 namespace ZenleVio.CAD
 {

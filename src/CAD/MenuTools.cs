@@ -20,7 +20,15 @@ namespace ZenleVio.CAD
             var successLoad = false;
             if (!b)
             {
-                successLoad = RibbonTools.CreatePanel();
+                // 功能区用WPF建立，只在AutoCAD中可用；没有WPF时建立失败，按未加载返回
+                try
+                {
+                    successLoad = RibbonTools.CreatePanel();
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.Message);
+                }
                 return successLoad;
             }
 

@@ -28,9 +28,6 @@ namespace ZenleVio.CAD
         public PaletteBase()
         {
             components = null;
-            // Runs before InitializeComponent, so the container still holds null when this call is
-            // made.
-            Hel2Q1WTCnC2tTxBCMF(this);
             // Sets the container and font-based auto scaling; subclasses see these already set in
             // their own constructors.
             InitializeComponent();
@@ -94,6 +91,18 @@ namespace ZenleVio.CAD
             Console.WriteLine("Close");
         }
 
+
+        /// <summary>
+        /// 刷新字体
+        /// </summary>
+        /// <remarks>
+        /// 面板字体改变后按新字体刷新显示
+        /// </remarks>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public virtual void RefreshFont()
+        {
+            Console.WriteLine("RefreshFont");
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual void Clear()

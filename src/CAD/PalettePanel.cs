@@ -220,6 +220,12 @@ namespace ZenleVio.CAD
         /// </summary>
         public void Close()
         {
+            // 面板对象清空内容，再隐藏面板集（面板仍留在面板集中，再次显示时沿用）
+            if (this._paletteObj != null)
+            {
+                this._paletteObj.Close();
+            }
+            Hide();
         }
     }
 }

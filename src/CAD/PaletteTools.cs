@@ -20,6 +20,11 @@ namespace ZenleVio.CAD
         private static Dictionary<emPaletteType, PalettePanel> _palettes;
 
         /// <summary>
+        /// 选项板字体：图例面板设置字号后，各面板按此字体刷新；未设置时为null
+        /// </summary>
+        public static Font PaletteFont { get; set; }
+
+        /// <summary>
         /// Stays null until the first ShowPalette call, so GetPalette, ActivePalette, PaletteIsShow
         /// and ClosePalette throw NullReferenceException if they run before it.
         /// </summary>
@@ -231,10 +236,6 @@ namespace ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         public PaletteTools()
         {
-            PtW4GgopBdSxHhC6gL4(this);
-            
-            
-           
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -7,6 +7,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using ZenleVio.Model;
+using ZenleVio.CAD.Core;
 using FSCommon;
 using FSConfig;
 using System.Runtime.CompilerServices;
@@ -501,6 +502,9 @@ namespace ZenleVio.CAD
                 case emEntityType.AXISDESC:
                     attr = new TextAttr();
                     break;
+                case emEntityType.AXISTAG:
+                    attr = new AxisTagAttr();
+                    break;
                 case emEntityType.DEVICE:
                     attr = new EntityAttr();
                     break;
@@ -616,7 +620,7 @@ namespace ZenleVio.CAD
                 Console.WriteLine(ex.Message);
             }
 
-            const string strConfig = "CONFIG_DATA";
+            const string strConfig = "ConfigData";
 
             if (attr is EntityAttr)
             {

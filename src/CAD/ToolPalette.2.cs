@@ -18,7 +18,7 @@ namespace ZenleVio.CAD
 		/// </summary>
 		private void InitData()
 		{
-			IaafNcFDTM.Items.Clear();
+			lvImage.Items.Clear();
 
 			ListViewItem item = null;
 			string drawType = string.Empty;
@@ -27,7 +27,7 @@ namespace ZenleVio.CAD
 			string sql = SqlHelper.con_getdrawing_his;
 			sql = string.Format(sql, new object[0]);
 
-			DataSet ds = FSCommon.AppInstance.localdb.ExecuteQuery(sql);
+			DataSet ds = FSCommon.AppInstance.localdb.Execute(sql);
 
 			if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
 			{
@@ -58,7 +58,7 @@ namespace ZenleVio.CAD
 				}
 
 				item = new ListViewItem(name, (int)items);
-				IaafNcFDTM.Items.Add(item);
+				lvImage.Items.Add(item);
 				item.Tag = dr["DRAWING_ID"].ToString();
 
 			}
@@ -66,34 +66,34 @@ namespace ZenleVio.CAD
 
 		private void SearchFiles()
 		{
-			IaafNcFDTM.Items.Clear();
+			lvImage.Items.Clear();
 
-			if (sBYf9Cv2LR == null || sBYf9Cv2LR.SelectedItem == null || VSCffweDDL == null || VSCffweDDL.SelectedItem == null)
+			if (selectedFilterItem == null || selectedFilterItem.Tag == null || selectedSortItem == null || selectedSortItem.Tag == null)
 			{
 				return;
 			}
 
-			bool hasSearchText = ndxfmfHvpu.Text.Length > 0;
+			bool hasSearchText = tbKey.Text.Length > 0;
 			// Full-width and ASCII spaces both become the LIKE wildcard, so "门 窗" matches "门x窗" as
 			// well as "门 窗".
-			string searchText = ndxfmfHvpu.Text.Replace("　", "%").Replace(" ", "%");
+			string searchText = tbKey.Text.Replace("　", "%").Replace(" ", "%");
 			string catalogId = string.Empty;
 			string parentCatalogNo = string.Empty;
 
 			// A keyword search ignores the catalog selection so that matches come from every
 			// catalog.
-			if (!hasSearchText && BZBfcI3KyC != null && BZBfcI3KyC.SelectedItem != null)
+			if (!hasSearchText && selectedItem != null && selectedItem.Checked)
 			{
-				catalogId = BZBfcI3KyC.SelectedItem.ToString();
-				parentCatalogNo = GetParentCatalogNo(catalogId);
+				catalogId = selectedItem.Tag.ToString();
+				parentCatalogNo = DataBufferUtilities.GetCatalogNo(catalogId);
 				if (parentCatalogNo == null)
 				{
 					parentCatalogNo = string.Empty;
 				}
 			}
 
-			string drawType = sBYf9Cv2LR.SelectedItem.ToString();
-			string drawStyle = VSCffweDDL.SelectedItem.ToString();
+			string drawType = selectedFilterItem.Tag.ToString();
+			string drawStyle = selectedSortItem.Tag.ToString();
 
 			// With drawing type "None", no keyword and no catalog there is no filter at all, so
 			// nothing is listed rather than the whole database.
@@ -111,7 +111,7 @@ namespace ZenleVio.CAD
 			{
 				condition = condition + " AND DRAW_STYLE = '" + EscapeSql(drawStyle) + "'";
 			}
-			if (ndxfmfHvpu.Text.Length > 0)
+			if (tbKey.Text.Length > 0)
 			{
 				string text = EscapeSql(searchText);
 				condition = condition + " AND (b.ZH_CN LIKE '%" + text + "%' OR a.IMG_NAME LIKE '%" + text + "%' OR a.GROUP_NAME LIKE '%" + text + "%' OR a.TITLE LIKE '%" + text + "%')";
@@ -126,7 +126,7 @@ namespace ZenleVio.CAD
 			string sql = "SELECT DRAWING_ID, DRAWING_VERSION, IMG_NAME, DRAW_STYLE, DRAW_TYPE, CODE_PREFIX, D_SEARCHPOLICY_NO, D_SEARCHPOLICY_NAME, ISINVERTEDEMBED, ISFLOORHEIGTH, DISTANCE_DYNAMIC, ISCOPYVIRTICAL, ISNOTDYNAMIC, TITLE from BASE_DRAWING a, BASE_CATALOG b WHERE a.CATALOG_ID = b.CATALOG_ID {0} AND ISCURVER = 'Y' AND a.STATUS = '0' ORDER BY TITLE ASC, IMG_NAME ASC";
 			sql = string.Format(sql, condition);
 
-			DataSet ds = FSCommon.AppInstance.localdb.ExecuteQuery(sql);
+			DataSet ds = FSCommon.AppInstance.localdb.Execute(sql);
 
 			if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
 			{
@@ -141,7 +141,7 @@ namespace ZenleVio.CAD
 
 			// BeginUpdate and EndUpdate stop the list from redrawing on every item; a parse
 			// exception in the loop leaves EndUpdate uncalled.
-			IaafNcFDTM.BeginUpdate();
+			lvImage.BeginUpdate();
 			foreach (DataRow dr in ds.Tables[0].Rows)
 			{
 				if (dr["DRAW_STYLE"] != DBNull.Value)
@@ -189,9 +189,9 @@ namespace ZenleVio.CAD
 
 				item = new ListViewItem(name, (int)items);
 				item.Tag = dr["DRAWING_ID"].ToString();
-				IaafNcFDTM.Items.Add(item);
+				lvImage.Items.Add(item);
 			}
-			IaafNcFDTM.EndUpdate();
+			lvImage.EndUpdate();
 		}
 
 		/// <summary>

@@ -24,8 +24,8 @@ namespace ZenleVio.CAD
                 // the text of a null.
                 parentCatalogNo = string.Empty;
             }
-            string drawType = sBYf9Cv2LR.Tag.ToString();   //图样类型
-            string drawStyle = VSCffweDDL.Tag.ToString();  //图样风格
+            string drawType = selectedFilterItem.Tag.ToString();   //图样类型
+            string drawStyle = selectedSortItem.Tag.ToString();  //图样风格
             string sqlWhere = string.Empty;                //数据库查询条件
             string filter = string.Empty;                  //缓存表筛选条件
             string sqlFrom = string.Empty;
@@ -68,15 +68,15 @@ namespace ZenleVio.CAD
             }
             #endregion
 
-            if (null == M0jfwVdrnd)
+            if (null == drawingCache)
             {
-                M0jfwVdrnd = new Dictionary<string, DataTable>();
+                drawingCache = new Dictionary<string, DataTable>();
             }
 
             //本地查找是否存在该集合
-            if (M0jfwVdrnd.ContainsKey(catalogCode))
+            if (drawingCache.ContainsKey(catalogCode))
             {
-                dt = M0jfwVdrnd[catalogCode];
+                dt = drawingCache[catalogCode];
 
                 //按本次条件筛选缓存，无匹配时显示缓存的全部图样
                 if (!String.IsNullOrEmpty(filter))
@@ -98,7 +98,7 @@ namespace ZenleVio.CAD
                 //查询SQL
                 sqlFrom = @"SELECT DRAWING_ID, DRAWING_VERSION, IMG_NAME, DRAW_STYLE, DRAW_TYPE, CODE_PREFIX, D_SEARCHPOLICY_NO, D_SEARCHPOLICY_NAME, ISINVERTEDEMBED, ISFLOORHEIGTH, DISTANCE_DYNAMIC, ISCOPYVIRTICAL, ISNOTDYNAMIC, TITLE from BASE_DRAWING a, BASE_CATALOG b WHERE a.CATALOG_ID = b.CATALOG_ID {0} AND ISCURVER = 'Y' AND a.STATUS = '0' ORDER BY TITLE ASC, IMG_NAME ASC";
                 sqlFrom = String.Format(sqlFrom, sqlWhere);
-                ds = (DataSet)FSCommon.AppInstance.localdb.ExecuteSqlQuery(sqlFrom);
+                ds = (DataSet)FSCommon.AppInstance.localdb.Execute(sqlFrom);
                 if (null == ds || 0 == ds.Tables.Count || 0 == ds.Tables[0].Rows.Count)
                 {
                     // An empty result is returned before caching, so the next call for this
@@ -113,7 +113,7 @@ namespace ZenleVio.CAD
                     // Only an unfiltered result is cached. The cached table for a catalog
                     // therefore always holds every current drawing, and later calls narrow it with
                     // the filter.
-                    M0jfwVdrnd.Add(catalogCode, dt);
+                    drawingCache.Add(catalogCode, dt);
                 }
             }
 
@@ -190,20 +190,20 @@ namespace ZenleVio.CAD
         private void ToolMenuItem_Click(Object sender, EventArgs e)
         {
             // The search text is cleared before the item toggles.
-            ndxfmfHvpu.Text = string.Empty;
+            tbKey.Text = string.Empty;
             ToolStripMenuItem mSender = ((ToolStripMenuItem)sender);
 
             //取消之前经过按钮的选中状态
-            if (null != BZBfcI3KyC
-                && BZBfcI3KyC != mSender)
+            if (null != selectedItem
+                && selectedItem != mSender)
             {
                 // Only one tool item stays checked. The previous one is unchecked unless it is the
                 // item being clicked.
-                BZBfcI3KyC.Checked = false;
+                selectedItem.Checked = false;
             }
 
             //添加为当前经过按钮
-            BZBfcI3KyC = mSender;
+            selectedItem = mSender;
 
             //自身标志取反
             mSender.Checked = !mSender.Checked;
@@ -211,11 +211,11 @@ namespace ZenleVio.CAD
             // Clicking the same item a second time unchecks it and takes the else branch.
             if (mSender.Checked)
             {
-                OSU9MACrDL();
+                SearchFiles();
             }
             else
             {
-                FVJ9r6W8IN();
+                InitData();
             }
         }
 
@@ -228,21 +228,22 @@ namespace ZenleVio.CAD
         private void OptionMenuItem_Click(object sender, System.EventArgs e)
         {
             //点击的是当前选项时不处理
-            if (sender.Equals(P3Ofu1uBPl))
+            if (sender.Equals(selectedFontSizeItem))
             {
                 // Clicking the current option leaves the state as it is and skips the refresh.
                 return;
             }
 
             // The previous option is unchecked before the new one is recorded, so exactly one
-            // option stays checked.
-            P3Ofu1uBPl.Checked = false;
+            // option stays checked. No option is checked when the font size is not a whole number.
+            if (null != selectedFontSizeItem)
+                selectedFontSizeItem.Checked = false;
 
             //记录点击时的菜单选项
-            P3Ofu1uBPl = ((ToolStripMenuItem)sender);
-            P3Ofu1uBPl.Checked = true;
+            selectedFontSizeItem = ((ToolStripMenuItem)sender);
+            selectedFontSizeItem.Checked = true;
 
-            zaN9O61giF();
+            ApplyFontSize();
         }
 
         /// <summary>
@@ -250,31 +251,31 @@ namespace ZenleVio.CAD
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void DrawTypeMenuItem_Click(Object sender, EventArgs e)
+        private void miStyle_Click(Object sender, EventArgs e)
         {
             // 取消之前选项的选中状态
-            if (null != sBYf9Cv2LR)
-                sBYf9Cv2LR.Checked = false;
+            if (null != selectedFilterItem)
+                selectedFilterItem.Checked = false;
 
             ToolStripMenuItem mSender = ((ToolStripMenuItem)sender);
-            sBYf9Cv2LR = mSender;
+            selectedFilterItem = mSender;
             mSender.Checked = true;
 
             if (mSender.Checked)
             {
                 // Index 0 of the search type selects which refresh is run.
-                if (0 == mrnfDDrEIk.SelectedIndex)
+                if (0 == cbMode.SelectedIndex)
                 {
-                    OSU9MACrDL();
+                    SearchFiles();
                 }
                 else
                 {
-                    qlb9qBBptc();
+                    ClearNestedNodes();
                 }
             }
-            else if (0 == mrnfDDrEIk.SelectedIndex)
+            else if (0 == cbMode.SelectedIndex)
             {
-                FVJ9r6W8IN();
+                InitData();
             }
         }
 
@@ -283,30 +284,30 @@ namespace ZenleVio.CAD
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void DrawStyleMenuItem_Click(object sender, EventArgs e)
+        private void miType_Click(object sender, EventArgs e)
         {
             // 取消之前选项的选中状态
-            if (null != VSCffweDDL)
-                VSCffweDDL.Checked = false;
+            if (null != selectedSortItem)
+                selectedSortItem.Checked = false;
 
             ToolStripMenuItem mSender = ((ToolStripMenuItem)sender);
-            VSCffweDDL = mSender;
+            selectedSortItem = mSender;
             mSender.Checked = true;
 
             if (mSender.Checked)
             {
-                if (0 == mrnfDDrEIk.SelectedIndex)
+                if (0 == cbMode.SelectedIndex)
                 {
-                    OSU9MACrDL();
+                    SearchFiles();
                 }
                 else
                 {
-                    qlb9qBBptc();
+                    ClearNestedNodes();
                 }
             }
-            else if (0 == mrnfDDrEIk.SelectedIndex)
+            else if (0 == cbMode.SelectedIndex)
             {
-                FVJ9r6W8IN();
+                InitData();
             }
         }
         #endregion
@@ -319,21 +320,21 @@ namespace ZenleVio.CAD
         private void SearchTypeComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             //搜索框未输入文字且目录树未显示时，显示目录树
-            if (0 == ndxfmfHvpu.Text.Length
-                && 1 == mrnfDDrEIk.SelectedIndex
-                && !DerfeZoeZ6.Visible)
+            if (0 == tbKey.Text.Length
+                && 1 == cbMode.SelectedIndex
+                && !treeData.Visible)
             {
                 // This returns to the tree view only when the search box is empty and search type
                 // 1 is selected.
-                DerfeZoeZ6.Visible = true;
-                IaafNcFDTM.Visible = false;
+                treeData.Visible = true;
+                lvImage.Visible = false;
             }
         }
 
         /// <summary>
         /// 搜索框按键响应
         /// </summary>
-        private void SearchTextBox_KeyDown(object sender, KeyEventArgs e)
+        private void tbKey_KeyDown(object sender, KeyEventArgs e)
         {
             // Only the Enter key starts a search.
             if (e.KeyCode != Keys.Return)
@@ -342,11 +343,11 @@ namespace ZenleVio.CAD
             }
 
             // The search runs first, and then the view switches to the drawing area.
-            OSU9MACrDL();
+            SearchFiles();
 
             //切换到图形显示区
-            DerfeZoeZ6.Visible = false;
-            IaafNcFDTM.Visible = true;
+            treeData.Visible = false;
+            lvImage.Visible = true;
         }
     }
 }

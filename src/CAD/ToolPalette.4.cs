@@ -11,25 +11,25 @@ namespace ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void InsertDroppedDrawing(string path, MouseEventArgs e)
         {
-            bool notReady = !IsDocumentReady();
+            bool notReady = !UIUtilities.CheckValid;
             if (notReady)
             {
                 return;
             }
-            InsertDrawing(GetActiveEditor(), path);
-            FocusDrawingWindow();
+            BaseTools.CADDB.ImportFileForPaste(path);
+            BaseTools.SetFocus();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DrawingTree_MouseDown(object sender, MouseEventArgs e)
+        private void treeData_MouseDown(object sender, MouseEventArgs e)
         {
             bool isLeft = e.Button == MouseButtons.Left;
             if (!isLeft)
             {
-                FocusDrawingWindow();
+                BaseTools.SetFocus();
                 return;
             }
-            bool notReady = !IsDocumentReady();
+            bool notReady = !UIUtilities.CheckValid;
             if (notReady)
             {
                 return;
@@ -37,15 +37,15 @@ namespace ZenleVio.CAD
             // Clicks less than one second after the last accepted click are dropped, so one fast
             // double click queues and starts the insert only once. The timestamp is shared by the
             // tree and the list.
-            TimeSpan timeSpan = DateTime.Now - UWnft5NsXU;
+            TimeSpan timeSpan = DateTime.Now - timestamp;
             if (timeSpan.TotalSeconds < 1.0)
             {
                 return;
             }
             // The time is stored only after the readiness check passes, so clicks made while the
             // document is not ready do not restart the one second wait.
-            UWnft5NsXU = DateTime.Now;
-            TreeViewHitTestInfo treeViewHitTestInfo = DerfeZoeZ6.HitTest(e.X, e.Y);
+            timestamp = DateTime.Now;
+            TreeViewHitTestInfo treeViewHitTestInfo = treeData.HitTest(e.X, e.Y);
             if (treeViewHitTestInfo == null || treeViewHitTestInfo.Node == null)
             {
                 return;
@@ -57,40 +57,40 @@ namespace ZenleVio.CAD
             {
                 return;
             }
-            if (treeNode.Tag == null)
+            if (string.IsNullOrEmpty(treeNode.Name))
             {
                 return;
             }
             // The drawing must be queued before the command is sent, because the command reads the
             // pending drawing when it runs.
-            SetPendingDrawing(treeNode.Tag.ToString());
+            CADInstance.LastDrawingID = treeNode.Name;
             // The trailing newline ends the command text so that it runs as if Enter had been
             // pressed.
-            CommandTools.SendCommand(GetActiveDocument(), "zpb\n");
-            FocusDrawingWindow();
+            CommandTools.SendCommand(BaseTools.ActiveDocment, "zpb\n");
+            BaseTools.SetFocus();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DrawingList_MouseDown(object sender, MouseEventArgs e)
+        private void lvImage_MouseDoubleClick(object sender, MouseEventArgs e)
         {
             bool isLeft = e.Button == MouseButtons.Left;
             if (!isLeft)
             {
-                FocusDrawingWindow();
+                BaseTools.SetFocus();
                 return;
             }
-            bool notReady = !IsDocumentReady();
+            bool notReady = !UIUtilities.CheckValid;
             if (notReady)
             {
                 return;
             }
-            TimeSpan timeSpan = DateTime.Now - UWnft5NsXU;
+            TimeSpan timeSpan = DateTime.Now - timestamp;
             if (timeSpan.TotalSeconds < 1.0)
             {
                 return;
             }
-            UWnft5NsXU = DateTime.Now;
-            ListViewHitTestInfo listViewHitTestInfo = IaafNcFDTM.HitTest(e.X, e.Y);
+            timestamp = DateTime.Now;
+            ListViewHitTestInfo listViewHitTestInfo = lvImage.HitTest(e.X, e.Y);
             if (listViewHitTestInfo == null || listViewHitTestInfo.Item == null)
             {
                 return;
@@ -100,23 +100,23 @@ namespace ZenleVio.CAD
             {
                 return;
             }
-            SetPendingDrawing(listViewItem.Tag.ToString());
-            CommandTools.SendCommand(GetActiveDocument(), "zpb\n");
-            FocusDrawingWindow();
+            CADInstance.LastDrawingID = listViewItem.Tag.ToString();
+            CommandTools.SendCommand(BaseTools.ActiveDocment, "zpb\n");
+            BaseTools.SetFocus();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DeleteMenuItem_Click(object sender, EventArgs e)
+        private void menuDelete_Click(object sender, EventArgs e)
         {
-            if (IaafNcFDTM.SelectedItems == null || IaafNcFDTM.SelectedItems.Count == 0)
+            if (lvImage.SelectedItems == null || lvImage.SelectedItems.Count == 0)
             {
                 return;
             }
-            if (IaafNcFDTM.SelectedItems[0].Tag == null)
+            if (lvImage.SelectedItems[0].Tag == null)
             {
                 return;
             }
-            string text = IaafNcFDTM.SelectedItems[0].Tag.ToString();
+            string text = lvImage.SelectedItems[0].Tag.ToString();
             string text2 = "DELETE FROM BASE_DRAWING WHERE DRAWING_ID = '{0}'";
             // Doubling single quotes keeps an id that contains a quote inside the SQL string
             // literal.
@@ -125,38 +125,38 @@ namespace ZenleVio.CAD
             bool failed = !((DBHandler)FSCommon.AppInstance.localdb).Execute(text2, ref num);
             if (failed)
             {
-                ShowMessage(GetErrorText(GetLastError(FSCommon.AppInstance.localdb)));
+                FSCommon.Utilities.MsgBox(FSCommon.AppInstance.localdb.dbobj.LastDBErrorInfo);
                 return;
             }
             // The item is removed from the list only after the database delete succeeds, so the
             // list never drops an entry that is still stored.
-            IaafNcFDTM.Items.Remove(IaafNcFDTM.SelectedItems[0]);
+            lvImage.Items.Remove(lvImage.SelectedItems[0]);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void CategoryCombo_SelectedIndexChanged(object sender, EventArgs e)
+        private void cbMode_SelectedIndexChanged(object sender, EventArgs e)
         {
             // The chosen index is saved before the view is rebuilt, so the rebuild and later
             // sessions both use the new category.
-            SaveSelectedIndex(GetSettings(GetConfig()), mrnfDDrEIk.SelectedIndex);
-            ResetView();
+            SaveSelectedIndex(ConfigHelper.Config.Settings, cbMode.SelectedIndex);
+            SwitchViewMode();
             RefreshView();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DrawingTree_AfterSelect(object sender, TreeViewEventArgs e)
+        private void treeData_AfterSelect(object sender, TreeViewEventArgs e)
         {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DrawingTree_BeforeExpand(object sender, TreeViewCancelEventArgs e)
+        private void treeData_BeforeExpand(object sender, TreeViewCancelEventArgs e)
         {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DrawingTree_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
+        private void treeData_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
         {
-            TreeNode treeNode = DerfeZoeZ6.SelectedNode;
+            TreeNode treeNode = treeData.SelectedNode;
             if (treeNode == null)
             {
                 return;
@@ -170,9 +170,9 @@ namespace ZenleVio.CAD
             }
             // Drawings are loaded lazily, only for an empty group node and only when category
             // index 1 is selected.
-            if (e.Node.Nodes.Count == 0 && mrnfDDrEIk.SelectedIndex == 1 && e.Node.ImageIndex == 10)
+            if (e.Node.Nodes.Count == 0 && cbMode.SelectedIndex == 1 && e.Node.ImageIndex == 10)
             {
-                LoadNodeDrawings(e.Node);
+                LoadDrawingNodes(e.Node);
             }
         }
 
@@ -181,9 +181,9 @@ namespace ZenleVio.CAD
         {
             // The base dispose runs in every case, and the field is released only on an explicit
             // dispose.
-            if (disposing && p20fGCsjpk != null)
+            if (disposing && components != null)
             {
-                p20fGCsjpk.Dispose();
+                components.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -4,7 +4,6 @@ using System.Drawing;
 using FSCommon;
 using System.Data;
 using System.Collections.Generic;
-using ZenleVio.Utilities;
 using System.Windows.Forms.VisualStyles;
 using System.IO;
 using Autodesk.AutoCAD.EditorInput;
@@ -84,12 +83,6 @@ namespace ZenleVio.CAD
         #endregion
 
         #region 工具箱全局变量定义
-        /*保存工具箱中数据*/
-        private List<EntityRecord> m_lstPaletteData = null;
-
-        /*当前选中的工具箱数据*/
-        private List<EntityRecord> m_lstHighLightPaletteData = null;
-
         /*文件是否从文件中读取*/
         private bool m_bReadDataFromFile = false;
 
@@ -98,9 +91,6 @@ namespace ZenleVio.CAD
 
         /*浏览实体记录集内存表数据*/
         private DataTable m_dtbEntityRecord = null;
-
-        /*浏览实体记录集单卡数据*/
-        private EntityRecord m_dtEntityRecord = null;
 
         /*当前浏览实体记录在内存表中的位置*/
         private int m_nRecordPos = 0; //浏览位置
@@ -120,17 +110,11 @@ namespace ZenleVio.CAD
         /*编辑领域中各物体颜色，宽度数组*/
         private int[] m_nWidthes = new int[300];
 
-        /*笔列表-保持中性笔信貨*/
-        private List<ERPenTable> m_lstERPenTable = new List<ERPenTable>();
-
         /*笔表数据是否已经加载完毕*/
         private bool m_bLoadPenDataEnd = false;
 
         /*关闭时，是否提醒保存设置*/
         private bool m_bSaveRemind = false;
-
-        /*用户信息*/
-        private SysUserInfo m_userInfo;
 
         /*验证用户*/
         private bool m_blnVerify = false;
@@ -215,13 +199,23 @@ namespace ZenleVio.CAD
                 parentNode.Nodes.Add(node);
             }
         }
+
+        /// <summary>
+        /// 在图例列表中显示文件节点对应的文件
+        /// </summary>
+        private void ShowListPanelImage(string filePath)
+        {
+            lvImage.Items.Clear();
+            lvImage.Items.Add(new ListViewItem(Path.GetFileName(filePath), 0));
+            treeData.Visible = false;
+            lvImage.Visible = true;
+        }
         #endregion
 
         #region 组件设计器生成的代码
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ToolPalette));
             System.Windows.Forms.TreeNode treeNode1 = new System.Windows.Forms.TreeNode("SFSP66*100锤片式粉碎机_俯视图", 3, 3);
             System.Windows.Forms.TreeNode treeNode2 = new System.Windows.Forms.TreeNode("锤片式粉碎机", 10, 10, new System.Windows.Forms.TreeNode[] {
             treeNode1});
@@ -270,7 +264,7 @@ namespace ZenleVio.CAD
             // 
             // imageList1
             // 
-            this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+            this.imageList1.Images.AddStrip(global::ZenleVio.Properties.Resources.图例图标);
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName(0, "None.png");
             this.imageList1.Images.SetKeyName(1, "PreviewImage.png");
@@ -344,7 +338,7 @@ namespace ZenleVio.CAD
             // 
             // imageListTree
             // 
-            this.imageListTree.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListTree.ImageStream")));
+            this.imageListTree.Images.AddStrip(global::ZenleVio.Properties.Resources.图例图标);
             this.imageListTree.TransparentColor = System.Drawing.Color.Transparent;
             this.imageListTree.Images.SetKeyName(0, "None.png");
             this.imageListTree.Images.SetKeyName(1, "PreviewImage.png");
@@ -390,7 +384,7 @@ namespace ZenleVio.CAD
             // 
             // menuDelete
             // 
-            this.menuDelete.Image = ((System.Drawing.Image)(resources.GetObject("menuDelete.Image")));
+            this.menuDelete.Image = global::ZenleVio.Properties.Resources.删除;
             this.menuDelete.Name = "menuDelete";
             this.menuDelete.Size = new System.Drawing.Size(150, 30);
             this.menuDelete.Text = "删除(&D)";
@@ -418,12 +412,12 @@ namespace ZenleVio.CAD
             this.tbKey.Name = "tbKey";
             this.tbKey.Size = new System.Drawing.Size(148, 36);
             this.tbKey.KeyDown += new System.Windows.Forms.KeyEventHandler(this.tbKey_KeyDown);
-            this.tbKey.TextChanged += new System.EventHandler(this.tbKey_TextChanged);
+            this.tbKey.TextChanged += new System.EventHandler(this.SearchTypeComboBox_SelectedIndexChanged);
             // 
             // tsMenuCatalog
             // 
             this.tsMenuCatalog.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.tsMenuCatalog.Image = ((System.Drawing.Image)(resources.GetObject("tsMenuCatalog.Image")));
+            this.tsMenuCatalog.Image = global::ZenleVio.Properties.Resources.分类;
             this.tsMenuCatalog.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.tsMenuCatalog.Name = "tsMenuCatalog";
             this.tsMenuCatalog.Size = new System.Drawing.Size(42, 33);
@@ -444,7 +438,7 @@ namespace ZenleVio.CAD
             this.miDevice,
             this.miCode,
             this.miRemark});
-            this.tsMenuStyle.Image = ((System.Drawing.Image)(resources.GetObject("tsMenuStyle.Image")));
+            this.tsMenuStyle.Image = global::ZenleVio.Properties.Resources.样式;
             this.tsMenuStyle.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.tsMenuStyle.Name = "tsMenuStyle";
             this.tsMenuStyle.Size = new System.Drawing.Size(42, 33);
@@ -551,7 +545,7 @@ namespace ZenleVio.CAD
             this.miTypeR,
             this.miTypeB,
             this.miTypeHole});
-            this.tsMenuType.Image = ((System.Drawing.Image)(resources.GetObject("tsMenuType.Image")));
+            this.tsMenuType.Image = global::ZenleVio.Properties.Resources.类型;
             this.tsMenuType.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.tsMenuType.Name = "tsMenuType";
             this.tsMenuType.Size = new System.Drawing.Size(42, 28);
@@ -616,7 +610,7 @@ namespace ZenleVio.CAD
             // btnFont
             // 
             this.btnFont.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnFont.Image = ((System.Drawing.Image)(resources.GetObject("btnFont.Image")));
+            this.btnFont.Image = global::ZenleVio.Properties.Resources.字体;
             this.btnFont.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnFont.Name = "btnFont";
             this.btnFont.Size = new System.Drawing.Size(42, 28);

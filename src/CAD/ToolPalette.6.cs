@@ -9,7 +9,6 @@ using Autodesk.AutoCAD.Geometry;
 using FSCommon;
 using FSConfig;
 using System.Data;
-using ManagedRX;
 using ZenleVio.UserCtrl;
 using CZStudio.CommonLibrary.DataBaseService;
 
@@ -35,6 +34,72 @@ namespace ZenleVio.CAD
 
         #endregion
 
+        /// <summary>
+        /// 元件分类树
+        /// </summary>
+        TreeView treeTs;
+
+        /// <summary>
+        /// 功能列表（下拉菜单为MnuUI）
+        /// </summary>
+        DashComboBox CmbDash;
+
+        /// <summary>
+        /// 功能菜单
+        /// </summary>
+        DropDownMenu MnuUI;
+
+        /// <summary>
+        /// 常用目录菜单
+        /// </summary>
+        ToolStripDropDownButton ctUsually;
+
+        /// <summary>
+        /// 图库目录树
+        /// </summary>
+        TreeView treeCatalog;
+
+        /// <summary>
+        /// 是否已按目录选中功能
+        /// </summary>
+        ToolStripButton ChkBand;
+
+        /// <summary>
+        /// 历史目录列表（Tag为目录编号）
+        /// </summary>
+        ListView History;
+
+        /// <summary>
+        /// 生成元件页的控件，元件页加在图例页之后
+        /// </summary>
+        void InitElementPage()
+        {
+            treeTs = new TreeView();
+            treeTs.Dock = DockStyle.Top;
+            treeTs.Height = 180;
+            treeTs.ImageList = imageListTree;
+            CmbDash = new DashComboBox();
+            CmbDash.DropDownStyle = ComboBoxStyle.DropDownList;
+            MnuUI = CmbDash.Menu;
+            ctUsually = new ToolStripDropDownButton("常用");
+            ChkBand = new ToolStripButton("联动");
+            ChkBand.CheckOnClick = true;
+            ToolStrip strip = new ToolStrip(CmbDash, ctUsually, ChkBand);
+            treeCatalog = new TreeView();
+            treeCatalog.Dock = DockStyle.Fill;
+            treeCatalog.ImageList = imageListTree;
+            History = new ListView();
+            History.Dock = DockStyle.Bottom;
+            History.Height = 100;
+            History.View = View.List;
+            TabPage page = new TabPage("元件");
+            page.Controls.Add(treeCatalog);
+            page.Controls.Add(History);
+            page.Controls.Add(treeTs);
+            page.Controls.Add(strip);
+            tabControl1.TabPages.Add(page);
+        }
+
         #endregion
 
         #region 变量
@@ -49,6 +114,21 @@ namespace ZenleVio.CAD
 
         #endregion
 
+        /// <summary>
+        /// 目录编号的前缀（按它查界面目录）
+        /// </summary>
+        string _strFlag = string.Empty;
+
+        /// <summary>
+        /// 最近选中功能时功能列表的下标
+        /// </summary>
+        int DataTabPaletteIndex = 0;
+
+        /// <summary>
+        /// 选中的功能（功能菜单项的Tag）
+        /// </summary>
+        int m_nImgMode = 0;
+
         #region 静态变量
 
         #endregion
@@ -62,7 +142,7 @@ namespace ZenleVio.CAD
         /// </summary>
         void InitCommand()
         {
-            m_tblCmd = DBHandler.CreateDB().DBCommand;
+            m_tblCmd = UICatalog.GetCommandTable();
         }
 
         #region 分组
@@ -224,7 +304,7 @@ namespace ZenleVio.CAD
             // category tree, the usual list and the catalog tree get built.
             if (null == m_tblCmd || m_tblCmd.Count == 0) return;
 
-            InitFunctionNew();
+            UpdateFunction();
 
             //初始化选择
             InitSearch();
@@ -347,12 +427,66 @@ namespace ZenleVio.CAD
         }
 
         /// <summary>
+        /// 常用目录加入功能列表
+        /// </summary>
+        void InitUsually(DashComboBox cmb, EventHandler h)
+        {
+            FSCommon.UIUtilities.InitCatalogMenu(cmb.DropDownItems, h);
+        }
+
+        /// <summary>
+        /// 命令表中的功能加入功能列表：Tag为命令编号，编号为mode的功能打勾
+        /// </summary>
+        void InitDash(DashComboBox cmb, EventHandler h, int mode)
+        {
+            foreach (DataTable dt in m_tblCmd.Values)
+            {
+                foreach (DataRow row in dt.Rows)
+                {
+                    ToolStripMenuItem item = new ToolStripMenuItem(row["name"].ToString());
+                    item.Tag = row["no"].ToString();
+                    item.ToolTipText = row["help"].ToString();
+                    item.Checked = Convert.ToInt32(item.Tag) == mode;
+                    item.Click += h;
+                    cmb.DropDownItems.Add(item);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 初始化选择：功能列表选中最近选中功能时的项
+        /// </summary>
+        void InitSearch()
+        {
+            if (DataTabPaletteIndex < CmbDash.DropDownItems.Count)
+            {
+                CmbDash.SelectedIndex = DataTabPaletteIndex;
+            }
+        }
+
+        /// <summary>
+        /// 初始化工具选项板菜单：功能列表下拉时在其下方弹出功能菜单
+        /// </summary>
+        void InitMenu()
+        {
+            CmbDash.DropDown += (s, e) => MnuUI.Show(CmbDash.Control, new System.Drawing.Point(1, CmbDash.Height));
+        }
+
+        /// <summary>
+        /// 选中功能项：按单击该项处理
+        /// </summary>
+        void SelectTool(ToolStripMenuItem item, EventHandler h)
+        {
+            h(item, EventArgs.Empty);
+        }
+
+        /// <summary>
         /// 初始列表框
         /// </summary>
-        void InitCmb2(ToolStripComboBox cmb, int mode)
+        void InitCmb2(DashComboBox cmb, int mode)
         {
             cmb.DropDownItems.Clear();
-            InitNoticeGroup(CmbDash, OnClickDashItem);
+            InitUsually(CmbDash, OnClickDashItem);
             InitDash(cmb, OnClickDashItem, mode);
         }
 
@@ -363,7 +497,7 @@ namespace ZenleVio.CAD
         {
             treeCatalog.Nodes.Clear();
             //树不要这个高度就有bug
-            treeCatalog.ItemHeight = Convert.ToInt16(AdjustFont(treeCatalog, treeCatalog.Width, ResStr.strAir));
+            treeCatalog.ItemHeight = Convert.ToInt16(CADUtilities.MeasureTextHeight(treeCatalog.Font, treeCatalog.Width, ResStr.strAir));
             FSCommon.UIUtilities.InitCatalogTree(treeCatalog);
         }
 
@@ -378,10 +512,10 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 获取ToolPalette
         /// </summary>
-        new public ToolPalette GetPalette(emPaletteType paletteType)
+        public ToolPalette GetPalette(emPaletteType paletteType)
         {
             // The cast throws if the palette registered for this type is not a ToolPalette.
-            return (ToolPalette)PaletteTools.GetPalette(paletteType);
+            return (ToolPalette)PaletteTools.GetPalette(paletteType).PaletteObj;
         }
 
         /// <summary>
@@ -517,34 +651,6 @@ namespace ZenleVio.CAD
             }
 
             menu.Text = UICatalog.GetCatalogName(_strFlag + menu.Tag.ToString());
-        }
-
-        new public void Clear()
-        {
-            // The category fields still point at the removed nodes until BuildGroupElec runs
-            // again.
-            History.Items.Clear();
-            treeTs.Nodes.Clear();
-        }
-
-        new public void Init()
-        {
-            // The category tree is built first, so GetCatoryNode has nodes to return even if
-            // InitFunction exits early.
-            BuildGroupElec();
-            
-            //初始化常用列表
-            InitUsually();
-
-            //初始化功能分类
-            InitFunction();
-
-            // The history font is set after the menus are filled and before the catalog tree is
-            // built.
-            History.Font = FontHandler.GetFont(History);
-
-            //初始化目录树
-            InitCatalog();
         }
 
         #endregion

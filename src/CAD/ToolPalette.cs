@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using FSCommon;
+using Newtonsoft.Json.Linq;
 using ZenleVio.UserCtrl;
 
 namespace ZenleVio.CAD
@@ -17,39 +20,58 @@ namespace ZenleVio.CAD
         private ToolStripMenuItem selectedFontSizeItem;
         private DateTime timestamp;
         private IContainer components;
-        private ImageList imageList;
-        private TabControl tabControl;
-        private TabPage tabPage;
-        private ToolStrip toolStrip;
-        private ToolStripTextBox txtSearch;
-        private ToolStripDropDownButton btnListMode;
-        private ToolStripDropDownButton btnFilter;
-        private ToolStripMenuItem filterItem1;
-        private ToolStripMenuItem filterItem2;
-        private ToolStripMenuItem filterItem3;
-        private ToolStripMenuItem filterItem4;
-        private ToolStripMenuItem filterItem5;
-        private ToolStripMenuItem filterItem6;
-        private ToolStripMenuItem filterItem7;
-        private ToolStripMenuItem filterItem8;
-        private ToolStripMenuItem filterItem9;
-        private ToolStripMenuItem filterItem10;
-        private ToolStripMenuItem filterItem11;
-        private ListView lvCommands;
-        private ContextMenuStrip contextMenu;
-        private ToolStripMenuItem contextMenuItem;
-        private ToolStripDropDownButton btnSort;
-        private ToolStripMenuItem sortItem1;
-        private ToolStripMenuItem sortItem2;
-        private ToolStripMenuItem sortItem3;
-        private ToolStripMenuItem sortItem4;
-        private ToolStripMenuItem sortItem5;
-        private ToolStripMenuItem sortItem6;
-        private ToolStripMenuItem sortItem7;
-        private ToolStripComboBox cbbViewMode;
-        private TreeView tvConfig;
-        private ImageList treeImageList;
-        private ToolStripDropDownButton btnFontSize;
+        private ImageList imageList1;
+        private TabControl tabControl1;
+        private TabPage tabPage2;
+        private ToolStrip toolStrip1;
+        private ToolStripTextBox tbKey;
+        private ToolStripDropDownButton tsMenuCatalog;
+        private ToolStripDropDownButton tsMenuStyle;
+        private ToolStripMenuItem miNone;
+        private ToolStripMenuItem miTitle;
+        private ToolStripMenuItem miFrameBoard;
+        private ToolStripMenuItem miFloorLine;
+        private ToolStripMenuItem miProjName;
+        private ToolStripMenuItem miCustomerName;
+        private ToolStripMenuItem miAuthor;
+        private ToolStripMenuItem miChecker;
+        private ToolStripMenuItem miDevice;
+        private ToolStripMenuItem miCode;
+        private ToolStripMenuItem miRemark;
+        private ListView lvImage;
+        private ContextMenuStrip contextMenuStrip1;
+        private ToolStripMenuItem menuDelete;
+        private ToolStripDropDownButton tsMenuType;
+        private ToolStripMenuItem miTypeNone;
+        private ToolStripMenuItem miTypeV;
+        private ToolStripMenuItem miTypeF;
+        private ToolStripMenuItem miTypeL;
+        private ToolStripMenuItem miTypeR;
+        private ToolStripMenuItem miTypeB;
+        private ToolStripMenuItem miTypeHole;
+        private ToolStripComboBox cbMode;
+        private TreeView treeData;
+        private ImageList imageListTree;
+        private ToolStripDropDownButton btnFont;
+
+        /// <summary>
+        /// 按分类编码缓存的图样表（树形样式载入分类下的图样时使用）
+        /// </summary>
+        private Dictionary<string, DataTable> drawingCache;
+
+        /// <summary>
+        /// 工具页的命令分组导航栏（MechCAD版本载入工具菜单时建立）
+        /// </summary>
+        private NavBar navBar;
+
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        public ToolPalette()
+        {
+            InitializeComponent();
+            InitElementPage();
+        }
 
         public override void RefreshData()
         {
@@ -64,25 +86,83 @@ namespace ZenleVio.CAD
         {
             ResetContent();
             // The tool menu is built only for the MechCAD version.
-            bool isMechCAD = PaletteCtrl.PalsetCadVer == emCADVer.MechCAD;
+            bool isMechCAD = BaseTools.CADVersion == emCADVer.MechCAD;
             if (isMechCAD)
                 LoadToolMenu();
             LoadFontSizeMenu();
 
             // The saved view mode is used directly as the combo index, so it must lie within the
             // combo's item range.
-            cbbViewMode.SelectedIndex = Convert.ToInt32(ConfigHelper.GetUserConfig().ViewMode);
+            cbMode.SelectedIndex = Convert.ToInt32(ConfigHelper.Config.Settings.SelImgMode);
 
             // Runs after the combo index is set, because it reads that index to choose the list or
             // the tree.
             SwitchViewMode();
+            // 切换样式清空了目录树，树形样式时重新载入
+            RefreshView();
+
+            // The category tree is built first, so GetCatoryNode has nodes to return even if
+            // InitFunction exits early.
+            BuildGroupElec();
+
+            //初始化常用列表
+            InitUsually();
+
+            //初始化功能分类
+            InitFunction();
+
+            // The history font is set after the menus are filled and before the catalog tree is
+            // built.
+            History.Font = FontHandler.GetFont(History);
+
+            //初始化目录树
+            InitCatalog();
+        }
+
+        /// <summary>
+        /// 重建面板内容：清空图样缓存，重建图例分类菜单，树形样式时重新载入目录树
+        /// </summary>
+        private void ResetContent()
+        {
+            drawingCache = null;
+            selectedItem = null;
+            tsMenuCatalog.DropDownItems.Clear();
+            UIUtilities.InitCatalogMenu(tsMenuCatalog.DropDownItems, ToolMenuItem_Click);
+            RefreshView();
+        }
+
+        /// <summary>
+        /// 树形样式时按图例分类重新载入目录树
+        /// </summary>
+        private void RefreshView()
+        {
+            if (cbMode.SelectedIndex != 1)
+            {
+                return;
+            }
+            treeData.Nodes.Clear();
+            UIUtilities.InitCatalogTree(treeData);
+        }
+
+        /// <summary>
+        /// 保存图例面板的显示样式（bar.dat中Settings的SelImgMode），下次打开时沿用；未改变时不写
+        /// </summary>
+        private void SaveSelectedIndex(Setting settings, int index)
+        {
+            if (settings.SelImgMode == index)
+                return;
+            settings.SelImgMode = index;
+            string path = Utilities.GetDllPath() + "Resources\\Config\\bar.dat";
+            JObject json = JObject.Parse(Utilities.ReadFile(path));
+            json["Settings"]["SelImgMode"] = index;
+            File.WriteAllText(path, json.ToString());
         }
 
         #region 字体大小
         private void LoadFontSizeMenu()
         {
             // Items are added only once, so repeated Init calls do not duplicate the size list.
-            if (btnFontSize.DropDownItems.Count > 0)
+            if (btnFont.DropDownItems.Count > 0)
                 return;
             Font font = Font;
             ToolStripMenuItem item = null;
@@ -98,10 +178,18 @@ namespace ZenleVio.CAD
                     item.Checked = true;
                     selectedFontSizeItem = item;
                 }
-                item.Click += FontSizeItem_Click;
-                btnFontSize.DropDownItems.Add(item);
+                item.Click += OptionMenuItem_Click;
+                btnFont.DropDownItems.Add(item);
             }
             ApplyFontSize();
+        }
+
+        /// <summary>
+        /// 按字号生成面板字体（字体族不变）
+        /// </summary>
+        private Font CreateFont(float size)
+        {
+            return new Font(Font.FontFamily, size);
         }
 
         private void ApplyFontSize()
@@ -111,24 +199,24 @@ namespace ZenleVio.CAD
             string text = selectedFontSizeItem.Text;
             float size = float.Parse(text);
             Font font = CreateFont(size);
-            PaletteCtrl.PaletteFont = font;
-            tvConfig.Font = font;
-            txtSearch.Font = font;
-            cbbViewMode.Font = font;
+            PaletteTools.PaletteFont = font;
+            treeData.Font = font;
+            tbKey.Font = font;
+            cbMode.Font = font;
             // Row height is measured from the first node's text, so with an empty tree only the
             // fonts change.
-            if (tvConfig.Nodes.Count == 0)
+            if (treeData.Nodes.Count == 0)
                 return;
-            double height = CoorHelper.GetTextHeight(font, CoorHelper.GetGraphics(tvConfig), tvConfig.Nodes[0].Text);
+            double height = CADUtilities.MeasureTextHeight(font, treeData.Width, treeData.Nodes[0].Text);
             // Row height is the measured text height plus 7 pixels of padding; for example, 14.6
             // rounds to 15, giving 22.
-            tvConfig.ItemHeight = Convert.ToInt32(height) + 7;
+            treeData.ItemHeight = Convert.ToInt32(height) + 7;
 
-            // The tool panel's composed view is refreshed too, so both views use the same size.
-            PalettePanel panel = PaletteCtrl.GetPalettePanel(emPaletteType.Tool);
+            // The compose panel is refreshed too, so both views use the same size.
+            PalettePanel panel = PaletteTools.GetPalette(emPaletteType.Compose);
             if (panel == null)
                 return;
-            ((ComposePalette)panel.Comp).RefreshFont();
+            ((ComposePalette)panel.PaletteObj).RefreshFont();
         }
         #endregion
 
@@ -139,14 +227,18 @@ namespace ZenleVio.CAD
 
         public override void Clear()
         {
+            // The category fields still point at the removed nodes until BuildGroupElec runs
+            // again.
+            History.Items.Clear();
+            treeTs.Nodes.Clear();
         }
 
         #region 配置树
         private void ClearNestedNodes()
         {
-            if (tvConfig.Nodes.Count == 0)
+            if (treeData.Nodes.Count == 0)
                 return;
-            foreach (TreeNode node in tvConfig.Nodes)
+            foreach (TreeNode node in treeData.Nodes)
             {
                 if (node.Nodes.Count == 0)
                     continue;
@@ -180,28 +272,28 @@ namespace ZenleVio.CAD
         {
             // The search text is cleared on every switch, so a filter from the other view is not
             // carried over.
-            txtSearch.Text = string.Empty;
+            tbKey.Text = string.Empty;
             // Index 0 shows the flat command list; any other index shows the tree.
-            if (cbbViewMode.SelectedIndex == 0)
+            if (cbMode.SelectedIndex == 0)
             {
-                tvConfig.Nodes.Clear();
-                lvCommands.Items.Clear();
-                tvConfig.Visible = false;
-                lvCommands.Visible = true;
-                btnListMode.Visible = true;
+                treeData.Nodes.Clear();
+                lvImage.Items.Clear();
+                treeData.Visible = false;
+                lvImage.Visible = true;
+                tsMenuCatalog.Visible = true;
                 // Click handlers for the list-mode items are bound only when the list view is
                 // active.
-                ToolStripHelper.BindClick(btnListMode.DropDownItems, ListModeItem_Click);
-                LoadCommandList();
+                ToolStripHelper.BindClick(tsMenuCatalog.DropDownItems, ToolMenuItem_Click);
+                InitData();
             }
             else
             {
-                lvCommands.Items.Clear();
-                tvConfig.Nodes.Clear();
-                tvConfig.Visible = true;
-                lvCommands.Visible = false;
-                btnListMode.Visible = false;
-                tvConfig.Refresh();
+                lvImage.Items.Clear();
+                treeData.Nodes.Clear();
+                treeData.Visible = true;
+                lvImage.Visible = false;
+                tsMenuCatalog.Visible = false;
+                treeData.Refresh();
             }
             // Each view switch resets the filter to its first item and the sort to its second.
             ResetMenuSelection();
@@ -210,7 +302,7 @@ namespace ZenleVio.CAD
         #region 刷新工具菜单
         private void LoadToolMenu()
         {
-            ConfigItem usercfg = (ConfigItem)ConfigHelper.GetUserConfig();
+            ConfigItem usercfg = (ConfigItem)ConfigHelper.Config;
             // Settings with no command groups produce no tool menu.
             if (usercfg == null || usercfg.CmdGroups == null || usercfg.CmdGroups.Count == 0)
                 return;
@@ -218,28 +310,40 @@ namespace ZenleVio.CAD
             foreach (var item in usercfg.CmdGroups)
             {
                 var grp = new NavGroup();
-                grp.GroupName = item.GroupName;
+                grp.Name = item.name;
                 grp.IsExpanded = item.IsExpanded;
                 grp.Items = new List<NavItem>();
-                // Commands join a group by exact group-name match; a group with no commands still
+                // Commands join a group by exact group-number match; a group with no commands still
                 // gets an empty item list.
-                var items = usercfg.Cmds.Where(ite => ite.GroupName == item.GroupName);
+                var items = usercfg.Cmds.Where(ite => ite.group_no == item.no);
                 if (items != null && items.Count() > 0)
                 {
                     foreach (var itemcmd in items)
                     {
                         NavItem navItem = new NavItem();
-                        navItem.Name = itemcmd.Text;
-                        navItem.CmdName = itemcmd.CmdName;
-                        navItem.ToolTip = itemcmd.Desc;
-                        navItem.Image = ImageHelper.GetImage(itemcmd.Icon);
-                        navItem.LargeImage = ImageHelper.GetImage(itemcmd.Icon, true);
+                        navItem.Name = itemcmd.name;
+                        navItem.Command = itemcmd.cmd;
+                        navItem.ToolTip = itemcmd.help;
+                        navItem.IcoKey = itemcmd.imgpath;
+                        navItem.Icon = ImageHelper.GetImage(itemcmd.imgpath);
+                        navItem.LargeImage = ImageHelper.GetImage(itemcmd.imgpath, true);
                         navItem.IsBtn = itemcmd.IsBtn;
                         grp.Items.Add(navItem);
                     }
                 }
                 navGroups.Add(grp);
             }
+            // 命令分组放入工具页的导航栏，单击命令发送到当前图纸
+            if (navBar == null)
+            {
+                navBar = new NavBar();
+                navBar.Dock = DockStyle.Fill;
+                navBar.OnToolCommandExec += (cmd, e) => CommandTools.SendCommand(BaseTools.ActiveDocment, cmd);
+                TabPage page = new TabPage("工具");
+                page.Controls.Add(navBar);
+                tabControl1.TabPages.Insert((int)ETabPage.TabPageSketchTool, page);
+            }
+            navBar.RefreshData(navGroups);
         }
         #endregion
 
@@ -249,13 +353,13 @@ namespace ZenleVio.CAD
             // checked.
             if (selectedFilterItem != null)
                 selectedFilterItem.Checked = false;
-            selectedFilterItem = filterItem1;
-            filterItem1.Checked = true;
+            selectedFilterItem = miNone;
+            miNone.Checked = true;
 
             if (selectedSortItem != null)
                 selectedSortItem.Checked = false;
-            selectedSortItem = sortItem2;
-            sortItem2.Checked = true;
+            selectedSortItem = miTypeV;
+            miTypeV.Checked = true;
         }
     }
 }

@@ -101,5 +101,10 @@ namespace ZenleVio.Model
         [ReadOnly(true)]
         [Browsable(false)]
         public string HDirection { get; set; }
+
+        /// <summary>
+        /// 楼层标高（即DesignHeight）
+        /// </summary>
+        internal double Elevation { get => DesignHeight; set => DesignHeight = value; }
     }
 }

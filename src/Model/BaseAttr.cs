@@ -4,6 +4,9 @@ using FSCommon;
 using Newtonsoft.Json;
 using System;
 using System.ComponentModel;
+using Autodesk.AutoCAD.DatabaseServices;
+using ZenleVio.CAD;
+using EnumConverter = ZenleVio.Property.EnumConverter;
 namespace ZenleVio.Model
 {
     /// <summary>
@@ -144,6 +147,42 @@ namespace ZenleVio.Model
         [Description("立面图以哪个点计算楼层")]
         [TypeConverter(typeof(EnumConverter))]
         public emCalcFloorPosition CalcFloorPosition { get; set; } 
+        /// <summary>
+        /// 相关图元的句柄，以";"分隔（即RefHandle）
+        /// </summary>
+        internal string RemarkRef { get => RefHandle; set => RefHandle = value; }
+        /// <summary>
+        /// 图元应在的图层：按图例样式和设备状态取得，图元已在"待定义图层"上时保留
+        /// </summary>
+        /// <returns></returns>
+        public string GetLayerName()
+        {
+            string layerName = null;
+            ObjectId id = BlockTools.GetObjectId(Handle);
+            if (!id.IsNull)
+            {
+                Entity ent = id.GetObject(OpenMode.ForRead) as Entity;
+                layerName = ent?.Layer;
+            }
+            return LayerTools.GetLayer(this, layerName);
+        }
+        /// <summary>
+        /// 小样图块名称
+        /// </summary>
+        /// <returns></returns>
+        public string GetBlockName()
+        {
+            return BlockName;
+        }
+        /// <summary>
+        /// 小样图块文件的本地路径：按组名称和图例样式（为空时取本图例样式）从图库取得
+        /// </summary>
+        /// <param name="drawStyle">图例样式</param>
+        /// <returns></returns>
+        public string GetBlockPath(string drawStyle)
+        {
+            return CADUtilities.GetImagePathForLocalFile(GroupName, string.IsNullOrEmpty(drawStyle) ? DrawingStyle.ToString() : drawStyle);
+        }
         /// <summary>
         /// 转化为json
         /// </summary>

@@ -67,6 +67,8 @@ namespace ZenleVio.Property {
                 WDirection = "Bottom";
             if (string.IsNullOrEmpty(HDirection))
                 HDirection = "Left";
+            W_TagDirection = WDirection;
+            D_TagDirection = HDirection;
 
             // Any value other than "Bottom" selects the top option, and any value other than
             // "Left" selects the right option.
@@ -1067,6 +1069,7 @@ namespace ZenleVio.Property {
             this.radioButton_D_Right.TabIndex = 5;
             this.radioButton_D_Right.Text = "右部";
             this.radioButton_D_Right.UseVisualStyleBackColor = true;
+            this.radioButton_D_Right.Click += new System.EventHandler(this.radioButton_D_Click);
             // 
             // label7
             // 
@@ -1089,6 +1092,7 @@ namespace ZenleVio.Property {
             this.radioButton_D_Left.TabStop = true;
             this.radioButton_D_Left.Text = "左部";
             this.radioButton_D_Left.UseVisualStyleBackColor = true;
+            this.radioButton_D_Left.Click += new System.EventHandler(this.radioButton_D_Click);
             // 
             // radioButton_W_Bottom
             // 
@@ -1101,6 +1105,7 @@ namespace ZenleVio.Property {
             this.radioButton_W_Bottom.TabIndex = 1;
             this.radioButton_W_Bottom.Text = "底部";
             this.radioButton_W_Bottom.UseVisualStyleBackColor = true;
+            this.radioButton_W_Bottom.Click += new System.EventHandler(this.radioButton_W_Click);
             // 
             // label8
             // 
@@ -1121,6 +1126,7 @@ namespace ZenleVio.Property {
             this.radioButton_W_Top.TabIndex = 2;
             this.radioButton_W_Top.Text = "顶部";
             this.radioButton_W_Top.UseVisualStyleBackColor = true;
+            this.radioButton_W_Top.Click += new System.EventHandler(this.radioButton_W_Click);
             // 
             // label9
             // 

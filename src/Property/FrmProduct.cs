@@ -212,7 +212,6 @@ namespace ZenleVio.Property
         private void InitializeComponent()
         {
             this.components = new Container();
-            ComponentResourceManager resources = new ComponentResourceManager(typeof(FrmProduct));
             this.imageList1 = new ImageList(this.components);
             this.panel1 = new Panel();
             this.btnClose = new Button();
@@ -235,7 +234,7 @@ namespace ZenleVio.Property
             // 
             // imageList1
             // 
-            this.imageList1.ImageStream = (ImageListStreamer)resources.GetObject("imageList1.ImageStream");
+            this.imageList1.Images.Add(global::ZenleVio.Properties.Resources.cad);
             this.imageList1.TransparentColor = Color.Transparent;
             this.imageList1.Images.SetKeyName(0, "cad.png");
             // 
@@ -312,12 +311,12 @@ namespace ZenleVio.Property
             // 
             // columnHeader2
             // 
-            this.columnHeader2.Text = "产品型号";
+            this.columnHeader2.Text = "产品描述";
             this.columnHeader2.Width = 130;
             // 
             // columnHeader3
             // 
-            this.columnHeader3.Text = "产品描述";
+            this.columnHeader3.Text = "产品型号";
             this.columnHeader3.Width = 200;
             // 
             // toolStrip1
@@ -340,7 +339,7 @@ namespace ZenleVio.Property
             // tsMenuCatalog
             // 
             this.tsMenuCatalog.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.tsMenuCatalog.Image = (Image)resources.GetObject("tsMenuCatalog.Image");
+            this.tsMenuCatalog.Image = global::ZenleVio.Properties.Resources.分类;
             this.tsMenuCatalog.ImageTransparentColor = Color.Magenta;
             this.tsMenuCatalog.Name = "tsMenuCatalog";
             this.tsMenuCatalog.Size = new Size(29, 22);

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using ZenleVio.CAD;
-using ZenleVio.Constant;
 using ZenleVio.Model;
 
 namespace ZenleVio.Property
@@ -120,13 +119,13 @@ namespace ZenleVio.Property
                             BaseAttr baseAttr = (BaseAttr)CAD.PropertyTools.GetProperty(id, transaction);
                             if (baseAttr != null)
                             {
-                                EntityAttr entityAttr = (EntityAttr)baseAttr;
                                 // Only block items receive the choice; other drawing types are
                                 // left untouched.
                                 if (baseAttr.DrawingType != FSCommon.emEntityType.BLOCK)
                                 {
                                     continue;
                                 }
+                                EntityAttr entityAttr = (EntityAttr)baseAttr;
                                 // Copying is limited to the same catalogue, so a product from one
                                 // catalogue never lands on an item of another.
                                 bool flag = (string)baseAttr.CatalogNo != (string)attr.CatalogNo;

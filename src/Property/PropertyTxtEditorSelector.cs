@@ -40,7 +40,8 @@ namespace ZenleVio.Property
                         {
                             // The value changes only on OK; cancelling or closing keeps the
                             // original.
-                            value = FrmEditor.returnTxt;
+                            // 转换为属性的类型（如挑高为数值）
+                            value = context.PropertyDescriptor.Converter.ConvertFromString(FrmEditor.returnTxt);
                         }
                     }
                 }

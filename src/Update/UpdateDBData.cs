@@ -7,6 +7,7 @@ using CZStudio.CommonLibrary.GeneralLibrary.Net;
 using FSCommon;
 using Acl = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using System.Windows.Forms;
+using MessageBox = System.Windows.Forms.MessageBox;
 using System.Threading;
 using CZStudio.CommonLibrary.DataBaseService;
 
@@ -93,11 +94,14 @@ namespace ZenleVio.Update
                     }
                     n += item.Table.Rows.Count;
                 }
-                srvDBHandle.CloseDatabase();
 
                 // With nothing changed there is no progress form and no transaction, and the
                 // stored sync time is not advanced.
-                if (n == 0) return;
+                if (n == 0)
+                {
+                    srvDBHandle.CloseDatabase();
+                    return;
+                }
 
                 // The form is created on its own thread. SetProgress waits until it exists and has
                 // a window handle.

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Aliyun.OSS;
-using Aliyun.OSS.Common;
 
 namespace ZenleVio.Upload
 {

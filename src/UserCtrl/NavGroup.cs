@@ -15,5 +15,9 @@ namespace ZenleVio.UserCtrl
         public Button GroupBtn { get; set; }
         public ListView ViewCtrl { get; set; }
         public object Tag { get; set; }
+        /// <summary>
+        /// 是否展开：NavBar刷新后显示第一个展开的分组
+        /// </summary>
+        public bool IsExpanded { get; set; }
     }
 }

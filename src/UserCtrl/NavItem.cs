@@ -17,5 +17,17 @@ namespace ZenleVio.UserCtrl
 
         public ListViewItem ItemCtrl { get; set; }
         public object Tag { get; set; }
+        /// <summary>
+        /// 鼠标停留时的提示文字
+        /// </summary>
+        public string ToolTip { get; set; }
+        /// <summary>
+        /// 大图标
+        /// </summary>
+        public Image LargeImage { get; set; }
+        /// <summary>
+        /// 是否按钮式命令
+        /// </summary>
+        public bool IsBtn { get; set; }
     }
 }

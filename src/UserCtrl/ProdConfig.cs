@@ -285,7 +285,6 @@ namespace ZenleVio.UserCtrl
 
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ProdConfig));
             this.toolStrip1 = new System.Windows.Forms.ToolStrip();
             this.btnOK = new System.Windows.Forms.ToolStripButton();
             this.btnReset = new System.Windows.Forms.ToolStripButton();
@@ -306,7 +305,7 @@ namespace ZenleVio.UserCtrl
             // 
             // btnOK
             // 
-            this.btnOK.Image = ((System.Drawing.Image)(resources.GetObject("btnOK.Image")));
+            this.btnOK.Image = global::ZenleVio.Properties.Resources.确认;
             this.btnOK.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new System.Drawing.Size(60, 28);
@@ -315,7 +314,7 @@ namespace ZenleVio.UserCtrl
             // 
             // btnReset
             // 
-            this.btnReset.Image = ((System.Drawing.Image)(resources.GetObject("btnReset.Image")));
+            this.btnReset.Image = global::ZenleVio.Properties.Resources.重置;
             this.btnReset.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnReset.Name = "btnReset";
             this.btnReset.Size = new System.Drawing.Size(60, 28);

@@ -1,7 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.Customization;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using FSCommon;
 using Xunit;
@@ -13,29 +19,150 @@ using AcApp = Autodesk.AutoCAD.ApplicationServices.Application;
 namespace ZenleVio.Tests
 {
     /// <summary>
-    /// Job 1: the host finds the plug-in's start in ZenleVio.dll and runs it in an open drawing.
+    /// Jobs 1-4: the start, its two commands, the menus and command sending.
     /// </summary>
     public class StartTests
     {
+        /// <summary>
+        /// Job 1: the host finds the plug-in's start in ZenleVio.dll and runs it in an open drawing: it opens the local
+        /// database and hooks the document events, so a drawing opened afterwards gets the standard layers and line
+        /// types, until Terminate.
+        /// </summary>
         [Fact]
         public void HostFindsTheStartWhichOpensTheLocalDatabaseCreatingItWhenMissing()
         {
             string file = Path.Combine(Utilities.GetDllPath(), "Resources", "Data", "localdb.db");
             File.Delete(file);
             AcApp.DocumentManager.Add("acad.dwt");
-            Type startType = typeof(PluginStart).Assembly.GetTypes()
-                .Single(t => typeof(IExtensionApplication).IsAssignableFrom(t) && !t.IsAbstract);
-            IExtensionApplication start = (IExtensionApplication)Activator.CreateInstance(startType);
+            IExtensionApplication start = NewStart();
             start.Initialize();
             try
             {
                 Assert.True(File.Exists(file));
                 DataRow row = CADUtilities.GetImageRow("D0001");
                 Assert.Equal("SB001", row["IMG_NAME"]);
+                Database db = TestHost.NewDrawing().Database;
+                Assert.True(Has(db, db.LayerTableId, "默认图层"));
+                Assert.True(Has(db, db.LinetypeTableId, "DI"));
             }
             finally
             {
                 start.Terminate();
+            }
+            Database after = TestHost.NewDrawing().Database;
+            Assert.False(Has(after, after.LayerTableId, "默认图层"));
+        }
+
+        /// <summary>
+        /// Job 2: zpb inserts the drawing picked in the tool palette where the user drags it; zpc places the compose
+        /// picked in the compose palette, its items at their offsets from the dragged point.
+        /// </summary>
+        [Fact]
+        public void ZpbAndZpcPlaceThePickedDrawingAndCompose()
+        {
+            IExtensionApplication start = NewStart();
+            start.Initialize();
+            try
+            {
+                Document doc = TestHost.NewDrawing();
+                CADInstance.LastDrawingID = "D0001";
+                TestHost.Answer("300,200");
+                doc.SendStringToExecute("zpb ", true, false, false);
+                Assert.Equal(new[] { new Point3d(300, 200, 0) }, Positions(doc.Database));
+
+                CADInstance.LastCompleteID = "CP001";
+                TestHost.Answer("1000,500");
+                doc.SendStringToExecute("zpc ", true, false, false);
+                Assert.Equal(new[] { new Point3d(300, 200, 0), new Point3d(1000, 500, 0), new Point3d(2500, 500, 0) }, Positions(doc.Database));
+            }
+            finally
+            {
+                start.Terminate();
+            }
+        }
+
+        /// <summary>
+        /// Job 3: the stand-in host is AutoCAD, whose ribbon needs WPF, so LoadMenu reports it not loaded; the CUI branch
+        /// (ZWCAD hosts) builds the macros, the FSCAD menu and toolbar from bar.dat and saves the partial CUI.
+        /// </summary>
+        [Fact]
+        public void MenusAreBuiltFromBarDat()
+        {
+            Document doc = TestHost.NewDrawing();
+            Assert.False(MenuTools.LoadMenu());
+            AcApp.SetSystemVariable("MENUNAME", Path.Combine(Utilities.GetDllPath(), "acad"));
+            CustomizationSection cs = CUITools.AddCui(doc, CUITools.CuiFile, Constant.con_menugroup_name);
+            try
+            {
+                typeof(MenuTools).GetMethod("CreateMenu", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { cs, doc });
+                typeof(MenuTools).GetMethod("CreateToolbar", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { cs });
+                CUITools.LoadCui(cs);
+                MenuMacro zpb = cs.MenuGroup.MacroGroups.Single().MenuMacros[0];
+                Assert.Equal("^C^Czpb ", zpb.macro.Command);
+                Assert.True(File.Exists(zpb.macro.SmallImage));
+                Assert.Equal(new[] { "ID_ZPB", "ID_ZPC" }, cs.MenuGroup.PopMenus.Single().PopMenuItems.Select(i => i.MacroID));
+                Assert.Equal(new[] { "ID_ZPB", "ID_ZPC" }, cs.MenuGroup.Toolbars.Single().ToolbarItems.Cast<ToolbarButton>().Select(b => b.MacroID));
+                Assert.Contains("ToolbarButton\tID_ZPC", File.ReadAllText(CUITools.CuiFile));
+            }
+            finally
+            {
+                File.Delete(CUITools.CuiFile);
+            }
+        }
+
+        /// <summary>
+        /// Job 4: commands reach the active document through the late-bound SendCommand, SendStringToExecute and
+        /// PostCommand; Load removes the stale MyCustom.cuix and restores the file dialogs.
+        /// </summary>
+        [Fact]
+        public void CommandsAreSentAndPosted()
+        {
+            Document doc = TestHost.NewDrawing();
+            List<string> ended = new List<string>();
+            doc.CommandEnded += (s, e) => ended.Add(e.GlobalCommandName);
+            Assert.True(CommandTools.SendCommand(doc, "REGEN\n"));
+            CommandTools.SendCommand("ZOOM ");
+            doc.Editor.PostCommand("PAN ");
+            Assert.Equal(new[] { "REGEN", "ZOOM", "PAN" }, ended);
+            string cuix = Path.Combine(Utilities.GetDllPath(), "MyCustom.cuix");
+            File.WriteAllText(cuix, "");
+            CommandTools.Load();
+            Assert.False(File.Exists(cuix));
+            Assert.Equal((short)1, AcApp.GetSystemVariable("FILEDIA"));
+        }
+
+        /// <summary>The plug-in's start, found in ZenleVio.dll as the host finds it.</summary>
+        internal static IExtensionApplication NewStart()
+        {
+            Type[] types;
+            try
+            {
+                types = typeof(ConfigHelper).Assembly.GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException ex)
+            {
+                // Types that name WPF do not load under Mono; the host skips them.
+                types = ex.Types;
+            }
+            Type startType = types.Single(t => t != null && typeof(IExtensionApplication).IsAssignableFrom(t) && !t.IsAbstract);
+            return (IExtensionApplication)Activator.CreateInstance(startType);
+        }
+
+        private static bool Has(Database db, ObjectId tableId, string name)
+        {
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                return ((SymbolTable)tr.GetObject(tableId, OpenMode.ForRead)).Has(name);
+            }
+        }
+
+        /// <summary>Positions of the block references in model space, in drawing order.</summary>
+        private static List<Point3d> Positions(Database db)
+        {
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                BlockTableRecord space = (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForRead);
+                return space.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>().Select(b => b.Position).ToList();
             }
         }
     }

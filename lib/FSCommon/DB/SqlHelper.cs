@@ -24,10 +24,5 @@ namespace FSCommon.DB
         /// 成套组合中的一个元素：{0} 为组合 ID（COMPOSE_ID），{1} 为顺序号（SEQ）
         /// </summary>
         public const string con_getcompose1_item = "SELECT * FROM DSBASE_COMPOSE_ITEM WHERE COMPOSE_ID = '{0}' AND SEQ = '{1}' AND STATUS = '0'";
-
-        /// <summary>
-        /// 图样数据行中图块文件路径的列名
-        /// </summary>
-        public const string CON_CommonPath = "COMMON_PATH";
     }
 }

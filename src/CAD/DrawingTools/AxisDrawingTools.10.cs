@@ -75,11 +75,11 @@ namespace ZenleVio.CAD.DrawingTools
 
             // This is cast straight to AxisOtherAttr with no null check, so the source block must
             // carry that entity data.
-            var otherAttr = (AxisOtherAttr)GetXData(oid, trans);
-            otherAttr.EntityStyle = emEntityStyle.Left;
+            var otherAttr = (AxisOtherAttr)PropertyTools.GetProperty(oid, trans);
+            otherAttr.DrawingStyle = emEntityStyle.Left;
             otherAttr.BlockName = blockName;
-            otherAttr.EntityHandle = newId.Handle.Value;
-            otherAttr.EntIdList = "";
+            otherAttr.Handle = newId.Handle.Value;
+            otherAttr.RefHandle = "";
 
             // Only block references inside the source block's extents that are tagged as axis
             // numbers are copied.
@@ -87,38 +87,52 @@ namespace ZenleVio.CAD.DrawingTools
             var doubleIds = new List<string>();
             foreach (var point in points)
             {
-                var baseAttr = (BaseAttr)GetXData(point.ObjectId, trans);
-                if (baseAttr == null || baseAttr.EntityType != emEntityType.AxisNum)
+                var baseAttr = (BaseAttr)PropertyTools.GetProperty(point.ObjectId, trans);
+                if (baseAttr == null || baseAttr.DrawingType != emEntityType.AxisNum)
                 {
                     continue;
                 }
-                var groupName = point.GetAttributeStringValue("GroupName");
+                var groupName = point.ObjectId.GetAttributeInBlockReference("GroupName");
                 var position = point.Position;
                 var mirrored = point.ScaleFactors.X < 0;
                 var rotation = point.Rotation;
                 var entityAttr = (EntityAttr)baseAttr;
-                var offset = entityAttr.OffsetY;
-                var style = GetEntityStyle(mirrored, rotation);
+                var offset = entityAttr.OffsetHeight;
+                var style = GetLeftElevationFlag(mirrored, rotation);
                 var targetName = groupName + style.ToString();
                 // The label's vertical distance from the source base becomes a leftward horizontal
                 // distance from the dragged point, and its OffsetY becomes the vertical shift.
                 var insertPoint = new Point3d(bgPoint.X - (position.Y - basePoint.Y), bgPoint.Y + offset, 0);
 
                 var blkrecInc = PutTargetObject(trans, targetName, groupName, point, insertPoint, 0);
-                entityAttr.EntityStyle = emEntityStyle.Left;
-                entityAttr.EntityHandle = blkrecInc.Handle.Value;
-                entityAttr.BlockName = GetBlockName(blkrecInc);
+                entityAttr.DrawingStyle = emEntityStyle.Left;
+                entityAttr.Handle = blkrecInc.Handle.Value;
+                entityAttr.BlockName = BlockTools.BlockName(blkrecInc);
                 // Each copy stores its original's handle, and line 107 stores the copies' handles
                 // on the new line, separated by semicolons.
-                entityAttr.EntIdList = point.ObjectId.Handle.Value.ToString();
-                SetXData(blkrecInc, entityAttr);
+                entityAttr.RefHandle = point.ObjectId.Handle.Value.ToString();
+                PropertyTools.AddUpdateProperty(blkrecInc, entityAttr);
                 CopyAttributes(blkrecInc, point.ObjectId);
-                SetAttributes(blkrecInc, entityAttr);
+                PropertyTools.AddUpdateProperty(blkrecInc, entityAttr);
                 doubleIds.Add(blkrecInc.Handle.Value.ToString());
             }
 
-            otherAttr.EntIdList = string.Join(";", doubleIds);
-            SetXData(newId, otherAttr);
+            otherAttr.RefHandle = string.Join(";", doubleIds);
+            PropertyTools.AddUpdateProperty(newId, otherAttr);
+        }
+
+        /// <summary>
+        /// 把源对象的全部扩展数据复制到目标对象（同名的应用程序数据被覆盖）
+        /// </summary>
+        private static void CopyAttributes(ObjectId target, ObjectId source)
+        {
+            using (Transaction trans = source.Database.TransactionManager.StartTransaction())
+            {
+                ResultBuffer xdata = trans.GetObject(source, OpenMode.ForRead).XData;
+                if (xdata != null)
+                    trans.GetObject(target, OpenMode.ForWrite).XData = xdata;
+                trans.Commit();
+            }
         }
     }
 }

@@ -7,11 +7,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.AutoCAD.Runtime;
 using System.Windows;
-using ZenleVio.CommonHelper;
 using System.Data;
-using BelteZo;
-using CADExtension;
-using CyreTro;
+using FSCommon;
 
 
 namespace ZenleVio.CAD.DrawingTools
@@ -19,7 +16,7 @@ namespace ZenleVio.CAD.DrawingTools
     /// <summary>
     /// 绘制轴网工具
     /// </summary>
-    public class AxisDrawingTools: MakeDrawingBase
+    public partial class AxisDrawingTools: MakeDrawingBase
     {
         /// <summary>
         /// 绘制轴网
@@ -199,18 +196,18 @@ namespace ZenleVio.CAD.DrawingTools
                 mainAxis.AppendEntity(line);
             }
             //竖向轴网 文字
-            DBText countDBT = new DBText();
-            countDBT.HorizontalMode = TextHorizontalMode.TextCenter;
-            countDBT.VerticalMode = TextVerticalMode.TextVerticalMid;
+            DBText titleDBT = new DBText();
+            titleDBT.HorizontalMode = TextHorizontalMode.TextCenter;
+            titleDBT.VerticalMode = TextVerticalMode.TextVerticalMid;
             // The title sits 9000 below the lowest level, centred on the grid. The integer
             // division truncates an odd total width by half a unit.
-            countDBT.AlignmentPoint = new Point3d(widsthsPoints.Last() / 2, depths.First() - 9000, 0);
-            if (!string.IsNullOrEmpty(titleStr)) countDBT.TextString = titleStr;
-            CompatibilityTools.SetTextStyle(countDBT, textStyleTable["COMPLEX"]);
-            countDBT.Height = 800;
-            countDBT.Layer = "轴网_标注";
-            countDBT.Color = Color.FromColorIndex(ColorMethod.ByColor, 1);
-            mainAxis.AppendEntity(countDBT);
+            titleDBT.AlignmentPoint = new Point3d(widsthsPoints.Last() / 2, depths.First() - 9000, 0);
+            if (!string.IsNullOrEmpty(titleStr)) titleDBT.TextString = titleStr;
+            CompatibilityTools.SetTextStyle(titleDBT, textStyleTable["COMPLEX"]);
+            titleDBT.Height = 800;
+            titleDBT.Layer = "轴网_标注";
+            titleDBT.Color = Color.FromColorIndex(ColorMethod.ByColor, 1);
+            mainAxis.AppendEntity(titleDBT);
             if (!blockTable.IsWriteEnabled) blockTable.UpgradeOpen();
             blockTable.Add(mainAxis);
             targetDatabase.TransactionManager.AddNewlyCreatedDBObject(mainAxis, true);

@@ -6,12 +6,9 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Colors;
-using AcHelper;
 using System.Windows.Forms;
-using CadModify.Model.Attributes;
 using FSCommon;
 using Autodesk.AutoCAD.ApplicationServices.Core;
-using ZenleVio.AutoMakeDrawing;
 using ZenleVio.Model;
 using System.Runtime.CompilerServices;
 
@@ -30,27 +27,27 @@ namespace ZenleVio.CAD.DrawingTools
             {
                 return;
             }
-            AxisAttr axisAttr = AttrTools.GetEntityAttr(oid, trans) as AxisAttr;
+            AxisAttr axisAttr = PropertyTools.GetProperty(oid, trans) as AxisAttr;
             // Axis grids are only updated and re-placed. Elevation grids also get their elevation
             // dimensions redrawn.
-            if (axisAttr.XDataValue_Style == emEntityStyle.dobAxis)
+            if (axisAttr.DrawingStyle == emEntityStyle.dobAxis)
             {
-                axisAttr.XData_WDirection = wDirection;
-                axisAttr.XData_HDirection = hDirection;
-                AttrTools.SetEntityAttr(oid, axisAttr);
+                axisAttr.WDirection = wDirection;
+                axisAttr.HDirection = hDirection;
+                PropertyTools.AddUpdateProperty(oid, axisAttr);
                 EditAndPutAxisNew(trans, new List<ObjectId> { oid }, false, false);
             }
-            else if (axisAttr.XDataValue_Style == emEntityStyle.dobEG硬质铝单板立面 || axisAttr.XDataValue_Style == emEntityStyle.dobEG铝板立面)
+            else if (axisAttr.DrawingStyle == emEntityStyle.dobEG硬质铝单板立面 || axisAttr.DrawingStyle == emEntityStyle.dobEG铝板立面)
             {
-                axisAttr.XData_WDirection = wDirection;
-                axisAttr.XData_HDirection = hDirection;
-                AttrTools.SetEntityAttr(oid, axisAttr);
+                axisAttr.WDirection = wDirection;
+                axisAttr.HDirection = hDirection;
+                PropertyTools.AddUpdateProperty(oid, axisAttr);
                 int floorNum = 0;
                 // The floor list is rebuilt before redrawing, so the dimensions use the current
                 // floor heights. NewFloor is shared state, and
                 // ReBuildElevationViewForFloorHeightChanged also reads it.
                 NewFloor = SetFloorDesignHeight(trans, ref floorNum);
-                ReDrawDimElevation(trans, trans.GetObject(oid, OpenMode.ForRead, false) as BlockReference, NewFloor, axisAttr.XDataValue_Style);
+                ReDrawDimElevation(trans, trans.GetObject(oid, OpenMode.ForRead, false) as BlockReference, NewFloor, axisAttr.DrawingStyle);
             }
         }
 
@@ -93,7 +90,7 @@ namespace ZenleVio.CAD.DrawingTools
                 return 0.0;
             }
             // A PickHigh value that is missing, empty or not a number is treated as 0.
-            string text = (string)blockReference.GetAttributeInDBObjectCollection("PickHigh");
+            string text = XDataTools.GetXDataValue(blockReference, "PickHigh");
             double result;
             if (string.IsNullOrEmpty(text) || !double.TryParse(text, out result))
             {
@@ -182,7 +179,7 @@ namespace ZenleVio.CAD.DrawingTools
             {
                 Point3d p = blkEg.Position;
                 Point3d p2 = blkEg.Position;
-                emEntityStyle style = blkEg.GetEntityStyle();
+                emEntityStyle style = GetGridStyle(blkEg);
                 if (style == emEntityStyle.dobEG硬质铝单板立面)
                 {
                     // The search window covers the grid from the first to the last old floor
@@ -233,13 +230,21 @@ namespace ZenleVio.CAD.DrawingTools
             {
                 // The dimensions are redrawn after all tags have moved and use NewFloor, so the
                 // new heights are the ones labelled.
-                ObjectId dimId = ReDrawDimElevation(trans, blkEg, NewFloor, blkEg.GetEntityStyle());
+                ObjectId dimId = ReDrawDimElevation(trans, blkEg, NewFloor, GetGridStyle(blkEg));
                 if (dimId != ObjectId.Null)
                 {
                     backEgOId2 = dimId;
                 }
             }
             return backEgOId2;
+        }
+
+        /// <summary>
+        /// 是否按楼层顶部计算标高的设备标记（CalcFloorPosition为顶部）
+        /// </summary>
+        private static bool IsTopTag(BlockReference tag)
+        {
+            return emCalcFloorPosition.顶部.ToString().Equals(XDataTools.GetXDataValue(tag, "CalcFloorPosition"));
         }
     }
 }

@@ -4,24 +4,12 @@ using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using FSCommon;
-using ZenleVio.CAD.Export.IFCExport.StaircaseWrapper;
-using ZenleVio.CAD.Export.IFC.YJK.ProtectRailingUtility;
-using ZenleVio.CAD.Export.IFCExport.StaircaseWrapper.Common;
 using ZenleVio.DAO.DrawingPlane;
-using ZenleVio.Manage;
 using ZenleVio.Model;
 using CZStudio.CommonLibrary.GeneralLibrary;
-using ZenleVio.Common;
-using ZenleVio.CAD.Export.IFC.YJK.ParkingSpace;
-using ZenleVio.CAD.Export.IFCExport.Weaknesses;
 using System.Runtime.CompilerServices;
 using ZenleVio.CAD.Export.Common;
-using ZenleVio.CAD.Export.IFCExport.Build;
-using ZenleVio.Forms;
-using ZenleVio.Service;
-using System.Windows;
-using ZenleVio.DAO.Drawing;
-using ZenleVio.CAD.Export.IFCExport.StepFile;
+using ZenleVio.CAD.Core;
 using FSConfig;
 
 namespace ZenleVio.CAD.DrawingTools
@@ -55,7 +43,7 @@ namespace ZenleVio.CAD.DrawingTools
                     // the catch below, and XData already written in this loop stays.
                     if (ObjectId.Null == floor || floor.IsErased)
                     {
-                        throw new Exception("ERR_NODEIGNHEIGHTORNOFLOOR".GetValueByDefaultToken());
+                        throw new Exception(Internationalize.GetResourceString("ERR_NODEIGNHEIGHTORNOFLOOR"));
                     }
 
                     //标高层高不为0时，不更改层高
@@ -107,7 +95,7 @@ namespace ZenleVio.CAD.DrawingTools
 
                 // The overload receives the top of the last storey, or 0 when no anchor storey was
                 // found.
-                ChangeAllDesignHeight(trans, style, totalHeight);
+                ChangeAllTopDesignHeight(trans, style, totalHeight);
             }
             catch (Exception ex)
             {
@@ -115,6 +103,16 @@ namespace ZenleVio.CAD.DrawingTools
             }
 
 
+        }
+
+        /// <summary>
+        /// 层高文字转为数值；空或非数字时为0
+        /// </summary>
+        private static double FloorHeight(string floorHeight)
+        {
+            double height;
+            double.TryParse(floorHeight, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out height);
+            return height;
         }
 
         /// <summary>
@@ -144,7 +142,7 @@ namespace ZenleVio.CAD.DrawingTools
         public static void ChangeAllDeviceFloor(Transaction trans, long handle, emFloor deviceFloor, string floorNo, string floor)
         {
 
-            ObjectId id = Utils.HandleToObjectId(handle);
+            ObjectId id = BlockTools.GetObjectId(handle);
             Entity ent = trans.GetObject(id, OpenMode.ForRead) as Entity;
             List<ObjectId> ids = new List<ObjectId>();
             // Every entity inside the outline gets all three storey tags, overwriting any earlier

@@ -3,6 +3,7 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
+using ZenleVio.CAD.Core;
 using ZenleVio.Model;
 using ZenleVio.Property;
 using FSConfig;
@@ -18,7 +19,7 @@ namespace ZenleVio.CAD.DrawingTools
     /// <summary>
     /// 轴线绘制
     /// </summary>
-    public class AxisDrawingTools : MakeDrawingBase
+    public partial class AxisDrawingTools : MakeDrawingBase
     {
         /// <summary>
         /// 轴线绘图-自动生成
@@ -133,6 +134,8 @@ namespace ZenleVio.CAD.DrawingTools
                 isSteelStructure = frmGrid.IsSteel;
                 sWcodeStart = frmGrid.wcode_start;
                 sHcodeStart = frmGrid.hcode_start;
+                W_TagDirection = frmGrid.W_TagDirection;
+                D_TagDirection = frmGrid.D_TagDirection;
             }
             else
             {

@@ -42,7 +42,6 @@ namespace ZenleVio.CAD.DrawingTools
             ObjectId objId = BlockTools.PutBlock(baseAttr, basePosition, new Scale3d(0, 0, 0), 0);
             if (objId == ObjectId.Null)
                 return objId;
-            XDataTools.AddXData(objId, baseAttr);
             PropertyTools.AddUpdateProperty(objId, baseAttr);
 
             return objId;
@@ -60,12 +59,11 @@ namespace ZenleVio.CAD.DrawingTools
         public static ObjectId PutAxisTag(Transaction trans, string blockName, Point3d basePosition, emEntityStyle style)
         {
             //查找数据库预先定义的属性
-            AxisTagAttr baseAttr = (AxisTagAttr)GetCommonAttr(style, blockName);
+            AxisTagAttr baseAttr = (AxisTagAttr)PropertyTools.NewAxisTagAttr(style, blockName);
             baseAttr.BlockName = blockName;
             ObjectId objId = BlockTools.PutBlock(baseAttr, basePosition, new Scale3d(0, 0, 0), 0);
             if (objId == ObjectId.Null)
                 return objId;
-            XDataTools.AddXData(objId, baseAttr);
             PropertyTools.AddUpdateProperty(objId, baseAttr);
 
             return objId;
@@ -85,7 +83,7 @@ namespace ZenleVio.CAD.DrawingTools
             if ((ids == null || ids.Count == 0) && !isEditAll)
                 return null;
             //清除当前设置下所有的轴线
-            List<ObjectId> axisObjIds = ZenleVio.AxisTools.FindAllAxis();
+            List<ObjectId> axisObjIds = ZenleVio.CAD.AxisTools.FindAllAxis();
             if (isEditAll)
             {
                 // The edit-all path takes every axis found in the drawing, not just the selection.
@@ -242,11 +240,11 @@ namespace ZenleVio.CAD.DrawingTools
                         break;
                     case emEntityStyle.ZeroConstructAxisY:
                         if (allLevelDict != null)
-                            blockNames = PutConstructAxisY(trans, numsXTop, allLevelDict.Keys.ToList(), isSteel, emEntityStyle.ZeroConstructAxisY.ToString() + "_" + Utilities.GuidTo16String(), proAttr.Name, wDirection, hDirection);
+                            blockNames = DrawMainAxis(trans, numsXTop, allLevelDict.Keys.ToList(), isSteel, emEntityStyle.ZeroConstructAxisY.ToString() + "_" + Utilities.GuidTo16String(), proAttr.Name, wDirection, hDirection);
                         break;
                     case emEntityStyle.ZeroConstructAxisX:
                         if (allLevelDict != null)
-                            blockNames = PutConstructAxisX(trans, numsYLeft, allLevelDict.Keys.ToList(), isSteel, emEntityStyle.ZeroConstructAxisX.ToString() + "_" + Utilities.GuidTo16String(), proAttr.Name, proAttr.WDirection, proAttr.HDirection);
+                            blockNames = DrawMainAxis(trans, numsYLeft, allLevelDict.Keys.ToList(), isSteel, emEntityStyle.ZeroConstructAxisX.ToString() + "_" + Utilities.GuidTo16String(), proAttr.Name, proAttr.WDirection, proAttr.HDirection);
                         break;
                     default:
                         break;
@@ -336,7 +334,7 @@ namespace ZenleVio.CAD.DrawingTools
                             axisStatusAttr.Attr.Name = proAttr.Name;
                         // The style is read back from the source object's XData and not from the
                         // new block, keeping the redrawn axis in the same style category.
-                        axisStatusAttr.Attr.DrawingStyle = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), XDataTools.GetXDataValue(objId, "DrawingStyle"));
+                        axisStatusAttr.Attr.DrawingStyle = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), XDataTools.GetXDataValue(objId, "DrawingStyle", true));
                         //更新主体属性数据
                         PropertyTools.AddUpdateProperty(obj, axisStatusAttr.Attr);
                         //记录未添加标高楼层的总数量

@@ -74,7 +74,7 @@ namespace ZenleVio.CAD.DrawingTools
                 // inserted at the same point.
                 if (basePoint == Point3d.Origin)
                 {
-                    axisId = InsertAxisBlock(trans, axisName, basePoint, style, string.Empty, isSteel, isMakeOther, axisWidth, wDirection, hDirection);
+                    axisId = PutAxis(trans, axisName, basePoint, style, string.Empty, isSteel, isMakeOther, axisWidth, wDirection, hDirection);
                     if (axisId == ObjectId.Null)
                         return;
                     axisBlock = trans.GetObject(axisId, OpenMode.ForRead) as BlockReference;
@@ -82,19 +82,35 @@ namespace ZenleVio.CAD.DrawingTools
                 }
                 else
                 {
-                    axisId = InsertAxisBlock(trans, axisName, basePoint, style);
+                    axisId = PutAxisTag(trans, axisName, basePoint, style);
                     if (axisId == ObjectId.Null)
                         return;
                     // Each later axis is linked to the first inserted axis, which is always
                     // axisIds[0].
-                    AddAxisRelation(axisIds[0], axisId);
+                    RefHandleTools.AddRefHandle(axisIds[0], axisId);
                 }
                 axisIds.Add(axisId);
             }
 
             // Zooming to all happens only when nothing was picked.
             if (selEnt == ObjectId.Null)
-                SendCommand(Application.DocumentManager.MdiActiveDocument, "._zoom _all ");
+                CommandTools.SendCommand(Application.DocumentManager.MdiActiveDocument, "._zoom _all ");
+        }
+
+        /// <summary>
+        /// 选择已有轴网作为参照；取消或所选对象中没有轴网时返回Null
+        /// </summary>
+        private static ObjectId SelectAxisEntity(Transaction trans)
+        {
+            List<ObjectId> ids = PromptTools.SelectObjectList("\n选择参照轴网<新建>:");
+            if (ids == null)
+                return ObjectId.Null;
+            foreach (ObjectId id in ids)
+            {
+                if (emEntityStyle.Axis.ToString().Equals(XDataTools.GetXDataValue(id, "DrawingStyle")))
+                    return id;
+            }
+            return ObjectId.Null;
         }
     }
 }

@@ -12,7 +12,7 @@ namespace ZenleVio.CAD.DrawingTools
     /// <summary>
     /// 轴线绘制
     /// </summary>
-    public class AxisDrawingTools : MakeDrawingBase
+    public partial class AxisDrawingTools : MakeDrawingBase
     {
         #region 创建孔洞轴线
         /// <summary>
@@ -23,7 +23,7 @@ namespace ZenleVio.CAD.DrawingTools
         public static void MakeHoleAxis(Transaction trans, emEntityType handleType)
         {
             #region 修改所有楼层轴线上楼层信息
-            List<ObjectId> list = AxisTools.FindAllAxis(emEntityStyle.AXIS, emEntityType.COMPONENT);
+            List<ObjectId> list = AxisTools.FindAllAxis(emEntityStyle.AXIS, emEntityType.AXIS);
             if (list == null || list.Count <= 0) return; //没有找到轴线则不再生成
             //根据楼层号排序
             IOrderedEnumerable<ObjectId> oids = list.OrderBy(c => XDataTools.GetXDataValue(c, "FloorNo", false));
@@ -31,7 +31,7 @@ namespace ZenleVio.CAD.DrawingTools
             // "2", and that order decides which floor sets the offset.
             List<ObjectId> objs = oids.ToList<ObjectId>();
             //已生成的孔洞轴线
-            List<ObjectId> holeAxisList = AxisTools.FindAllAxis(emEntityStyle.LOCATE, emEntityType.COMPONENT);
+            List<ObjectId> holeAxisList = AxisTools.FindAllAxis(emEntityStyle.LOCATE, emEntityType.AXIS);
             //遍历所有楼层轴线
             string floor = string.Empty;
             AxisAttr axis = null, holeAxis = null;
@@ -48,7 +48,7 @@ namespace ZenleVio.CAD.DrawingTools
                 floor = XDataTools.GetXDataValue(floorObjId, "Floor", false);
                 // A floor axis without Floor xdata stops the whole run, and the message carries
                 // the entity handle.
-                if (string.IsNullOrEmpty(floor)) throw new Exception(floorObjId.Handle.ToString() + " " + EnumHelper.GetEnumName(emEntityStyle.ERR_SELFLOOR));
+                if (string.IsNullOrEmpty(floor)) throw new Exception(floorObjId.Handle.ToString() + " " + EnumUtilities.GetEnumDescriptionString(typeof(emEntityStyle), emEntityStyle.ERR_SELFLOOR.ToString()));
                 //该楼层已有孔洞轴线则不再生成
                 if (holeAxisList != null && holeAxisList.Count > 0)
                 {
@@ -101,19 +101,19 @@ namespace ZenleVio.CAD.DrawingTools
                     if (holeAxisRef != null)
                         offset = new Point3d(holeAxisRef.Position.X - axisRef.Position.X, holeAxisRef.Position.Y - axisRef.Position.Y, 0);
                 }
-                axis = (AxisAttr)floorObjId.GetEntityAttr(trans);
-                holeAxis = (AxisAttr)axisId.GetEntityAttr(trans);
-                holeAxis.FloorName = axis.FloorName;
+                axis = (AxisAttr)floorObjId.GetProperty(trans);
+                holeAxis = (AxisAttr)axisId.GetProperty(trans);
+                holeAxis.Floor = axis.Floor;
                 holeAxis.FloorNo = axis.FloorNo;
                 // The name is the style name followed by the handle. When Floor is set to
                 // something other than its default value, the floor name goes between them.
-                if (axis.Floor == default(emFloor))
-                    holeAxis.Name = EnumHelper.GetEnumName(typeof(emEntityStyle), axis.Style.ToString()) + "_" + axisId.Handle.Value.ToString();
+                if (axis.DeviceFloor == default(emFloor))
+                    holeAxis.Name = EnumUtilities.GetEnumDescriptionString(typeof(emEntityStyle), axis.DrawingStyle.ToString()) + "_" + axisId.Handle.Value.ToString();
                 else
-                    holeAxis.Name = EnumHelper.GetEnumName(typeof(emEntityStyle), axis.Style.ToString()) + "_" + EnumHelper.GetEnumName(typeof(emFloor), axis.Floor.ToString()) + "_" + axisId.Handle.Value.ToString();
+                    holeAxis.Name = EnumUtilities.GetEnumDescriptionString(typeof(emEntityStyle), axis.DrawingStyle.ToString()) + "_" + EnumUtilities.GetEnumDescriptionString(typeof(emFloor), axis.DeviceFloor.ToString()) + "_" + axisId.Handle.Value.ToString();
                 holeAxis.Floor = axis.Floor;
-                holeAxis.Elevation = axis.Elevation;
-                axisId.SetEntityAttr(holeAxis);
+                holeAxis.DesignHeight = axis.DesignHeight;
+                axisId.AddUpdateProperty(holeAxis);
                 // The source axis goes back to read-only before the variable is pointed at the
                 // copy. From here on axisRef is the new axis, and the tags are placed at its
                 // position.
@@ -131,7 +131,7 @@ namespace ZenleVio.CAD.DrawingTools
                 if (tags != null && tags.Count > 0)
                     PutAxisTag(trans, tagName, axisRef.Position, emEntityStyle.LOCATE);
                 //构造柱与楼层轴线生成孔洞
-                holes = HoleDrawingTools.MakeVirticalViewAndHoleView(trans, handleType, holeAxis.FloorName,
+                holes = HoleDrawingTools.MakeVirticalViewAndHoleView(trans, handleType, holeAxis.Floor,
                     emHoleDirection.Z, null, holes);
             }
             #endregion
@@ -167,7 +167,7 @@ namespace ZenleVio.CAD.DrawingTools
             try
             {
                 bool isSteel = false;
-                List<ObjectId> axisList = AxisTools.FindAllAxis(emEntityStyle.AXIS, emEntityType.COMPONENT);
+                List<ObjectId> axisList = AxisTools.FindAllAxis(emEntityStyle.AXIS, emEntityType.AXIS);
                 //非钢筋转钢筋在钢筋上细化轴线
                 if (axisList != null && axisList.Count > 0)
                 {
@@ -184,9 +184,9 @@ namespace ZenleVio.CAD.DrawingTools
                 List<string> elevationList = null;
                 string groupTmpId=style.ToString()+"_"+Utilities.GuidTo16String();
                 if (style == emEntityStyle.ELEVATION_WIDTH)
-                    elevationList = PutWidthElevationAxis(trans, GetWidths(trans), values, isSteel, groupTmpId, axisName, wdirection, hdirection);
+                    elevationList = DrawMainAxis(trans, GetWidths(trans), values, isSteel, groupTmpId, axisName, wdirection, hdirection);
                 else if (style == emEntityStyle.ELEVATION_DEPTH)
-                    elevationList = PutDepthElevationAxis(trans, GetDepths(trans), values, isSteel, groupTmpId, axisName, wdirection, hdirection);
+                    elevationList = DrawMainAxis(trans, GetDepths(trans), values, isSteel, groupTmpId, axisName, wdirection, hdirection);
 
                 //生成轴线
                 ObjectId axisId = ObjectId.Null;

@@ -9,7 +9,7 @@ using FSCommon;
 
 namespace ZenleVio.CAD.DrawingTools
 {
-    public class AxisDrawingTools:MakeDrawingBase
+    public partial class AxisDrawingTools:MakeDrawingBase
     {
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -7,13 +7,9 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.EditorInput;
 
-using ZenleVio.Common;
 using ZenleVio.Model;
 
-using ZenleVio.Common.Func;
-
-using CyreTro;
-using Model.DwgEntity;
+using FSCommon;
 
 
 namespace ZenleVio.CAD.DrawingTools
@@ -82,32 +78,32 @@ namespace ZenleVio.CAD.DrawingTools
             trans.AddNewlyCreatedDBObject(jig.EntityList[0], true);
 
             //扩展属性
-            var attr = (AxisOtherAttr)TransferTool.GetAxisAttrbyTrans(oid, trans);
-            attr.EntityStyle = emEntityStyle.Front;
+            var attr = (AxisOtherAttr)PropertyTools.GetProperty(oid, trans);
+            attr.DrawingStyle = emEntityStyle.Front;
             attr.BlockName = entname;
-            attr.HandleValue = newblkId.Handle.Value;
-            attr.item_id_set = "";
+            attr.Handle = newblkId.Handle.Value;
+            attr.RefHandle = "";
 
             var ents = FilterTools.ExecuteByPolygon(trans, "", blk.GeometricExtents.MinPoint, blk.GeometricExtents.MaxPoint);
             var itemIds = new List<string>();
 
             foreach (var ent in ents)
             {
-                var baseAttr = (BaseAttr)TransferTool.GetAxisAttrbyTrans(ent.ObjectId, trans);
+                var baseAttr = (BaseAttr)PropertyTools.GetProperty(ent.ObjectId, trans);
                 // Only entities carrying axis attributes are copied; other entities inside the
                 // extents window are skipped.
-                if (baseAttr == null || baseAttr.EntityType != emEntityType.Axis)
+                if (baseAttr == null || baseAttr.DrawingType != emEntityType.Axis)
                     continue;
 
-                var groupName = (string)ent.GetAttributeValue("GroupName");
+                var groupName = ent.ObjectId.GetAttributeInBlockReference("GroupName");
                 var position = ent.Position;
                 var scale = ent.ScaleFactors;
                 var isMirrored = scale.X < 0;
                 var rotation = ent.Rotation;
 
-                var entAttr = (EntityAttr)baseAttr;
-                var offsetY = entAttr.Elevation;
-                var style = GetEntityStyle(isMirrored, rotation);
+                var entAttr = (AxisAttr)baseAttr;
+                var offsetY = entAttr.DesignHeight;
+                var style = GetFrontElevationFlag(isMirrored, rotation);
                 var targetName = groupName + style.ToString();
 
                 // X keeps each item's horizontal distance from the source block's insertion point,
@@ -116,23 +112,23 @@ namespace ZenleVio.CAD.DrawingTools
                 var target = new Point3d(basePoint.X + (position.X - originPosition.X), basePoint.Y + offsetY, 0);
                 var setId = PutTargetObject(trans, targetName, groupName, ent, target, 0);
 
-                entAttr.EntityStyle = emEntityStyle.Front;
-                entAttr.HandleValue = setId.Handle.Value;
-                entAttr.BlockName = TransferTool.GetBlockName(setId);
+                entAttr.DrawingStyle = emEntityStyle.Front;
+                entAttr.Handle = setId.Handle.Value;
+                entAttr.BlockName = BlockTools.BlockName(setId);
                 // item_id_set on each copy stores the handle of its source entity, while the new
                 // block's item_id_set, joined with ";", lists the handles of all copies.
-                entAttr.item_id_set = ent.ObjectId.Handle.Value.ToString();
+                entAttr.RefHandle = ent.ObjectId.Handle.Value.ToString();
 
-                TransferTool.SetAttr(setId, entAttr);
+                PropertyTools.AddUpdateProperty(setId, entAttr);
                 // Source XData is copied first, then the attributes are written over it.
-                TransferTool.CopyXData(setId, ent.ObjectId);
-                TransferTool.SetXData(setId, entAttr);
+                CopyAttributes(setId, ent.ObjectId);
+                PropertyTools.AddUpdateProperty(setId, entAttr);
 
                 itemIds.Add(setId.Handle.Value.ToString());
             }
 
-            attr.item_id_set = string.Join(";", itemIds);
-            TransferTool.SetAttr(newblkId, attr);
+            attr.RefHandle = string.Join(";", itemIds);
+            PropertyTools.AddUpdateProperty(newblkId, attr);
         }
     }
 }

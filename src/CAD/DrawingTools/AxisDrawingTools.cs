@@ -70,6 +70,7 @@ namespace ZenleVio.CAD.DrawingTools
                     return true;
                 }
             }
+            XDataTools.SetXDataValue(axis, "Name", name);
             return true;
         }
 
@@ -97,12 +98,12 @@ namespace ZenleVio.CAD.DrawingTools
             int i = -1;
             ObjectId firstFloorId = ObjectId.Null;
             // The index counts every entry in the dictionary, including ones skipped as
-            // non-numeric or erased. It therefore lines up with the order of Keys returned below.
+            // empty or erased. It therefore lines up with the order of Keys returned below.
             foreach (string id in floorHeightAndIds.Values)
             {
                 i += 1;
-                if (string.IsNullOrEmpty(id) || !DataTypeHelper.IsInt64(id)) continue;
-                firstFloorId = BlockTools.GetObjectId(long.Parse(id));
+                if (string.IsNullOrEmpty(id)) continue;
+                firstFloorId = axisObjIds.FirstOrDefault(a => id == XDataTools.GetXDataValue(a, "GisFloorID"));
 
                 if (firstFloorId == ObjectId.Null || firstFloorId.IsErased) continue;
                 // Only the axis whose FloorNo XData equals this exact string is treated as the
@@ -138,7 +139,7 @@ namespace ZenleVio.CAD.DrawingTools
             emEntityStyle drawingStyle;
             string drawingStyleString;
 
-            drawingStyleString = (string)grid.GetAttributeInBlockReference("DrawingStyle");
+            drawingStyleString = XDataTools.GetXDataValue(grid, "DrawingStyle");
 
             // Enum.Parse throws if the DrawingStyle attribute holds a name that is not in
             // emEntityStyle, or if it is null.
@@ -167,11 +168,11 @@ namespace ZenleVio.CAD.DrawingTools
             // Devices referencing this one by handle are searched first for IsParasiticEmbedded,
             // then for IsInvertedEmbed. Only the first match is read, and a missing or empty value
             // counts as false.
-            filteredDevice = ids.Where(id => XDataTools.GetXDataValue(id, "IsParasiticEmbedded") != null);
+            filteredDevice = ids.Where(id => !string.IsNullOrEmpty(XDataTools.GetXDataValue(id, "IsParasiticEmbedded")));
 
             if (filteredDevice == null || filteredDevice.Count() == 0)
             {
-                filteredDevice = ids.Where(id => XDataTools.GetXDataValue(id, "IsInvertedEmbed") != null);
+                filteredDevice = ids.Where(id => !string.IsNullOrEmpty(XDataTools.GetXDataValue(id, "IsInvertedEmbed")));
 
                 if (filteredDevice == null || filteredDevice.Count() == 0)
                     return isDYM(br);
@@ -199,7 +200,7 @@ namespace ZenleVio.CAD.DrawingTools
             if (dtNotation == null || dtNotation.Rows.Count == 0)
                 return false;
 
-            groupName = (string)device.GetAttributeInBlockReference("GroupName");
+            groupName = device.ObjectId.GetAttributeInBlockReference("GroupName");
 
             if (string.IsNullOrEmpty(groupName))
                 return false;
@@ -212,7 +213,7 @@ namespace ZenleVio.CAD.DrawingTools
             return hasRelatedDYM;
         }
 
-        private static ObjectId RedrawElevationGrid(Transaction trans, BlockReference oldGrid, List<double> heights, FSCommon.emEntityStyle gridStyle)
+        private static ObjectId ReDrawDimElevation(Transaction trans, BlockReference oldGrid, List<double> heights, FSCommon.emEntityStyle gridStyle)
         {
             ObjectId newGridId = ObjectId.Null;
             Point3d basePoint = Point3d.Origin;
@@ -247,9 +248,9 @@ namespace ZenleVio.CAD.DrawingTools
             // earlier group, for example "ElevationGridHoriz_" followed by 16 characters.
             string groupName = gridStyle.ToString() + "_" + FSCommon.Utilities.GuidTo16String();
             if (gridStyle == FSCommon.emEntityStyle.ElevationGridHoriz)
-                handleStrings = GetWidthGridXRecordHandleString(trans, GetWidths(trans), heights, isRotate, groupName, name, wdirection, hdirection);
+                handleStrings = DrawMainAxis(trans, GetWidths(trans), heights, isRotate, groupName, name, wdirection, hdirection);
             else if (gridStyle == FSCommon.emEntityStyle.ElevationGridVert)
-                handleStrings = GetElevationGridXRecordHandleString(trans, GetDepths(trans), heights, isRotate, groupName, name, wdirection, hdirection);
+                handleStrings = DrawMainAxis(trans, GetDepths(trans), heights, isRotate, groupName, name, wdirection, hdirection);
 
             foreach (string handle in handleStrings)
             {

@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using CADDALL;
 using ZenleVio.Model;
 using System;
 using System.Collections.Generic;
@@ -176,7 +175,7 @@ namespace ZenleVio.CAD.DrawingTools
                 attr = PropertyTools.NewAttr(drawingID);
                 // A null id means the block couldn't be placed. The outline is then kept, not
                 // erased, and does not appear in the result.
-                ret = CADDALL.BlockTools.PutBlock(attr, minPoint, new Scale3d(0, 0, 0), 0);
+                ret = BlockTools.PutBlock(attr, minPoint, new Scale3d(0, 0, 0), 0);
                 if (ret == ObjectId.Null) continue;
 
                 ObjectId floorFrame = FindFrameBySelectDevice(trans, emEntityType.DEVICE, ret, null);
@@ -199,8 +198,8 @@ namespace ZenleVio.CAD.DrawingTools
                     Height = double.Parse(XDataTools.GetXDataValue(floorFrame, "FloorHeight"));
                 }
 
-                attr.BinType = binType;
-                attr.DeviceHeight = Height;
+                ((EntityAttr)attr).BinType = binType;
+                ((EntityAttr)attr).DeviceHeight = Height;
 
                 //添加XDATA数据
                 PropertyTools.AddUpdateProperty(ret, attr);
@@ -231,7 +230,7 @@ namespace ZenleVio.CAD.DrawingTools
 
                 SortedDictionary<string, string> mapAttribute = new SortedDictionary<string, string>();
                 mapAttribute.Add("TEXT", "CODE");
-                CADDALL.BlockTools.UpdateAttributesInBlock(ret, mapAttribute, trans);
+                BlockTools.UpdateAttributesInBlock(ret, mapAttribute, trans);
 
 
                 DeviceDrawingTools.CopyDeviceForFloor(trans, attr, ref dyItem);
@@ -385,7 +384,7 @@ namespace ZenleVio.CAD.DrawingTools
                                     // The handle is stored in the properties so that the hopper
                                     // can be found again later by handle.
                                     attr.Handle = CircleId.Handle.Value;
-                                    attr.BinType = hooperType;
+                                    ((EntityAttr)attr).BinType = hooperType;
 
                                     //添加XDATA数据
                                     PropertyTools.AddUpdateProperty(CircleId, attr);
@@ -532,9 +531,9 @@ namespace ZenleVio.CAD.DrawingTools
             foreach (ObjectId bin in binObjects)
             {
                 blockName = BlockTools.BlockName(bin);
-                // Only blocks whose name starts with cang or Fcang act as sources. The hopper
-                // blocks themselves are picked up through their group.
-                if (!blockName.StartsWith("cang") && !blockName.StartsWith("Fcang")) continue;
+                // Only blocks whose name starts with cang or Fcang act as sources, but not the hoppers
+                // (cangdou, Fcangdou), which start so too: they are picked up through their group.
+                if (!blockName.StartsWith("cang") && !blockName.StartsWith("Fcang") || blockName.StartsWith("cangdou") || blockName.StartsWith("Fcangdou")) continue;
 
                 binBlockRef = (BlockReference)trans.GetObject(bin, OpenMode.ForRead, false);
 

@@ -1,16 +1,9 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Autodesk.AutoCAD.Runtime;
-using BaseTools;
-using BaseTools.Dialog;
 using CZStudio.CommonLibrary.GeneralLibrary;
 using FSCommon;
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
-using DialogResult = System.Windows.Forms.DialogResult;
-using TextBox = System.Windows.Forms.TextBox;
-using MessageBox = System.Windows.MessageBox;
 
 namespace ZenleVio.CAD.DrawingTools
 {
@@ -37,7 +30,7 @@ namespace ZenleVio.CAD.DrawingTools
             var ids = AxisTools.FindAllAxis();
             if (ids == null || ids.Count == 0)
                 return null;
-            var axises = GetAxis(trans, ids);
+            var axises = GetAxis(trans, ids, emEntityStyle.LEVEL);
             if (axises == null || axises.Count == 0)
                 return null;
             if (designHeights == null)
@@ -50,7 +43,7 @@ namespace ZenleVio.CAD.DrawingTools
             {
                 floor = XDataTools.GetXDataValue(item.ObjectId, "Floor");
                 designHeight = XDataTools.GetXDataValue(item.ObjectId, "DesignHeight");
-                if (string.IsNullOrEmpty(floor) || string.IsNullOrEmpty(floor) || !DataTypeHelper.IsDouble(designHeight))
+                if (string.IsNullOrEmpty(floor) || string.IsNullOrEmpty(designHeight) || !DataTypeHelper.IsDouble(designHeight))
                 {
                     // Any frame missing a floor or with a non-numeric design height stops the
                     // whole copy before any lines are drawn.

@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 
 using acApp = Autodesk.AutoCAD.ApplicationServices.Application;
-using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 
-using ZenleVio.UI;
-using ZenleVio.Common;
+using ZenleVio.CAD.Core;
 
 using FSCommon;
-using System.Data;
 
 namespace ZenleVio.CAD.DrawingTools
 {

@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using CZStudio.CommonLibrary.GeneralLibrary.Serializer;
-using ZenleVio.CAD.PropertyBinPackage;
 using ZenleVio.Model;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using CyreTro;
+using FSCommon;
 using ZenleVio.Model;
 
 namespace ZenleVio.CAD.DrawingTools

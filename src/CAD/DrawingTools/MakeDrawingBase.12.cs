@@ -53,7 +53,7 @@ namespace ZenleVio.CAD.DrawingTools
 
         internal static bool ArraysEqual(object a, object b)
         {
-            return ledfhZ5pED((object[])a, (object[])b);
+            return IsSameAllowedValues((object[])a, (object[])b);
         }
 
         internal static short GetDynamicPropertyTypeCode(object a) => ((DynamicBlockReferenceProperty)a).PropertyTypeCode;
@@ -157,6 +157,32 @@ namespace ZenleVio.CAD.DrawingTools
             /// 文本数量
             /// </summary>
             public int Count { get; set; }
+        }
+
+        /// <summary>
+        /// 三元组：标高H、对象ID、块参照BR（用于按标高排序图框）
+        /// </summary>
+        public class i<T1, T2, T3>
+        {
+            public i(T1 h, T2 id, T3 br)
+            {
+                H = h;
+                ID = id;
+                BR = br;
+            }
+
+            /// <summary>
+            /// 标高
+            /// </summary>
+            public T1 H { get; }
+            /// <summary>
+            /// 对象ID
+            /// </summary>
+            public T2 ID { get; }
+            /// <summary>
+            /// 块参照
+            /// </summary>
+            public T3 BR { get; }
         }
 
         #endregion

@@ -1,4 +1,3 @@
-using ZenleVio.CAD.DrawingTools.SketchUp;
 using FSCommon;
 using System;
 using System.Collections.Generic;
@@ -46,7 +45,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="idlist"></param>
         public static void MoveObject(Transaction trans, List<ObjectId> idlist,bool isModifyDynamic=false)
         {
-            if (idlist.Where(x => !x.IsNull && !x.IsErased).Count() > 0) return;
+            if (idlist.Where(x => !x.IsNull && !x.IsErased).Count() == 0) return;
             var alllist = AxisTools.FindAllAxis();
             var otherlist = AxisTools.FindOtherAxis();
             // Floors sorted by the text of FloorNo, so order follows string comparison of the
@@ -99,7 +98,7 @@ namespace ZenleVio.CAD.DrawingTools
                     if (!"BlockReference".Equals((myObjectId).GetType().Name) && !"ObjectId".Equals((myObjectId).GetType().Name)) continue;
                     if (!BlockTools.IsOwnerBlock(myObjectId)) continue;
 
-                    if (!emEntityType.DeviceSymbol.ToString().Equals(myObjectId.GetXDataValue("DrawingType"))) continue;
+                    if (!emEntityType.Device.ToString().Equals(myObjectId.GetXDataValue("DrawingType"))) continue;
 
                     ChangeOtherDeviceProp(trans, myObjectId, otherlist);
                     ids = FindAllDeviceByRefHandle(trans, myObjectId);
@@ -168,7 +167,7 @@ namespace ZenleVio.CAD.DrawingTools
                     foreach (ObjectId oid in ids)
                     {
 
-                        if (oid == ObjectId.Null || oid.IsErased || !BlockTools.IsOwnerBlock(oid) || !emEntityType.DeviceSymbol.ToString().Equals(XDataTools.GetXDataValue(oid, "DrawingType"))) continue;
+                        if (oid == ObjectId.Null || oid.IsErased || !BlockTools.IsOwnerBlock(oid) || !emEntityType.Device.ToString().Equals(XDataTools.GetXDataValue(oid, "DrawingType"))) continue;
 
                         existDeviceTargetFrameOid = FindFrameBySelectDevice(trans, emEntityType.FrameMain, existDeviceOid, alllist);
                         nodeFrameoid = FindFrameBySelectDevice(trans, emEntityType.FrameMain, oid, alllist);

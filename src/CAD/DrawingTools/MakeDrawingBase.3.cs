@@ -21,7 +21,7 @@ namespace ZenleVio.CAD.DrawingTools
 		/// written. It is empty when the style pair has no branch or the wanted floor is past the
 		/// top.
 		/// </summary>
-		private static List<ObjectId> CopyElementFrame(Transaction trans, ObjectId rootBRId, ObjectId rootFrameBRId, ObjectId srcBRId, ObjectId srcFrameBRId, ref ObjectId newObjId, ObjectId targetFrameBRId, bool isUpperCopy, List<double> allFloorHeights, List<ObjectId> allFrames, List<ObjectId> allElevations, int floorIndex)
+		private static List<ObjectId> MakeDevice2Axis2(Transaction trans, ObjectId rootBRId, ObjectId rootFrameBRId, ObjectId srcBRId, ObjectId srcFrameBRId, ref ObjectId newObjId, ObjectId targetFrameBRId, bool isUpperCopy, List<double> allFloorHeights, List<ObjectId> allFrames, List<ObjectId> allElevations, int floorIndex)
 		{
 			BlockReference blockReference = trans.GetObject(rootBRId, OpenMode.ForRead) as BlockReference;
 			if (blockReference == null)
@@ -412,7 +412,7 @@ namespace ZenleVio.CAD.DrawingTools
 						if (isUpperCopy)
 						{
 							num7--;
-							if (num7 > 0 && num7 < list12.Count)
+							if (num7 >= 0 && num7 < list12.Count)
 							{
 								blockReference6 = list12[num7].BR;
 							}

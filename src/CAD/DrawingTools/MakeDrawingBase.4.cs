@@ -314,7 +314,7 @@ namespace ZenleVio.CAD.DrawingTools
         public static ObjectId PutTargetObject(
             Transaction trans, DataRow row, string groupName, BlockReference source, Point3d offsetPoint, double rotate = -1)
         {
-            string path = (string)row[FSCommon.DB.SqlHelper.CON_CommonPath];
+            string path = CADUtilities.SaveImageFromDB(row);
             return PutTargetObject(trans, path, groupName, source, offsetPoint, rotate);
         }
 
@@ -338,6 +338,61 @@ namespace ZenleVio.CAD.DrawingTools
                 rotate = source.Rotation;
             }
             return PasteBlock(targetLayer, groupName, targetId, offsetPoint, source.ScaleFactors, rotate, source.Visible);
+        }
+
+        /// <summary>
+        /// 把图块文件(dwg)的模型空间作为匿名块定义插入当前图纸；文件不存在或读取失败时为Null
+        /// </summary>
+        public static ObjectId GetAnonnymousBlock(string path)
+        {
+            if (string.IsNullOrEmpty(path) || !System.IO.File.Exists(path)) return ObjectId.Null;
+            try
+            {
+                using (Database db = new Database(false, true))
+                {
+                    db.ReadDwgFile(path, System.IO.FileShare.Read, true, null);
+                    db.CloseInput(true);
+                    ObjectIdCollection ids = new ObjectIdCollection();
+                    using (Transaction sourceTrans = db.TransactionManager.StartTransaction())
+                    {
+                        BlockTable sourceTable = (BlockTable)sourceTrans.GetObject(db.BlockTableId, OpenMode.ForRead);
+                        foreach (ObjectId id in (BlockTableRecord)sourceTrans.GetObject(sourceTable[BlockTableRecord.ModelSpace], OpenMode.ForRead))
+                            ids.Add(id);
+                        sourceTrans.Commit();
+                    }
+                    // 名称"*U"使块表为新记录取一个匿名块名
+                    BlockTableRecord record = new BlockTableRecord { Name = "*U", Origin = db.Insbase };
+                    using (Transaction trans = CADDB.TransactionManager.StartTransaction())
+                    {
+                        BlockTable table = (BlockTable)trans.GetObject(CADDB.BlockTableId, OpenMode.ForWrite);
+                        table.Add(record);
+                        trans.AddNewlyCreatedDBObject(record, true);
+                        trans.Commit();
+                    }
+                    db.WblockCloneObjects(ids, record.ObjectId, new IdMapping(), DuplicateRecordCloning.Ignore, false);
+                    return record.ObjectId;
+                }
+            }
+            catch (System.Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+                return ObjectId.Null;
+            }
+        }
+
+        /// <summary>
+        /// 在模型空间插入块定义的参照：指定图层、位置、比例、旋转与可见性，并记录组名GroupName
+        /// </summary>
+        public static ObjectId PasteBlock(string layerName, string groupName, ObjectId blockId, Point3d position, Scale3d scale, double rotation, bool visible)
+        {
+            BlockReference br = new BlockReference(position, blockId);
+            br.ScaleFactors = scale;
+            br.Rotation = rotation;
+            br.Visible = visible;
+            br.SetLayer(layerName);
+            ObjectId id = LinqToCAD.AddToModelSpace(CADDB, br);
+            XDataTools.ModXData(id, "GroupName", groupName);
+            return id;
         }
 
         /// <summary>

@@ -6,8 +6,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using CZStudio.CommonLibrary.GeneralLibrary.Serializer;
 using Autodesk.AutoCAD.Runtime;
-using ZenleVio.CAD.Geometry;
-using CyreTro;
 
 namespace ZenleVio.CAD.DrawingTools
 {
@@ -91,7 +89,7 @@ namespace ZenleVio.CAD.DrawingTools
             ids_all.AddRange(childids);
 
             List<ObjectId> outids = new List<ObjectId>();
-            var type3 = CyreTro.emEntityStyle.CopyWithDynamic;
+            var type3 = FSCommon.emEntityStyle.CopyWithDynamic;
             foreach (ObjectId id in childids)
             {
                 if (id == ObjectId.Null || id.IsErased) //删除的对象
@@ -149,6 +147,31 @@ namespace ZenleVio.CAD.DrawingTools
                     ModifyDynamicProp(trans, source, child, true);
                 }
             }
+        }
+
+        /// <summary>
+        /// 是否参与动态块计算：是动态块，且没有标记IsNotDynamic
+        /// </summary>
+        public static bool IsNotDynamic(ObjectId id, Transaction trans)
+        {
+            var br = trans.GetObject(id, OpenMode.ForRead) as BlockReference;
+            return br != null && br.IsDynamicBlock && !true.ToString().ToUpper().Equals(XDataTools.GetXDataValue(id, "IsNotDynamic", false).ToUpper());
+        }
+
+        /// <summary>
+        /// 是否参与动态块计算（在当前事务中打开对象）
+        /// </summary>
+        public static bool IsNotDynamic(ObjectId id)
+        {
+            return IsNotDynamic(id, id.Database.TransactionManager.TopTransaction);
+        }
+
+        /// <summary>
+        /// 对象是否为源对象RefHandle中关联的块参照（普通块或动态块）
+        /// </summary>
+        public static bool IsRefHandleBlockOrDynamic(ObjectId id, ObjectId source)
+        {
+            return id.GetObject(OpenMode.ForRead) is BlockReference && RefHandleTools.GetRefHandleIds(source, true).Contains(id);
         }
         #endregion
 
@@ -247,10 +270,9 @@ namespace ZenleVio.CAD.DrawingTools
                     continue;
                 }
                 
-                // Only the English name "Origin" is matched here, while ModifyDynamicProp also
-                // skips the localized name. A localized origin entry therefore only changes the
-                // link name.
-                if ("Origin".Equals(sourceProp.Name) || "Origin".Equals(sourceProp.Name))
+                // The English name "Origin" and the localized name are both matched, as in
+                // ModifyDynamicProp.
+                if ("Origin".Equals(sourceProp.Name) || "原点".Equals(sourceProp.Name))
                 {
                     if (sourceProp.Value == null)
                         continue;

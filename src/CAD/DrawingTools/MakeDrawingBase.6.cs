@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using FSCADProxy;
 using ZenleVio.Model;
 using System;
 using System.Collections.Generic;

@@ -1,10 +1,8 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using CYTEZA.CommonUtilities;
 using ZenleVio.Model;
 using FSConfig;
 using FSCommon;
-using ZenleVio.Common;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -159,6 +157,9 @@ namespace ZenleVio.CAD.DrawingTools
             BlockReference findHFrame = null;
             List<ObjectId> backInverted = new List<ObjectId>();
             if (newids == null) newids = new List<ObjectId>();
+            // The hole drawing passes Up for the Shag direction and Down for the Embed direction.
+            if (holeDirection == emHoleDirection.Up) holeDirection = emHoleDirection.Shag;
+            else if (holeDirection == emHoleDirection.Down) holeDirection = emHoleDirection.Embed;
             foreach (var id in devicelist)
             {
                 newId = ObjectId.Null;
@@ -166,7 +167,7 @@ namespace ZenleVio.CAD.DrawingTools
                 groupName = XDataTools.GetXDataValue(id, "GroupName", false);
                 // A device without GroupName is skipped. Its handle goes into noFixedMessage,
                 // which is collected here but never returned.
-                if (groupName == null)
+                if (string.IsNullOrEmpty(groupName))
                 {
                     noFixedMessage = noFixedMessage + id.Handle.Value.ToString() + Internationalize.GetResourceString("ERR_NOTVALID") + "\r\n";
                     continue;
@@ -361,11 +362,11 @@ namespace ZenleVio.CAD.DrawingTools
                 // the new block for Shag, and the source for Embed.
                 if (holeDirection == emHoleDirection.Shag)
                 {
-                    SetTextStyleByBlock(trans, new List<BlockReference>() { (BlockReference)trans.GetObject(newId, OpenMode.ForRead) }, emHoleTagStyle.Hole);
+                    RebuildHoleTag(trans, new List<BlockReference>() { (BlockReference)trans.GetObject(newId, OpenMode.ForRead) }, emHoleTagStyle.Hole);
                 }
                 else if (holeDirection == emHoleDirection.Embed)
                 {
-                    SetTextStyleByBlock(trans, new List<BlockReference>() { (BlockReference)trans.GetObject(id, OpenMode.ForRead) }, emHoleTagStyle.Hole);
+                    RebuildHoleTag(trans, new List<BlockReference>() { (BlockReference)trans.GetObject(id, OpenMode.ForRead) }, emHoleTagStyle.Hole);
                 }
 
                 #endregion

@@ -94,7 +94,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// </summary>
         /// <param name="findFloor">查找方式</param>
         /// <returns></returns>
-        public static BlockReference FindFloor(Transaction trans, emEntityStyle style, emEntityType handleType, string curFloor, emFindFloor findFloor)
+        public static BlockReference FindFloor(Transaction trans, emEntityStyle style, emEntityType handleType, string curFloor, emFindFloor findFloor = emFindFloor.DesignHeight)
         {
             List<ObjectId> axis;
             bool isFindPreviousFloor = findFloor == emFindFloor.PreviousFloor;
@@ -109,15 +109,15 @@ namespace ZenleVio.CAD.DrawingTools
             ObjectId floorId = ObjectId.Null;
             if (isFindPreviousFloor)
             {
-                int i = floorIdList.FindIndex(n => XDataTools.GetXDataValue(n, "FloorNo") == curFloor);
-                // A floor number that is not found, or the first floor in sort order, has no
-                // previous floor, and null is returned.
+                int i = floorIdList.FindIndex(n => XDataTools.GetXDataValue(n, "Floor") == curFloor);
+                // A floor that is not found, or the first floor in sort order, has no previous
+                // floor, and null is returned.
                 if (i == -1 || i == 0) return br;
                 floorId = floorIdList[i - 1];
             }
             else if (isFindNextFloor)
             {
-                int j = floorIdList.FindIndex(n => XDataTools.GetXDataValue(n, "FloorNo") == curFloor);
+                int j = floorIdList.FindIndex(n => XDataTools.GetXDataValue(n, "Floor") == curFloor);
                 // The upper bound uses axis.Count, which equals floorIdList.Count because the
                 // sorted list holds the same items, so the last floor has no next floor.
                 if (j == -1 || j == axis.Count - 1) return br;
@@ -125,15 +125,15 @@ namespace ZenleVio.CAD.DrawingTools
             }
             else
             {
-                int k = floorIdList.FindIndex(n => XDataTools.GetXDataValue(n, "FloorNo") == curFloor);
+                int k = floorIdList.FindIndex(n => XDataTools.GetXDataValue(n, "Floor") == curFloor);
                 if (k == -1)
                 {
                     return br;
                 }
                 floorId = floorIdList[k];
             }
-            // For the current-floor case the frame whose FloorNo matches is returned as is; if
-            // several frames share the FloorNo, the first in sort order wins.
+            // For the current-floor case the frame whose Floor matches is returned as is; if
+            // several frames share the Floor, the first in sort order wins.
             br = (BlockReference)trans.GetObject(floorId, OpenMode.ForRead);
             return br;
         }
@@ -265,12 +265,11 @@ namespace ZenleVio.CAD.DrawingTools
                 drawingStyle = XDataTools.GetXDataValue(objectId, "DrawingStyle");
                 if (style.ToString().Equals(drawingStyle))
                 {
-                    break;
+                    return objectId;
                 }
             }
-            // If no handle matches the style, the id of the last handle examined is returned, not
-            // ObjectId.Null, and that id may be erased, on another floor, or of another style.
-            return objectId;
+            // If no handle matches the style, ObjectId.Null is returned.
+            return ObjectId.Null;
         }
         /// <summary>
         /// 找出所有引用的句柄
@@ -305,6 +304,23 @@ namespace ZenleVio.CAD.DrawingTools
                 }
             }
             return objIds;
+        }
+        /// <summary>
+        /// 沿RefHandle逐层查找所有关联的设备（块参照），追加到devices中（不重复，跳过已删除的对象）
+        /// </summary>
+        /// <param name="level">查找的层级：source为第0层，第0层的source自身排在首位</param>
+        public static void FindAllDeviceByRefHandle(Transaction trans, ObjectId source, ref List<BlockReference> devices, int level)
+        {
+            if (devices == null) devices = new List<BlockReference>();
+            if (level == 0 && !source.IsErased && trans.GetObject(source, OpenMode.ForRead) is BlockReference self) devices.Add(self);
+            foreach (var id in RefHandleTools.GetRefHandleIds(source, false))
+            {
+                if (id.IsErased || devices.Any(d => d.ObjectId == id)) continue;
+                var br = trans.GetObject(id, OpenMode.ForRead) as BlockReference;
+                if (br == null) continue;
+                devices.Add(br);
+                FindAllDeviceByRefHandle(trans, id, ref devices, level + 1);
+            }
         }
         /// <summary>
         /// 根据refhandle查找设备对象ID

@@ -14,7 +14,6 @@ using CZStudio.CommonLibrary.GeneralLibrary;
 using System.Net.Mail;
 using Autodesk.AutoCAD.ApplicationServices;
 using System.Windows.Forms;
-using CaldaVex.Widgets;
 
 
 namespace ZenleVio.CAD.DrawingTools

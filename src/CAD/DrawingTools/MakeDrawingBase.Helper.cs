@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.AutoCAD.EditorInput;
 using ZenleVio.CAD;
+using ZenleVio.CAD.Core;
 
 namespace ZenleVio.CAD.DrawingTools
 {
@@ -20,7 +21,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// </summary>
         /// <param name="tag"></param>
         /// <param name="style"></param>
-        private static void MakeEmbeddedTag(Transaction trans, List<BlockReference> embeddeds, emHoleTagStyle style = emHoleTagStyle.Embedded)
+        private static void RebuildHoleTag(Transaction trans, List<BlockReference> embeddeds, emHoleTagStyle style = emHoleTagStyle.Embedded)
         {
             Document doc = BaseTools.ActiveDocment;
             Editor edt = doc.Editor;

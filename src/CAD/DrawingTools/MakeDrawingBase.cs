@@ -10,7 +10,7 @@ using ZenleVio.Model;
 
 namespace ZenleVio.CAD.DrawingTools
 {
-    public partial class MakeDrawingBase
+    public partial class MakeDrawingBase : BaseTools
     {
         #region 数据重算
 
@@ -120,7 +120,7 @@ namespace ZenleVio.CAD.DrawingTools
             var findBool = emEntityStyle.板开洞.ToString().Equals(XDataTools.GetXDataValue(br.ObjectId, "DrawingStyle", false));
             if (!findBool)
                 return;
-            var lst = (ObjectId[])FindGroupEntities(trans, br.ObjectId);
+            var lst = GroupTools.GetGroupItem(trans, br.ObjectId);
             if (lst != null && lst.Count() > 0)
             {
                 for (int index = 0; index < lst.Length; index++)
@@ -161,7 +161,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="trans"></param>
         public static void ModifyOffsetHeightForInvertedEmbed(ObjectId id, Transaction trans)
         {
-            var refId = GetRefObjectId(id);
+            var refId = FindRootObjByRefHandle(id);
             if (refId.IsNull || refId.IsErased)
                 return;
 
@@ -221,7 +221,7 @@ namespace ZenleVio.CAD.DrawingTools
                 var lstRef = attr.RemarkRef.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 foreach (var refData in lstRef)
                 {
-                    var objId = GetObjectIdByHandle(Convert.ToInt64(refData));
+                    var objId = BlockTools.GetObjectId(Convert.ToInt64(refData));
                     if (objId.IsNull || objId.IsErased)
                         continue;
                     // Every attached element receives the new offset. Only Plat and External
@@ -251,7 +251,7 @@ namespace ZenleVio.CAD.DrawingTools
             }
 
             // Goes through RefHandle to the host element and writes the new offset there too.
-            ObjectId otherId = GetRefObjectId(GetObjectIdByHandle(attr.RefHandle));
+            ObjectId otherId = FindRootObjByRefHandle(BlockTools.GetObjectId(Convert.ToInt64(attr.RefHandle)));
             PropertyTools.AddUpdateProperty(otherId, "OffsetHeight", newValue.ToString());
 
             var otherAttr = (BaseAttr)PropertyTools.GetProperty(otherId, trans);
@@ -263,7 +263,7 @@ namespace ZenleVio.CAD.DrawingTools
                 // move.
                 if (data.Equals(attr.RefHandle.ToString()))
                     continue;
-                var dataRef = GetObjectIdByHandle(Convert.ToInt64(data));
+                var dataRef = BlockTools.GetObjectId(Convert.ToInt64(data));
                 if (dataRef.IsNull || dataRef.IsErased) continue;
                 PropertyTools.AddUpdateProperty(dataRef, "OffsetHeight", newValue.ToString());
                 var refData = (BaseAttr)PropertyTools.GetProperty(dataRef, trans);

@@ -124,8 +124,8 @@ namespace ZenleVio.Model.DB
                 if (jsAttr != null) continue;
                 column += pi.Name + ",";//列名+“,”
                 object obj = pi.GetValue(data, null);
-                string typeName = pi.GetType().Name;
-                if ("Double".Equals(typeName) || "Decimal".Equals(typeName) || "Integer".Equals(typeName))
+                string typeName = pi.PropertyType.Name;
+                if ("Double".Equals(typeName) || "Decimal".Equals(typeName) || "Int32".Equals(typeName))
                 {
                     if (obj == null) obj = 0;
                     value += obj.ToString() + ",";
@@ -150,7 +150,7 @@ namespace ZenleVio.Model.DB
         /// <param name="datas">数据模型</param>
         /// <param name="dbHandle">操作类型</param>
         /// <returns>操作是否成功</returns>
-        public bool SaveDatabase(List<base_dbtable> datas, emDBHandle dbHandle)
+        public bool SaveDatabase(List<base_dbtable> datas, emDBHandle dbHandle = emDBHandle.Insert)
         {
             string saveUrl = AppInstance.SaveDataUrl;
             List<SaveDataModel> models = MakeModel(datas, dbHandle);
@@ -207,7 +207,7 @@ namespace ZenleVio.Model.DB
         /// <param name="condition">条件</param>
         /// <param name="orderby">排序</param>
         /// <returns></returns>
-        public List<base_dbtable> SearchLocalModel(string condition, string orderby)
+        public List<base_dbtable> SearchLocalModel(string condition, string orderby = null)
         {
             string sql = "select * from {0} {1} {2}";
             string tableName = GetClassName(this);
@@ -270,7 +270,7 @@ namespace ZenleVio.Model.DB
             {
                 string result = Utilities.PostData(url, json, System.Text.Encoding.UTF8, true, "application/json", "POST", 120000);
                 if (string.IsNullOrEmpty(result)) throw new Exception(Internationalize.GetResourceString("ERR_SAVEDATA_FAIL"));
-                WebResult oResult = (WebResult)JsonHelper.DeSerialize(result, typeof(WebResult));
+                WebAPIResult_Base oResult = (WebAPIResult_Base)JsonHelper.DeSerialize(result, typeof(WebAPIResult_Base));
                 if ("200".Equals(oResult.status) || "OK".Equals(oResult.status.ToUpper()))
                 {
                     return true;

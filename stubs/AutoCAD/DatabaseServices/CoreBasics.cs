@@ -420,6 +420,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return values.ToArray();
         }
 
+        /// <summary>The values as the database stores them: a null string of a text group reads back empty.</summary>
+        internal TypedValue[] Stored()
+        {
+            return values.Select(tv => tv.Value == null && IsText(tv.TypeCode) ? new TypedValue(tv.TypeCode, "") : tv).ToArray();
+        }
+
+        private static bool IsText(short code)
+        {
+            return (code >= 0 && code <= 9) || (code >= 300 && code <= 309) || (code >= 1000 && code <= 1003);
+        }
+
         public IEnumerator GetEnumerator()
         {
             return values.GetEnumerator();

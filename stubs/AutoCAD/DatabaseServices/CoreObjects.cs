@@ -161,7 +161,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set
             {
                 AssertWriteEnabled();
-                TypedValue[] items = value == null ? new TypedValue[0] : value.AsArray();
+                TypedValue[] items = value == null ? new TypedValue[0] : value.Stored();
                 if (items.Length > 0 && items[0].TypeCode != (short)DxfCode.ExtendedDataRegAppName)
                 {
                     throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.InvalidInput);
@@ -356,7 +356,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set
             {
                 AssertWriteEnabled();
-                data = value == null ? null : value.AsArray();
+                data = value == null ? null : value.Stored();
             }
         }
     }
@@ -373,11 +373,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Key { get; private set; }
 
         public ObjectId Value { get; private set; }
-
-        public static implicit operator DictionaryEntry(DBDictionaryEntry entry)
-        {
-            return new DictionaryEntry(entry.Key, entry.Value);
-        }
     }
 
     /// <summary>Dictionary of owned objects by case-insensitive key, kept in key order.</summary>

@@ -64,7 +64,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.DuplicateRecordName, "eDuplicateRecordName: " + value.name);
             }
-            return Attach(value);
+            ObjectId added = Attach(value);
+            BlockTableRecord block = value as BlockTableRecord;
+            if (block != null && block.pendingEntities != null)
+            {
+                // Entities appended before the record was added join the database with it.
+                foreach (Entity entity in block.pendingEntities)
+                {
+                    block.AppendEntity(entity);
+                }
+                block.pendingEntities = null;
+            }
+            return added;
         }
 
         public SymbolTableEnumerator GetEnumerator()
@@ -218,6 +229,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private readonly List<DynamicBlockReferenceProperty> dynamicProperties = new List<DynamicBlockReferenceProperty>();
         internal Point3d origin;
         private bool explodable = true;
+        [NonSerialized]
+        internal List<Entity> pendingEntities;
 
         public static string ModelSpace
         {
@@ -274,13 +287,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId AppendEntity(Entity entity)
         {
             AssertWriteEnabled();
-            if (db == null)
-            {
-                throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoDatabase);
-            }
             if (entity.Database != null)
             {
                 throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.AlreadyInDb);
+            }
+            if (db == null)
+            {
+                // A record not yet in a database keeps the entity until the block table adds it.
+                (pendingEntities ?? (pendingEntities = new List<Entity>())).Add(entity);
+                return ObjectId.Null;
             }
             return db.AddObject(entity, ObjectId, id => entities.Add(id));
         }

@@ -1,0 +1,23 @@
+namespace ZenleVio.Update
+{
+    /// <summary>
+    /// 本地表的一列（取自 pragma table_info）
+    /// </summary>
+    public class Feild
+    {
+        /// <summary>
+        /// 列名
+        /// </summary>
+        public string FeildName { get; set; }
+
+        /// <summary>
+        /// 声明的类型，如 VARCHAR(32)、INTEGER、DOUBLE、BLOB、TEXT
+        /// </summary>
+        public string FeildType { get; set; }
+
+        /// <summary>
+        /// 是否主键列
+        /// </summary>
+        public bool isKey { get; set; }
+    }
+}

@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using FSCommon;
+using FSCommon.DB;
+using WebApi;
+using Xunit;
+using ZenleVio.Model.DB;
+
+namespace ZenleVio.Tests
+{
+    /// <summary>
+    /// Job 20: table rows saved, searched and deleted through the maker's web service (its stand-in, started here on the
+    /// address of settings.json) and the local database.
+    /// </summary>
+    public class CloudDataTests : IDisposable
+    {
+        private readonly WebApiServer server = new WebApiServer();
+
+        public CloudDataTests()
+        {
+            TestHost.NewDrawing();
+            AppInstance.localdb = DBHandler.CreateDB();
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+            AppInstance.CloseDatabase();
+        }
+
+        [Fact]
+        public void ComposeIsSavedSearchedAndDeletedRemotelyAndLocally()
+        {
+            server.Start(new Uri(AppInstance.SaveDataUrl).GetLeftPart(UriPartial.Authority));
+            string id = Utilities.GuidTo16String();
+            string cond = "COMPOSE_ID = '" + id + "'";
+            dsbase_compose compose = new dsbase_compose { compose_id = id, compose_group_id = "CG001", compose_name = "测试组合", basepos_x = 1500.5, status = "0" };
+            dsbase_compose_item item = new dsbase_compose_item { compose_item_id = id + "-1", compose_id = id, drawing_id = "D0001", img_name = "SB001", offset_x = 250, seq = 1, status = "0" };
+
+            // as ComposeTools.SaveCompose: the service first, then the local database
+            Assert.True(compose.SaveDatabase(new List<base_dbtable> { compose, item }));
+            Assert.True(compose.SaveLocalDatabase(new Dictionary<base_dbtable, List<base_dbtable>> { { compose, new List<base_dbtable> { item } } }));
+
+            DataRow remote = new dsbase_compose().SearchData(cond, "compose_name", true).Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal("测试组合", remote["compose_name"]);
+            Assert.Equal("1500.5", remote["basepos_x"]);
+            dsbase_compose_item local = (dsbase_compose_item)new dsbase_compose_item().SearchLocalModel(cond + " AND STATUS = '0'").Single();
+            Assert.Equal(250, local.offset_x);
+            Assert.Equal("SB001", local.img_name);
+
+            // the items first, then the compose
+            Assert.True(compose.DeleteData(new Dictionary<base_dbtable, string> { { new dsbase_compose_item { compose_id = id }, cond }, { new dsbase_compose { compose_id = id }, cond } }));
+            Assert.Equal(0, new dsbase_compose_item().SearchData(cond, null, false).Tables[0].Rows.Count);
+            Assert.Equal(0, new dsbase_compose().SearchData(cond, null, false).Tables[0].Rows.Count);
+            Assert.Null(new dsbase_compose_item().SearchLocalModel(cond));
+            Assert.Null(new dsbase_compose().SearchLocalModel(cond));
+        }
+
+        /// <summary>
+        /// The local INSERT quotes text (doubling its quotes) and leaves numbers bare; ignored members stay out.
+        /// </summary>
+        [Fact]
+        public void LocalInsertQuotesTextButNotNumbers()
+        {
+            MethodInfo toInsert = typeof(base_dbtable).GetMethod("SplitDictToSqlInsert", BindingFlags.NonPublic | BindingFlags.Instance);
+            dsbase_compose_item item = new dsbase_compose_item { compose_item_id = "I1", text_str = "it's", offset_x = 1500.5, seq = 3, handle = "2A" };
+
+            string sql = (string)toInsert.Invoke(item, new object[] { item });
+
+            Assert.StartsWith("insert into dsbase_compose_item (compose_item_id,compose_id,", sql);
+            Assert.Contains("'I1',null,", sql);
+            Assert.Contains(",1500.5,", sql);
+            Assert.Contains(",'it''s',", sql);
+            Assert.Contains(",3,", sql);
+            Assert.DoesNotContain("handle", sql);
+        }
+
+        /// <summary>
+        /// With the service not answering, a save fails and a search gives nothing, each after telling the user.
+        /// </summary>
+        [Fact]
+        public void SaveAndSearchFailWhenTheServiceDoesNotAnswer()
+        {
+            dsbase_compose compose = new dsbase_compose { compose_id = Utilities.GuidTo16String(), compose_name = "x" };
+
+            Assert.False(compose.SaveDatabase(new List<base_dbtable> { compose }));
+            Assert.Null(compose.SearchData(null, null, false));
+            Assert.Equal(new[] { "提示", "提示" }, TestHost.Dialogs);
+        }
+    }
+}

@@ -1,0 +1,294 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Design;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using FSCommon;
+using FSCommon.DB;
+using FSConfig.Config;
+using Xunit;
+using ZenleVio.CAD;
+using ZenleVio.Model;
+using ZenleVio.Property;
+using ZenleVio.UserCtrl;
+
+namespace ZenleVio.Tests
+{
+    /// <summary>
+    /// Jobs 13, 15, 16 and 17: product configuration, the property-grid pickers, the axis-grid bay editor and the
+    /// toolbox nav bar, on the sample database. A picker's modal dialog is driven once it is up; the other forms are shown
+    /// and driven through their handlers.
+    /// </summary>
+    public class PropertyPickerTests : IDisposable
+    {
+        private readonly Database db;
+
+        public PropertyPickerTests()
+        {
+            db = TestHost.NewDrawing().Database;
+            AppInstance.localdb = DBHandler.CreateDB();
+        }
+
+        public void Dispose()
+        {
+            CADInstance.LastSelIds = null;
+            AppInstance.CloseDatabase();
+        }
+
+        /// <summary>Job 13: a device's saved configuration is loaded, confirmed and saved with its power, remarks and prices.</summary>
+        [Fact]
+        public void ConfigurationIsLoadedConfirmedAndSaved()
+        {
+            ObjectId id = AddDevice(new EntityAttr { DrawingType = emEntityType.Equipment, ProductID = "P0001", MaterialNo = "MAT-0001", SubjectsNo = "S001", IsNeedConfig = true });
+            EntityAttr attr = (EntityAttr)Read(id);
+            // the larger motor was picked before
+            ProductConfig saved = new ProductConfig { ConfigItems = new DataTable("ConfigItems") };
+            saved.ConfigItems.Columns.Add("CONFIGDATA_ID");
+            saved.ConfigItems.Columns.Add("CONFIGDATA_MAT_ID");
+            saved.ConfigItems.Rows.Add("PC001", "PCM002");
+            attr.ConfigData = saved.ToJson();
+
+            using (ProdConfig panel = new ProdConfig())
+            {
+                // as EntityPalette: 确认 saves the configuration on the device
+                panel.OnConfigComplete += cfg => PropertyHandler.SaveConfig(cfg, attr);
+                Assert.True(PropertyHandler.LoadConfig(panel, attr));
+                panel.Controls.OfType<ToolStrip>().Single().Items[0].PerformClick();
+            }
+
+            EntityAttr result = (EntityAttr)Read(id);
+            Assert.True(result.IsConfig);
+            Assert.Equal(11, result.Power);
+            Assert.Equal("加大电机", result.CfgRemark);
+            Assert.Equal("PCM002", ProductConfig.ToObject(result.ConfigData).ConfigItems.Rows[0]["CONFIGDATA_MAT_ID"]);
+            Assert.NotNull(PriceConfig.ToObject(result.ConfigInfo));
+        }
+
+        /// <summary>
+        /// Job 15: the model, cost-subject, configured-model, dictionary and long-text pickers write the user's pick onto
+        /// the device record; the product list's headers name the columns they head.
+        /// </summary>
+        [Fact]
+        public void PickersWriteThePickOntoTheDevice()
+        {
+            EntityAttr attr = new EntityAttr { DrawingType = emEntityType.Equipment, CatalogNo = "001001", ConfigData = "old" };
+            OnNextDialog<FrmProduct>(form =>
+            {
+                // the pumps of the catalogue menu
+                ToolStripMenuItem equipment = (ToolStripMenuItem)Get<ToolStripDropDownButton>(form, "tsMenuCatalog").DropDownItems[0];
+                Click(equipment.DropDownItems.Cast<ToolStripItem>().Single(i => "C002".Equals(i.Tag)));
+                ListView list = Get<ListView>(form, "listView1");
+                Assert.Equal(new[] { "产品编码", "产品描述", "产品型号" }, list.Columns.Cast<ColumnHeader>().Select(c => c.Text));
+                Assert.Equal(new[] { "MAT-0001", "离心水泵", "IS80-65-160" }, list.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text));
+                list.Items[0].Selected = true;
+                Call(form, "listView1_Click");
+                Click(Get<Button>(form, "btnOK"));
+            });
+            Assert.Equal("IS80-65-160", PropertyHandler.SelectModel(attr, ""));
+            Assert.Equal(new object[] { "P0001", "MAT-0001", "S001", "水泵", 7.5, "" }, new object[] { attr.ProductID, attr.MaterialNo, attr.SubjectsNo, attr.SubjectsName, attr.Power, attr.ConfigData });
+
+            OnNextDialog<FrmCustomSelectData>(form =>
+            {
+                Get<TextBox>(form, "tbKey").Text = "消防";
+                Click(Get<Button>(form, "btnSearch"));
+                Assert.Equal(1, Get<DataGridView>(form, "dataGridView1").Rows.Count);
+                Click(Get<Button>(form, "btnOK"));
+            });
+            Assert.Equal("消防设备", Edit(new PropertyGridDataSelector(), attr, "SubjectsName"));
+            Assert.Equal("S002", attr.SubjectsNo);
+
+            OnNextDialog<FrmPopupConfig>(form => Click(Get<Button>(form, "btnOK")));
+            Assert.Equal("IS80-65-160", PropertyHandler.SelectConfigModel(attr, null));
+            Assert.Equal(new object[] { "M0001", "MAT-0001", 7.5 }, new object[] { attr.ProductID, attr.MaterialNo, attr.Power });
+
+            OnNextDialog<FrmSelDictioany>(form =>
+            {
+                DataGridView grid = Get<DataGridView>(form, "dataGridView1");
+                grid.CurrentCell = grid.Rows[1].Cells[0];
+                Click(Get<Button>(form, "btnOK"));
+            });
+            Assert.Equal("不锈钢", Edit(new PropertyDictionarySelector(), attr, "Texture"));
+            Assert.Equal("00248-02", attr.TextureNo);
+
+            // a number edited as text comes back as a number
+            OnNextDialog<FrmTxtEditor>(form =>
+            {
+                Get<TextBox>(form, "tbText").Text = "350";
+                Click(Get<Button>(form, "btnOK"));
+            });
+            Assert.Equal(350.0, Edit(new PropertyTxtEditorSelector(), attr, "OffsetHeight"));
+        }
+
+        /// <summary>Job 16: bays are added, replaced and deleted; OK returns the lists, the pillar, the structure and the tag sides.</summary>
+        [Fact]
+        public void GridDialogReturnsTheEditedBays()
+        {
+            using (FrmGrid form = new FrmGrid(new List<int> { 3000, 6000 }, null, 0, false, "Top", null))
+            {
+                form.Show();
+                ListBox bays = Get<ListBox>(form, "listBox_CZizeList");
+                Get<RadioButton>(form, "radioButton_GridType_Depth").Checked = true;
+                Get<TextBox>(form, "textBox_Count").Text = "2";
+                Get<TextBox>(form, "textBox_Size").Text = "4500";
+                Click(Get<Button>(form, "button_Add"));
+                Get<RadioButton>(form, "radioButton_GridType_Width").Checked = true;
+                bays.SelectedIndex = 0;
+                Get<TextBox>(form, "textBox_Count").Text = "2";
+                Get<TextBox>(form, "textBox_Size").Text = "3600";
+                Click(Get<Button>(form, "button_Replace"));
+                bays.SelectedIndex = 1;
+                Click(Get<Button>(form, "button_Del"));
+                // the tag-side radios (kept off the dialog) take a click through their handlers
+                Click(Get<RadioButton>(form, "radioButton_W_Bottom"));
+                Click(Get<RadioButton>(form, "radioButton_D_Right"));
+                Get<TextBox>(form, "tbPillarWidth").Text = "600";
+                Get<RadioButton>(form, "rbSteel1").Checked = true;
+                Click(Get<Button>(form, "button_OK"));
+
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+                Assert.Equal(new[] { 3600, 6000 }, form.GridWidths);
+                Assert.Equal(new[] { 4500, 4500 }, form.GridDepths);
+                Assert.Equal(600, form.PillarWidth);
+                Assert.True(form.IsSteel);
+                Assert.Equal("Bottom", form.W_TagDirection);
+                Assert.Equal("Right", form.D_TagDirection);
+            }
+        }
+
+        /// <summary>Job 17: the nav bar shows one button and one list per group, opens the expanded group, and a click on an item sends its command.</summary>
+        [Fact]
+        public void NavBarShowsGroupsAndSendsTheClickedCommand()
+        {
+            NavGroup draw = new NavGroup { No = "1", Name = "绘图", Items = new List<NavItem> { new NavItem { Name = "插入图例", Command = "zpb", Icon = new Bitmap(16, 16), IcoKey = "zpb", ToolTip = "插入所选图例" } } };
+            NavGroup compose = new NavGroup { No = "2", Name = "成套", IsExpanded = true, Items = new List<NavItem> { new NavItem { Name = "放置组合", Command = "zpc", Icon = new Bitmap(16, 16), IcoKey = "zpc" } } };
+            List<string> sent = new List<string>();
+            using (Form host = new Form())
+            {
+                NavBar bar = new NavBar { Dock = DockStyle.Fill };
+                bar.OnToolCommandExec += (cmd, e) => sent.Add(cmd);
+                host.Controls.Add(bar);
+                host.Show();
+                bar.RefreshData(new List<NavGroup> { draw, compose });
+
+                Assert.Equal(new[] { "绘图", "成套" }, bar.Controls.OfType<Button>().Select(b => b.Text).OrderBy(t => t == "成套"));
+                Assert.Same(compose, bar.CurrentGroup);
+                Assert.True(compose.ViewCtrl.Visible);
+                Assert.False(draw.ViewCtrl.Visible);
+
+                Click(draw.GroupBtn);
+                Assert.Same(draw, bar.CurrentGroup);
+                Assert.Equal("插入所选图例", draw.Items[0].ItemCtrl.ToolTipText);
+                draw.ViewCtrl.Items[0].Selected = true;
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(draw.ViewCtrl, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+                Assert.Equal(new[] { "zpb" }, sent);
+                Assert.Same(draw.Items[0], bar.GetSelectData());
+            }
+        }
+
+        /// <summary>
+        /// Job 15: a model picked for one device goes to the other selected devices of its catalogue, past other
+        /// objects in the selection.
+        /// </summary>
+        [Fact]
+        public void PickedModelGoesToSameCatalogueDevicesPastOtherObjects()
+        {
+            ObjectId picked = AddDevice(new EntityAttr { DrawingType = emEntityType.Equipment, CatalogNo = "001001" });
+            ObjectId text = AddDevice(new TextAttr { DrawingType = emEntityType.TEXT, CatalogNo = "001001" });
+            ObjectId other = AddDevice(new EntityAttr { DrawingType = emEntityType.Equipment, CatalogNo = "001001" });
+            ObjectId elsewhere = AddDevice(new EntityAttr { DrawingType = emEntityType.Equipment, CatalogNo = "001002" });
+            CADInstance.LastSelIds = new List<ObjectId> { picked, text, other, elsewhere };
+            EntityAttr attr = (EntityAttr)Read(picked);
+            attr.MaterialNo = "MAT-0001";
+            attr.DeviceModel = "IS80-65-160";
+            attr.Power = 7.5;
+
+            Call(new PropertyProductSelector(), "UpDataChildren", attr);
+
+            Assert.Equal("IS80-65-160", ((EntityAttr)Read(picked)).DeviceModel);
+            Assert.Equal("IS80-65-160", ((EntityAttr)Read(other)).DeviceModel);
+            Assert.Equal(7.5, ((EntityAttr)Read(other)).Power);
+            Assert.Equal("", ((EntityAttr)Read(elsewhere)).DeviceModel ?? "");
+            Assert.Empty(TestHost.Dialogs);
+        }
+
+        /// <summary>A circle in model space carrying the attributes, as the plug-in stores them.</summary>
+        private ObjectId AddDevice(BaseAttr attr)
+        {
+            if (attr is EntityAttr) ((EntityAttr)attr).ConfigData = "";
+            ObjectId id = LinqToCAD.AddToModelSpace(db, new Entity[] { new Circle(Point3d.Origin, Vector3d.ZAxis, 100) }).Cast<ObjectId>().Single();
+            attr.Handle = id.Handle.Value;
+            PropertyTools.AddUpdateProperty(id, attr);
+            return id;
+        }
+
+        /// <summary>Opens the property's editor as the property grid does.</summary>
+        private static object Edit(UITypeEditor editor, object instance, string property)
+        {
+            GridContext context = new GridContext { Instance = instance, PropertyDescriptor = TypeDescriptor.GetProperties(instance)[property] };
+            return editor.EditValue(context, context, context.PropertyDescriptor.GetValue(instance));
+        }
+
+        /// <summary>Drives the next modal dialog of the type once it is up, instead of the test host closing it.</summary>
+        private static void OnNextDialog<T>(Action<T> drive) where T : Form
+        {
+            TestHost.Answering = f =>
+            {
+                T form = f as T;
+                if (form == null)
+                {
+                    return false;
+                }
+                TestHost.Answering = null;
+                drive(form);
+                return true;
+            };
+        }
+
+        /// <summary>The property grid's side of an editor call.</summary>
+        private class GridContext : ITypeDescriptorContext, IWindowsFormsEditorService
+        {
+            public object Instance { get; set; }
+            public PropertyDescriptor PropertyDescriptor { get; set; }
+            public IContainer Container => null;
+            public object GetService(Type serviceType) => this;
+            public bool OnComponentChanging() => true;
+            public void OnComponentChanged() { }
+            public void CloseDropDown() { }
+            public void DropDownControl(Control control) { }
+            public DialogResult ShowDialog(Form dialog) => dialog.ShowDialog();
+        }
+
+        private BaseAttr Read(ObjectId id)
+        {
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                return PropertyTools.GetProperty(id, tr);
+            }
+        }
+
+        private static T Get<T>(object obj, string field)
+        {
+            return (T)obj.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
+        }
+
+        private static void Call(object obj, string method, params object[] args)
+        {
+            MethodInfo mi = obj.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance);
+            mi.Invoke(obj, mi.GetParameters().Length == 2 ? new object[] { obj, EventArgs.Empty } : args);
+        }
+
+        /// <summary>A click as the control or menu item raises it, whether or not it is shown.</summary>
+        private static void Click(Component control)
+        {
+            Type type = control is ToolStripItem ? typeof(ToolStripItem) : typeof(Control);
+            type.GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+        }
+    }
+}
