@@ -60,11 +60,11 @@ namespace FSCommon
         }
 
         /// <summary>
-        /// 显示是/否选择框，返回用户的选择
+        /// 显示确定/取消选择框，返回用户的选择
         /// </summary>
         public static DialogResult SelectBox(string message)
         {
-            return System.Windows.Forms.MessageBox.Show(message, "提示", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+            return System.Windows.Forms.MessageBox.Show(message, "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
         }
 
         /// <summary>

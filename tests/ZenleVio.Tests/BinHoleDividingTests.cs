@@ -15,11 +15,17 @@ namespace ZenleVio.Tests
     /// <summary>
     /// Jobs 40 (HoleDrawingTools.GetHoleDrawingTag), 41 and 42: bins and hoppers, partitions, holes between floors.
     /// </summary>
-    public class BinHoleDividingTests
+    public class BinHoleDividingTests : System.IDisposable
     {
+        /// <summary>Closes the local database that a bin test opened, as the other tests find it.</summary>
+        public void Dispose()
+        {
+            AppInstance.CloseDatabase();
+        }
+
         /// <summary>Job 40: the embedded parts inside each floor block are counted by type, model, load and vibration.</summary>
         [Fact]
-        public void HoleDrawingTagCountsEmbeddedPartsBySpecification()
+        public void Job40_HoleDrawingTagCountsEmbeddedPartsBySpecification()
         {
             Database db = TestHost.NewDrawing().Database;
             ObjectId part = Definition(db, "EMB", 100, 100);
@@ -59,7 +65,7 @@ namespace ZenleVio.Tests
         /// the levels), and each frame gets the devices its lines cross.
         /// </summary>
         [Fact]
-        public void PartitionsAreCopiedToEveryLevelAndFindTheDevicesTheyCross()
+        public void Job42_PartitionsAreCopiedToEveryLevelAndFindTheDevicesTheyCross()
         {
             Database db = TestHost.NewDrawing().Database;
             ObjectId frame = Place(db, "TK", Point3d.Origin, 10000, 8000, "FrameBoardTag", "");
@@ -95,7 +101,7 @@ namespace ZenleVio.Tests
         /// the same place in that floor's upper frame, and the two are linked both ways.
         /// </summary>
         [Fact]
-        public void HoleIsPropagatedToItsCopyOnAnotherFloor()
+        public void Job42_HoleIsPropagatedToItsCopyOnAnotherFloor()
         {
             Database db = TestHost.NewDrawing().Database;
             Place(db, "TK", Point3d.Origin, 10000, 8000, "FrameBoardTag", "", "DrawingStyle", "Upper", "Floor", "一层", "FloorNo", "1");
@@ -115,31 +121,12 @@ namespace ZenleVio.Tests
             Assert.Contains(copy, RefHandleTools.GetRefHandleIds(hole, false));
         }
 
-        /// <summary>Job 41: a bin's hoppers take its size (diameter as the hopper's length in the top view) and position.</summary>
-        [Fact]
-        public void HoppersFollowTheirBin()
-        {
-            Database db = TestHost.NewDrawing().Database;
-            ObjectId bin, hopper;
-            Hoppers(db, out bin, out hopper, out _);
-
-            using (Transaction tr = db.TransactionManager.StartTransaction())
-            {
-                Assert.True(BinDrawingTools.ModifyBinDynamicProp(tr, new List<ObjectId> { bin }));
-                BlockReference moved = (BlockReference)tr.GetObject(hopper, OpenMode.ForRead);
-                Assert.Equal(new Point3d(3000, 3000, 0), moved.Position);
-                Assert.Equal(1800d, Dyn(moved, "长"));
-                Assert.Equal(4000d, Dyn(moved, "高"));
-                tr.Commit();
-            }
-        }
-
         /// <summary>
-        /// Bin slip: a hopper ("cangdou…") passed on its own is not taken for a bin ("cang…"), so the other hoppers of
-        /// its group stay as they are.
+        /// Job 41: a bin's hoppers take its size (diameter as the hopper's length in the top view) and position; a hopper
+        /// ("cangdou…") passed on its own is not taken for a bin ("cang…"), so the others of its group stay (slip).
         /// </summary>
         [Fact]
-        public void HopperIsNotTakenForItsBin()
+        public void Job41_HoppersFollowTheirBinButNotAnotherHopper()
         {
             Database db = TestHost.NewDrawing().Database;
             ObjectId bin, hopper, other;
@@ -151,6 +138,15 @@ namespace ZenleVio.Tests
                 BlockReference kept = (BlockReference)tr.GetObject(other, OpenMode.ForRead);
                 Assert.Equal(new Point3d(9000, 0, 0), kept.Position);
                 Assert.Equal(500d, Dyn(kept, "长"));
+
+                Assert.True(BinDrawingTools.ModifyBinDynamicProp(tr, new List<ObjectId> { bin }));
+                foreach (ObjectId id in new[] { hopper, other })
+                {
+                    BlockReference moved = (BlockReference)tr.GetObject(id, OpenMode.ForRead);
+                    Assert.Equal(new Point3d(3000, 3000, 0), moved.Position);
+                    Assert.Equal(1800d, Dyn(moved, "长"));
+                    Assert.Equal(4000d, Dyn(moved, "高"));
+                }
                 tr.Commit();
             }
         }
@@ -160,7 +156,7 @@ namespace ZenleVio.Tests
         /// sized to it, with the fallback height when no frame holds it; the outline is erased.
         /// </summary>
         [Fact]
-        public void OutlinesBecomeBins()
+        public void Job41_OutlinesBecomeBins()
         {
             Database db = TestHost.NewDrawing().Database;
             FreshLocalDatabase();
@@ -193,7 +189,7 @@ namespace ZenleVio.Tests
         /// all-direction row) and written as DeviceHeight on the bin and its copies.
         /// </summary>
         [Fact]
-        public void BinHeightEditedInAnElevationReachesTheBin()
+        public void Job41_BinHeightEditedInAnElevationReachesTheBin()
         {
             Database db = TestHost.NewDrawing().Database;
             FreshLocalDatabase();

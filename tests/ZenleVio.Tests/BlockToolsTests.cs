@@ -129,17 +129,19 @@ namespace ZenleVio.Tests
         }
 
         /// <summary>
-        /// Job 30: a catalogue block is placed at a given point, and dragged to the typed point when the point is the
-        /// origin; placing with rotation takes the point and then the angle.
+        /// Job 30: a catalogue block is placed at a given point in a drawing that does not hold it yet (imported from the
+        /// library drawing of its group and style), and dragged to the typed point when the point is the origin; placing
+        /// with rotation takes the point and then the angle.
         /// </summary>
         [Fact]
         public void CatalogueBlockIsPlacedAtAPointOrByDragging()
         {
-            Database db = TestHost.NewDrawing().Database;
+            TestHost.NewDrawing();
             AppInstance.localdb = DBHandler.CreateDB();
             try
             {
                 BaseAttr attr = PropertyTools.NewAttr("D0001");
+                Database db = TestHost.NewDrawing().Database;
                 ObjectId atPoint = BlockTools.PutBlock(attr, new Point3d(2000, 1000, 0), new Scale3d(0, 0, 0));
                 Assert.Equal(atPoint.Handle.Value, attr.Handle);
 
@@ -202,7 +204,7 @@ namespace ZenleVio.Tests
         }
 
         /// <summary>
-        /// Importing a drawing's blocks keeps a definition the drawing already has under the suffixed name (the
+        /// Job 29: importing a drawing's blocks keeps a definition the drawing already has under the suffixed name (the
         /// destination is checked, not the file).
         /// </summary>
         [Fact]
@@ -225,7 +227,7 @@ namespace ZenleVio.Tests
         }
 
         /// <summary>
-        /// Error paths: a cancelled drag places nothing and a cancelled paste leaves the drawing as it was; a missing
+        /// Jobs 29 and 30, error paths: a cancelled drag places nothing and a cancelled paste leaves the drawing as it was; a missing
         /// drawing file imports nothing.
         /// </summary>
         [Fact]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Reflection;
 using FSCommon;
 using FSCommon.DB;
 using WebApi;
@@ -31,6 +30,11 @@ namespace ZenleVio.Tests
             AppInstance.CloseDatabase();
         }
 
+        /// <summary>
+        /// Job 20: as ComposeTools saves a compose: its rows go to the service and to the local database (text quoted
+        /// with its quotes doubled, numbers as numbers, JsonIgnore'd members left out), are found by either search, and are
+        /// deleted from both, items first.
+        /// </summary>
         [Fact]
         public void ComposeIsSavedSearchedAndDeletedRemotelyAndLocally()
         {
@@ -38,7 +42,7 @@ namespace ZenleVio.Tests
             string id = Utilities.GuidTo16String();
             string cond = "COMPOSE_ID = '" + id + "'";
             dsbase_compose compose = new dsbase_compose { compose_id = id, compose_group_id = "CG001", compose_name = "测试组合", basepos_x = 1500.5, status = "0" };
-            dsbase_compose_item item = new dsbase_compose_item { compose_item_id = id + "-1", compose_id = id, drawing_id = "D0001", img_name = "SB001", offset_x = 250, seq = 1, status = "0" };
+            dsbase_compose_item item = new dsbase_compose_item { compose_item_id = id + "-1", compose_id = id, drawing_id = "D0001", img_name = "SB001", offset_x = 250, seq = 1, text_str = "it's", handle = "2A", status = "0" };
 
             // as ComposeTools.SaveCompose: the service first, then the local database
             Assert.True(compose.SaveDatabase(new List<base_dbtable> { compose, item }));
@@ -48,8 +52,7 @@ namespace ZenleVio.Tests
             Assert.Equal("测试组合", remote["compose_name"]);
             Assert.Equal("1500.5", remote["basepos_x"]);
             dsbase_compose_item local = (dsbase_compose_item)new dsbase_compose_item().SearchLocalModel(cond + " AND STATUS = '0'").Single();
-            Assert.Equal(250, local.offset_x);
-            Assert.Equal("SB001", local.img_name);
+            Assert.Equal(new object[] { 250.0, 1, "SB001", "it's", null }, new object[] { local.offset_x, local.seq, local.img_name, local.text_str, local.handle });
 
             // the items first, then the compose
             Assert.True(compose.DeleteData(new Dictionary<base_dbtable, string> { { new dsbase_compose_item { compose_id = id }, cond }, { new dsbase_compose { compose_id = id }, cond } }));
@@ -60,35 +63,20 @@ namespace ZenleVio.Tests
         }
 
         /// <summary>
-        /// The local INSERT quotes text (doubling its quotes) and leaves numbers bare; ignored members stay out.
+        /// Job 20, error paths: with the service not answering, a save fails and a search gives nothing; a search that
+        /// the service rejects gives nothing too; each time the user is told.
         /// </summary>
         [Fact]
-        public void LocalInsertQuotesTextButNotNumbers()
-        {
-            MethodInfo toInsert = typeof(base_dbtable).GetMethod("SplitDictToSqlInsert", BindingFlags.NonPublic | BindingFlags.Instance);
-            dsbase_compose_item item = new dsbase_compose_item { compose_item_id = "I1", text_str = "it's", offset_x = 1500.5, seq = 3, handle = "2A" };
-
-            string sql = (string)toInsert.Invoke(item, new object[] { item });
-
-            Assert.StartsWith("insert into dsbase_compose_item (compose_item_id,compose_id,", sql);
-            Assert.Contains("'I1',null,", sql);
-            Assert.Contains(",1500.5,", sql);
-            Assert.Contains(",'it''s',", sql);
-            Assert.Contains(",3,", sql);
-            Assert.DoesNotContain("handle", sql);
-        }
-
-        /// <summary>
-        /// With the service not answering, a save fails and a search gives nothing, each after telling the user.
-        /// </summary>
-        [Fact]
-        public void SaveAndSearchFailWhenTheServiceDoesNotAnswer()
+        public void SaveAndSearchFailWhenTheServiceDoesNotAnswerOrRejects()
         {
             dsbase_compose compose = new dsbase_compose { compose_id = Utilities.GuidTo16String(), compose_name = "x" };
 
             Assert.False(compose.SaveDatabase(new List<base_dbtable> { compose }));
             Assert.Null(compose.SearchData(null, null, false));
-            Assert.Equal(new[] { "提示", "提示" }, TestHost.Dialogs);
+            server.Start(new Uri(AppInstance.SaveDataUrl).GetLeftPart(UriPartial.Authority));
+            compose.SaveDatabase(new List<base_dbtable> { compose });
+            Assert.Null(compose.SearchData("NO_SUCH_COLUMN = 1", null, false));
+            Assert.Equal(new[] { "提示", "提示", "提示" }, TestHost.Dialogs);
         }
     }
 }

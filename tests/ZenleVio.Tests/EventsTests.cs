@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -53,8 +54,8 @@ namespace ZenleVio.Tests
 
         /// <summary>
         /// Job 6: MOVE brings a device to its code label's stored offset (CurCodePos); after COPY the copy takes the
-        /// floor of the frame it was copied into (slip: a COPY that ended normally skipped this); ERASE asks before
-        /// erasing the devices linked to the erased object.
+        /// floor of the frame it was copied into (slip: a COPY that ended normally skipped this); ERASE of a plan view
+        /// erases the device it links to once the user confirms.
         /// </summary>
         [Fact]
         public void LinkedBlocksFollowMoveCopyAndErase()
@@ -81,13 +82,16 @@ namespace ZenleVio.Tests
                     "BlockName", "B", "DrawingStyle", "Device", "FloorNo", "00904-06");
                 XDataTools.AddXData(pump, "Handle", pump.Handle.Value.ToString());
                 ObjectId copy = ObjectId.Null;
-                doc.CommandWillStart += (s, e) =>
+                // the user's COPY, as the host runs it between the command's start and end
+                CommandEventHandler copying = (s, e) =>
                 {
                     Entity ent = Clone(pump);
                     ent.TransformBy(Matrix3d.Displacement(new Vector3d(2000, 0, 0)));
                     copy = AddEntity(db, ent);
                 };
+                doc.CommandWillStart += copying;
                 doc.SendStringToExecute("COPY ", true, false, false);
+                doc.CommandWillStart -= copying;
                 Assert.Equal("00904-07", XDataTools.GetXDataValue(copy, "FloorNo"));
 
                 ObjectId plan = AddEntity(db, new BlockReference(new Point3d(0, 500, 0), block), "DrawingType", "Plan", "RefHandle", device.Handle.Value.ToString());
@@ -97,29 +101,39 @@ namespace ZenleVio.Tests
                     tr.GetObject(plan, OpenMode.ForWrite).Erase();
                     tr.Commit();
                 }
+                // the user confirms erasing the linked devices
+                TestHost.Answering = f =>
+                {
+                    f.DialogResult = DialogResult.OK;
+                    return true;
+                };
                 doc.SendStringToExecute("ERASE ", true, false, false);
-                Assert.Equal(new[] { "提示" }, TestHost.Dialogs);
+                Assert.True(device.IsErased);
             }
             finally
             {
+                TestHost.Answering = null;
                 start.Terminate();
             }
         }
 
         /// <summary>
-        /// Job 7: a copy appended with its source's Handle gets its own and loses the source's RefHandle; an object
-        /// whose Handle went stale is mended when it is next modified (edits of XData alone are left alone).
+        /// Job 7: a copy appended with its source's Handle gets its own and loses the source's RefHandle, also after a
+        /// save (which pauses the bookkeeping while it runs); an object whose Handle went stale is mended when it is next
+        /// modified (edits of XData alone are left alone).
         /// </summary>
         [Fact]
         public void HandleFollowsTheObjectOnAppendAndModify()
         {
-            Database db = TestHost.NewDrawing().Database;
-            ObjectId srcId = AddEntity(db, null);
-            XDataTools.AddXData(srcId, "Handle", srcId.Handle.Value.ToString());
-            XDataTools.AddXData(srcId, "RefHandle", "123");
-            BaseTools.DBTools.Begin(db);
+            IExtensionApplication start = StartTests.NewStart();
+            start.Initialize();
             try
             {
+                Document doc = TestHost.NewDrawing();
+                Database db = doc.Database;
+                ObjectId srcId = AddEntity(db, null, "RefHandle", "123");
+                XDataTools.AddXData(srcId, "Handle", srcId.Handle.Value.ToString());
+                doc.SendStringToExecute("QSAVE ", true, false, false);
                 ObjectId copyId = AddEntity(db, Clone(srcId));
                 Assert.Equal(copyId.Handle.Value.ToString(), XDataTools.GetXDataValue(copyId, "Handle"));
                 Assert.Equal("", XDataTools.GetXDataValue(copyId, "RefHandle"));
@@ -137,12 +151,14 @@ namespace ZenleVio.Tests
             }
             finally
             {
-                BaseTools.DBTools.End(db);
+                start.Terminate();
             }
         }
 
         /// <summary>
-        /// Job 8: a single pick is tracked and highlights the blocks linked to it; the next selection clears it.
+        /// Job 8: a single pick is tracked and highlights the blocks linked to it; a cancelled selection clears the
+        /// highlight and keeps the pick; a selection of several is tracked with no highlight. The pickfirst selection is
+        /// shown in the object-properties palette (slip: it asked for a palette never made); an empty one clears it.
         /// </summary>
         [Fact]
         public void PickIsTrackedAndItsLinkedBlocksHighlighted()
@@ -154,14 +170,24 @@ namespace ZenleVio.Tests
                 Document doc = TestHost.NewDrawing();
                 ObjectId block = AddBlock(doc.Database, "B", 10);
                 ObjectId linked = AddEntity(doc.Database, new BlockReference(new Point3d(50, 0, 0), block));
-                ObjectId picked = AddEntity(doc.Database, new BlockReference(Point3d.Origin, block), "RefHandle", linked.Handle.Value.ToString());
+                ObjectId picked = AddEntity(doc.Database, new BlockReference(Point3d.Origin, block), "RefHandle", linked.Handle.Value.ToString(), "BlockName", "B");
                 Select(doc, picked);
                 Assert.Equal(new[] { picked }, CADInstance.LastSelIds);
                 Assert.True(IsHighlighted(linked));
                 Assert.False(IsHighlighted(picked));
+                TestHost.Answer("");
+                doc.Editor.GetSelection();
+                Assert.False(IsHighlighted(linked));
+                Assert.Equal(new[] { picked }, CADInstance.LastSelIds);
                 Select(doc, linked, picked);
                 Assert.Equal(new[] { linked, picked }, CADInstance.LastSelIds);
                 Assert.False(IsHighlighted(linked));
+
+                EntityPalette palette = (EntityPalette)PaletteTools.GetPalette(emPaletteType.CAD).PaletteObj;
+                doc.Editor.SetImpliedSelection(new[] { picked });
+                Assert.Equal(picked, palette.CurrentObject);
+                doc.Editor.SetImpliedSelection(new ObjectId[0]);
+                Assert.Equal(ObjectId.Null, palette.CurrentObject);
             }
             finally
             {

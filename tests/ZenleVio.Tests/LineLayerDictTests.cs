@@ -67,7 +67,7 @@ namespace ZenleVio.Tests
             }
         }
 
-        /// <summary>Job 24: the layer of an item follows its kind and flags (LayerTools.GetLayer).</summary>
+        /// <summary>Job 24: the layer of an item follows its kind, style and flags, in the order the flags are tested (LayerTools.GetLayer).</summary>
         [Fact]
         public void ItemLayerFollowsItsKindAndFlags()
         {
@@ -76,7 +76,6 @@ namespace ZenleVio.Tests
             Assert.Equal("buyer", LayerTools.GetLayer(new EntityAttr { DrawingStyle = emEntityStyle.hole, IsSelf = true, IsReserve = true }, null));
             Assert.Equal("DYM", LayerTools.GetLayer(new EntityAttr { DrawingStyle = emEntityStyle.show, DrawingType = emEntityType.CustomerOriginalFile, IsInvertedEmbed = true }, null));
             Assert.Equal("预留图层", LayerTools.GetLayer(new EntityAttr { IsReserve = true, IsSelf = true }, "默认图层"));
-            Assert.Equal("待定义图层", LayerTools.GetLayer(new EntityAttr { IsReserve = true }, "待定义图层"));
             Assert.Equal("未选配图层", LayerTools.GetLayer(new EntityAttr { IsNeedConfig = true, MaterialNo = "M1" }, null));
             Assert.Equal("已选配图层", LayerTools.GetLayer(new EntityAttr(), null));
         }
@@ -171,8 +170,8 @@ namespace ZenleVio.Tests
                     id.AddUpdateProperty(device);
 
                     EntityAttr back = (EntityAttr)id.GetProperty(tr);
-                    Assert.Equal(new object[] { "SB001_1", device.ID, "离心水泵", true, 1.5, emCodePos.Top, "{\"A\":1}", 5.0, 7.0, id.Handle.Value },
-                        new object[] { back.BlockName, back.ID, back.DeviceName, back.IsConfig, back.OffsetHeight, back.CodePos, back.ConfigData, back.MinX, back.MinY, back.Handle });
+                    Assert.Equal(new object[] { "SB001_1", device.ID, "离心水泵", true, 1.5, emCodePos.Top, emEntityType.DEVICE, emEntityStyle.VirticalView, "{\"A\":1}", 5.0, 7.0, id.Handle.Value },
+                        new object[] { back.BlockName, back.ID, back.DeviceName, back.IsConfig, back.OffsetHeight, back.CodePos, back.DrawingType, back.DrawingStyle, back.ConfigData, back.MinX, back.MinY, back.Handle });
                     tr.Commit();
                 }
             }

@@ -22,7 +22,7 @@ namespace ZenleVio.Tests
         /// too, and both take the floor of the frame they now sit in (MoveObject, run at the end of MOVE).
         /// </summary>
         [Fact]
-        public void MovedDeviceTakesItsCopyAlongToTheFloorAbove()
+        public void Job39_MovedDeviceTakesItsCopyAlongToTheFloorAbove()
         {
             Database db = TestHost.NewDrawing().Database;
             using (Transaction tr = db.TransactionManager.StartTransaction())
@@ -52,7 +52,7 @@ namespace ZenleVio.Tests
         /// height edit).
         /// </summary>
         [Fact]
-        public void DeviceThroughFloorsHasACopyOnEachFloorItReaches()
+        public void Job39_DeviceThroughFloorsHasACopyOnEachFloorItReaches()
         {
             Database db = TestHost.NewDrawing().Database;
             using (Transaction tr = db.TransactionManager.StartTransaction())
@@ -84,7 +84,7 @@ namespace ZenleVio.Tests
         /// replaces the label (RemoveAndRebuildHoleTag, run when an opening moves).
         /// </summary>
         [Fact]
-        public void OpeningIsLabelledWithItsEmbeddedPartsAndRelabelled()
+        public void Job40_OpeningIsLabelledWithItsEmbeddedPartsAndRelabelled()
         {
             Database db = TestHost.NewDrawing().Database;
             using (Transaction tr = db.TransactionManager.StartTransaction())
@@ -120,7 +120,7 @@ namespace ZenleVio.Tests
         /// without ending the run.
         /// </summary>
         [Fact]
-        public void HoleDrawingMovesTheCounterpartsInBothDirections()
+        public void Job39_HoleDrawingMovesTheCounterpartsInBothDirections()
         {
             Database db = TestHost.NewDrawing().Database;
             using (Transaction tr = db.TransactionManager.StartTransaction())
@@ -146,11 +146,11 @@ namespace ZenleVio.Tests
         }
 
         /// <summary>
-        /// A device moved in a hole frame whose copy hangs from the floor above (inverted embed) sends the copy to the
-        /// plan frame one step lower by design height, the lowest one included.
+        /// Job 39 (slip): a device moved in a hole frame whose copy hangs from the floor above (inverted embed) sends the
+        /// copy to the plan frame one step lower by design height, the lowest one included (it was never reached).
         /// </summary>
         [Fact]
-        public void UpwardCopyFromHoleFrameReachesTheLowestPlanFrame()
+        public void Job39_UpwardCopyFromHoleFrameReachesTheLowestPlanFrame()
         {
             Database db = TestHost.NewDrawing().Database;
             using (Transaction tr = db.TransactionManager.StartTransaction())
@@ -172,11 +172,12 @@ namespace ZenleVio.Tests
         }
 
         /// <summary>
-        /// RefHandle and floor lookups: the style lookup gives Null when no linked object has the style on that floor;
-        /// FindFloor finds frames by the Floor name it is given; the link walk follows links at any depth.
+        /// Job 39, RefHandle and floor lookups (slips): the style lookup gives Null, not the last object looked at, when no
+        /// linked object has the style on that floor; FindFloor finds frames by the Floor name it is given (not FloorNo);
+        /// the link walk follows links at any depth.
         /// </summary>
         [Fact]
-        public void LinkAndFloorLookupsAnswerByStyleFloorAndDepth()
+        public void Job39_LinkAndFloorLookupsAnswerByStyleFloorAndDepth()
         {
             Database db = TestHost.NewDrawing().Database;
             using (Transaction tr = db.TransactionManager.StartTransaction())
@@ -202,6 +203,50 @@ namespace ZenleVio.Tests
                 Link(b, c);
                 Link(c, d);
                 Assert.Equal(new[] { a, b, c, d }, MakeDrawingBase.GetRefHandleDevice(tr, a, false));
+                tr.Commit();
+            }
+        }
+
+        /// <summary>
+        /// Job 39, cascade delete on ERASE: the devices linked to an erased plan object, and the group members of an
+        /// elevation copy, are erased only once the user confirms the box; cancelling keeps them (slip: the box asked
+        /// Yes/No but only OK was taken as a confirmation, so nothing was ever erased).
+        /// </summary>
+        [Fact]
+        public void Job39_ErasedPlanObjectTakesItsLinkedDevicesOnlyWhenConfirmed()
+        {
+            Database db = TestHost.NewDrawing().Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                ObjectId plan = Device(db, new Point3d(0, 0, 0), "DIM", "00904-06");
+                ObjectId device = Device(db, new Point3d(0, 20000, 0), "DIM", "00904-07");
+                ObjectId elevation = Device(db, new Point3d(50000, 0, 0), emEntityStyle.ELEVATIONAXIS.ToString(), "00904-06");
+                ObjectId tag = Device(db, new Point3d(50500, 0, 0), "DIM", "00904-06");
+                XDataTools.ModXData(plan, "DrawingType", emEntityType.Plan.ToString());
+                Link(plan, device);
+                Link(device, elevation);
+                GroupTools.AddGroup(tr, "H_1", new List<ObjectId> { elevation, tag });
+                List<ObjectId> selected = new List<ObjectId> { plan };
+
+                Assert.False(MakeDrawingBase.RemoveSelDevice(tr, selected));
+                Assert.Equal(new[] { "提示" }, TestHost.Dialogs);
+                Assert.False(device.IsErased || elevation.IsErased || tag.IsErased);
+
+                // The user presses the box's first button (OK of OK/Cancel, Yes of Yes/No).
+                TestHost.Answering = f =>
+                {
+                    f.Controls.OfType<System.Windows.Forms.Button>().OrderBy(b => b.Left).First().PerformClick();
+                    return true;
+                };
+                try
+                {
+                    Assert.True(MakeDrawingBase.RemoveSelDevice(tr, selected));
+                }
+                finally
+                {
+                    TestHost.Answering = null;
+                }
+                Assert.True(plan.IsErased && device.IsErased && elevation.IsErased && tag.IsErased);
                 tr.Commit();
             }
         }

@@ -1,16 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using FSCommon;
-using FSCommon.DB;
 using Xunit;
 using ZenleVio.CAD;
 using ZenleVio.Model;
+using ZenleVio.Property;
 
 namespace ZenleVio.Tests
 {
@@ -19,23 +18,19 @@ namespace ZenleVio.Tests
     /// </summary>
     public class ModelAndToolsTests
     {
-        /// <summary>Job 19: an entity attribute and an axis grid's bays go to JSON and back as the code stores them.</summary>
+        /// <summary>
+        /// Job 19: an entity attribute goes to JSON and back without its JsonIgnore'd members; the instance form always
+        /// gives a BaseAttr, and no object gives no text.
+        /// </summary>
         [Fact]
         public void AttributeModelsGoToJsonAndBack()
         {
             EntityAttr attr = new EntityAttr { DeviceModel = "M-100", Title = "提升机", DeviceFloor = emFloor.F3, DrawingType = emEntityType.DEVICE, OffsetHeight = 300, GroupName = "G1" };
             string json = attr.ToJson();
             EntityAttr back = (EntityAttr)BaseAttr.ToObject(json, typeof(EntityAttr));
-            Assert.Equal(new object[] { "M-100", "提升机", emFloor.F3, emEntityType.DEVICE }, new object[] { back.DeviceModel, back.Title, back.DeviceFloor, back.DrawingType });
-            // JsonIgnore'd design values and the group name are not kept; the instance form always gives a BaseAttr
-            Assert.Equal(0, back.OffsetHeight);
-            Assert.Null(back.GroupName);
+            Assert.Equal(new object[] { "M-100", "提升机", emFloor.F3, emEntityType.DEVICE, 0.0, null }, new object[] { back.DeviceModel, back.Title, back.DeviceFloor, back.DrawingType, back.OffsetHeight, back.GroupName });
             Assert.Equal(typeof(BaseAttr), attr.ToObject(json).GetType());
-
-            // as PropertyTools keeps an AxisAttr's bays in an Xrecord
-            AxisAttr axis = new AxisAttr { Widths = new List<int> { 6000, 8000 } };
-            Assert.Equal(axis.Widths, BaseAttr.ToObject(BaseAttr.ToJson(axis.Widths), typeof(List<int>)));
-            Assert.Null(BaseAttr.ToJson(axis.Depths));
+            Assert.Null(BaseAttr.ToJson(null));
         }
 
         /// <summary>Job 19: the property grid shows and accepts an enum's description, each value once.</summary>
@@ -51,39 +46,23 @@ namespace ZenleVio.Tests
         }
 
         /// <summary>
-        /// Job 19: an attribute gives its layer from its flags, keeps an entity that is on 待定义图层 there, and finds its
-        /// block's drawing file from its group and style.
+        /// Job 19: saving a device's attribute (PropertyHandler.SaveModel) puts the entity on the layer that the attribute
+        /// names, creating the standard layers first; an entity already on 待定义图层 stays there.
         /// </summary>
         [Fact]
-        public void AttributeGivesLayerAndBlockDrawingPath()
+        public void SavedAttributePutsTheEntityOnItsLayer()
         {
-            Document doc = TestHost.NewDrawing();
-            doc.InitialLayer();
-            ObjectId lineId = LinqToCAD.AddToModelSpace(doc.Database, new Line(Point3d.Origin, new Point3d(10, 0, 0)) { Layer = "待定义图层" });
-            EntityAttr attr = new EntityAttr { DrawingStyle = emEntityStyle.Device, IsReserve = true };
-            Assert.Equal("预留图层", attr.GetLayerName());
-            attr.Handle = lineId.Handle.Value;
-            using (Transaction tr = doc.Database.TransactionManager.StartTransaction())
+            Database db = TestHost.NewDrawing().Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
             {
-                Assert.Equal("待定义图层", attr.GetLayerName());
-                tr.Commit();
-            }
+                ObjectId reserved = LinqToCAD.AddToModelSpace(db, new Line(Point3d.Origin, new Point3d(10, 0, 0)));
+                PropertyHandler.SaveModel(tr, new EntityAttr { DrawingType = emEntityType.DEVICE, IsReserve = true, Handle = reserved.Handle.Value });
+                ObjectId pending = LinqToCAD.AddToModelSpace(db, new Line(Point3d.Origin, new Point3d(0, 10, 0)) { Layer = "待定义图层" });
+                PropertyHandler.SaveModel(tr, new EntityAttr { DrawingType = emEntityType.DEVICE, IsReserve = true, Handle = pending.Handle.Value });
 
-            AppInstance.localdb = DBHandler.CreateDB();
-            try
-            {
-                // the pump of drawing D0001: plan view SB001, front view SB001F, no hole drawing
-                attr.GroupName = "SB001";
-                attr.DrawingStyle = emEntityStyle.VirticalView;
-                string path = attr.GetBlockPath(null);
-                Assert.Equal("SB001_1.dwg", Path.GetFileName(path));
-                Assert.True(File.Exists(path));
-                Assert.Equal("SB001F_1.dwg", Path.GetFileName(attr.GetBlockPath(emEntityStyle.SECTIONVIEWREFAXIS.ToString())));
-                Assert.Null(attr.GetBlockPath(emEntityStyle.HoleVFrmae.ToString()));
-            }
-            finally
-            {
-                AppInstance.CloseDatabase();
+                Assert.Equal("预留图层", ((Entity)tr.GetObject(reserved, OpenMode.ForRead)).Layer);
+                Assert.Equal("待定义图层", ((Entity)tr.GetObject(pending, OpenMode.ForRead)).Layer);
+                tr.Commit();
             }
         }
 
@@ -165,9 +144,12 @@ namespace ZenleVio.Tests
             Assert.Null(PolylineTools.DrawRectangle());
         }
 
-        /// <summary>Job 35: a point, a configured line type, a custom keyword, a selection and a string are asked for in turn.</summary>
+        /// <summary>
+        /// Job 35: a point, a configured line type, a custom keyword, a selection and a string are asked for in turn; an
+        /// empty answer cancels a string or a selection and takes the first line type, and an unknown handle selects nothing.
+        /// </summary>
         [Fact]
-        public void PromptsReadWhatTheUserTypes()
+        public void PromptsReadWhatTheUserTypesOrCancel()
         {
             Document doc = TestHost.NewDrawing();
             ObjectId lineId = LinqToCAD.AddToModelSpace(doc.Database, new Line(Point3d.Origin, new Point3d(1, 1, 0)));
@@ -177,13 +159,7 @@ namespace ZenleVio.Tests
             Assert.Equal("1", PromptTools.CustomWordsSelect("方向", new Dictionary<string, string> { { "左面", "左" }, { "右面", "右" } }, "0").StringResult);
             Assert.Equal(new List<ObjectId> { lineId }, PromptTools.SelectObjectList("选择对象"));
             Assert.Equal("A-01", PromptTools.InputString("名称"));
-        }
 
-        /// <summary>Job 35: an empty answer cancels a string or a selection, and takes the first line type by default.</summary>
-        [Fact]
-        public void EmptyAnswersCancelOrTakeTheDefault()
-        {
-            TestHost.NewDrawing();
             TestHost.Answer("", "", "", "FFFFF");
             Assert.Null(PromptTools.InputString("名称"));
             Assert.Null(PromptTools.SelectObjectList("选择对象"));
@@ -191,7 +167,10 @@ namespace ZenleVio.Tests
             Assert.Null(PromptTools.SelectObjectList("选择对象"));
         }
 
-        /// <summary>Job 35: the axis grids are found by their AxisTag, by style and type, and by the user's pick; a grid's name is its block name.</summary>
+        /// <summary>
+        /// Job 35: the axis grids are found by their AxisTag (each given its Handle), by style and type (alias spellings
+        /// agree), and by the user's pick; nothing found or picked gives null; a grid's name is its block name.
+        /// </summary>
         [Fact]
         public void AxisGridsAreFoundByTagStyleAndPick()
         {
@@ -223,7 +202,8 @@ namespace ZenleVio.Tests
             Assert.Null(AxisTools.FindOtherAxis());
             Assert.Equal("GRID_1F", AxisTools.GetAxisName(axis));
 
-            // a pick keeps grids of the style drawn for architecture; YD keeps whatever is picked
+            // nothing picked gives null; a pick keeps grids of the style drawn for architecture; YD keeps whatever is picked
+            Assert.Null(AxisTools.GetSelectedAxis(emEntityStyle.AXIS));
             doc.Editor.SetImpliedSelection(new[] { axis, plain });
             Assert.Empty(AxisTools.GetSelectedAxis(emEntityStyle.AXIS));
             XDataTools.ModXData(axis, "DrawingType", emEntityType.ARCHI.ToString());

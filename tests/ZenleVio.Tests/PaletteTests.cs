@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -11,6 +12,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using FSCommon;
+using FSConfig.Config;
 using WebApi;
 using Xunit;
 using ZenleVio.CAD;
@@ -20,7 +22,7 @@ using ZenleVio.Model.DB;
 namespace ZenleVio.Tests
 {
     /// <summary>
-    /// Jobs 10-12 and 14: the palettes that the start shows, driven as their user drives them.
+    /// Jobs 10-14: the palettes that the start shows, driven as their user drives them.
     /// </summary>
     public class PaletteTests : IDisposable
     {
@@ -68,8 +70,9 @@ namespace ZenleVio.Tests
         /// <summary>
         /// Job 11: the drawing library in tree style (saved to bar.dat) lists a catalogue's plan views, and a click on
         /// one inserts it where the user drags it (slips: the click read the node's Tag, and the lazy load called
-        /// LoadNodeDrawings); a keyword search, the recent drawings of the list style, the catalogue and style
-        /// filters, the font size (slip: no size was checked at first) and deleting a drawing.
+        /// LoadNodeDrawings); a keyword search (a blank matches anything, a quote is kept in the text), the recent
+        /// drawings of the list style, the catalogue and style filters, the font size (slip: no size was checked at
+        /// first) and deleting a drawing.
         /// </summary>
         [Fact]
         public void DrawingLibraryIsBrowsedSearchedFilteredAndInserts()
@@ -95,29 +98,29 @@ namespace ZenleVio.Tests
                 TestHost.Answer("300,200");
                 Call(tool, "treeData_MouseDown", tree, new MouseEventArgs(MouseButtons.Left, 1, at.X + 2, at.Y + 2, 0));
                 Assert.Equal(new[] { new Point3d(300, 200, 0) }, Blocks(doc.Database).Select(b => b.Position));
-                Click(Get<ToolStripDropDownButton>(tool, "btnFont").DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "12"));
+                Get<ToolStripDropDownButton>(tool, "btnFont").DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "12").PerformClick();
                 Assert.Equal(12, tree.Font.Size);
                 Assert.Equal(12, Get<TreeView>(PaletteTools.GetPalette(emPaletteType.Compose).PaletteObj, "treeData").Font.Size);
 
                 ToolStripTextBox key = Get<ToolStripTextBox>(tool, "tbKey");
-                key.Text = "消火栓";
+                key.Text = "室内 箱";
                 Call(tool, "tbKey_KeyDown", key, new KeyEventArgs(Keys.Return));
                 Assert.Equal(new[] { "D0004" }, Tags(list));
 
                 mode.SelectedIndex = 0;
                 Assert.Contains("D0013", Tags(list));
                 ToolStripMenuItem equipment = (ToolStripMenuItem)Get<ToolStripDropDownButton>(tool, "tsMenuCatalog").DropDownItems[0];
-                Click(equipment.DropDownItems.Cast<ToolStripItem>().Single(i => "C003".Equals(i.Tag)));
+                equipment.DropDownItems.Cast<ToolStripItem>().Single(i => "C003".Equals(i.Tag)).PerformClick();
                 Assert.Equal(new[] { "D0004" }, Tags(list));
-                Click(Get<ToolStripMenuItem>(tool, "miTypeNone"));
+                Get<ToolStripMenuItem>(tool, "miTypeNone").PerformClick();
                 Assert.Equal(new[] { "D0004", "D0005", "D0006", "D0007", "D0008" }, Tags(list).OrderBy(t => t));
 
                 int added = 0;
-                AppInstance.localdb.Execute("INSERT INTO BASE_DRAWING (DRAWING_ID, CATALOG_ID, DRAWING_VERSION, ISCURVER, DRAW_STYLE, DRAW_TYPE, IMG_NAME, TITLE, STATUS) VALUES ('DTEST', 'C005', 1, 'Y', 'None', 'FrameBoard', 'TKTEST', '待删除图框', '0')", ref added);
-                key.Text = "待删除";
+                AppInstance.localdb.Execute("INSERT INTO BASE_DRAWING (DRAWING_ID, CATALOG_ID, DRAWING_VERSION, ISCURVER, DRAW_STYLE, DRAW_TYPE, IMG_NAME, TITLE, STATUS) VALUES ('DTEST', 'C005', 1, 'Y', 'None', 'FrameBoard', 'TKTEST', '待删除''图框', '0')", ref added);
+                key.Text = "删除'";
                 Call(tool, "tbKey_KeyDown", key, new KeyEventArgs(Keys.Return));
                 list.Items[0].Selected = true;
-                Click(Get<ToolStripMenuItem>(tool, "menuDelete"));
+                Get<ToolStripMenuItem>(tool, "menuDelete").PerformClick();
                 Assert.Empty(list.Items);
                 Assert.Null(CADUtilities.GetImageRow("DTEST"));
             }
@@ -129,9 +132,9 @@ namespace ZenleVio.Tests
         }
 
         /// <summary>
-        /// Job 12: the object-properties palette shows the selected devices; an edit in its grid is saved and
-        /// carried to the other device of the same catalogue; Clear raises the selection change with index -1, also
-        /// when nothing is shown (slip: it threw).
+        /// Job 12: the object-properties palette shows the selected devices; an edit in its grid is saved and carried to
+        /// the other device (slip: the grid's change event was not handled); Clear raises the selection change with
+        /// index -1, also when nothing is shown (slip: it threw).
         /// </summary>
         [Fact]
         public void PropertiesAreShownAndAnEditPropagates()
@@ -153,17 +156,47 @@ namespace ZenleVio.Tests
             Assert.Equal("出口加装软接", ((EntityAttr)Read(a)).Remark);
             Assert.Equal("出口加装软接", ((EntityAttr)Read(b)).Remark);
 
-            // job 13 from the palette: the configuration tab loads the device's configuration, and 确认 saves it
-            // and gives it to the selected device of the same product
-            CADInstance.LastSelIds = new List<ObjectId> { a, b };
-            Get<TabControl>(palette, "tabControl1").SelectedIndex = 1;
-            Click(Get<ZenleVio.UserCtrl.ProdConfig>(palette, "prodConfig1").Controls.OfType<ToolStrip>().Single().Items[0]);
-            Assert.True(((EntityAttr)Read(a)).IsConfig);
-            Assert.True(((EntityAttr)Read(b)).IsConfig);
-
             palette.Clear();
             palette.Clear();
             Assert.Equal(ObjectId.Null, palette.CurrentObject);
+        }
+
+        /// <summary>
+        /// Job 13: the configuration tab of the object-properties palette restores the device's saved configuration (the
+        /// larger motor); 确认 saves it with its power, remark and prices (slip: nothing listened to 确认), and gives it
+        /// to the selected device of the same product.
+        /// </summary>
+        [Fact]
+        public void ConfigurationIsRestoredSavedAndCopiedToTheSameProduct()
+        {
+            ObjectId a = PlacePump(new Point3d(100, 0, 0));
+            ObjectId b = PlacePump(new Point3d(3000, 0, 0));
+            EntityAttr attr = (EntityAttr)Read(a);
+            ProductConfig saved = new ProductConfig { ConfigItems = new DataTable("ConfigItems") };
+            saved.ConfigItems.Columns.Add("CONFIGDATA_ID");
+            saved.ConfigItems.Columns.Add("CONFIGDATA_MAT_ID");
+            saved.ConfigItems.Rows.Add("PC001", "PCM002");
+            attr.ConfigData = saved.ToJson();
+            attr.SubjectsNo = "S001";
+            attr.IsNeedConfig = true;
+            PropertyTools.AddUpdateProperty(a, attr);
+            EntityPalette palette = (EntityPalette)PaletteTools.GetPalette(emPaletteType.CAD).PaletteObj;
+            PaletteTools.ActivePalette(emPaletteType.CAD);
+            palette.RefreshData(new List<ObjectId> { a, b });
+            CADInstance.LastSelIds = new List<ObjectId> { a, b };
+            TabControl tabs = Get<TabControl>(palette, "tabControl1");
+            tabs.SelectedIndex = 1;
+            Get<ZenleVio.UserCtrl.ProdConfig>(palette, "prodConfig1").Controls.OfType<ToolStrip>().Single().Items[0].PerformClick();
+            tabs.SelectedIndex = 0;
+
+            foreach (EntityAttr result in new[] { Read(a), Read(b) })
+            {
+                Assert.True(result.IsConfig);
+                Assert.Equal(11, result.Power);
+                Assert.Equal("加大电机", result.CfgRemark);
+                Assert.Equal("PCM002", ProductConfig.ToObject(result.ConfigData).ConfigItems.Rows[0]["CONFIGDATA_MAT_ID"]);
+                Assert.NotNull(PriceConfig.ToObject(result.ConfigInfo));
+            }
         }
 
         /// <summary>
@@ -177,7 +210,7 @@ namespace ZenleVio.Tests
         {
             ComposePalette palette = (ComposePalette)PaletteTools.GetPalette(emPaletteType.Compose).PaletteObj;
             PaletteTools.ActivePalette(emPaletteType.Compose);
-            Click(Get<ToolStripButton>(palette, "btnRefresh"));
+            Get<ToolStripButton>(palette, "btnRefresh").PerformClick();
             TreeView tree = Get<TreeView>(palette, "treeData");
             TreeNode group = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "泵房");
             tree.SelectedNode = group;
@@ -282,10 +315,5 @@ namespace ZenleVio.Tests
             obj.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(obj, args);
         }
 
-        /// <summary>A click as the menu item or button raises it, whether or not it is shown.</summary>
-        private static void Click(ToolStripItem item)
-        {
-            typeof(ToolStripItem).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(item, new object[] { EventArgs.Empty });
-        }
     }
 }

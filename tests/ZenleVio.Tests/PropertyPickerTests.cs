@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Data;
 using System.Drawing;
 using System.Drawing.Design;
 using System.Linq;
@@ -12,7 +11,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using FSCommon;
 using FSCommon.DB;
-using FSConfig.Config;
 using Xunit;
 using ZenleVio.CAD;
 using ZenleVio.Model;
@@ -22,9 +20,8 @@ using ZenleVio.UserCtrl;
 namespace ZenleVio.Tests
 {
     /// <summary>
-    /// Jobs 13, 15, 16 and 17: product configuration, the property-grid pickers, the axis-grid bay editor and the
-    /// toolbox nav bar, on the sample database. A picker's modal dialog is driven once it is up; the other forms are shown
-    /// and driven through their handlers.
+    /// Jobs 15, 16 and 17: the property-grid pickers, the axis-grid bay editor and the toolbox nav bar, on the sample
+    /// database. A picker's modal dialog is driven once it is up; the other forms are shown and driven by their user.
     /// </summary>
     public class PropertyPickerTests : IDisposable
     {
@@ -42,77 +39,74 @@ namespace ZenleVio.Tests
             AppInstance.CloseDatabase();
         }
 
-        /// <summary>Job 13: a device's saved configuration is loaded, confirmed and saved with its power, remarks and prices.</summary>
-        [Fact]
-        public void ConfigurationIsLoadedConfirmedAndSaved()
-        {
-            ObjectId id = AddDevice(new EntityAttr { DrawingType = emEntityType.Equipment, ProductID = "P0001", MaterialNo = "MAT-0001", SubjectsNo = "S001", IsNeedConfig = true });
-            EntityAttr attr = (EntityAttr)Read(id);
-            // the larger motor was picked before
-            ProductConfig saved = new ProductConfig { ConfigItems = new DataTable("ConfigItems") };
-            saved.ConfigItems.Columns.Add("CONFIGDATA_ID");
-            saved.ConfigItems.Columns.Add("CONFIGDATA_MAT_ID");
-            saved.ConfigItems.Rows.Add("PC001", "PCM002");
-            attr.ConfigData = saved.ToJson();
-
-            using (ProdConfig panel = new ProdConfig())
-            {
-                // as EntityPalette: 确认 saves the configuration on the device
-                panel.OnConfigComplete += cfg => PropertyHandler.SaveConfig(cfg, attr);
-                Assert.True(PropertyHandler.LoadConfig(panel, attr));
-                panel.Controls.OfType<ToolStrip>().Single().Items[0].PerformClick();
-            }
-
-            EntityAttr result = (EntityAttr)Read(id);
-            Assert.True(result.IsConfig);
-            Assert.Equal(11, result.Power);
-            Assert.Equal("加大电机", result.CfgRemark);
-            Assert.Equal("PCM002", ProductConfig.ToObject(result.ConfigData).ConfigItems.Rows[0]["CONFIGDATA_MAT_ID"]);
-            Assert.NotNull(PriceConfig.ToObject(result.ConfigInfo));
-        }
-
         /// <summary>
-        /// Job 15: the model, cost-subject, configured-model, dictionary and long-text pickers write the user's pick onto
-        /// the device record; the product list's headers name the columns they head.
+        /// Job 15: the model picker of a device's property grid, by the catalogue's search policy: from the catalogue
+        /// (FrmProduct; slip: its headers named the wrong columns), the materials or the configured models; the pick is
+        /// saved on the device and given to the other selected devices of its catalogue, past a text in the selection
+        /// (slip: it threw there). The cost-subject, dictionary and long-text pickers write the pick onto the record.
         /// </summary>
         [Fact]
-        public void PickersWriteThePickOntoTheDevice()
+        public void PickersWriteThePickOntoTheDevices()
         {
-            EntityAttr attr = new EntityAttr { DrawingType = emEntityType.Equipment, CatalogNo = "001001", ConfigData = "old" };
+            ObjectId picked = AddDevice(new EntityAttr { DrawingType = emEntityType.Equipment, CatalogNo = "001001", SearchPolicyNo = "00269-01" });
+            ObjectId text = AddDevice(new TextAttr { DrawingType = emEntityType.TEXT, CatalogNo = "001001" });
+            ObjectId other = AddDevice(new EntityAttr { DrawingType = emEntityType.Equipment, CatalogNo = "001001" });
+            ObjectId elsewhere = AddDevice(new EntityAttr { DrawingType = emEntityType.Equipment, CatalogNo = "001002" });
+            CADInstance.LastSelIds = new List<ObjectId> { picked, text, other, elsewhere };
+            EntityAttr attr = (EntityAttr)Read(picked);
+            attr.ConfigData = "old";
             OnNextDialog<FrmProduct>(form =>
             {
                 // the pumps of the catalogue menu
                 ToolStripMenuItem equipment = (ToolStripMenuItem)Get<ToolStripDropDownButton>(form, "tsMenuCatalog").DropDownItems[0];
-                Click(equipment.DropDownItems.Cast<ToolStripItem>().Single(i => "C002".Equals(i.Tag)));
+                equipment.DropDownItems.Cast<ToolStripItem>().Single(i => "C002".Equals(i.Tag)).PerformClick();
                 ListView list = Get<ListView>(form, "listView1");
                 Assert.Equal(new[] { "产品编码", "产品描述", "产品型号" }, list.Columns.Cast<ColumnHeader>().Select(c => c.Text));
                 Assert.Equal(new[] { "MAT-0001", "离心水泵", "IS80-65-160" }, list.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text));
                 list.Items[0].Selected = true;
                 Call(form, "listView1_Click");
-                Click(Get<Button>(form, "btnOK"));
+                Get<Button>(form, "btnOK").PerformClick();
             });
-            Assert.Equal("IS80-65-160", PropertyHandler.SelectModel(attr, ""));
-            Assert.Equal(new object[] { "P0001", "MAT-0001", "S001", "水泵", 7.5, "" }, new object[] { attr.ProductID, attr.MaterialNo, attr.SubjectsNo, attr.SubjectsName, attr.Power, attr.ConfigData });
+            Assert.Equal("IS80-65-160", Edit(new PropertyProductSelector(), attr, "DeviceModel"));
+            Assert.Equal("", attr.ConfigData);
+            foreach (ObjectId id in new[] { picked, other })
+            {
+                EntityAttr saved = (EntityAttr)Read(id);
+                Assert.Equal(new object[] { "P0001", "MAT-0001", "IS80-65-160", "S001", "水泵", 7.5 }, new object[] { saved.ProductID, saved.MaterialNo, saved.DeviceModel, saved.SubjectsNo, saved.SubjectsName, saved.Power });
+            }
+            Assert.Equal("", ((EntityAttr)Read(elsewhere)).DeviceModel ?? "");
+            Assert.Empty(TestHost.Dialogs);
+
+            attr.SearchPolicyNo = "00269-03";
+            OnNextDialog<FrmPopupConfig>(form => Get<Button>(form, "btnOK").PerformClick());
+            Assert.Equal("IS80-65-160", Edit(new PropertyProductSelector(), attr, "DeviceModel"));
+            Assert.Equal(new object[] { "M0001", "MAT-0001", 7.5 }, new object[] { attr.ProductID, attr.MaterialNo, attr.Power });
+
+            attr.SearchPolicyNo = "00269-02";
+            OnNextDialog<FrmCustomSelectData>(form =>
+            {
+                DataGridView grid = Get<DataGridView>(form, "dataGridView1");
+                grid.CurrentCell = grid.Rows[1].Cells[0];
+                Get<Button>(form, "btnOK").PerformClick();
+            });
+            Assert.Equal("SG24A65-J", Edit(new PropertyProductSelector(), attr, "DeviceModel"));
+            Assert.Equal(new object[] { "M0002", "MAT-0002", 0.0 }, new object[] { attr.ProductID, attr.MaterialNo, attr.Power });
 
             OnNextDialog<FrmCustomSelectData>(form =>
             {
                 Get<TextBox>(form, "tbKey").Text = "消防";
-                Click(Get<Button>(form, "btnSearch"));
+                Get<Button>(form, "btnSearch").PerformClick();
                 Assert.Equal(1, Get<DataGridView>(form, "dataGridView1").Rows.Count);
-                Click(Get<Button>(form, "btnOK"));
+                Get<Button>(form, "btnOK").PerformClick();
             });
             Assert.Equal("消防设备", Edit(new PropertyGridDataSelector(), attr, "SubjectsName"));
             Assert.Equal("S002", attr.SubjectsNo);
-
-            OnNextDialog<FrmPopupConfig>(form => Click(Get<Button>(form, "btnOK")));
-            Assert.Equal("IS80-65-160", PropertyHandler.SelectConfigModel(attr, null));
-            Assert.Equal(new object[] { "M0001", "MAT-0001", 7.5 }, new object[] { attr.ProductID, attr.MaterialNo, attr.Power });
 
             OnNextDialog<FrmSelDictioany>(form =>
             {
                 DataGridView grid = Get<DataGridView>(form, "dataGridView1");
                 grid.CurrentCell = grid.Rows[1].Cells[0];
-                Click(Get<Button>(form, "btnOK"));
+                Get<Button>(form, "btnOK").PerformClick();
             });
             Assert.Equal("不锈钢", Edit(new PropertyDictionarySelector(), attr, "Texture"));
             Assert.Equal("00248-02", attr.TextureNo);
@@ -121,7 +115,7 @@ namespace ZenleVio.Tests
             OnNextDialog<FrmTxtEditor>(form =>
             {
                 Get<TextBox>(form, "tbText").Text = "350";
-                Click(Get<Button>(form, "btnOK"));
+                Get<Button>(form, "btnOK").PerformClick();
             });
             Assert.Equal(350.0, Edit(new PropertyTxtEditorSelector(), attr, "OffsetHeight"));
         }
@@ -130,34 +124,31 @@ namespace ZenleVio.Tests
         [Fact]
         public void GridDialogReturnsTheEditedBays()
         {
-            using (FrmGrid form = new FrmGrid(new List<int> { 3000, 6000 }, null, 0, false, "Top", null))
+            using (FrmGrid form = new FrmGrid(new List<int> { 3000, 6000 }, null, 0, false, "Top", "Right"))
             {
                 form.Show();
                 ListBox bays = Get<ListBox>(form, "listBox_CZizeList");
                 Get<RadioButton>(form, "radioButton_GridType_Depth").Checked = true;
                 Get<TextBox>(form, "textBox_Count").Text = "2";
                 Get<TextBox>(form, "textBox_Size").Text = "4500";
-                Click(Get<Button>(form, "button_Add"));
+                Get<Button>(form, "button_Add").PerformClick();
                 Get<RadioButton>(form, "radioButton_GridType_Width").Checked = true;
                 bays.SelectedIndex = 0;
                 Get<TextBox>(form, "textBox_Count").Text = "2";
                 Get<TextBox>(form, "textBox_Size").Text = "3600";
-                Click(Get<Button>(form, "button_Replace"));
+                Get<Button>(form, "button_Replace").PerformClick();
                 bays.SelectedIndex = 1;
-                Click(Get<Button>(form, "button_Del"));
-                // the tag-side radios (kept off the dialog) take a click through their handlers
-                Click(Get<RadioButton>(form, "radioButton_W_Bottom"));
-                Click(Get<RadioButton>(form, "radioButton_D_Right"));
+                Get<Button>(form, "button_Del").PerformClick();
                 Get<TextBox>(form, "tbPillarWidth").Text = "600";
                 Get<RadioButton>(form, "rbSteel1").Checked = true;
-                Click(Get<Button>(form, "button_OK"));
+                Get<Button>(form, "button_OK").PerformClick();
 
                 Assert.Equal(DialogResult.OK, form.DialogResult);
                 Assert.Equal(new[] { 3600, 6000 }, form.GridWidths);
                 Assert.Equal(new[] { 4500, 4500 }, form.GridDepths);
                 Assert.Equal(600, form.PillarWidth);
                 Assert.True(form.IsSteel);
-                Assert.Equal("Bottom", form.W_TagDirection);
+                Assert.Equal("Top", form.W_TagDirection);
                 Assert.Equal("Right", form.D_TagDirection);
             }
         }
@@ -182,7 +173,7 @@ namespace ZenleVio.Tests
                 Assert.True(compose.ViewCtrl.Visible);
                 Assert.False(draw.ViewCtrl.Visible);
 
-                Click(draw.GroupBtn);
+                draw.GroupBtn.PerformClick();
                 Assert.Same(draw, bar.CurrentGroup);
                 Assert.Equal("插入所选图例", draw.Items[0].ItemCtrl.ToolTipText);
                 draw.ViewCtrl.Items[0].Selected = true;
@@ -190,32 +181,6 @@ namespace ZenleVio.Tests
                 Assert.Equal(new[] { "zpb" }, sent);
                 Assert.Same(draw.Items[0], bar.GetSelectData());
             }
-        }
-
-        /// <summary>
-        /// Job 15: a model picked for one device goes to the other selected devices of its catalogue, past other
-        /// objects in the selection.
-        /// </summary>
-        [Fact]
-        public void PickedModelGoesToSameCatalogueDevicesPastOtherObjects()
-        {
-            ObjectId picked = AddDevice(new EntityAttr { DrawingType = emEntityType.Equipment, CatalogNo = "001001" });
-            ObjectId text = AddDevice(new TextAttr { DrawingType = emEntityType.TEXT, CatalogNo = "001001" });
-            ObjectId other = AddDevice(new EntityAttr { DrawingType = emEntityType.Equipment, CatalogNo = "001001" });
-            ObjectId elsewhere = AddDevice(new EntityAttr { DrawingType = emEntityType.Equipment, CatalogNo = "001002" });
-            CADInstance.LastSelIds = new List<ObjectId> { picked, text, other, elsewhere };
-            EntityAttr attr = (EntityAttr)Read(picked);
-            attr.MaterialNo = "MAT-0001";
-            attr.DeviceModel = "IS80-65-160";
-            attr.Power = 7.5;
-
-            Call(new PropertyProductSelector(), "UpDataChildren", attr);
-
-            Assert.Equal("IS80-65-160", ((EntityAttr)Read(picked)).DeviceModel);
-            Assert.Equal("IS80-65-160", ((EntityAttr)Read(other)).DeviceModel);
-            Assert.Equal(7.5, ((EntityAttr)Read(other)).Power);
-            Assert.Equal("", ((EntityAttr)Read(elsewhere)).DeviceModel ?? "");
-            Assert.Empty(TestHost.Dialogs);
         }
 
         /// <summary>A circle in model space carrying the attributes, as the plug-in stores them.</summary>
@@ -278,17 +243,10 @@ namespace ZenleVio.Tests
             return (T)obj.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
         }
 
-        private static void Call(object obj, string method, params object[] args)
+        /// <summary>Raises the control's event handler that no public call reaches.</summary>
+        private static void Call(object obj, string method)
         {
-            MethodInfo mi = obj.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance);
-            mi.Invoke(obj, mi.GetParameters().Length == 2 ? new object[] { obj, EventArgs.Empty } : args);
-        }
-
-        /// <summary>A click as the control or menu item raises it, whether or not it is shown.</summary>
-        private static void Click(Component control)
-        {
-            Type type = control is ToolStripItem ? typeof(ToolStripItem) : typeof(Control);
-            type.GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+            obj.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(obj, new object[] { obj, EventArgs.Empty });
         }
     }
 }

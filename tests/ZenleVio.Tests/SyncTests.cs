@@ -17,36 +17,50 @@ namespace ZenleVio.Tests
     /// </summary>
     public class SyncTests
     {
+        /// <summary>
+        /// Job 22: a new server row is inserted locally, a changed one updates its local row, and one marked deleted
+        /// (STATUS 9) removes it; the new sync time is the server's clock (SYSTIMESTAMP), not this machine's.
+        /// </summary>
         [Fact]
-        public void ChangedServerRowReachesTheLocalDatabaseStampedWithTheServersClock()
+        public void ChangedServerRowsReachTheLocalDatabaseStampedWithTheServersClock()
         {
             TestHost.NewDrawing();
             AppInstance.localdb = DBHandler.CreateDB();
             string before = Version();
-            MakeServer("INSERT INTO BASE_DRAWING (DRAWING_ID, CATALOG_ID, DRAWING_VERSION, ISCURVER, FILE_CONTENT, DRAW_STYLE, IMG_NAME, SCALE_X, STATUS, TIME_STAMP) "
-                + "VALUES ('DSYNC', 'C002', 2, 'Y', X'0102', 'VirticalView', 'SYNC001', 1.5, '0', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "')");
+            string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            int n = 0;
+            AppInstance.localdb.Execute("INSERT INTO BASE_DRAWING (DRAWING_ID, TITLE, STATUS) VALUES ('DSYNC2', '旧', '0'), ('DSYNC3', '旧', '0')", ref n);
+            MakeServer("INSERT INTO BASE_DRAWING (DRAWING_ID, CATALOG_ID, DRAWING_VERSION, ISCURVER, FILE_CONTENT, DRAW_STYLE, IMG_NAME, TITLE, SCALE_X, STATUS, TIME_STAMP) VALUES "
+                + "('DSYNC', 'C002', 2, 'Y', X'0102', 'VirticalView', 'SYNC001', '新', 1.5, '0', '" + now + "'), "
+                + "('DSYNC2', 'C002', 2, 'Y', X'03', 'VirticalView', 'SYNC002', '改', 1, '0', '" + now + "'), "
+                + "('DSYNC3', 'C002', 2, 'Y', X'04', 'VirticalView', 'SYNC003', '删', 1, '9', '" + now + "')");
             Server.ClockOffset = TimeSpan.FromHours(5);
+            // the sync closes its progress form itself once it has written
+            TestHost.Answering = form => form is FrmUpdateProcess;
             try
             {
                 new UpdateDBData().BeginUpdate();
-                Wait(() => Version() != before && !System.Windows.Forms.Application.OpenForms.OfType<FrmUpdateProcess>().Any(), false);
+                Wait(() => Version() != before && !System.Windows.Forms.Application.OpenForms.OfType<FrmUpdateProcess>().Any());
+                Assert.Empty(TestHost.Dialogs);
 
-                DataRow row = AppInstance.localdb.Execute("SELECT * FROM BASE_DRAWING WHERE DRAWING_ID = 'DSYNC'").Tables[0].Rows.Cast<DataRow>().Single();
-                Assert.Equal("SYNC001", row["IMG_NAME"]);
-                Assert.Equal(1.5, Convert.ToDouble(row["SCALE_X"]));
-                Assert.Equal(new byte[] { 1, 2 }, (byte[])row["FILE_CONTENT"]);
-                // The new sync time is the server's clock (SYSTIMESTAMP), not this machine's.
+                DataRow[] rows = AppInstance.localdb.Execute("SELECT * FROM BASE_DRAWING WHERE DRAWING_ID LIKE 'DSYNC%' ORDER BY DRAWING_ID").Tables[0].Rows.Cast<DataRow>().ToArray();
+                Assert.Equal(new[] { "SYNC001", "SYNC002" }, rows.Select(r => r["IMG_NAME"]));
+                Assert.Equal(new[] { "新", "改" }, rows.Select(r => r["TITLE"]));
+                Assert.Equal(1.5, Convert.ToDouble(rows[0]["SCALE_X"]));
+                Assert.Equal(new byte[] { 1, 2 }, (byte[])rows[0]["FILE_CONTENT"]);
                 Assert.InRange(DateTime.Parse(Version()), Server.Now.AddMinutes(-2), Server.Now);
             }
             finally
             {
+                TestHost.Answering = null;
                 Server.ClockOffset = TimeSpan.Zero;
-                int n = 0;
-                AppInstance.localdb.Execute("DELETE FROM BASE_DRAWING WHERE DRAWING_ID = 'DSYNC'; UPDATE VERSION SET DatabaseVer = '" + before + "'", ref n);
+                AppInstance.localdb.Execute("DELETE FROM BASE_DRAWING WHERE DRAWING_ID LIKE 'DSYNC%'; UPDATE VERSION SET DatabaseVer = '" + before + "'", ref n);
+                AppInstance.CloseDatabase();
                 File.Delete(Server.DataFile);
             }
         }
 
+        /// <summary>Job 22, error path: without the server the sync tells the user and changes nothing.</summary>
         [Fact]
         public void WithoutTheServerTheSyncTellsTheUserAndChangesNothing()
         {
@@ -56,10 +70,11 @@ namespace ZenleVio.Tests
             File.Delete(Server.DataFile);
 
             new UpdateDBData().BeginUpdate();
-            Wait(() => TestHost.Dialogs.Count > 0, true);
+            Wait(() => TestHost.Dialogs.Count > 0);
 
             Assert.Equal(new[] { "提示" }, TestHost.Dialogs);
             Assert.Equal(before, Version());
+            AppInstance.CloseDatabase();
         }
 
         /// <summary>The stored time of the last sync.</summary>
@@ -84,20 +99,14 @@ namespace ZenleVio.Tests
             }
         }
 
-        /// <summary>
-        /// Lets the sync's thread run until done; with pump the test's timer closes the modal windows (message boxes,
-        /// and the progress form too, so not while the sync should write).
-        /// </summary>
-        private static void Wait(Func<bool> done, bool pump)
+        /// <summary>Lets the sync's thread run until done, while the test's timer closes the message boxes.</summary>
+        private static void Wait(Func<bool> done)
         {
             DateTime end = DateTime.Now.AddSeconds(30);
             while (!done())
             {
                 Assert.True(DateTime.Now < end, "the sync did not finish");
-                if (pump)
-                {
-                    System.Windows.Forms.Application.DoEvents();
-                }
+                System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(50);
             }
         }

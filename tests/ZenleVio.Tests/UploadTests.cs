@@ -30,57 +30,59 @@ namespace ZenleVio.Tests
         {
             server.Stop();
             File.Delete(file);
-        }
-
-        [Fact]
-        public void DrawingFileIsUploadedRegisteredAndProjectInfoStored()
-        {
-            server.Start(new Uri(AppInstance.SaveDetailFileInfoUrl).GetLeftPart(UriPartial.Authority));
-            ProjectItem pi = NewProject("P001");
-            ProjectTools.SaveProjectInfo(pi);
-            OssFileUpload upload = new OssFileUpload();
-            bool complete = false;
-            upload.OnOssFileComplete += () => complete = true;
-
-            upload.UploadFile(ProjectTools.GetProjectInfo(), file);
-
-            Assert.True(complete);
-            string key = "P001/设计文档/方案图纸/方案图.dwg";
-            Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(Utilities.GetDllPath(), AppInstance.OssEndpoint, "zenlevio", key)));
-            Dictionary<string, string> row = server.GetRows(WebApiServer.FileInfoTable).Single();
-            Assert.Equal("P001", row["project_id"]);
-            Assert.Equal(key, row["filePath"]);
-            Assert.Equal("20000", row["fileLen"]);
-            Assert.Equal("007017", row["catalogNo"]);
-            Assert.True(double.Parse(row["duration"], CultureInfo.InvariantCulture) > 24);
-            ProjectItem stored = ProjectTools.GetProjectInfo();
-            Assert.Equal("测试工程", stored.PROJECT_NAME);
-            Assert.Equal(pi.BEGIN_DATETIME, stored.BEGIN_DATETIME);
-            Assert.False(string.IsNullOrEmpty(stored.END_DATETIME));
+            string folder = Path.Combine(Utilities.GetDllPath(), AppInstance.OssEndpoint, "zenlevio", "P001");
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         /// <summary>
-        /// The upload counts only when the service accepts the file details: with the service down the file is in OSS,
-        /// but the project info is not saved and no completion is raised.
+        /// Job 21: without a project nothing is uploaded. The upload counts only when the service accepts the file
+        /// details: with the service down the file is in OSS, but the project info is not saved and no completion is
+        /// raised (the user is told each time). With the service up the file goes to the project's folder in OSS, its
+        /// details (key, length, catalogue, design hours) are registered once, and the project info is stored in the
+        /// drawing with its end time.
         /// </summary>
         [Fact]
-        public void UnregisteredUploadSavesNoProjectInfo()
+        public void DrawingFileIsUploadedRegisteredAndProjectInfoStored()
         {
             OssFileUpload upload = new OssFileUpload();
             bool complete = false;
             upload.OnOssFileComplete += () => complete = true;
+            string key = "P001/设计文档/方案图纸/方案图.dwg";
+            string stored = Path.Combine(Utilities.GetDllPath(), AppInstance.OssEndpoint, "zenlevio", key);
 
-            upload.UploadFile(NewProject("P002"), file);
+            upload.UploadFile(new ProjectItem(), file);
+            Assert.Null(upload.FilePath);
+            Assert.Single(TestHost.Dialogs);
 
-            Assert.True(File.Exists(Path.Combine(Utilities.GetDllPath(), AppInstance.OssEndpoint, "zenlevio", "P002/设计文档/方案图纸/方案图.dwg")));
+            upload.UploadFile(NewProject(), file);
+            Assert.True(File.Exists(stored));
             Assert.False(complete);
             Assert.False(upload.IsUploading);
             Assert.Null(ProjectTools.GetProjectInfo());
+            Assert.Equal(2, TestHost.Dialogs.Count);
+
+            server.Start(new Uri(AppInstance.SaveDetailFileInfoUrl).GetLeftPart(UriPartial.Authority));
+            File.Delete(stored);
+            ProjectItem pi = NewProject();
+            ProjectTools.SaveProjectInfo(pi);
+            upload.UploadFile(ProjectTools.GetProjectInfo(), file);
+
+            Assert.True(complete);
+            Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(stored));
+            Dictionary<string, string> row = server.GetRows(WebApiServer.FileInfoTable).Single();
+            Assert.Equal(new[] { "P001", key, "20000", "007017" }, new[] { row["project_id"], row["filePath"], row["fileLen"], row["catalogNo"] });
+            Assert.True(double.Parse(row["duration"], CultureInfo.InvariantCulture) > 24);
+            ProjectItem info = ProjectTools.GetProjectInfo();
+            Assert.Equal(new[] { "测试工程", pi.BEGIN_DATETIME }, new[] { info.PROJECT_NAME, info.BEGIN_DATETIME });
+            Assert.False(string.IsNullOrEmpty(info.END_DATETIME));
         }
 
-        private static ProjectItem NewProject(string id)
+        private static ProjectItem NewProject()
         {
-            return new ProjectItem { OPPORTUNITY_CODE = "O1", LEAD_CODE = "L1", CHG_OPPORTUNITY_CODE = "C1", PROJECT_ID = id, PROJECT_NAME = "测试工程", PROJECT_LEVEL = "A", CUSTOMER_NAME = "客户", BIGCUSTOMER_NAME = "大客户", NEW_AREATYPE = "华东", BEGIN_DATETIME = "2024-01-01 08:00:00", END_DATETIME = "" };
+            return new ProjectItem { OPPORTUNITY_CODE = "O1", LEAD_CODE = "L1", CHG_OPPORTUNITY_CODE = "C1", PROJECT_ID = "P001", PROJECT_NAME = "测试工程", PROJECT_LEVEL = "A", CUSTOMER_NAME = "客户", BIGCUSTOMER_NAME = "大客户", NEW_AREATYPE = "华东", BEGIN_DATETIME = "2024-01-01 08:00:00", END_DATETIME = "" };
         }
     }
 }
