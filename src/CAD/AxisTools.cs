@@ -43,16 +43,6 @@ namespace ZenleVio.CAD
             return FilterTools.Execute(BaseTools.ActiveEditor, values);
         }
         /// <summary>
-        /// 轴网名称：轴网图块参照的块名（轴号块名为其后加"_X"、"_Y"）
-        /// </summary>
-        /// <param name="id">轴网图块参照Id</param>
-        /// <returns>块名</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string GetAxisName(ObjectId id)
-        {
-            return id.BlockName();
-        }
-        /// <summary>
         /// 寻找指定图纸风格和类型的图纸的轴号
         /// </summary>
         /// <param name="style">图纸风格</param>

@@ -79,14 +79,6 @@ namespace ZenleVio.CAD
         }
 
         /// <summary>
-        /// 判断当前图纸是否已有该块定义
-        /// </summary>
-        public static bool IsHaveBlock(string blockName)
-        {
-            return !blockName.GetBlockId().IsNull;
-        }
-
-        /// <summary>
         /// 把"x,y,z"（可带括号，z可省略）转为点
         /// </summary>
         public static Point3d StringToPoint3d(string text)

@@ -391,7 +391,7 @@ namespace ZenleVio.CAD
                         // treated as a failed paste.
                         if (ids.Count == 0)
                         {
-                            "ERR_NOTFIND".GetString().WriteSystemInfoLn();
+                            FSCommon.Internationalize.GetResourceString("ERR_NOTFIND").WriteSystemInfoLn();
                             return false;
                         }
 

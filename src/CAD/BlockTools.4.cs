@@ -181,7 +181,7 @@ namespace ZenleVio.CAD
             EntityList entities = new EntityList(new Entity[0]);
             // The preview reference is never added to the database and exists only for the jigs to
             // draw.
-            entities.Add(new BlockReference(new Point3d(0.0, 0.0, 0.0), attr.GetBlockName().GetBlockId()));
+            entities.Add(new BlockReference(new Point3d(0.0, 0.0, 0.0), GetBlockTableRecordId(attr.GetBlockName())));
             //创建一个JIG类的实例来选择插入块的位置  
             EntsMoveJig entsJig = new EntsMoveJig(entities);
             PromptResult promptResult = editor.Drag(entsJig);

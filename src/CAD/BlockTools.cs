@@ -78,7 +78,7 @@ namespace ZenleVio.CAD
                 {
                     try
                     {
-                        objectIds = CADDB.GetEntsInModelSpace();
+                        objectIds = CADDB.GetDbModelSpaceEntities();
                     }
                     catch (Exception ex)
                     {

@@ -17,25 +17,7 @@ namespace ZenleVio.CAD
         /// </summary>
         public static List<T> GetEntsInModelSpace<T>(this Database db) where T : Entity
         {
-            return db.GetEntsInModelSpace().Cast<ObjectId>().Select(id => db.TransactionManager.GetObject(id, OpenMode.ForRead)).OfType<T>().ToList();
-        }
-
-        /// <summary>
-        /// 模型空间中全部实体的ID（在调用方事务中读取）
-        /// </summary>
-        public static ObjectIdCollection GetEntsInModelSpace(this Database db)
-        {
-            BlockTable blockTable = (BlockTable)db.TransactionManager.GetObject(db.BlockTableId, OpenMode.ForRead);
-            BlockTableRecord modelSpace = (BlockTableRecord)db.TransactionManager.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForRead);
-            ObjectIdCollection ids = new ObjectIdCollection();
-            foreach (ObjectId id in modelSpace)
-            {
-                if (!id.IsErased)
-                {
-                    ids.Add(id);
-                }
-            }
-            return ids;
+            return db.GetDbModelSpaceEntities().Cast<ObjectId>().Select(id => db.TransactionManager.GetObject(id, OpenMode.ForRead)).OfType<T>().ToList();
         }
 
         /// <summary>
@@ -77,21 +59,6 @@ namespace ZenleVio.CAD
         }
 
         /// <summary>
-        /// 当前图纸中该块定义的ID；没有时为Null
-        /// </summary>
-        public static ObjectId GetBlockId(this string blockName)
-        {
-            Database db = HostApplicationServices.WorkingDatabase;
-            using (Transaction trans = db.TransactionManager.StartTransaction())
-            {
-                BlockTable blockTable = (BlockTable)trans.GetObject(db.BlockTableId, OpenMode.ForRead);
-                ObjectId id = blockTable.Has(blockName) ? blockTable[blockName] : ObjectId.Null;
-                trans.Commit();
-                return id;
-            }
-        }
-
-        /// <summary>
         /// 当前图纸是否已有dwg文件对应的块；blockName为空时取文件名作块名并传回
         /// </summary>
         public static bool BlockExist(this string fileName, ref string blockName)
@@ -100,7 +67,7 @@ namespace ZenleVio.CAD
             {
                 blockName = SymbolUtilityServices.RepairSymbolName(SymbolUtilityServices.GetSymbolNameFromPathName(fileName, "dwg"), false);
             }
-            return !blockName.GetBlockId().IsNull;
+            return !BlockTools.GetBlockTableRecordId(blockName).IsNull;
         }
 
         /// <summary>
@@ -110,14 +77,6 @@ namespace ZenleVio.CAD
         {
             string blockName = null;
             return fileName.BlockExist(ref blockName);
-        }
-
-        /// <summary>
-        /// 按键取界面文字
-        /// </summary>
-        public static string GetString(this string key)
-        {
-            return Internationalize.GetResourceString(key);
         }
 
         /// <summary>

@@ -235,17 +235,6 @@ namespace ZenleVio.CAD
                 }
             }
         }
-
-        /// <summary>
-        /// 在指定字典(异常表记录)上,获取key对应xrecord里第一个数据;字典为空或无此key时为null.
-        /// </summary>
-        /// <param name="dictId"></param>
-        /// <param name="searchKey"></param>
-        /// <returns>string</returns>
-        public static string GetYCXrecordFromDict(ObjectId dictId, string searchKey)
-        {
-            return GetXrecordByKey_value(dictId, searchKey);
-        }
       
 
 

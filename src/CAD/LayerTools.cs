@@ -41,16 +41,6 @@ namespace ZenleVio.CAD
         }
 
         /// <summary>
-        /// 判断图层是否存在
-        /// </summary>
-        /// <param name="layerName"></param>
-        /// <returns></returns>
-        public static bool LayerExists(this string layerName)
-        {
-            return IsHaveLayer(layerName);
-        }
-
-        /// <summary>
         /// 创建全局图层-图层范围
         /// </summary>
         /// <param name="doc"></param>

@@ -67,7 +67,7 @@ namespace ZenleVio.CAD
         /// </summary>
         public static List<string> FixedRenHandle(string refHandle, emEntityStyle style)
         {
-            return Split(refHandle).Where(h => style.ToString().Equals(XDataTools.GetXDataValue(HandleToId(h), "DrawingStyle"))).ToList();
+            return Split(refHandle).Where(h => style.ToString().Equals(XDataTools.GetXDataValue(BlockTools.GetObjectId(long.Parse(h)), "DrawingStyle"))).ToList();
         }
 
         /// <summary>
@@ -81,16 +81,6 @@ namespace ZenleVio.CAD
         private static List<string> Split(string refHandle)
         {
             return (refHandle ?? string.Empty).Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries).ToList();
-        }
-
-        /// <summary>
-        /// 当前图纸中句柄对应的对象ID（找不到时为Null）
-        /// </summary>
-        private static ObjectId HandleToId(string handle)
-        {
-            ObjectId id;
-            BaseTools.CADDB.TryGetObjectId(new Handle(long.Parse(handle)), out id);
-            return id;
         }
     }
 }

@@ -121,14 +121,6 @@ namespace ZenleVio.CAD
         }
 
         /// <summary>
-        /// 设置扩展数据的值（文字）
-        /// </summary>
-        public static void SetXDataValue(ObjectId id, string key, string value)
-        {
-            AddXData(id, key, value);
-        }
-
-        /// <summary>
         /// 写入（没有时添加）实数扩展数据
         /// </summary>
         public static void AppendDoubleXdata(ObjectId id, string key, double value)
@@ -142,14 +134,6 @@ namespace ZenleVio.CAD
         public static void AppendIntegerXdata(ObjectId id, string key, int value)
         {
             SetXData(id, key, new TypedValue((int)DxfCode.ExtendedDataInteger32, value));
-        }
-
-        /// <summary>
-        /// 写入（没有时添加）文字扩展数据
-        /// </summary>
-        public static void AppendStringXdata(ObjectId id, string key, string value)
-        {
-            AddXData(id, key, value);
         }
 
         /// <summary>

@@ -101,10 +101,5 @@ namespace ZenleVio.Model
         [ReadOnly(true)]
         [Browsable(false)]
         public string HDirection { get; set; }
-
-        /// <summary>
-        /// 楼层标高（即DesignHeight）
-        /// </summary>
-        internal double Elevation { get => DesignHeight; set => DesignHeight = value; }
     }
 }

@@ -148,10 +148,6 @@ namespace ZenleVio.Model
         [TypeConverter(typeof(EnumConverter))]
         public emCalcFloorPosition CalcFloorPosition { get; set; } 
         /// <summary>
-        /// 相关图元的句柄，以";"分隔（即RefHandle）
-        /// </summary>
-        internal string RemarkRef { get => RefHandle; set => RefHandle = value; }
-        /// <summary>
         /// 图元应在的图层：按图例样式和设备状态取得，图元已在"待定义图层"上时保留
         /// </summary>
         /// <returns></returns>

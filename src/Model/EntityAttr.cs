@@ -350,10 +350,6 @@ namespace ZenleVio.Model
         public bool IsNothing { get; set; }
 
         /// <summary>
-        /// 设备标高（即OffsetHeight）
-        /// </summary>
-        internal double Elevation { get => OffsetHeight; set => OffsetHeight = value; }
-        /// <summary>
         /// 设备高度位置偏移
         /// </summary>
         [JsonIgnore]

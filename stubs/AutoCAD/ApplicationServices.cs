@@ -24,11 +24,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
             { "ANGDIR", (short)0 },
             { "CLAYER", "0" },
             { "PICKFIRST", (short)1 },
+            { "MENUNAME", System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(Application).Assembly.Location), "acad") },
         };
-
-        /// <summary>Context menu extensions registered per object class, in registration order.</summary>
-        internal static readonly List<KeyValuePair<RXClass, Windows.ContextMenuExtension>> ObjectContextMenus =
-            new List<KeyValuePair<RXClass, Windows.ContextMenuExtension>>();
 
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
 
@@ -63,9 +60,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
             return formToShow.ShowDialog();
         }
 
+        /// <summary>The stand-in has no right-click menu, so the extension is not shown anywhere.</summary>
         public static void AddObjectContextMenuExtension(RXClass runtimeClass, Windows.ContextMenuExtension extension)
         {
-            ObjectContextMenus.Add(new KeyValuePair<RXClass, Windows.ContextMenuExtension>(runtimeClass, extension));
         }
 
         /// <summary>Quits the host: raises QuitWillStart, then closes every document.</summary>
@@ -155,11 +152,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public event DocumentDestroyedEventHandler DocumentDestroyed;
         public event DocumentLockModeChangedEventHandler DocumentLockModeChanged;
 
-        public int Count
-        {
-            get { return documents.Count; }
-        }
-
         public Document MdiActiveDocument
         {
             get { return active; }
@@ -224,7 +216,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             DocumentToBeDestroyed?.Invoke(this, new DocumentCollectionEventArgs(doc));
             documents.Remove(doc);
             DocumentDestroyed?.Invoke(this, new DocumentDestroyedEventArgs(doc.Name));
-            (doc.Database as IDisposable)?.Dispose();
+            doc.Database.Dispose();
             if (active == doc)
             {
                 active = null;

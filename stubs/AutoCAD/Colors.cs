@@ -10,7 +10,6 @@ namespace Autodesk.AutoCAD.Colors
         ByBlock = 193,
         ByColor = 194,
         ByAci = 195,
-        None = 200,
     }
 
     /// <summary>A colour: by layer, by block, or an AutoCAD colour index.</summary>

@@ -118,14 +118,11 @@ namespace Autodesk.AutoCAD.Customization
         public PopMenu(string name, StringCollection aliases, string tag, MenuGroup owner)
         {
             Name = name;
-            Aliases = aliases;
             ElementID = tag;
             owner.PopMenus.Add(this);
         }
 
         public string Name { get; set; }
-
-        public StringCollection Aliases { get; }
 
         public string ElementID { get; }
 
@@ -158,13 +155,10 @@ namespace Autodesk.AutoCAD.Customization
         public Toolbar(string name, MenuGroup owner)
         {
             Name = name;
-            MenuGroup = owner;
             owner.Toolbars.Add(this);
         }
 
         public string Name { get; set; }
-
-        public MenuGroup MenuGroup { get; }
 
         public List<ToolbarItem> ToolbarItems { get; } = new List<ToolbarItem>();
     }

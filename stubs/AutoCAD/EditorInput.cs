@@ -1,6 +1,5 @@
 // Stand-in for the AutoCAD .NET API: the editor (prompts and selections read from Console.In), selection filters and jigs.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -15,9 +14,6 @@ namespace Autodesk.AutoCAD.EditorInput
     /// <summary>Outcome of a prompt.</summary>
     public enum PromptStatus
     {
-        None = 5000,
-        Modeless = 5027,
-        Other = 5028,
         OK = 5100,
         Keyword = -5005,
         Cancel = -5002,
@@ -36,7 +32,6 @@ namespace Autodesk.AutoCAD.EditorInput
     [Flags]
     public enum UserInputControls
     {
-        NullResponseAccepted = 2,
         NoZeroResponseAccepted = 32,
         NoNegativeResponseAccepted = 64,
         Accept3dCoordinates = 128,
@@ -45,7 +40,6 @@ namespace Autodesk.AutoCAD.EditorInput
     /// <summary>Cursor shown by a jig prompt.</summary>
     public enum CursorType
     {
-        NotSet = 0,
         Crosshair = 1,
     }
 
@@ -54,8 +48,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public delegate void PromptSelectionResultEventHandler(object sender, PromptSelectionResultEventArgs e);
 
     public delegate void SelectionAddedEventHandler(object sender, SelectionAddedEventArgs e);
-
-    public delegate void SelectionRemovedEventHandler(object sender, SelectionRemovedEventArgs e);
 
     /// <summary>Raised for each point the user gives.</summary>
     public class PointMonitorEventArgs : EventArgs
@@ -87,7 +79,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public SelectionSet Selection { get; }
     }
 
-    /// <summary>Objects removed from a selection being made.</summary>
+    /// <summary>Objects removed from a selection being made (the stand-in never removes any).</summary>
     public class SelectionRemovedEventArgs : EventArgs
     {
         internal SelectionRemovedEventArgs(SelectionSet selection)
@@ -113,14 +105,10 @@ namespace Autodesk.AutoCAD.EditorInput
         public string LocalName { get; }
 
         public string DisplayName { get; }
-
-        public bool Visible { get; set; } = true;
-
-        public bool Enabled { get; set; } = true;
     }
 
     /// <summary>The keywords a prompt accepts.</summary>
-    public class KeywordCollection : IEnumerable<Keyword>
+    public class KeywordCollection
     {
         private readonly List<Keyword> items = new List<Keyword>();
 
@@ -136,39 +124,9 @@ namespace Autodesk.AutoCAD.EditorInput
             get { return items.Count; }
         }
 
-        public Keyword this[int index]
-        {
-            get { return items[index]; }
-        }
-
-        public void Add(string globalName)
-        {
-            Add(globalName, globalName);
-        }
-
-        public void Add(string globalName, string localName)
-        {
-            Add(globalName, localName, localName);
-        }
-
         public void Add(string globalName, string localName, string displayName)
         {
-            Add(globalName, localName, displayName, true, true);
-        }
-
-        public void Add(string globalName, string localName, string displayName, bool visible, bool enabled)
-        {
-            items.Add(new Keyword(globalName, localName, displayName) { Visible = visible, Enabled = enabled });
-        }
-
-        public IEnumerator<Keyword> GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
+            items.Add(new Keyword(globalName, localName, displayName));
         }
 
         /// <summary>The keyword the input names: exactly by global or local name, else by a unique prefix ("_" = global).</summary>
@@ -176,26 +134,24 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             bool global = input.StartsWith("_");
             string text = global ? input.Substring(1) : input;
-            List<Keyword> enabled = items.Where(k => k.Enabled).ToList();
-            Keyword exact = enabled.FirstOrDefault(k => string.Equals(k.GlobalName, text, StringComparison.OrdinalIgnoreCase)
+            Keyword exact = items.FirstOrDefault(k => string.Equals(k.GlobalName, text, StringComparison.OrdinalIgnoreCase)
                 || (!global && string.Equals(k.LocalName, text, StringComparison.OrdinalIgnoreCase)));
             if (exact != null || text.Length == 0)
             {
                 return exact;
             }
-            List<Keyword> prefixed = enabled.Where(k => (global ? k.GlobalName : k.LocalName)
+            List<Keyword> prefixed = items.Where(k => (global ? k.GlobalName : k.LocalName)
                 .StartsWith(text, StringComparison.OrdinalIgnoreCase)).ToList();
             return prefixed.Count == 1 ? prefixed[0] : null;
         }
 
         internal string Describe()
         {
-            List<Keyword> shown = items.Where(k => k.Visible).ToList();
-            if (shown.Count == 0)
+            if (items.Count == 0)
             {
                 return string.Empty;
             }
-            string text = " [" + string.Join("/", shown.Select(k => k.DisplayName)) + "]";
+            string text = " [" + string.Join("/", items.Select(k => k.DisplayName)) + "]";
             Keyword byDefault = items.FirstOrDefault(k => k.GlobalName == Default);
             return byDefault != null ? text + " <" + byDefault.DisplayName + ">" : text;
         }
@@ -213,12 +169,10 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public KeywordCollection Keywords { get; } = new KeywordCollection();
 
-        public bool AppendKeywordsToMessage { get; set; } = true;
-
         internal string FullMessage()
         {
             string message = Message ?? string.Empty;
-            if (!AppendKeywordsToMessage || Keywords.Count == 0)
+            if (Keywords.Count == 0)
             {
                 return message;
             }
@@ -232,8 +186,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptPointOptions(string message) : base(message)
         {
         }
-
-        public bool AllowNone { get; set; }
     }
 
     /// <summary>Options of a keyword prompt.</summary>
@@ -310,19 +262,8 @@ namespace Autodesk.AutoCAD.EditorInput
         public SelectionSet Value { get; }
     }
 
-    /// <summary>One object of a selection set.</summary>
-    public class SelectedObject
-    {
-        internal SelectedObject(ObjectId objectId)
-        {
-            ObjectId = objectId;
-        }
-
-        public ObjectId ObjectId { get; }
-    }
-
     /// <summary>The objects a selection gave.</summary>
-    public class SelectionSet : IEnumerable
+    public class SelectionSet
     {
         private readonly ObjectId[] ids;
 
@@ -336,19 +277,9 @@ namespace Autodesk.AutoCAD.EditorInput
             get { return ids.Length; }
         }
 
-        public SelectedObject this[int index]
-        {
-            get { return new SelectedObject(ids[index]); }
-        }
-
         public ObjectId[] GetObjectIds()
         {
             return (ObjectId[])ids.Clone();
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return ids.Select(id => new SelectedObject(id)).GetEnumerator();
         }
     }
 
@@ -364,11 +295,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public SelectionFilter(TypedValue[] value)
         {
             values = value == null ? new TypedValue[0] : (TypedValue[])value.Clone();
-        }
-
-        public TypedValue[] GetFilter()
-        {
-            return (TypedValue[])values.Clone();
         }
 
         internal bool Matches(Entity entity, Transaction tr)
@@ -523,10 +449,6 @@ namespace Autodesk.AutoCAD.EditorInput
         {
         }
 
-        public JigPromptAngleOptions(string message) : base(message)
-        {
-        }
-
         public double DefaultValue { get; set; }
     }
 
@@ -546,11 +468,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
         /// <summary>The status of the answer line.</summary>
         internal PromptStatus Status { get; private set; } = PromptStatus.OK;
-
-        public PromptPointResult AcquirePoint(string message)
-        {
-            return AcquirePoint(new JigPromptPointOptions(message));
-        }
 
         public PromptPointResult AcquirePoint(JigPromptPointOptions options)
         {
@@ -692,13 +609,10 @@ namespace Autodesk.AutoCAD.EditorInput
         public event PointMonitorEventHandler PointMonitor;
         public event PromptSelectionResultEventHandler PromptedForSelection;
         public event SelectionAddedEventHandler SelectionAdded;
-#pragma warning disable 67
-        public event SelectionRemovedEventHandler SelectionRemoved;
-#pragma warning restore 67
 
         public Document Document { get; }
 
-        public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
+        public Matrix3d CurrentUserCoordinateSystem { get; } = Matrix3d.Identity;
 
         public void WriteMessage(string message, params object[] parameter)
         {
@@ -718,7 +632,7 @@ namespace Autodesk.AutoCAD.EditorInput
             if (text == null)
             {
                 return string.IsNullOrEmpty(options.Keywords.Default)
-                    ? new PromptPointResult(options.AllowNone ? PromptStatus.None : PromptStatus.Cancel, null, Point3d.Origin)
+                    ? new PromptPointResult(PromptStatus.Cancel, null, Point3d.Origin)
                     : new PromptPointResult(PromptStatus.Keyword, options.Keywords.Default, Point3d.Origin);
             }
             Keyword keyword = options.Keywords.Match(text);
@@ -748,11 +662,6 @@ namespace Autodesk.AutoCAD.EditorInput
             return keyword != null ? new PromptResult(PromptStatus.OK, keyword.GlobalName) : new PromptResult(PromptStatus.Error, text);
         }
 
-        public PromptResult GetString(string message)
-        {
-            return GetString(new PromptStringOptions(message));
-        }
-
         public PromptResult GetString(PromptStringOptions options)
         {
             WriteMessage(options.FullMessage());
@@ -763,11 +672,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptSelectionResult GetSelection()
         {
             return GetSelection(new PromptSelectionOptions(), null);
-        }
-
-        public PromptSelectionResult GetSelection(SelectionFilter filter)
-        {
-            return GetSelection(new PromptSelectionOptions(), filter);
         }
 
         public PromptSelectionResult GetSelection(PromptSelectionOptions options)
@@ -819,11 +723,6 @@ namespace Autodesk.AutoCAD.EditorInput
             return result;
         }
 
-        public PromptSelectionResult SelectAll()
-        {
-            return SelectAll(null);
-        }
-
         public PromptSelectionResult SelectAll(SelectionFilter filter)
         {
             return Collect(CurrentSpace, filter, null);
@@ -848,11 +747,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptSelectionResult SelectWindow(Point3d pt1, Point3d pt2, SelectionFilter filter)
         {
             return Collect(CurrentSpace, filter, e => Extents(e, pt1, pt2, false));
-        }
-
-        public PromptSelectionResult SelectCrossingWindow(Point3d pt1, Point3d pt2)
-        {
-            return SelectCrossingWindow(pt1, pt2, null);
         }
 
         public PromptSelectionResult SelectCrossingWindow(Point3d pt1, Point3d pt2, SelectionFilter filter)

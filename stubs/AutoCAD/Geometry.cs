@@ -1,38 +1,15 @@
 // Stand-in for the AutoCAD .NET API: geometry value types (Autodesk.AutoCAD.Geometry).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 
 namespace Autodesk.AutoCAD.Geometry
 {
-    /// <summary>Tolerances used when comparing points and vectors.</summary>
-    [Serializable]
-    public struct Tolerance
+    /// <summary>The tolerance and the text form of the geometry values.</summary>
+    internal static class GeometryValues
     {
-        private readonly double equalPoint;
-        private readonly double equalVector;
-
-        public Tolerance(double equalVector, double equalPoint)
-        {
-            this.equalVector = equalVector;
-            this.equalPoint = equalPoint;
-        }
-
-        public double EqualPoint
-        {
-            get { return equalPoint; }
-        }
-
-        public double EqualVector
-        {
-            get { return equalVector; }
-        }
-
-        public static Tolerance Global
-        {
-            get { return new Tolerance(1e-10, 1e-10); }
-        }
+        /// <summary>Points closer than this are equal (the host's global tolerance).</summary>
+        internal const double EqualPoint = 1e-10;
 
         internal static string Format(params double[] values)
         {
@@ -83,39 +60,14 @@ namespace Autodesk.AutoCAD.Geometry
             return new Vector2d(point.x - x, point.y - y);
         }
 
-        public bool IsEqualTo(Point2d point)
-        {
-            return IsEqualTo(point, Tolerance.Global);
-        }
-
-        public bool IsEqualTo(Point2d point, Tolerance tolerance)
-        {
-            return DistanceTo(point) <= tolerance.EqualPoint;
-        }
-
         public static Point2d operator +(Point2d p, Vector2d v)
         {
             return new Point2d(p.x + v.X, p.y + v.Y);
         }
 
-        public static Point2d operator -(Point2d p, Vector2d v)
-        {
-            return new Point2d(p.x - v.X, p.y - v.Y);
-        }
-
         public static Vector2d operator -(Point2d a, Point2d b)
         {
             return b.GetVectorTo(a);
-        }
-
-        public static bool operator ==(Point2d a, Point2d b)
-        {
-            return a.IsEqualTo(b);
-        }
-
-        public static bool operator !=(Point2d a, Point2d b)
-        {
-            return !a.IsEqualTo(b);
         }
 
         public override bool Equals(object obj)
@@ -130,7 +82,7 @@ namespace Autodesk.AutoCAD.Geometry
 
         public override string ToString()
         {
-            return Tolerance.Format(x, y);
+            return GeometryValues.Format(x, y);
         }
     }
 
@@ -172,49 +124,9 @@ namespace Autodesk.AutoCAD.Geometry
             }
         }
 
-        public bool IsEqualTo(Vector2d vector)
-        {
-            return IsEqualTo(vector, Tolerance.Global);
-        }
-
-        public bool IsEqualTo(Vector2d vector, Tolerance tolerance)
-        {
-            return (this - vector).Length <= tolerance.EqualVector;
-        }
-
-        public static Vector2d operator +(Vector2d a, Vector2d b)
-        {
-            return new Vector2d(a.x + b.x, a.y + b.y);
-        }
-
-        public static Vector2d operator -(Vector2d a, Vector2d b)
-        {
-            return new Vector2d(a.x - b.x, a.y - b.y);
-        }
-
-        public static Vector2d operator -(Vector2d v)
-        {
-            return new Vector2d(-v.x, -v.y);
-        }
-
         public static Vector2d operator *(Vector2d v, double factor)
         {
             return new Vector2d(v.x * factor, v.y * factor);
-        }
-
-        public static Vector2d operator *(double factor, Vector2d v)
-        {
-            return v * factor;
-        }
-
-        public static bool operator ==(Vector2d a, Vector2d b)
-        {
-            return a.IsEqualTo(b);
-        }
-
-        public static bool operator !=(Vector2d a, Vector2d b)
-        {
-            return !a.IsEqualTo(b);
         }
 
         public override bool Equals(object obj)
@@ -229,7 +141,7 @@ namespace Autodesk.AutoCAD.Geometry
 
         public override string ToString()
         {
-            return Tolerance.Format(x, y);
+            return GeometryValues.Format(x, y);
         }
     }
 
@@ -283,16 +195,6 @@ namespace Autodesk.AutoCAD.Geometry
             return new Vector3d(x, y, z);
         }
 
-        public Point3d Add(Vector3d vector)
-        {
-            return this + vector;
-        }
-
-        public Point3d Subtract(Vector3d vector)
-        {
-            return this - vector;
-        }
-
         public Point3d TransformBy(Matrix3d matrix)
         {
             return matrix.Apply(this);
@@ -300,12 +202,7 @@ namespace Autodesk.AutoCAD.Geometry
 
         public bool IsEqualTo(Point3d point)
         {
-            return IsEqualTo(point, Tolerance.Global);
-        }
-
-        public bool IsEqualTo(Point3d point, Tolerance tolerance)
-        {
-            return DistanceTo(point) <= tolerance.EqualPoint;
+            return DistanceTo(point) <= GeometryValues.EqualPoint;
         }
 
         public static Point3d operator +(Point3d p, Vector3d v)
@@ -321,11 +218,6 @@ namespace Autodesk.AutoCAD.Geometry
         public static Vector3d operator -(Point3d a, Point3d b)
         {
             return b.GetVectorTo(a);
-        }
-
-        public static Point3d operator *(Matrix3d m, Point3d p)
-        {
-            return p.TransformBy(m);
         }
 
         public static bool operator ==(Point3d a, Point3d b)
@@ -350,7 +242,7 @@ namespace Autodesk.AutoCAD.Geometry
 
         public override string ToString()
         {
-            return Tolerance.Format(x, y, z);
+            return GeometryValues.Format(x, y, z);
         }
     }
 
@@ -382,11 +274,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double Z
         {
             get { return z; }
-        }
-
-        public static Vector3d XAxis
-        {
-            get { return new Vector3d(1, 0, 0); }
         }
 
         public static Vector3d YAxis
@@ -421,30 +308,9 @@ namespace Autodesk.AutoCAD.Geometry
             return new Vector3d(y * v.z - z * v.y, z * v.x - x * v.z, x * v.y - y * v.x);
         }
 
-        /// <summary>The angle to another vector, in [0, π].</summary>
-        public double GetAngleTo(Vector3d v)
-        {
-            return Math.Atan2(CrossProduct(v).Length, DotProduct(v));
-        }
-
-        public Vector3d RotateBy(double angle, Vector3d axis)
-        {
-            return TransformBy(Matrix3d.Rotation(angle, axis, Point3d.Origin));
-        }
-
         public Vector3d TransformBy(Matrix3d matrix)
         {
             return matrix.Apply(this);
-        }
-
-        public bool IsEqualTo(Vector3d vector)
-        {
-            return IsEqualTo(vector, Tolerance.Global);
-        }
-
-        public bool IsEqualTo(Vector3d vector, Tolerance tolerance)
-        {
-            return (this - vector).Length <= tolerance.EqualVector;
         }
 
         public static Vector3d operator +(Vector3d a, Vector3d b)
@@ -457,34 +323,14 @@ namespace Autodesk.AutoCAD.Geometry
             return new Vector3d(a.x - b.x, a.y - b.y, a.z - b.z);
         }
 
-        public static Vector3d operator -(Vector3d v)
-        {
-            return new Vector3d(-v.x, -v.y, -v.z);
-        }
-
         public static Vector3d operator *(Vector3d v, double factor)
         {
             return new Vector3d(v.x * factor, v.y * factor, v.z * factor);
         }
 
-        public static Vector3d operator *(double factor, Vector3d v)
-        {
-            return v * factor;
-        }
-
         public static Vector3d operator /(Vector3d v, double divisor)
         {
             return new Vector3d(v.x / divisor, v.y / divisor, v.z / divisor);
-        }
-
-        public static bool operator ==(Vector3d a, Vector3d b)
-        {
-            return a.IsEqualTo(b);
-        }
-
-        public static bool operator !=(Vector3d a, Vector3d b)
-        {
-            return !a.IsEqualTo(b);
         }
 
         public override bool Equals(object obj)
@@ -499,7 +345,7 @@ namespace Autodesk.AutoCAD.Geometry
 
         public override string ToString()
         {
-            return Tolerance.Format(x, y, z);
+            return GeometryValues.Format(x, y, z);
         }
     }
 
@@ -560,7 +406,7 @@ namespace Autodesk.AutoCAD.Geometry
 
         public override string ToString()
         {
-            return Tolerance.Format(x, y, z);
+            return GeometryValues.Format(x, y, z);
         }
     }
 
@@ -593,28 +439,9 @@ namespace Autodesk.AutoCAD.Geometry
             }
         }
 
-        /// <summary>The translation part (last column).</summary>
-        public Vector3d Translation
-        {
-            get { return new Vector3d(this[0, 3], this[1, 3], this[2, 3]); }
-        }
-
         public static Matrix3d Displacement(Vector3d vector)
         {
             return new Matrix3d(new double[] { 1, 0, 0, vector.X, 0, 1, 0, vector.Y, 0, 0, 1, vector.Z, 0, 0, 0, 1 });
-        }
-
-        public static Matrix3d Scaling(double scaleAll, Point3d center)
-        {
-            double s = scaleAll;
-            double t = 1 - s;
-            return new Matrix3d(new double[]
-            {
-                s, 0, 0, center.X * t,
-                0, s, 0, center.Y * t,
-                0, 0, s, center.Z * t,
-                0, 0, 0, 1,
-            });
         }
 
         /// <summary>Rotation by an angle (right hand rule) about an axis through a centre point.</summary>
@@ -659,18 +486,6 @@ namespace Autodesk.AutoCAD.Geometry
                 }
             }
             return new Matrix3d(r);
-        }
-
-        /// <summary>Returns left · this (the left transform is applied after this one).</summary>
-        public Matrix3d PreMultiplyBy(Matrix3d leftSide)
-        {
-            return leftSide * this;
-        }
-
-        /// <summary>Returns this · right (the right transform is applied before this one).</summary>
-        public Matrix3d PostMultiplyBy(Matrix3d rightSide)
-        {
-            return this * rightSide;
         }
 
         /// <summary>The inverse matrix (Gauss-Jordan elimination with partial pivoting).</summary>
@@ -756,30 +571,10 @@ namespace Autodesk.AutoCAD.Geometry
             var rows = new string[4];
             for (int i = 0; i < 4; i++)
             {
-                rows[i] = Tolerance.Format(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
+                rows[i] = GeometryValues.Format(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
             }
             return "(" + string.Join(",", rows) + ")";
         }
-    }
-
-    /// <summary>An infinite plane through a point with a normal.</summary>
-    [Serializable]
-    public class Plane
-    {
-        public Plane()
-            : this(Point3d.Origin, Vector3d.ZAxis)
-        {
-        }
-
-        public Plane(Point3d origin, Vector3d normal)
-        {
-            PointOnPlane = origin;
-            Normal = normal.GetNormal();
-        }
-
-        public Point3d PointOnPlane { get; private set; }
-
-        public Vector3d Normal { get; private set; }
     }
 
     /// <summary>A circular arc in space, here built through three points.</summary>
@@ -801,32 +596,18 @@ namespace Autodesk.AutoCAD.Geometry
             Vector3d toCenter = (n.CrossProduct(ab) * ac.DotProduct(ac) + ac.CrossProduct(n) * ab.DotProduct(ab)) / (2 * n2);
             Center = startPoint + toCenter;
             Radius = toCenter.Length;
-            Normal = n.GetNormal();
-            StartPoint = startPoint;
-            EndPoint = endPoint;
         }
 
         public Point3d Center { get; private set; }
 
         public double Radius { get; private set; }
-
-        public Vector3d Normal { get; private set; }
-
-        public Point3d StartPoint { get; private set; }
-
-        public Point3d EndPoint { get; private set; }
     }
 
-    /// <summary>A growable list of 3D points.</summary>
+    /// <summary>A list of 3D points (the plug-in only reads one).</summary>
     [Serializable]
-    public class Point3dCollection : IEnumerable<Point3d>
+    public class Point3dCollection
     {
-        private readonly List<Point3d> items;
-
-        public Point3dCollection()
-        {
-            items = new List<Point3d>();
-        }
+        private readonly List<Point3d> items = new List<Point3d>();
 
         public int Count
         {
@@ -836,29 +617,12 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d this[int index]
         {
             get { return items[index]; }
-            set { items[index] = value; }
-        }
-
-        public int Add(Point3d point)
-        {
-            items.Add(point);
-            return items.Count - 1;
-        }
-
-        public IEnumerator<Point3d> GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
     /// <summary>A growable list of 2D points.</summary>
     [Serializable]
-    public class Point2dCollection : IEnumerable<Point2d>
+    public class Point2dCollection
     {
         private readonly List<Point2d> items;
 
@@ -885,23 +649,12 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2d this[int index]
         {
             get { return items[index]; }
-            set { items[index] = value; }
         }
 
         public int Add(Point2d point)
         {
             items.Add(point);
             return items.Count - 1;
-        }
-
-        public IEnumerator<Point2d> GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the AutoCAD .NET API: Autodesk.AutoCAD.GraphicsInterface (drawables and the world-draw context).
 using System;
-using System.Collections.Generic;
 using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.GraphicsInterface
@@ -22,14 +21,11 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         }
     }
 
-    /// <summary>Geometry sink of a WorldDraw: keeps the drawables in drawing order.</summary>
+    /// <summary>Geometry sink of a WorldDraw; the stand-in has no screen, so a drawable is accepted and not shown.</summary>
     public class WorldGeometry : RXObject
     {
-        internal readonly List<Drawable> Drawn = new List<Drawable>();
-
         public bool Draw(Drawable value)
         {
-            Drawn.Add(value);
             return true;
         }
     }

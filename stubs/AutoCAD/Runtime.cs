@@ -79,7 +79,6 @@ namespace Autodesk.AutoCAD.Runtime
 
         private RXClass(Type type)
         {
-            ManagedType = type;
             string[] names;
             if (Names.TryGetValue(type.Name, out names))
             {
@@ -96,18 +95,6 @@ namespace Autodesk.AutoCAD.Runtime
         public string Name { get; private set; }
 
         public string DxfName { get; private set; }
-
-        internal Type ManagedType { get; private set; }
-
-        public RXClass MyParent
-        {
-            get { return ManagedType.BaseType == null || ManagedType.BaseType == typeof(object) ? null : For(ManagedType.BaseType); }
-        }
-
-        public bool IsDerivedFrom(RXClass other)
-        {
-            return other != null && other.ManagedType.IsAssignableFrom(ManagedType);
-        }
 
         internal static RXClass For(Type type)
         {
@@ -149,29 +136,21 @@ namespace Autodesk.AutoCAD.Runtime
     /// <summary>Status codes of the host's errors.</summary>
     public enum ErrorStatus
     {
-        OK = 0,
-        NotImplementedYet = 1,
         InvalidInput = 3,
         KeyNotFound = 8,
-        DuplicateKey = 9,
         InvalidIndex = 10,
         NullObjectId = 13,
-        NullHandle = 16,
         WrongObjectType = 20,
         WasErased = 81,
         NotOpenForWrite = 82,
         NoDatabase = 88,
         WrongDatabase = 90,
-        NotInDatabase = 98,
         AlreadyInDb = 99,
         FileNotFound = 107,
         DuplicateRecordName = 125,
         UndefinedLineType = 132,
         UnknownHandle = 187,
-        InvalidSymbolTableName = 190,
         BadDwgHeader = 251,
-        FilerError = 267,
-        NoActiveTransactions = 314,
         RegappIdNotFound = 337,
         NullExtents = 359,
         NotApplicable = 360,
@@ -189,12 +168,9 @@ namespace Autodesk.AutoCAD.Runtime
         public CommandMethodAttribute(string globalName, CommandFlags flags)
         {
             GlobalName = globalName;
-            Flags = flags;
         }
 
         public string GlobalName { get; private set; }
-
-        public CommandFlags Flags { get; private set; }
     }
 
     /// <summary>How a command runs.</summary>
@@ -202,26 +178,6 @@ namespace Autodesk.AutoCAD.Runtime
     public enum CommandFlags
     {
         Modal = 0,
-        Transparent = 1,
-        UsePickSet = 2,
-        Redraw = 4,
-        NoPerspective = 8,
-        NoMultiple = 16,
-        NoTileMode = 32,
-        NoPaperSpace = 64,
-        NoOem = 256,
-        Undefined = 512,
-        InProgress = 1024,
-        Defun = 2048,
-        NoNewStack = 65536,
-        NoInternalLock = 131072,
-        DocReadLock = 524288,
-        DocExclusiveLock = 1048576,
-        Session = 2097152,
-        Interruptible = 4194304,
-        NoHistory = 8388608,
-        NoUndoMarker = 16777216,
-        NoBlockEditor = 33554432,
     }
 
     /// <summary>Entry point of a plug-in assembly.</summary>

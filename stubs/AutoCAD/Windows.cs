@@ -34,7 +34,6 @@ namespace Autodesk.AutoCAD.Windows
     [Flags]
     public enum DockSides
     {
-        None = 0,
         Left = 0x1000,
         Right = 0x2000,
         Top = 0x4000,
@@ -91,7 +90,6 @@ namespace Autodesk.AutoCAD.Windows
         public string Name
         {
             get { return page.Text; }
-            set { page.Text = value; }
         }
     }
 
@@ -108,14 +106,10 @@ namespace Autodesk.AutoCAD.Windows
         private PaletteSetStyles style;
         private DockSides dock;
 
-        public PaletteSet(string name) : this(name, Guid.Empty)
-        {
-        }
-
+        /// <summary>A set with a title; the id (under which the host keeps its place and size) is not used here.</summary>
         public PaletteSet(string name, Guid id)
         {
             this.name = name;
-            Id = id;
         }
 
         public event PaletteSetStateEventHandler StateChanged;
@@ -123,14 +117,6 @@ namespace Autodesk.AutoCAD.Windows
         public event PalettePersistEventHandler Load;
 
         public event PalettePersistEventHandler Save;
-
-        public Guid Id { get; }
-
-        public string Name
-        {
-            get { return name; }
-            set { name = value; Apply(); }
-        }
 
         public Size Size
         {
@@ -292,22 +278,15 @@ namespace Autodesk.AutoCAD.Windows
         public List<MenuItem> MenuItems { get; } = new List<MenuItem>();
     }
 
-    /// <summary>One context menu entry.</summary>
+    /// <summary>One context menu entry (never shown by the stand-in, so never clicked).</summary>
     public class MenuItem
     {
         public MenuItem(string text)
         {
-            Text = text;
         }
 
-        public string Text { get; set; }
-
+#pragma warning disable 67
         public event EventHandler Click;
-
-        /// <summary>Raises Click, as the host does when the entry is picked.</summary>
-        internal void PerformClick()
-        {
-            Click?.Invoke(this, EventArgs.Empty);
-        }
+#pragma warning restore 67
     }
 }

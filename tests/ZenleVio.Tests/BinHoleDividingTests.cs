@@ -68,6 +68,7 @@ namespace ZenleVio.Tests
         public void Job42_PartitionsAreCopiedToEveryLevelAndFindTheDevicesTheyCross()
         {
             Database db = TestHost.NewDrawing().Database;
+            LineTypeTools.CreateLineType();
             ObjectId frame = Place(db, "TK", Point3d.Origin, 10000, 8000, "FrameBoardTag", "");
             ObjectId level1 = Place(db, "LV", new Point3d(0, 20000, 0), 10000, 8000, "AxisTag", "", "DrawingStyle", "LEVEL", "Floor", "一层", "DesignHeight", "0", "TopDesignHeight", "6000");
             ObjectId level2 = Place(db, "LV", new Point3d(0, 40000, 0), 10000, 8000, "AxisTag", "", "DrawingStyle", "LEVEL", "Floor", "二层", "DesignHeight", "3000", "TopDesignHeight", "6000");

@@ -30,7 +30,7 @@ namespace ZenleVio.Tests
             LayerTools.ModifyLayer("管线", 5, "CENTER2");
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
-                Assert.All(LayerTools.LayerNames, name => Assert.True(name.LayerExists()));
+                Assert.All(LayerTools.LayerNames, name => Assert.True(LayerTools.IsHaveLayer(name)));
                 Assert.Equal(LayerTools.LayerNames.Count + 2, db.GetAllLayerObjectIds().Count);
                 Assert.Equal("默认图层", ((LayerTableRecord)tr.GetObject(db.Clayer, OpenMode.ForRead)).Name);
                 LayerTableRecord pipe = db.GetAllLayers().Single(l => l.Name == "管线");
@@ -119,9 +119,9 @@ namespace ZenleVio.Tests
                 DictTools.edit_xrecord_single(lineId, "Widths", "[100,200]");
                 ObjectId extDict = ((Entity)tr.GetObject(lineId, OpenMode.ForRead)).ExtensionDictionary;
                 Assert.Equal(new Dictionary<string, string> { { "BLOCK_TYPE", "PictureframeFloorLine" }, { "Widths", "[100,200]" } }, DictTools.GetXrecord(lineId));
-                Assert.Equal("PictureframeFloorLine", DictTools.GetYCXrecordFromDict(extDict, "BLOCK_TYPE"));
-                Assert.Null(DictTools.GetYCXrecordFromDict(extDict, "Depths"));
-                Assert.Null(DictTools.GetYCXrecordFromDict(ObjectId.Null, "Widths"));
+                Assert.Equal("PictureframeFloorLine", DictTools.GetXrecordByKey_value(extDict, "BLOCK_TYPE"));
+                Assert.Null(DictTools.GetXrecordByKey_value(extDict, "Depths"));
+                Assert.Null(DictTools.GetXrecordByKey_value(ObjectId.Null, "Widths"));
 
                 ObjectId infoId = db.AddNamedDictionary("Projectinfo");
                 Assert.True(db.AddNamedDictionary("Projectinfo").IsNull);
@@ -153,7 +153,7 @@ namespace ZenleVio.Tests
                 Assert.Null(PropertyTools.NewAttr("NoSuchDrawing"));
                 EntityAttr device = (EntityAttr)PropertyTools.NewAttr("D0001");
                 Assert.Equal("SB001_1", device.BlockName);
-                Assert.True(BaseTools.IsHaveBlock("SB001_1"));
+                Assert.True(BlockTools.IsHaveBlock("SB001_1"));
                 Assert.Equal(emEntityType.DEVICE, device.DrawingType);
                 Assert.Equal(emEntityStyle.VirticalView, device.DrawingStyle);
                 Assert.Equal(emCodePos.Top, device.CodePos);
@@ -212,6 +212,7 @@ namespace ZenleVio.Tests
         public void DrawnRouteIsStraightenedWithAHopAtACrossingAndAGapAtABlock()
         {
             Database db = TestHost.NewDrawing().Database;
+            LineTypeTools.CreateLineType();
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
                 LinqToCAD.AddToModelSpace(db, new Line(new Point3d(5000, -2000, 0), new Point3d(5000, 2000, 0)));

@@ -200,7 +200,7 @@ namespace ZenleVio.Tests
             Assert.Equal(new List<ObjectId> { axis }, AxisTools.FindAllAxis(emEntityStyle.Axis, emEntityType.Axis));
             Assert.Null(AxisTools.FindAllAxis(emEntityStyle.LOCATE, emEntityType.AXIS));
             Assert.Null(AxisTools.FindOtherAxis());
-            Assert.Equal("GRID_1F", AxisTools.GetAxisName(axis));
+            Assert.Equal("GRID_1F", BlockTools.BlockName(axis));
 
             // nothing picked gives null; a pick keeps grids of the style drawn for architecture; YD keeps whatever is picked
             Assert.Null(AxisTools.GetSelectedAxis(emEntityStyle.AXIS));

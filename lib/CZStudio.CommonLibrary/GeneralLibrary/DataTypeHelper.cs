@@ -1,5 +1,3 @@
-using System;
-
 namespace CZStudio.CommonLibrary.GeneralLibrary
 {
     /// <summary>

@@ -50,7 +50,7 @@ namespace ZenleVio.CAD.DrawingTools
                     if (!string.IsNullOrEmpty(XDataTools.GetXDataValue(floor, "FloorHeight")) &&
                         "0" != XDataTools.GetXDataValue(floor, "FloorHeight"))
                     {
-                        tempHeight = FloorHeight(XDataTools.GetXDataValue(floor, "FloorHeight"));
+                        tempHeight = XDataTools.GetXDataDouble(floor, "FloorHeight");
                     }
                     else
                     {
@@ -72,7 +72,7 @@ namespace ZenleVio.CAD.DrawingTools
                     // lower storey of height 3000 gives that storey -3000.
                     for (int i = index - 1; i >= 0; i--)
                     {
-                        tempHeight = FloorHeight(XDataTools.GetXDataValue(floors[i], "FloorHeight"));
+                        tempHeight = XDataTools.GetXDataDouble(floors[i], "FloorHeight");
                         height -= tempHeight;
                         XDataTools.AppendDoubleXdata(floors[i], "DesignHeight", height);
                     }
@@ -84,7 +84,7 @@ namespace ZenleVio.CAD.DrawingTools
                     {
                         XDataTools.AppendDoubleXdata(floors[i], "DesignHeight", height);
 
-                        tempHeight = FloorHeight(XDataTools.GetXDataValue(floors[i], "FloorHeight"));
+                        tempHeight = XDataTools.GetXDataDouble(floors[i], "FloorHeight");
                         height += tempHeight;
 
                     }
@@ -103,16 +103,6 @@ namespace ZenleVio.CAD.DrawingTools
             }
 
 
-        }
-
-        /// <summary>
-        /// 层高文字转为数值；空或非数字时为0
-        /// </summary>
-        private static double FloorHeight(string floorHeight)
-        {
-            double height;
-            double.TryParse(floorHeight, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out height);
-            return height;
         }
 
         /// <summary>
@@ -151,9 +141,9 @@ namespace ZenleVio.CAD.DrawingTools
             if (null == ids || ids.Count() == 0) return;
             foreach (ObjectId item in ids)
             {
-                XDataTools.AppendStringXdata(item, "FloorNo", floorNo);
-                XDataTools.AppendStringXdata(item, "Floor", floor);
-                XDataTools.AppendStringXdata(item, "DeviceFloor", deviceFloor.ToString());
+                XDataTools.AddXData(item, "FloorNo", floorNo);
+                XDataTools.AddXData(item, "Floor", floor);
+                XDataTools.AddXData(item, "DeviceFloor", deviceFloor.ToString());
             }
         }
 

@@ -66,11 +66,11 @@ namespace ZenleVio.CAD.DrawingTools
                     // texts keep their old string.
                     dbText.TextString = name;
                     dbText.DowngradeOpen();
-                    XDataTools.SetXDataValue(axis, "Name", name);
+                    XDataTools.AddXData(axis, "Name", name);
                     return true;
                 }
             }
-            XDataTools.SetXDataValue(axis, "Name", name);
+            XDataTools.AddXData(axis, "Name", name);
             return true;
         }
 

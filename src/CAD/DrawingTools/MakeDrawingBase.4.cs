@@ -352,14 +352,7 @@ namespace ZenleVio.CAD.DrawingTools
                 {
                     db.ReadDwgFile(path, System.IO.FileShare.Read, true, null);
                     db.CloseInput(true);
-                    ObjectIdCollection ids = new ObjectIdCollection();
-                    using (Transaction sourceTrans = db.TransactionManager.StartTransaction())
-                    {
-                        BlockTable sourceTable = (BlockTable)sourceTrans.GetObject(db.BlockTableId, OpenMode.ForRead);
-                        foreach (ObjectId id in (BlockTableRecord)sourceTrans.GetObject(sourceTable[BlockTableRecord.ModelSpace], OpenMode.ForRead))
-                            ids.Add(id);
-                        sourceTrans.Commit();
-                    }
+                    ObjectIdCollection ids = db.GetDbModelSpaceEntities();
                     // 名称"*U"使块表为新记录取一个匿名块名
                     BlockTableRecord record = new BlockTableRecord { Name = "*U", Origin = db.Insbase };
                     using (Transaction trans = CADDB.TransactionManager.StartTransaction())

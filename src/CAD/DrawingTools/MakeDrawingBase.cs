@@ -167,7 +167,7 @@ namespace ZenleVio.CAD.DrawingTools
 
             var attr = (EntityAttr)PropertyTools.GetProperty(refId, trans);
 
-            var val = attr.Elevation;
+            var val = attr.OffsetHeight;
 
             var ids = AxisTools.FindAllAxis();
 
@@ -179,7 +179,7 @@ namespace ZenleVio.CAD.DrawingTools
             if (isAdd)
                 return;
 
-            var oldVal = otherAttr.Elevation;
+            var oldVal = otherAttr.DesignHeight;
             // The offset is the axis elevation minus the element elevation. Example: axis 3000 and
             // element 2800 give 200.
             var tempVal = oldVal - val;
@@ -216,9 +216,9 @@ namespace ZenleVio.CAD.DrawingTools
             var findRef = attr.DrawingStyle == emEntityStyle.Wall;
             if (findRef)
             {
-                // RemarkRef holds ';'-separated handles of attached elements, and empty entries
+                // RefHandle holds ';'-separated handles of attached elements, and empty entries
                 // are dropped.
-                var lstRef = attr.RemarkRef.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                var lstRef = attr.RefHandle.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 foreach (var refData in lstRef)
                 {
                     var objId = BlockTools.GetObjectId(Convert.ToInt64(refData));
@@ -255,7 +255,7 @@ namespace ZenleVio.CAD.DrawingTools
             PropertyTools.AddUpdateProperty(otherId, "OffsetHeight", newValue.ToString());
 
             var otherAttr = (BaseAttr)PropertyTools.GetProperty(otherId, trans);
-            var lstId = otherAttr.RemarkRef.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            var lstId = otherAttr.RefHandle.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             foreach (var data in lstId)
             {
                 // Skips the entry equal to this element's RefHandle. The element itself was

@@ -72,15 +72,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get { return handle; }
         }
 
-        public RXClass ObjectClass
-        {
-            get
-            {
-                DBObject obj = Peek();
-                return obj == null ? null : obj.GetRXClass();
-            }
-        }
-
         /// <summary>The object, without opening it (null when missing).</summary>
         internal DBObject Peek()
         {
@@ -293,15 +284,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
     [Serializable]
     public struct Extents3d
     {
-        private Point3d min;
-        private Point3d max;
-        private bool set;
+        private readonly Point3d min;
+        private readonly Point3d max;
 
         public Extents3d(Point3d min, Point3d max)
         {
             this.min = min;
             this.max = max;
-            set = true;
         }
 
         public Point3d MinPoint
@@ -312,44 +301,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d MaxPoint
         {
             get { return max; }
-        }
-
-        public void Set(Point3d min, Point3d max)
-        {
-            this = new Extents3d(min, max);
-        }
-
-        public void AddPoint(Point3d point)
-        {
-            if (!set)
-            {
-                this = new Extents3d(point, point);
-                return;
-            }
-            min = new Point3d(Math.Min(min.X, point.X), Math.Min(min.Y, point.Y), Math.Min(min.Z, point.Z));
-            max = new Point3d(Math.Max(max.X, point.X), Math.Max(max.Y, point.Y), Math.Max(max.Z, point.Z));
-        }
-
-        public void AddExtents(Extents3d src)
-        {
-            if (!src.set)
-            {
-                return;
-            }
-            AddPoint(src.min);
-            AddPoint(src.max);
-        }
-
-        public void TransformBy(Matrix3d transform)
-        {
-            Point3d a = min, b = max;
-            var result = new Extents3d();
-            for (int i = 0; i < 8; i++)
-            {
-                var p = new Point3d((i & 1) == 0 ? a.X : b.X, (i & 2) == 0 ? a.Y : b.Y, (i & 4) == 0 ? a.Z : b.Z);
-                result.AddPoint(p.TransformBy(transform));
-            }
-            this = result;
         }
 
         public override string ToString()
@@ -371,11 +322,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             this.value = value;
         }
 
-        public TypedValue(int typeCode)
-            : this(typeCode, null)
-        {
-        }
-
         public short TypeCode
         {
             get { return typeCode; }
@@ -394,13 +340,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     /// <summary>A list of TypedValues (XData, Xrecord data, filters).</summary>
     [Serializable]
-    public class ResultBuffer : DisposableWrapper, IEnumerable
+    public class ResultBuffer : DisposableWrapper
     {
         private readonly List<TypedValue> values = new List<TypedValue>();
-
-        public ResultBuffer()
-        {
-        }
 
         public ResultBuffer(params TypedValue[] values)
         {
@@ -408,11 +350,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 this.values.AddRange(values);
             }
-        }
-
-        public void Add(TypedValue value)
-        {
-            values.Add(value);
         }
 
         public TypedValue[] AsArray()
@@ -431,11 +368,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return (code >= 0 && code <= 9) || (code >= 300 && code <= 309) || (code >= 1000 && code <= 1003);
         }
 
-        public IEnumerator GetEnumerator()
-        {
-            return values.GetEnumerator();
-        }
-
         public override string ToString()
         {
             return "(" + string.Join(",", values.Select(v => v.ToString())) + ")";
@@ -445,84 +377,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>DXF group codes.</summary>
     public enum DxfCode
     {
-        Invalid = -9999,
-        XDictionary = -6,
-        PReactors = -5,
         Operator = -4,
-        XDataStart = -3,
-        HeaderId = -2,
-        FirstEntityId = -2,
-        End = -1,
         Start = 0,
         Text = 1,
-        XRefPath = 1,
-        ShapeName = 2,
         BlockName = 2,
-        AttributeTag = 2,
-        SymbolTableName = 2,
-        MstyleName = 2,
-        SymbolTableRecordName = 2,
         AttributePrompt = 3,
-        DimStyleName = 3,
-        LinetypeProse = 3,
-        TextFontFile = 3,
-        Description = 3,
-        DimPostString = 3,
-        TextBigFontFile = 4,
-        DimensionAlternativePrefixSuffix = 4,
-        CLShapeName = 4,
-        SymbolTableRecordComments = 4,
-        Handle = 5,
-        DimensionBlock = 5,
-        LinetypeName = 6,
-        DimBlk1 = 6,
-        TextStyleName = 7,
-        DimBlk2 = 7,
-        LayerName = 8,
-        CLShapeText = 9,
         XCoordinate = 10,
-        YCoordinate = 20,
-        ZCoordinate = 30,
-        Elevation = 38,
-        Thickness = 39,
         Real = 40,
-        TxtSize = 40,
-        TxtStyleXScale = 41,
-        TxtStylePSize = 42,
-        LinetypeScale = 48,
-        DashLength = 49,
-        Angle = 50,
-        Visibility = 60,
-        Color = 62,
         Int16 = 70,
         Int32 = 90,
-        ControlString = 102,
-        Int64 = 160,
-        Bool = 290,
-        XTextString = 300,
-        BinaryChunk = 310,
-        ArbitraryHandle = 320,
-        SoftPointerId = 330,
-        HardPointerId = 340,
-        SoftOwnershipId = 350,
-        HardOwnershipId = 360,
-        LineWeight = 370,
-        LayoutName = 410,
-        Comment = 999,
         ExtendedDataAsciiString = 1000,
         ExtendedDataRegAppName = 1001,
-        ExtendedDataControlString = 1002,
-        ExtendedDataLayerName = 1003,
-        ExtendedDataBinaryChunk = 1004,
-        ExtendedDataHandle = 1005,
-        ExtendedDataXCoordinate = 1010,
-        ExtendedDataWorldXCoordinate = 1011,
-        ExtendedDataWorldXDisp = 1012,
-        ExtendedDataWorldXDir = 1013,
         ExtendedDataReal = 1040,
-        ExtendedDataDist = 1041,
-        ExtendedDataScale = 1042,
-        ExtendedDataInteger16 = 1070,
         ExtendedDataInteger32 = 1071,
     }
 
@@ -531,62 +397,28 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         ForRead = 0,
         ForWrite = 1,
-        ForNotify = 2,
     }
 
     /// <summary>What cloning does with a symbol-table record that the destination already has.</summary>
     public enum DuplicateRecordCloning
     {
-        NotApplicable = 0,
         Ignore = 1,
         Replace = 2,
-        XrefMangleName = 3,
-        MangleName = 4,
     }
 
     /// <summary>Drawing file versions.</summary>
     public enum DwgVersion
     {
-        AC1015 = 23,
         AC1800 = 25,
-        AC1021 = 27,
-        AC1024 = 29,
         AC1027 = 31,
-        AC1032 = 33,
         Newest = 33,
-        Current = 33,
     }
 
     /// <summary>Line weights in hundredths of a millimetre.</summary>
     public enum LineWeight
     {
         ByLineWeightDefault = -3,
-        ByBlock = -2,
-        ByLayer = -1,
         LineWeight000 = 0,
-        LineWeight005 = 5,
-        LineWeight009 = 9,
-        LineWeight013 = 13,
-        LineWeight015 = 15,
-        LineWeight018 = 18,
-        LineWeight020 = 20,
-        LineWeight025 = 25,
-        LineWeight030 = 30,
-        LineWeight035 = 35,
-        LineWeight040 = 40,
-        LineWeight050 = 50,
-        LineWeight053 = 53,
-        LineWeight060 = 60,
-        LineWeight070 = 70,
-        LineWeight080 = 80,
-        LineWeight090 = 90,
-        LineWeight100 = 100,
-        LineWeight106 = 106,
-        LineWeight120 = 120,
-        LineWeight140 = 140,
-        LineWeight158 = 158,
-        LineWeight200 = 200,
-        LineWeight211 = 211,
     }
 
     /// <summary>A list of ObjectIds.</summary>
@@ -611,33 +443,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId this[int index]
         {
             get { return ids[index]; }
-            set { ids[index] = value; }
         }
 
         public int Add(ObjectId value)
         {
             ids.Add(value);
             return ids.Count - 1;
-        }
-
-        public void Remove(ObjectId value)
-        {
-            ids.Remove(value);
-        }
-
-        public bool Contains(ObjectId value)
-        {
-            return ids.Contains(value);
-        }
-
-        public int IndexOf(ObjectId value)
-        {
-            return ids.IndexOf(value);
-        }
-
-        public void Clear()
-        {
-            ids.Clear();
         }
 
         public void CopyTo(ObjectId[] array, int index)
@@ -677,13 +488,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>The object that was erased (or unerased).</summary>
     public class ObjectErasedEventArgs : ObjectEventArgs
     {
-        public ObjectErasedEventArgs(DBObject dbObject, bool erased)
+        public ObjectErasedEventArgs(DBObject dbObject)
             : base(dbObject)
         {
-            Erased = erased;
         }
-
-        public bool Erased { get; private set; }
     }
 
     /// <summary>Host services: the working database.</summary>
@@ -696,10 +504,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public static class SymbolUtilityServices
     {
         private const string Invalid = "<>/\\\":;?*|,=`";
-
-        public const string BlockModelSpaceName = "*Model_Space";
-
-        public const string BlockPaperSpaceName = "*Paper_Space";
 
         public static void ValidateSymbolName(string name, bool allowVerticalBar)
         {

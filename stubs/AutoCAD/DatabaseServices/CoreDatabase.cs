@@ -26,7 +26,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal sealed class Header
         {
             internal ObjectId BlockTable, LayerTable, LinetypeTable, TextStyleTable, DimStyleTable, RegAppTable, ViewTable, Nod;
-            internal ObjectId Clayer, Celtype, Textstyle, Dimstyle;
+            internal ObjectId Clayer, Celtype, Textstyle;
             internal Point3d Insbase, Ucsorg;
         }
 
@@ -80,11 +80,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get { return hdr.RegAppTable; }
         }
 
-        public ObjectId ViewTableId
-        {
-            get { return hdr.ViewTable; }
-        }
-
         public ObjectId NamedObjectsDictionaryId
         {
             get { return hdr.Nod; }
@@ -131,13 +126,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId Textstyle
         {
             get { return hdr.Textstyle; }
-            set { hdr.Textstyle = value; }
-        }
-
-        public ObjectId Dimstyle
-        {
-            get { return hdr.Dimstyle; }
-            set { hdr.Dimstyle = value; }
         }
 
         public Point3d Insbase
@@ -149,10 +137,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d Ucsorg
         {
             get { return hdr.Ucsorg; }
-            set { hdr.Ucsorg = value; }
         }
-
-        public string Filename { get; private set; }
 
         public SecurityParameters SecurityParameters
         {
@@ -178,7 +163,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>
         /// Loads linetypes ("*" for all) from a .lin file: the path itself, or a file of that name next to the
-        /// stand-in assembly or in the current folder. A missing acad.lin/acadiso.lin gives a record without pattern.
+        /// stand-in assembly or in the current folder (the stand-in ships acad.lin and acadiso.lin there).
         /// </summary>
         public void LoadLineTypeFile(string ltypeName, string filename)
         {
@@ -192,16 +177,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             bool all = ltypeName == "*";
             if (path == null)
             {
-                string file = Path.GetFileName(filename).ToLowerInvariant();
-                if (file != "acad.lin" && file != "acadiso.lin")
-                {
-                    throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.FileNotFound, "eFileNotFound: " + filename);
-                }
-                if (!all)
-                {
-                    AddLinetype(table, new LinetypeTableRecord { name = ltypeName });
-                }
-                return;
+                throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.FileNotFound, "eFileNotFound: " + filename);
             }
             bool found = false;
             LinetypeTableRecord current = null;
@@ -216,7 +192,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     if (all ? !table.Has(name) : name.Equals(ltypeName, StringComparison.OrdinalIgnoreCase))
                     {
                         current = new LinetypeTableRecord { name = name };
-                        current.Comments = current.AsciiDescription = comma < 0 ? "" : line.Substring(comma + 1).Trim();
+                        current.AsciiDescription = comma < 0 ? "" : line.Substring(comma + 1).Trim();
                     }
                 }
                 else if (current != null && line.StartsWith("A", StringComparison.OrdinalIgnoreCase))
@@ -453,7 +429,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 }
             }
             obj.OnErased(erasing);
-            ObjectErased?.Invoke(this, new ObjectErasedEventArgs(obj, erasing));
+            ObjectErased?.Invoke(this, new ObjectErasedEventArgs(obj));
         }
 
         /// <summary>Fires ObjectModified for a modified live object, then clears its modification flags.</summary>
@@ -465,7 +441,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             obj.modified = false;
             obj.modifiedXData = false;
-            obj.isNew = false;
         }
 
         /// <summary>Ends a transaction: a nested commit hands everything to the parent; Abort restores the snapshots.</summary>
@@ -552,8 +527,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Record(ltt, 0x16, continuous);
             var standard = new DimStyleTableRecord { name = "Standard" };
             standard.Dimtxsty = hdr.Textstyle;
-            hdr.Dimstyle = Record(ds, 0x17, standard);
-            Entry(mls, 0x18, "Standard", new MLeaderStyle { Name = "Standard" });
+            Record(ds, 0x17, standard);
+            Entry(mls, 0x18, "Standard", new MLeaderStyle());
             Record(bt, 0x1B, new BlockTableRecord { name = BlockTableRecord.PaperSpace });
             Record(bt, 0x1F, new BlockTableRecord { name = BlockTableRecord.ModelSpace });
             seed = 0x20;
@@ -602,11 +577,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Transaction(Database database)
         {
             db = database;
-        }
-
-        public TransactionManager TransactionManager
-        {
-            get { return db.TransactionManager; }
         }
 
         public DBObject GetObject(ObjectId id, OpenMode mode)
@@ -738,11 +708,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Transaction TopTransaction
         {
             get { return db.TopTx; }
-        }
-
-        public int NumberOfActiveTransactions
-        {
-            get { return db.Transactions.Count; }
         }
 
         public Transaction StartTransaction()

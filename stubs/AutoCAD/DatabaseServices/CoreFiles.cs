@@ -42,7 +42,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 fs.Write(Magic, 0, Magic.Length);
                 fs.Write(data, 0, data.Length);
             }
-            Filename = fileName;
         }
 
         public void ReadDwgFile(string fileName, FileShare mode, bool allowCPConversion, string password)
@@ -64,21 +63,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             var image = (Image)IdContext.ForDatabase(this, null).Load(all.Skip(Magic.Length).ToArray());
             LoadImage(image);
-            Filename = fileName;
         }
 
         /// <summary>The file was read completely; nothing stays open.</summary>
         public void CloseInput(bool closeFile)
         {
-        }
-
-        /// <summary>A copy of the whole drawing with the same handles.</summary>
-        public Database Wblock()
-        {
-            var copy = new Database(false, true);
-            byte[] data = IdContext.ForDatabase(null, null).Save(TakeImage());
-            copy.LoadImage((Image)IdContext.ForDatabase(copy, null).Load(data));
-            return copy;
         }
 
         /// <summary>A new drawing holding copies of the given objects in its model space, with that base point.</summary>

@@ -1,6 +1,5 @@
 // Stand-in for the AutoCAD .NET API: DBObject (open modes, XData, extension dictionary, erase), Xrecord, DBDictionary and Group.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -31,7 +30,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         [NonSerialized] internal Transaction writer;
         [NonSerialized] internal bool modified;
         [NonSerialized] internal bool modifiedXData;
-        [NonSerialized] internal bool isNew;
 
         public Database Database
         {
@@ -68,16 +66,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get { return db == null || openMode == 2; }
         }
 
-        public bool IsReadEnabled
-        {
-            get { return db == null || openMode > 0; }
-        }
-
-        public bool IsNewObject
-        {
-            get { return db == null || isNew; }
-        }
-
         public bool IsModified
         {
             get { return modified; }
@@ -89,11 +77,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public bool IsCancelling
-        {
-            get { return false; }
-        }
-
-        public bool IsUndoing
         {
             get { return false; }
         }
@@ -340,7 +323,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             writer = null;
             modified = isNewObject;
             modifiedXData = false;
-            isNew = isNewObject;
         }
     }
 
@@ -377,15 +359,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     /// <summary>Dictionary of owned objects by case-insensitive key, kept in key order.</summary>
     [Serializable]
-    public class DBDictionary : DBObject, IEnumerable
+    public class DBDictionary : DBObject
     {
         private readonly List<string> keys = new List<string>();
         private readonly List<ObjectId> values = new List<ObjectId>();
-
-        public int Count
-        {
-            get { return values.Count(v => !v.IsErased); }
-        }
 
         public ObjectId SetAt(string searchKey, DBObject newValue)
         {
@@ -437,11 +414,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return i >= 0 && !values[i].IsErased;
         }
 
-        public bool Contains(ObjectId id)
-        {
-            return !id.IsErased && values.Contains(id);
-        }
-
         public ObjectId Remove(string key)
         {
             AssertWriteEnabled();
@@ -456,26 +428,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return id;
         }
 
-        public void Remove(ObjectId id)
-        {
-            AssertWriteEnabled();
-            int i = values.IndexOf(id);
-            if (i < 0)
-            {
-                throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.KeyNotFound);
-            }
-            keys.RemoveAt(i);
-            values.RemoveAt(i);
-        }
-
         public DbDictionaryEnumerator GetEnumerator()
         {
             return new DbDictionaryEnumerator(Enumerable.Range(0, keys.Count).Select(i => new DBDictionaryEntry(keys[i], values[i])).ToList());
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
 
         /// <summary>The key of an entry (null when the id is not in the dictionary).</summary>
@@ -524,7 +479,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     }
 
     /// <summary>Enumerates the live entries of a DBDictionary as it was when enumeration started.</summary>
-    public class DbDictionaryEnumerator : IEnumerator, IDisposable
+    public class DbDictionaryEnumerator : IDisposable
     {
         private readonly List<DBDictionaryEntry> entries;
         private int index = -1;
@@ -539,21 +494,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get { return entries[index]; }
         }
 
-        object IEnumerator.Current
-        {
-            get { return Current; }
-        }
-
-        public string Key
-        {
-            get { return Current.Key; }
-        }
-
-        public ObjectId Value
-        {
-            get { return Current.Value; }
-        }
-
         public bool MoveNext()
         {
             do
@@ -562,11 +502,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             while (index < entries.Count && entries[index].Value.IsErased);
             return index < entries.Count;
-        }
-
-        public void Reset()
-        {
-            index = -1;
         }
 
         public void Dispose()
@@ -584,11 +519,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private readonly List<ObjectId> ids = new List<ObjectId>();
         private string description = "";
         private bool selectable = true;
-        private bool anonymous;
-
-        public Group()
-        {
-        }
 
         public Group(string description, bool selectable)
         {
@@ -608,7 +538,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Description
         {
             get { return description; }
-            set { AssertWriteEnabled(); description = value ?? ""; }
         }
 
         public bool Selectable
@@ -619,18 +548,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public bool IsAnonymous
         {
-            get { return anonymous || Name.StartsWith("*", StringComparison.Ordinal); }
+            get { return Name.StartsWith("*", StringComparison.Ordinal); }
         }
 
         public int NumEntities
         {
             get { return GetAllEntityIds().Length; }
-        }
-
-        public void SetAnonymous()
-        {
-            AssertWriteEnabled();
-            anonymous = true;
         }
 
         public void Append(ObjectId id)
@@ -640,14 +563,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 ids.Add(id);
                 Link(id, true);
-            }
-        }
-
-        public void Append(ObjectIdCollection ids)
-        {
-            foreach (ObjectId id in ids)
-            {
-                Append(id);
             }
         }
 

@@ -11,7 +11,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     /// <summary>Table of named records with case-insensitive names.</summary>
     [Serializable]
-    public abstract class SymbolTable : DBObject, IEnumerable
+    public abstract class SymbolTable : DBObject
     {
         internal readonly List<ObjectId> records = new List<ObjectId>();
 
@@ -33,11 +33,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Has(string key)
         {
             return Find(key) != null;
-        }
-
-        public bool Has(ObjectId id)
-        {
-            return !id.IsErased && records.Contains(id);
         }
 
         public ObjectId Add(SymbolTableRecord value)
@@ -81,11 +76,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public SymbolTableEnumerator GetEnumerator()
         {
             return new SymbolTableEnumerator(records.ToList());
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
 
         /// <summary>The live record of a name (null when none).</summary>
@@ -187,11 +177,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public bool IsDependent
-        {
-            get { return name.Contains("|"); }
-        }
-
         public override string ToString()
         {
             return name;
@@ -277,11 +262,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public List<DynamicBlockReferenceProperty> DynamicPropertyDefinitions
         {
             get { return dynamicProperties; }
-        }
-
-        public bool IsDynamicBlock
-        {
-            get { return dynamicProperties.Count > 0; }
         }
 
         public ObjectId AppendEntity(Entity entity)
@@ -384,10 +364,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private Color color = Color.FromColorIndex(ColorMethod.ByAci, 7);
         private LineWeight lineWeight = LineWeight.ByLineWeightDefault;
         private bool off;
-        private bool frozen;
-        private bool locked;
-        private bool plottable = true;
-        private string description = "";
         [NonSerialized] internal bool used;
 
         public Color Color
@@ -412,30 +388,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             get { return off; }
             set { AssertWriteEnabled(); off = value; }
-        }
-
-        public bool IsFrozen
-        {
-            get { return frozen; }
-            set { AssertWriteEnabled(); frozen = value; }
-        }
-
-        public bool IsLocked
-        {
-            get { return locked; }
-            set { AssertWriteEnabled(); locked = value; }
-        }
-
-        public bool IsPlottable
-        {
-            get { return plottable; }
-            set { AssertWriteEnabled(); plottable = value; }
-        }
-
-        public string Description
-        {
-            get { return description; }
-            set { AssertWriteEnabled(); description = value ?? ""; }
         }
 
         /// <summary>Valid after LayerTable.GenerateUsageData.</summary>
@@ -464,7 +416,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             internal double Length;
             internal ObjectId Style;
-            internal int Shape;
             internal Vector2d Offset;
             internal double Scale = 1;
             internal double Rotation;
@@ -473,9 +424,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal readonly List<Dash> dashes = new List<Dash>();
         private string description = "";
-        private string comments = "";
         private double patternLength;
-        private bool scaledToFit;
 
         public string AsciiDescription
         {
@@ -483,22 +432,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); description = value ?? ""; }
         }
 
-        public string Comments
-        {
-            get { return comments; }
-            set { AssertWriteEnabled(); comments = value ?? ""; }
-        }
-
         public double PatternLength
         {
             get { return patternLength; }
             set { AssertWriteEnabled(); patternLength = value; }
-        }
-
-        public bool IsScaledToFit
-        {
-            get { return scaledToFit; }
-            set { AssertWriteEnabled(); scaledToFit = value; }
         }
 
         public int NumDashes
@@ -529,31 +466,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             At(index).Length = value;
         }
 
-        public ObjectId ShapeStyleAt(int index)
-        {
-            return At(index).Style;
-        }
-
         public void SetShapeStyleAt(int index, ObjectId value)
         {
             AssertWriteEnabled();
             At(index).Style = value;
-        }
-
-        public int ShapeNumberAt(int index)
-        {
-            return At(index).Shape;
-        }
-
-        public void SetShapeNumberAt(int index, int value)
-        {
-            AssertWriteEnabled();
-            At(index).Shape = value;
-        }
-
-        public Vector2d ShapeOffsetAt(int index)
-        {
-            return At(index).Offset;
         }
 
         public void SetShapeOffsetAt(int index, Vector2d value)
@@ -562,20 +478,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             At(index).Offset = value;
         }
 
-        public double ShapeScaleAt(int index)
-        {
-            return At(index).Scale;
-        }
-
         public void SetShapeScaleAt(int index, double value)
         {
             AssertWriteEnabled();
             At(index).Scale = value;
-        }
-
-        public double ShapeRotationAt(int index)
-        {
-            return At(index).Rotation;
         }
 
         public void SetShapeRotationAt(int index, double value)

@@ -8,54 +8,33 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>What a multileader carries at its landing.</summary>
     public enum ContentType
     {
-        NoneContent = 0,
-        BlockContent = 1,
         MTextContent = 2,
-        ToleranceContent = 3,
     }
 
     /// <summary>Where a multileader's landing meets its text.</summary>
     public enum TextAttachmentType
     {
-        AttachmentTopOfTop = 0,
-        AttachmentMiddleOfTop = 1,
         AttachmentMiddle = 2,
-        AttachmentMiddleOfBottom = 3,
         AttachmentBottomOfBottom = 4,
-        AttachmentBottomLine = 5,
-        AttachmentBottomOfTopLine = 6,
-        AttachmentBottomOfTop = 7,
-        AttachmentAllLine = 8,
     }
 
     /// <summary>The side of the content a leader comes from.</summary>
     public enum LeaderDirectionType
     {
-        UnknownLeader = 0,
         LeftLeader = 1,
         RightLeader = 2,
-        TopLeader = 3,
-        BottomLeader = 4,
     }
 
-    /// <summary>A dimension with a style and an optional text override.</summary>
+    /// <summary>A dimension with a style.</summary>
     [Serializable]
     public abstract class Dimension : Entity
     {
         private ObjectId dimensionStyle;
-        private string dimensionText = string.Empty;
 
         public ObjectId DimensionStyle
         {
             get { return dimensionStyle; }
             set { CheckWrite(); dimensionStyle = value; }
-        }
-
-        /// <summary>The text override; empty shows the measurement.</summary>
-        public string DimensionText
-        {
-            get { return dimensionText; }
-            set { CheckWrite(); dimensionText = value ?? string.Empty; }
         }
     }
 
@@ -66,19 +45,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private Point3d xLine1Point;
         private Point3d xLine2Point;
         private Point3d dimLinePoint;
-
-        public AlignedDimension()
-        {
-        }
-
-        public AlignedDimension(Point3d xLine1Point, Point3d xLine2Point, Point3d dimensionLinePoint, string dimensionText, ObjectId dimensionStyle)
-        {
-            this.xLine1Point = xLine1Point;
-            this.xLine2Point = xLine2Point;
-            dimLinePoint = dimensionLinePoint;
-            DimensionText = dimensionText;
-            DimensionStyle = dimensionStyle;
-        }
 
         public Point3d XLine1Point
         {
@@ -123,16 +89,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     [Serializable]
     public class MLeader : Entity
     {
-        [Serializable]
-        private sealed class LeaderLine
-        {
-            public int Leader;
-            public List<Point3d> Points = new List<Point3d>();
-        }
-
         private ObjectId mleaderStyle;
         private int leaderCount;
-        private List<LeaderLine> lines = new List<LeaderLine>();
+        private List<List<Point3d>> lines = new List<List<Point3d>>();
         private ContentType contentType = ContentType.MTextContent;
         private MText mtext;
 
@@ -170,23 +129,23 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 throw new Autodesk.AutoCAD.Runtime.Exception(Autodesk.AutoCAD.Runtime.ErrorStatus.InvalidIndex);
             }
-            lines.Add(new LeaderLine { Leader = leaderIndex });
+            lines.Add(new List<Point3d>());
             return lines.Count - 1;
         }
 
         public void AddFirstVertex(int leaderLineIndex, Point3d point)
         {
             CheckWrite();
-            Line(leaderLineIndex).Points.Insert(0, point);
+            Line(leaderLineIndex).Insert(0, point);
         }
 
         public void AddLastVertex(int leaderLineIndex, Point3d point)
         {
             CheckWrite();
-            Line(leaderLineIndex).Points.Add(point);
+            Line(leaderLineIndex).Add(point);
         }
 
-        private LeaderLine Line(int index)
+        private List<Point3d> Line(int index)
         {
             if (index < 0 || index >= lines.Count)
             {
@@ -205,7 +164,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var ext = new ExtentsBuilder();
             foreach (var line in lines)
             {
-                line.Points.ForEach(p => ext.Add(p));
+                line.ForEach(p => ext.Add(p));
             }
             if (contentType == ContentType.MTextContent && mtext != null)
             {
@@ -216,10 +175,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal override void ApplyTransform(Matrix3d transform)
         {
-            foreach (var line in lines)
-            {
-                line.Points = line.Points.ConvertAll(p => p.TransformBy(transform));
-            }
+            lines = lines.ConvertAll(line => line.ConvertAll(p => p.TransformBy(transform)));
             if (mtext != null)
             {
                 mtext.ApplyTransform(transform);
@@ -231,7 +187,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     [Serializable]
     public class MLeaderStyle : DBObject
     {
-        private string name = string.Empty;
         private double arrowSize = 4;
         private bool enableDogleg = true;
         private double landingGap = 2;
@@ -247,7 +202,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>A new style with the settings of another one.</summary>
         public MLeaderStyle(MLeaderStyle other)
         {
-            name = other.name;
             arrowSize = other.arrowSize;
             enableDogleg = other.enableDogleg;
             landingGap = other.landingGap;
@@ -255,12 +209,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             textStyleId = other.textStyleId;
             leftAttachment = other.leftAttachment;
             rightAttachment = other.rightAttachment;
-        }
-
-        public string Name
-        {
-            get { return name; }
-            set { AssertWriteEnabled(); name = value ?? string.Empty; }
         }
 
         public double ArrowSize
@@ -310,11 +258,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        /// <summary>Names the style and stores it in the database's multileader style dictionary; returns its id.</summary>
+        /// <summary>Stores the style under the name in the database's multileader style dictionary; returns its id.</summary>
         public ObjectId PostMLeaderStyleToDb(Database db, string styleName)
         {
             var dict = (DBDictionary)db.MLeaderStyleDictionaryId.GetObject(OpenMode.ForWrite);
-            name = styleName;
             return dict.SetAt(styleName, this);
         }
     }

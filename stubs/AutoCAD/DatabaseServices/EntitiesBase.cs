@@ -1,6 +1,5 @@
 // Stand-in for the AutoCAD .NET API: Entity and Curve, and the shared geometry helpers of the entity classes.
 using System;
-using System.Collections.Generic;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
@@ -14,7 +13,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private string layer = "0";
         private string linetype = "ByLayer";
         private Color color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
-        private LineWeight lineWeight = LineWeight.ByLayer;
         private bool visible = true;
         [NonSerialized]
         private bool highlighted;
@@ -23,13 +21,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             get { return layer; }
             set { CheckWrite(); layer = value; }
-        }
-
-        /// <summary>The layer record of <see cref="Layer"/> in the database (Null when not resident or missing).</summary>
-        public ObjectId LayerId
-        {
-            get { return EntityDb.LookUp(Database, Database == null ? ObjectId.Null : Database.LayerTableId, layer); }
-            set { Layer = EntityDb.NameOf(value); }
         }
 
         public Color Color
@@ -56,22 +47,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { Linetype = EntityDb.NameOf(value); }
         }
 
-        public LineWeight LineWeight
-        {
-            get { return lineWeight; }
-            set { CheckWrite(); lineWeight = value; }
-        }
-
         public bool Visible
         {
             get { return visible; }
             set { CheckWrite(); visible = value; }
-        }
-
-        /// <summary>The block table record that owns this entity.</summary>
-        public ObjectId BlockId
-        {
-            get { return OwnerId; }
         }
 
         internal bool IsHighlighted
@@ -132,13 +111,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return (Entity)MemberwiseClone();
         }
 
-        /// <summary>Takes layer, colour, linetype, line weight and visibility from another entity.</summary>
+        /// <summary>Takes layer, colour, linetype and visibility from another entity.</summary>
         internal void CopyEntityProperties(Entity other)
         {
             layer = other.layer;
             linetype = other.linetype;
             color = other.color;
-            lineWeight = other.lineWeight;
             visible = other.visible;
         }
 

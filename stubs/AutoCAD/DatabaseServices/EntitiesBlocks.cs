@@ -78,14 +78,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { CheckWrite(); scaleFactors = value; }
         }
 
-        public Vector3d Normal
-        {
-            get { return normal; }
-            set { CheckWrite(); normal = value.GetNormal(); }
-        }
-
         /// <summary>Maps definition coordinates to the world: base point to Position, then scale, rotation and normal.
-        /// Setting it sets Position, Rotation, ScaleFactors and Normal (a mirror gives a negative X scale).</summary>
+        /// Setting it sets Position, Rotation, ScaleFactors and the normal (a mirror gives a negative X scale).</summary>
         public Matrix3d BlockTransform
         {
             get { return Insertion() * Matrix3d.Displacement(Point3d.Origin - Origin()); }
@@ -119,7 +113,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             });
         }
 
-        /// <summary>Takes Position, Normal, Rotation and ScaleFactors from a placement matrix; the Y and Z scales get the given signs.</summary>
+        /// <summary>Takes Position, the normal, Rotation and ScaleFactors from a placement matrix; the Y and Z scales get the given signs.</summary>
         private void SetInsertion(Matrix3d m, double signY, double signZ)
         {
             var cx = new Vector3d(m[0, 0], m[1, 0], m[2, 0]);
@@ -315,11 +309,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int Count
         {
             get { return Live().Count + owner.PendingAttributes.Count; }
-        }
-
-        public ObjectId this[int index]
-        {
-            get { return Live()[index]; }
         }
 
         /// <summary>Adds an attribute owned by the reference (resident now, or when the reference is appended).</summary>

@@ -78,12 +78,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { CheckWrite(); radius = value; }
         }
 
-        public Vector3d Normal
-        {
-            get { return normal; }
-            set { CheckWrite(); normal = value.GetNormal(); }
-        }
-
         public override Point3d StartPoint
         {
             get { return Ocs.OnCircle(center, normal, radius, 0); }
@@ -123,24 +117,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private double endAngle;
         private Vector3d normal = Vector3d.ZAxis;
 
-        public Arc()
-        {
-        }
-
-        public Arc(Point3d center, double radius, double startAngle, double endAngle)
-            : this(center, Vector3d.ZAxis, radius, startAngle, endAngle)
-        {
-        }
-
-        public Arc(Point3d center, Vector3d normal, double radius, double startAngle, double endAngle)
-        {
-            this.center = center;
-            this.normal = normal.GetNormal();
-            this.radius = radius;
-            this.startAngle = Ocs.Normalize(startAngle);
-            this.endAngle = Ocs.Normalize(endAngle);
-        }
-
         public Point3d Center
         {
             get { return center; }
@@ -163,22 +139,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             get { return endAngle; }
             set { CheckWrite(); endAngle = Ocs.Normalize(value); }
-        }
-
-        public Vector3d Normal
-        {
-            get { return normal; }
-            set { CheckWrite(); normal = value.GetNormal(); }
-        }
-
-        /// <summary>The swept angle, in (0, 2π].</summary>
-        public double TotalAngle
-        {
-            get
-            {
-                double sweep = Ocs.Normalize(endAngle - startAngle);
-                return sweep == 0 ? 2 * Math.PI : sweep;
-            }
         }
 
         public override Point3d StartPoint
@@ -222,7 +182,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double EndWidth;
     }
 
-    /// <summary>The plane geometry of a polyline or hatch loop: vertices with bulges, elevation and normal.</summary>
+    /// <summary>The plane geometry of a polyline: vertices with bulges, elevation and normal.</summary>
     [Serializable]
     internal sealed class PlaneChain
     {
@@ -418,11 +378,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             chain.Vertices[index] = v;
         }
 
-        internal PlaneChain Chain
-        {
-            get { return chain; }
-        }
-
         internal override Entity GeometryCopy()
         {
             var copy = (Polyline)MemberwiseClone();
@@ -452,101 +407,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    /// <summary>The kind of a hatch boundary loop.</summary>
-    [Flags]
-    public enum HatchLoopTypes
-    {
-        Default = 0,
-        External = 1,
-        Polyline = 2,
-        Derived = 4,
-        Textbox = 8,
-        Outermost = 16,
-    }
-
-    /// <summary>A filled area bounded by loops copied from boundary curves.</summary>
+    /// <summary>
+    /// A filled area. The plug-in only reads hatches that a drawing holds, and the stand-in has no way to give one a
+    /// boundary, so a hatch here has no geometry (its extents throw NullExtents, as an empty hatch's do).
+    /// </summary>
     [Serializable]
     public class Hatch : Entity
     {
-        private List<PlaneChain> loops = new List<PlaneChain>();
-
-        public int NumberOfLoops
-        {
-            get { return loops.Count; }
-        }
-
-        /// <summary>Adds a loop made from the geometry of boundary curves (lines, arcs, circles, polylines).</summary>
-        public void AppendLoop(HatchLoopTypes loopType, ObjectIdCollection dbObjIds)
-        {
-            CheckWrite();
-            foreach (ObjectId id in dbObjIds)
-            {
-                loops.Add(ToChain(EntityDb.Open(id) as Curve));
-            }
-        }
-
-        private static PlaneChain ToChain(Curve curve)
-        {
-            var chain = new PlaneChain();
-            var pline = curve as Polyline;
-            if (pline != null)
-            {
-                return pline.Chain.Copy();
-            }
-            var arc = curve as Arc;
-            var circle = curve as Circle;
-            if (arc != null || circle != null)
-            {
-                Vector3d normal = arc != null ? arc.Normal : circle.Normal;
-                Point3d center = arc != null ? arc.Center : circle.Center;
-                double radius = arc != null ? arc.Radius : circle.Radius;
-                double start = arc != null ? arc.StartAngle : 0;
-                double sweep = arc != null ? arc.TotalAngle : Math.PI;
-                Vector3d x, y;
-                Ocs.Axes(normal, out x, out y);
-                chain.Normal = normal;
-                chain.Elevation = center.GetAsVector().DotProduct(normal);
-                var c = new Point2d(center.GetAsVector().DotProduct(x), center.GetAsVector().DotProduct(y));
-                double b = Math.Tan(sweep / 4);
-                chain.Vertices.Add(new PolyVertex { Point = c + new Vector2d(Math.Cos(start), Math.Sin(start)) * radius, Bulge = b });
-                chain.Vertices.Add(new PolyVertex { Point = c + new Vector2d(Math.Cos(start + sweep), Math.Sin(start + sweep)) * radius, Bulge = b });
-                chain.Closed = circle != null;
-                return chain;
-            }
-            var line = curve as Line;
-            if (line != null)
-            {
-                chain.Elevation = line.StartPoint.Z;
-                chain.Vertices.Add(new PolyVertex { Point = new Point2d(line.StartPoint.X, line.StartPoint.Y) });
-                chain.Vertices.Add(new PolyVertex { Point = new Point2d(line.EndPoint.X, line.EndPoint.Y) });
-                return chain;
-            }
-            throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.InvalidInput);
-        }
-
-        internal override Entity GeometryCopy()
-        {
-            var copy = (Hatch)MemberwiseClone();
-            copy.loops = loops.ConvertAll(l => l.Copy());
-            return copy;
-        }
-
         internal override ExtentsBuilder GetExtents()
         {
-            var ext = new ExtentsBuilder();
-            foreach (var loop in loops)
-            {
-                loop.AddExtents(ext);
-            }
-            return ext;
+            return new ExtentsBuilder();
         }
 
         internal override void ApplyTransform(Matrix3d transform)
         {
-            foreach (var loop in loops)
-            {
-                loop.Transform(transform);
-            }
         }
     }
 }

@@ -19,7 +19,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum TextVerticalMode
     {
         TextBase = 0,
-        TextBottom = 1,
         TextVerticalMid = 2,
         TextTop = 3,
     }
@@ -28,14 +27,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum AttachmentPoint
     {
         TopLeft = 1,
-        TopCenter = 2,
-        TopRight = 3,
-        MiddleLeft = 4,
         MiddleCenter = 5,
-        MiddleRight = 6,
-        BottomLeft = 7,
-        BottomCenter = 8,
-        BottomRight = 9,
     }
 
     /// <summary>How the distance between lines of multiline text is applied.</summary>
@@ -127,12 +119,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             get { return height; }
             set { CheckWrite(); height = value; }
-        }
-
-        public double WidthFactor
-        {
-            get { return widthFactor; }
-            set { CheckWrite(); widthFactor = value; }
         }
 
         public double Rotation
@@ -230,7 +216,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class AttributeDefinition : DBText
     {
         private string tag = string.Empty;
-        private string prompt = string.Empty;
         private bool constant;
         private bool invisible;
 
@@ -240,22 +225,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { CheckWrite(); tag = (value ?? string.Empty).ToUpperInvariant(); }
         }
 
-        public string Prompt
-        {
-            get { return prompt; }
-            set { CheckWrite(); prompt = value ?? string.Empty; }
-        }
-
         public bool Constant
         {
             get { return constant; }
-            set { CheckWrite(); constant = value; }
         }
 
         public bool Invisible
         {
             get { return invisible; }
-            set { CheckWrite(); invisible = value; }
         }
     }
 
@@ -269,13 +246,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Tag
         {
             get { return tag; }
-            set { CheckWrite(); tag = (value ?? string.Empty).ToUpperInvariant(); }
         }
 
         public bool Invisible
         {
             get { return invisible; }
-            set { CheckWrite(); invisible = value; }
         }
 
         /// <summary>Takes tag, text, style and placement from a definition, placed by the block transform.</summary>
@@ -297,17 +272,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private Point3d location;
         private string contents = string.Empty;
         private double textHeight = 2.5;
-        private double width;
         private double rotation;
         private AttachmentPoint attachment = AttachmentPoint.TopLeft;
         private LineSpacingStyle lineSpacingStyle = LineSpacingStyle.AtLeast;
         private ObjectId textStyleId;
-
-        public Point3d Location
-        {
-            get { return location; }
-            set { CheckWrite(); location = value; }
-        }
 
         public string Contents
         {
@@ -319,18 +287,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             get { return textHeight; }
             set { CheckWrite(); textHeight = value; }
-        }
-
-        public double Width
-        {
-            get { return width; }
-            set { CheckWrite(); width = value; }
-        }
-
-        public double Rotation
-        {
-            get { return rotation; }
-            set { CheckWrite(); rotation = value; }
         }
 
         public AttachmentPoint Attachment
@@ -379,7 +335,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             double along, across;
             TextMeasure.Transform(transform, ref rotation, out along, out across);
             textHeight *= across;
-            width *= along;
         }
     }
 }

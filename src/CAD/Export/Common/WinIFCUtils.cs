@@ -14,8 +14,8 @@ namespace ZenleVio.CAD.Export.Common
         /// </summary>
         public static int GetIfstoreyDrawingStyle(Handle handle)
         {
-            ObjectId id;
-            if (!BaseTools.CADDB.TryGetObjectId(handle, out id) || id.IsErased)
+            ObjectId id = BlockTools.GetObjectId(handle.Value);
+            if (id.IsNull)
                 return 0;
             string currentFloor = EnumUtilities.GetEnumDescriptionString(typeof(emFloor), emFloor.F2.ToString());
             if (emEntityStyle.Axis.ToString().Equals(XDataTools.GetXDataValue(id, "DrawingStyle"))
