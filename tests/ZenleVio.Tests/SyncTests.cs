@@ -7,6 +7,7 @@ using FSCommon;
 using FSCommon.DB;
 using Mono.Data.Sqlite;
 using OracleServer;
+using WebApi;
 using Xunit;
 using ZenleVio.Update;
 
@@ -15,8 +16,21 @@ namespace ZenleVio.Tests
     /// <summary>
     /// Job 22: the sync copies the server's changed catalogue rows into the local database.
     /// </summary>
-    public class SyncTests
+    public class SyncTests : IDisposable
     {
+        private readonly WebApiServer service = new WebApiServer();
+
+        /// <summary>The sync runs only when the maker's service (or any network) answers: its stand-in is started.</summary>
+        public SyncTests()
+        {
+            service.Start(new Uri(AppInstance.SaveDataUrl).GetLeftPart(UriPartial.Authority));
+        }
+
+        public void Dispose()
+        {
+            service.Stop();
+        }
+
         /// <summary>
         /// Job 22: a new server row is inserted locally, a changed one updates its local row, and one marked deleted
         /// (STATUS 9) removes it; the new sync time is the server's clock (SYSTIMESTAMP), not this machine's.
