@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -35,16 +36,30 @@ namespace ZenleVio.Example
             start.Initialize();
             Console.WriteLine("Loaded " + startType.FullName + "; type a command per line, end of input quits.");
 
+            // One reader owns standard input: a typed line answers the prompt that waits for it (the editor reads
+            // Console.In), else the UI thread runs it as the next command, in the order typed.
+            TextReader typed = Console.In;
+            BlockingCollection<string> lines = new BlockingCollection<string>();
+            Console.SetIn(new LineQueueReader(lines));
             WindowsFormsSynchronizationContext ui = new WindowsFormsSynchronizationContext();
             Thread input = new Thread(() =>
             {
                 string line;
-                while ((line = Console.ReadLine()) != null)
+                while ((line = typed.ReadLine()) != null)
                 {
-                    string text = line;
-                    ui.Send(_ => AcApp.DocumentManager.MdiActiveDocument?.SendStringToExecute(text + " ", true, false, true), null);
+                    lines.Add(line);
+                    ui.Post(_ =>
+                    {
+                        string next;
+                        if (lines.TryTake(out next))
+                        {
+                            AcApp.DocumentManager.MdiActiveDocument?.SendStringToExecute(next + " ", true, false, true);
+                        }
+                    }, null);
                 }
-                ui.Send(_ =>
+                // End of input cancels a waiting prompt, then quits.
+                lines.CompleteAdding();
+                ui.Post(_ =>
                 {
                     start.Terminate();
                     Application.Exit();
@@ -53,6 +68,23 @@ namespace ZenleVio.Example
             input.IsBackground = true;
             input.Start();
             Application.Run();
+        }
+    }
+
+    /// <summary>Console.In of the host: each ReadLine takes the next typed line, waiting for it; null after end of input.</summary>
+    internal sealed class LineQueueReader : TextReader
+    {
+        private readonly BlockingCollection<string> lines;
+
+        internal LineQueueReader(BlockingCollection<string> lines)
+        {
+            this.lines = lines;
+        }
+
+        public override string ReadLine()
+        {
+            string line;
+            return lines.TryTake(out line, Timeout.Infinite) ? line : null;
         }
     }
 }

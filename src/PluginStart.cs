@@ -24,6 +24,7 @@ namespace ZenleVio
         /// </summary>
         public void Initialize()
         {
+            BaseTools.ReadCADVersion();
             AppInstance.localdb = DBHandler.CreateDB();
             docCollectionTools = new DocCollectionTools();
             docCollectionTools.Begin();
@@ -32,11 +33,11 @@ namespace ZenleVio
             {
                 BaseTools.DBTools.Begin(doc.Database);
             }
-            MenuTools.LoadMenu();
-            // 显示选项板（图例、对象属性、成套组合）
+            // 显示选项板（图例、对象属性、成套组合）；先于菜单，加载菜单时关闭临时图纸要清空对象属性选项板
             PaletteTools.ShowPalette(emPaletteType.Tool);
             PaletteTools.ShowPalette(emPaletteType.CAD);
             PaletteTools.ShowPalette(emPaletteType.Compose);
+            MenuTools.LoadMenu();
         }
 
         /// <summary>

@@ -48,9 +48,9 @@ namespace ZenleVio.CAD
         }
 
         /// <summary>
-        /// 宿主CAD版本：插件基于AutoCAD托管接口编译，运行在AutoCAD中
+        /// 宿主CAD版本：插件启动时由ReadCADVersion按宿主报告的产品名和版本读取一次
         /// </summary>
-        public static emCADVer CADVersion { get; } = emCADVer.AutoCAD;
+        public static emCADVer CADVersion { get; private set; }
 
         /// <summary>
         /// 图纸数据库事件处理（追加、修改对象时维护Handle扩展数据）
@@ -61,6 +61,19 @@ namespace ZenleVio.CAD
         /// 为true时数据库事件处理不响应（程序自身修改图纸时设置）
         /// </summary>
         public static bool IsDBEventEnd { get; set; }
+
+        /// <summary>
+        /// 按宿主的系统变量PRODUCT（产品名）、ACADVER（版本，16.x为AutoCAD 2004）确定宿主CAD版本
+        /// </summary>
+        public static void ReadCADVersion()
+        {
+            string product = Convert.ToString(Application.GetSystemVariable("PRODUCT"));
+            string version = Convert.ToString(Application.GetSystemVariable("ACADVER"));
+            CADVersion = product.StartsWith("ZWCAD") ? emCADVer.ZWCAD
+                : product.Contains("Mechanical") ? emCADVer.MechCAD
+                : version.StartsWith("16.") ? emCADVer.CAD2004
+                : emCADVer.AutoCAD;
+        }
 
         [DllImport("user32.dll", EntryPoint = "SetFocus")]
         private static extern IntPtr SetFocusWindow(IntPtr hWnd);

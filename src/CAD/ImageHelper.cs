@@ -20,7 +20,8 @@ namespace ZenleVio.CAD
                 return null;
             }
             int size = large ? 32 : 16;
-            using (Image image = Image.FromFile(file))
+            using (Stream stream = File.OpenRead(file))
+            using (Image image = Image.FromStream(stream))
             {
                 return new Bitmap(image, size, size);
             }

@@ -24,6 +24,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
             { "ANGDIR", (short)0 },
             { "CLAYER", "0" },
             { "PICKFIRST", (short)1 },
+            // The host product the stand-in is started as: ACAD_PRODUCT and ACAD_VERSION in the environment, else AutoCAD 2020.
+            { "PRODUCT", Environment.GetEnvironmentVariable("ACAD_PRODUCT") ?? "AutoCAD" },
+            { "ACADVER", Environment.GetEnvironmentVariable("ACAD_VERSION") ?? "23.1s (LMS Tech)" },
             { "MENUNAME", System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(Application).Assembly.Location), "acad") },
         };
 
@@ -60,9 +63,12 @@ namespace Autodesk.AutoCAD.ApplicationServices
             return formToShow.ShowDialog();
         }
 
-        /// <summary>The stand-in has no right-click menu, so the extension is not shown anywhere.</summary>
+        /// <summary>The object context menu extensions added; the stand-in has no right-click menu to show them in.</summary>
+        internal static List<Windows.ContextMenuExtension> ObjectContextMenus { get; } = new List<Windows.ContextMenuExtension>();
+
         public static void AddObjectContextMenuExtension(RXClass runtimeClass, Windows.ContextMenuExtension extension)
         {
+            ObjectContextMenus.Add(extension);
         }
 
         /// <summary>Quits the host: raises QuitWillStart, then closes every document.</summary>
@@ -295,8 +301,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         /// <summary>
         /// Runs command text: the first word names the command. A command that a loaded assembly declares with
-        /// [CommandMethod] runs; any other only raises the command events. Lisp text is not evaluated. Text sent
-        /// while a command runs is queued and runs after it.
+        /// [CommandMethod] runs, else one of the host's own (HostCommands); any other only raises the command events.
+        /// Lisp text is not evaluated. Text sent while a command runs is queued and runs after it.
         /// </summary>
         public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
         {
@@ -352,6 +358,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
                 Editor.WriteMessage("\nCommand: " + text.Trim() + "\n");
             }
             MethodInfo method = CommandRegistry.Find(name);
+            Action<Document> hostCommand = method == null ? HostCommands.Find(name) : null;
             CommandEventArgs args = new CommandEventArgs(name);
             runningCommand = name;
             System.Exception failure = null;
@@ -374,6 +381,17 @@ namespace Autodesk.AutoCAD.ApplicationServices
                     catch (TargetInvocationException ex)
                     {
                         failure = ex.InnerException ?? ex;
+                    }
+                }
+                else if (hostCommand != null)
+                {
+                    try
+                    {
+                        hostCommand(this);
+                    }
+                    catch (System.Exception ex)
+                    {
+                        failure = ex;
                     }
                 }
             }

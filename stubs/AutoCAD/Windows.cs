@@ -4,7 +4,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using System.Runtime.CompilerServices;
 using Autodesk.AutoCAD.Runtime;
+
+// The tests click what the stand-in has no window for: the object context menu.
+[assembly: InternalsVisibleTo("ZenleVio.Tests")]
 
 namespace Autodesk.AutoCAD.Windows
 {
@@ -278,15 +282,21 @@ namespace Autodesk.AutoCAD.Windows
         public List<MenuItem> MenuItems { get; } = new List<MenuItem>();
     }
 
-    /// <summary>One context menu entry (never shown by the stand-in, so never clicked).</summary>
+    /// <summary>One context menu entry; the stand-in shows no right-click menu, so only PerformClick clicks it.</summary>
     public class MenuItem
     {
         public MenuItem(string text)
         {
+            Text = text;
         }
 
-#pragma warning disable 67
         public event EventHandler Click;
-#pragma warning restore 67
+
+        public string Text { get; set; }
+
+        internal void PerformClick()
+        {
+            Click?.Invoke(this, EventArgs.Empty);
+        }
     }
 }

@@ -53,8 +53,8 @@ namespace ZenleVio.Tests
         }
 
         /// <summary>
-        /// Job 6: MOVE brings a device to its code label's stored offset (CurCodePos); after COPY the copy takes the
-        /// floor of the frame it was copied into (slip: a COPY that ended normally skipped this); ERASE of a plan view
+        /// Job 6: the user's MOVE brings a device to its code label's stored offset (CurCodePos); after COPY the copy takes
+        /// the floor of the frame it was copied into (slip: a COPY that ended normally skipped this); ERASE of a plan view
         /// erases the device it links to once the user confirms.
         /// </summary>
         [Fact]
@@ -70,9 +70,9 @@ namespace ZenleVio.Tests
                 ObjectId device = AddEntity(db, new BlockReference(new Point3d(90, 55, 0), block));
                 ObjectId label = AddEntity(db, new BlockReference(new Point3d(100, 50, 0), block),
                     "CodeTag", "C1", "RefHandle", device.Handle.Value.ToString(), "CurCodePos", "-10,5,0");
-                Select(doc, label);
-                MoveTo(label, new Point3d(200, 100, 0));
+                TestHost.Answer(label.Handle.Value.ToString("X"), "100,50", "200,100");
                 doc.SendStringToExecute("MOVE ", true, false, false);
+                Assert.Equal(new Point3d(200, 100, 0), Position(label));
                 Assert.Equal(new Point3d(190, 105, 0), Position(device));
 
                 ObjectId frame = AddBlock(db, "F", 1000);
@@ -81,33 +81,22 @@ namespace ZenleVio.Tests
                 ObjectId pump = AddEntity(db, new BlockReference(new Point3d(100, 100, 0), block),
                     "BlockName", "B", "DrawingStyle", "Device", "FloorNo", "00904-06");
                 XDataTools.AddXData(pump, "Handle", pump.Handle.Value.ToString());
-                ObjectId copy = ObjectId.Null;
-                // the user's COPY, as the host runs it between the command's start and end
-                CommandEventHandler copying = (s, e) =>
-                {
-                    Entity ent = Clone(pump);
-                    ent.TransformBy(Matrix3d.Displacement(new Vector3d(2000, 0, 0)));
-                    copy = AddEntity(db, ent);
-                };
-                doc.CommandWillStart += copying;
+                TestHost.Answer(pump.Handle.Value.ToString("X"), "0,0", "2000,0");
                 doc.SendStringToExecute("COPY ", true, false, false);
-                doc.CommandWillStart -= copying;
+                ObjectId copy = BlockTools.GetDbModelSpaceEntities(db).Cast<ObjectId>().Last();
+                Assert.Equal(new Point3d(2100, 100, 0), Position(copy));
                 Assert.Equal("00904-07", XDataTools.GetXDataValue(copy, "FloorNo"));
 
                 ObjectId plan = AddEntity(db, new BlockReference(new Point3d(0, 500, 0), block), "DrawingType", "Plan", "RefHandle", device.Handle.Value.ToString());
-                Select(doc, plan);
-                using (Transaction tr = db.TransactionManager.StartTransaction())
-                {
-                    tr.GetObject(plan, OpenMode.ForWrite).Erase();
-                    tr.Commit();
-                }
                 // the user confirms erasing the linked devices
                 TestHost.Answering = f =>
                 {
                     f.DialogResult = DialogResult.OK;
                     return true;
                 };
+                TestHost.Answer(plan.Handle.Value.ToString("X"));
                 doc.SendStringToExecute("ERASE ", true, false, false);
+                Assert.True(plan.IsErased);
                 Assert.True(device.IsErased);
             }
             finally
@@ -157,7 +146,7 @@ namespace ZenleVio.Tests
 
         /// <summary>
         /// Job 8: a single pick is tracked and highlights the blocks linked to it; a cancelled selection clears the
-        /// highlight and keeps the pick; a selection of several is tracked with no highlight. The pickfirst selection is
+        /// highlight and keeps the pick; a selection of several is tracked with no highlight. The user's SELECT is
         /// shown in the object-properties palette (slip: it asked for a palette never made); an empty one clears it.
         /// </summary>
         [Fact]
@@ -184,7 +173,8 @@ namespace ZenleVio.Tests
                 Assert.False(IsHighlighted(linked));
 
                 EntityPalette palette = (EntityPalette)PaletteTools.GetPalette(emPaletteType.CAD).PaletteObj;
-                doc.Editor.SetImpliedSelection(new[] { picked });
+                TestHost.Answer(picked.Handle.Value.ToString("X"));
+                doc.SendStringToExecute("SELECT ", true, false, false);
                 Assert.Equal(picked, palette.CurrentObject);
                 doc.Editor.SetImpliedSelection(new ObjectId[0]);
                 Assert.Equal(ObjectId.Null, palette.CurrentObject);
@@ -268,16 +258,6 @@ namespace ZenleVio.Tests
             using (Transaction tr = id.Database.TransactionManager.StartTransaction())
             {
                 return (Entity)tr.GetObject(id, OpenMode.ForRead).Clone();
-            }
-        }
-
-        private static void MoveTo(ObjectId id, Point3d to)
-        {
-            using (Transaction tr = id.Database.TransactionManager.StartTransaction())
-            {
-                BlockReference br = (BlockReference)tr.GetObject(id, OpenMode.ForWrite);
-                br.TransformBy(Matrix3d.Displacement(to - br.Position));
-                tr.Commit();
             }
         }
 

@@ -82,31 +82,40 @@ namespace ZenleVio.Tests
         }
 
         /// <summary>
-        /// Job 3: the stand-in host is AutoCAD, whose ribbon needs WPF, so LoadMenu reports it not loaded; the CUI branch
-        /// (ZWCAD hosts) builds the macros, the FSCAD menu and toolbar from bar.dat and saves the partial CUI.
+        /// Job 3: in AutoCAD the ribbon needs WPF, so LoadMenu reports it not loaded; started in ZWCAD, the start builds the
+        /// macros, the FSCAD menu and toolbar from bar.dat into the partial CUI, and the context menu item sends its command.
         /// </summary>
         [Fact]
         public void MenusAreBuiltFromBarDat()
         {
-            Document doc = TestHost.NewDrawing();
+            TestHost.NewDrawing();
             Assert.False(MenuTools.LoadMenu());
-            AcApp.SetSystemVariable("MENUNAME", Path.Combine(Utilities.GetDllPath(), "acad"));
-            CustomizationSection cs = CUITools.AddCui(doc, CUITools.CuiFile, Constant.con_menugroup_name);
+            AcApp.SetSystemVariable("PRODUCT", "ZWCAD");
+            IExtensionApplication start = NewStart();
             try
             {
-                typeof(MenuTools).GetMethod("CreateMenu", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { cs, doc });
-                typeof(MenuTools).GetMethod("CreateToolbar", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { cs });
-                CUITools.LoadCui(cs);
-                MenuMacro zpb = cs.MenuGroup.MacroGroups.Single().MenuMacros[0];
-                Assert.Equal("^C^Czpb ", zpb.macro.Command);
-                Assert.True(File.Exists(zpb.macro.SmallImage));
-                Assert.Equal(new[] { "ID_ZPB", "ID_ZPC" }, cs.MenuGroup.PopMenus.Single().PopMenuItems.Select(i => i.MacroID));
-                Assert.Equal(new[] { "ID_ZPB", "ID_ZPC" }, cs.MenuGroup.Toolbars.Single().ToolbarItems.Cast<ToolbarButton>().Select(b => b.MacroID));
-                Assert.Contains("ToolbarButton\tID_ZPC", File.ReadAllText(CUITools.CuiFile));
+                start.Initialize();
+                Assert.Equal(new[]
+                {
+                    "MenuGroup\tMyCustom",
+                    "MenuMacro\tID_ZPB\t插入图例\t^C^Czpb \t" + Utilities.GetDllPath() + "Resources\\Images\\zpb.png",
+                    "MenuMacro\tID_ZPC\t放置成套组合\t^C^Czpc \t" + Utilities.GetDllPath() + "Resources\\Images\\zpc.png",
+                    "PopMenu\tID_MyCustomPop\tFSCAD", "PopMenuItem\tID_ZPB\t插入图例", "PopMenuItem\tID_ZPC\t放置成套组合",
+                    "Toolbar\tFSCAD", "ToolbarButton\tID_ZPB\t插入图例", "ToolbarButton\tID_ZPC\t放置成套组合",
+                }, File.ReadAllLines(CUITools.CuiFile));
+
+                Document doc = TestHost.NewDrawing();
+                CADInstance.LastDrawingID = "D0001";
+                TestHost.Answer("300,200");
+                AcApp.ObjectContextMenus.Last().MenuItems.Single(i => i.Text == "插入图例").PerformClick();
+                Assert.Equal(new[] { new Point3d(300, 200, 0) }, Positions(doc.Database));
             }
             finally
             {
+                start.Terminate();
                 File.Delete(CUITools.CuiFile);
+                AcApp.SetSystemVariable("PRODUCT", "AutoCAD");
+                BaseTools.ReadCADVersion();
             }
         }
 
