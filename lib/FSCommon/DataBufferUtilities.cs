@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Data;
+using CZStudio.CommonLibrary.DataBaseService;
 
 namespace FSCommon
 {
@@ -45,8 +47,8 @@ namespace FSCommon
             {
                 return string.Empty;
             }
-            string sql = "SELECT DATADIC_NO FROM BASE_DATADIC WHERE DATADIC_NO LIKE '" + FloorDicPrefix + "%' AND ZH_CN = '" + Quote(floorName) + "' ORDER BY DATADIC_NO ASC";
-            return FirstValue(sql);
+            return FirstValue("SELECT DATADIC_NO FROM BASE_DATADIC WHERE DATADIC_NO LIKE @PREFIX AND ZH_CN = @NAME ORDER BY DATADIC_NO ASC",
+                new DBSPParamater { Name = "@PREFIX", Value = FloorDicPrefix + "%" }, new DBSPParamater { Name = "@NAME", Value = floorName });
         }
 
         /// <summary>
@@ -58,7 +60,7 @@ namespace FSCommon
             {
                 return string.Empty;
             }
-            return FirstValue("SELECT CATALOG_NO FROM BASE_CATALOG WHERE CATALOG_ID = '" + Quote(catalogId) + "'");
+            return FirstValue("SELECT CATALOG_NO FROM BASE_CATALOG WHERE CATALOG_ID = @ID", new DBSPParamater { Name = "@ID", Value = catalogId });
         }
 
         /// <summary>
@@ -70,19 +72,19 @@ namespace FSCommon
             {
                 return string.Empty;
             }
-            return FirstValue("SELECT " + Internationalize.Language() + " FROM BASE_DATADIC WHERE DATADIC_NO = '" + Quote(policyNo) + "'");
+            return FirstValue("SELECT " + Internationalize.Language() + " FROM BASE_DATADIC WHERE DATADIC_NO = @NO", new DBSPParamater { Name = "@NO", Value = policyNo });
         }
 
         /// <summary>
-        /// 执行查询，返回第一个结果表；数据库未打开或无结果表时返回null
+        /// 执行查询（参数写作@名称），返回第一个结果表；数据库未打开或无结果表时返回null
         /// </summary>
-        private static DataTable Query(string sql)
+        private static DataTable Query(string sql, params DBSPParamater[] paras)
         {
             if (AppInstance.localdb == null)
             {
                 return null;
             }
-            DataSet ds = AppInstance.localdb.Execute(sql);
+            DataSet ds = AppInstance.localdb.Execute(sql, new List<DBSPParamater>(paras));
             if (ds == null || ds.Tables.Count == 0)
             {
                 return null;
@@ -93,22 +95,14 @@ namespace FSCommon
         /// <summary>
         /// 查询结果第一行第一列的文字；没有时返回空字符串
         /// </summary>
-        private static string FirstValue(string sql)
+        private static string FirstValue(string sql, params DBSPParamater[] paras)
         {
-            DataTable dt = Query(sql);
+            DataTable dt = Query(sql, paras);
             if (dt == null || dt.Rows.Count == 0 || dt.Rows[0][0] == null)
             {
                 return string.Empty;
             }
             return dt.Rows[0][0].ToString();
-        }
-
-        /// <summary>
-        /// 单引号加倍，使值留在SQL字符串字面量之内
-        /// </summary>
-        private static string Quote(string value)
-        {
-            return value.Replace("'", "''");
         }
     }
 }
