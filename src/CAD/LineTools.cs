@@ -328,7 +328,7 @@ namespace ZenleVio.CAD
                                 // The last horizontal run lies at the final point's Y. If the
                                 // previous vertical run stopped short of or past that Y, it is
                                 // re-pointed so the two meet.
-                                li_point_start = new Point3d(lines[i - 1].EndPoint.X, lines[i].EndPoint.Y, 0);
+                                li_point_start = new Point3d(li_point_end.X, lines[i].EndPoint.Y, 0);
                                 li_point_end = lines[i].EndPoint;
                                 if (li_last.EndPoint != li_point_start)
                                 {

@@ -207,6 +207,7 @@ namespace ZenleVio.Tests
         /// <summary>
         /// Job 34: a route drawn with the jig is straightened into a horizontal and a vertical run in the chosen line type;
         /// the horizontal run hops a line it crosses, the vertical one (which crosses nothing) keeps a gap at a block.
+        /// Three segments give an upright middle run (slip: the last run started at the raw end X, slanting it).
         /// </summary>
         [Fact]
         public void DrawnRouteIsStraightenedWithAHopAtACrossingAndAGapAtABlock()
@@ -233,6 +234,11 @@ namespace ZenleVio.Tests
                 Assert.Equal(100, hop.Radius, 6);
                 tr.Commit();
             }
+
+            TestHost.NewDrawing();
+            TestHost.Answer("0,0", "500,20", "520,400", "1000,410", "", "1");
+            Assert.Equal(new[] { "0,0-500,0", "500,0-500,410", "500,410-1000,410" },
+                LineTools.DrawLine().OfType<Line>().Select(l => $"{l.StartPoint.X},{l.StartPoint.Y}-{l.EndPoint.X},{l.EndPoint.Y}"));
         }
 
         /// <summary>Job 34: three picked points give two shortened legs and a quarter arc; an arrow block is placed at a line's end.</summary>
