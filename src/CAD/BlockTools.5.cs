@@ -125,27 +125,27 @@ namespace ZenleVio.CAD
 			return attValue;
 		} //GetAttributeInBlockReference
 
-        /// <summary>
-        /// 按属性名修改块参照的属性值（没有的属性名跳过）
-        /// </summary>
-        /// <param name="blockReferenceId"></param>
-        /// <param name="attNameValues">属性名和值</param>
-        /// <param name="trans">事务，未给时用对象所在图纸的当前事务</param>
-        public static void UpdateAttributesInBlock(this ObjectId blockReferenceId, SortedDictionary<string, string> attNameValues, Transaction trans = null)
-        {
-            Transaction tr = trans ?? blockReferenceId.Database.TransactionManager.TopTransaction;
-            BlockReference acBlkRef = (BlockReference)tr.GetObject(blockReferenceId, OpenMode.ForRead);
-            foreach (ObjectId attId in acBlkRef.AttributeCollection)
-            {
-                AttributeReference attRef = (AttributeReference)tr.GetObject(attId, OpenMode.ForRead);
-                string value;
-                if (attNameValues.TryGetValue(attRef.Tag, out value))
-                {
-                    attRef.UpgradeOpen();
-                    attRef.TextString = value;
-                    attRef.DowngradeOpen();
-                }
-            }
-        }
+		/// <summary>
+		/// 按属性名修改块参照的属性值（没有的属性名跳过）
+		/// </summary>
+		/// <param name="blockReferenceId"></param>
+		/// <param name="attNameValues">属性名和值</param>
+		/// <param name="trans">事务，未给时用对象所在图纸的当前事务</param>
+		public static void UpdateAttributesInBlock(this ObjectId blockReferenceId, SortedDictionary<string, string> attNameValues, Transaction trans = null)
+		{
+			Transaction tr = trans ?? blockReferenceId.Database.TransactionManager.TopTransaction;
+			BlockReference acBlkRef = (BlockReference)tr.GetObject(blockReferenceId, OpenMode.ForRead);
+			foreach (ObjectId attId in acBlkRef.AttributeCollection)
+			{
+				AttributeReference attRef = (AttributeReference)tr.GetObject(attId, OpenMode.ForRead);
+				string value;
+				if (attNameValues.TryGetValue(attRef.Tag, out value))
+				{
+					attRef.UpgradeOpen();
+					attRef.TextString = value;
+					attRef.DowngradeOpen();
+				}
+			}
+		}
 	}
 }

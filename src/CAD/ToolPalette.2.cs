@@ -27,7 +27,7 @@ namespace ZenleVio.CAD
 			string sql = SqlHelper.con_getdrawing_his;
 			sql = string.Format(sql, new object[0]);
 
-			DataSet ds = FSCommon.AppInstance.localdb.Execute(sql);
+			DataSet ds = FSCommon.AppInstance.localdb.ExecuteQuery(sql);
 
 			if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
 			{
@@ -126,7 +126,7 @@ namespace ZenleVio.CAD
 			string sql = "SELECT DRAWING_ID, DRAWING_VERSION, IMG_NAME, DRAW_STYLE, DRAW_TYPE, CODE_PREFIX, D_SEARCHPOLICY_NO, D_SEARCHPOLICY_NAME, ISINVERTEDEMBED, ISFLOORHEIGTH, DISTANCE_DYNAMIC, ISCOPYVIRTICAL, ISNOTDYNAMIC, TITLE from BASE_DRAWING a, BASE_CATALOG b WHERE a.CATALOG_ID = b.CATALOG_ID {0} AND ISCURVER = 'Y' AND a.STATUS = '0' ORDER BY TITLE ASC, IMG_NAME ASC";
 			sql = string.Format(sql, condition);
 
-			DataSet ds = FSCommon.AppInstance.localdb.Execute(sql);
+			DataSet ds = FSCommon.AppInstance.localdb.ExecuteQuery(sql);
 
 			if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
 			{

@@ -497,8 +497,16 @@ namespace ZenleVio.CAD
         {
             treeCatalog.Nodes.Clear();
             //树不要这个高度就有bug
-            treeCatalog.ItemHeight = Convert.ToInt16(CADUtilities.MeasureTextHeight(treeCatalog.Font, treeCatalog.Width, ResStr.strAir));
+            treeCatalog.ItemHeight = Convert.ToInt16(AdjustFont(treeCatalog, treeCatalog.Width, ResStr.strAir));
             FSCommon.UIUtilities.InitCatalogTree(treeCatalog);
+        }
+
+        /// <summary>
+        /// 按控件字体计算文字高度
+        /// </summary>
+        double AdjustFont(Control ctl, int width, string text)
+        {
+            return CADUtilities.MeasureTextHeight(ctl.Font, width, text);
         }
 
         #endregion

@@ -207,7 +207,7 @@ namespace ZenleVio.CAD
             // fonts change.
             if (treeData.Nodes.Count == 0)
                 return;
-            double height = CADUtilities.MeasureTextHeight(font, treeData.Width, treeData.Nodes[0].Text);
+            double height = CoorHelper.GetTextHeight(font, CoorHelper.GetGraphics(treeData), treeData.Nodes[0].Text);
             // Row height is the measured text height plus 7 pixels of padding; for example, 14.6
             // rounds to 15, giving 22.
             treeData.ItemHeight = Convert.ToInt32(height) + 7;

@@ -42,9 +42,6 @@ namespace ZenleVio.UserCtrl
             this.groups = groups;
             AddGroupButtons(groups);
             AddGroupViews(groups);
-            // 设为展开的分组打开显示
-            NavGroup expanded = groups.FirstOrDefault(g => g.IsExpanded);
-            if (expanded != null) GroupButton_Click(expanded.GroupBtn, EventArgs.Empty);
         }
 
         /// <summary>
@@ -94,7 +91,6 @@ namespace ZenleVio.UserCtrl
                 foreach (NavItem item in gItem.Items)
                 {
                     tmpItem = new ListViewItem(item.Name);
-                    tmpItem.ToolTipText = item.ToolTip;
                     if (item.Icon != null)
                     {
                         // Icons are shared by key in the one image list, so the first image added
@@ -125,7 +121,6 @@ namespace ZenleVio.UserCtrl
             temp.View = View.SmallIcon;
             if (menuStrip != null) temp.ContextMenuStrip = menuStrip;
             temp.MultiSelect = false;
-            temp.ShowItemToolTips = true;
             temp.MouseUp += Temp_MouseUp;
             return temp;
         }

@@ -16,7 +16,7 @@ namespace ZenleVio.UserCtrl
         public ListView ViewCtrl { get; set; }
         public object Tag { get; set; }
         /// <summary>
-        /// 是否展开：NavBar刷新后显示第一个展开的分组
+        /// 是否展开
         /// </summary>
         public bool IsExpanded { get; set; }
     }

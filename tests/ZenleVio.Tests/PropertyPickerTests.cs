@@ -153,12 +153,12 @@ namespace ZenleVio.Tests
             }
         }
 
-        /// <summary>Job 17: the nav bar shows one button and one list per group, opens the expanded group, and a click on an item sends its command.</summary>
+        /// <summary>Job 17: the nav bar shows one button and one list per group, a button click shows its group, and a click on an item sends its command.</summary>
         [Fact]
         public void NavBarShowsGroupsAndSendsTheClickedCommand()
         {
-            NavGroup draw = new NavGroup { No = "1", Name = "绘图", Items = new List<NavItem> { new NavItem { Name = "插入图例", Command = "zpb", Icon = new Bitmap(16, 16), IcoKey = "zpb", ToolTip = "插入所选图例" } } };
-            NavGroup compose = new NavGroup { No = "2", Name = "成套", IsExpanded = true, Items = new List<NavItem> { new NavItem { Name = "放置组合", Command = "zpc", Icon = new Bitmap(16, 16), IcoKey = "zpc" } } };
+            NavGroup draw = new NavGroup { No = "1", Name = "绘图", Items = new List<NavItem> { new NavItem { Name = "插入图例", Command = "zpb", Icon = new Bitmap(16, 16), IcoKey = "zpb" } } };
+            NavGroup compose = new NavGroup { No = "2", Name = "成套", Items = new List<NavItem> { new NavItem { Name = "放置组合", Command = "zpc", Icon = new Bitmap(16, 16), IcoKey = "zpc" } } };
             List<string> sent = new List<string>();
             using (Form host = new Form())
             {
@@ -169,17 +169,16 @@ namespace ZenleVio.Tests
                 bar.RefreshData(new List<NavGroup> { draw, compose });
 
                 Assert.Equal(new[] { "绘图", "成套" }, bar.Controls.OfType<Button>().Select(b => b.Text).OrderBy(t => t == "成套"));
+                Assert.Same(draw, bar.CurrentGroup);
+
+                compose.GroupBtn.PerformClick();
                 Assert.Same(compose, bar.CurrentGroup);
                 Assert.True(compose.ViewCtrl.Visible);
                 Assert.False(draw.ViewCtrl.Visible);
-
-                draw.GroupBtn.PerformClick();
-                Assert.Same(draw, bar.CurrentGroup);
-                Assert.Equal("插入所选图例", draw.Items[0].ItemCtrl.ToolTipText);
-                draw.ViewCtrl.Items[0].Selected = true;
-                typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(draw.ViewCtrl, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
-                Assert.Equal(new[] { "zpb" }, sent);
-                Assert.Same(draw.Items[0], bar.GetSelectData());
+                compose.ViewCtrl.Items[0].Selected = true;
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(compose.ViewCtrl, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+                Assert.Equal(new[] { "zpc" }, sent);
+                Assert.Same(compose.Items[0], bar.GetSelectData());
             }
         }
 

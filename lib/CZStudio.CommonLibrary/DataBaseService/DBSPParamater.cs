@@ -1,18 +1,17 @@
 namespace CZStudio.CommonLibrary.DataBaseService
 {
     /// <summary>
-    /// 数据库参数：one named parameter of an SQL statement (Name as written in the SQL, e.g.
-    /// "@MATERIAL_ID", and its value; DBNull.Value for NULL).
+    /// 数据库参数：参数名与值，NULL用DBNull.Value
     /// </summary>
     public class DBSPParamater
     {
         /// <summary>
-        /// The parameter's name as it stands in the SQL text.
+        /// 参数名，与SQL中的写法相同（如@MATERIAL_ID）
         /// </summary>
         public string Name { get; set; }
 
         /// <summary>
-        /// The parameter's value.
+        /// 参数值
         /// </summary>
         public object Value { get; set; }
     }

@@ -1,12 +1,12 @@
 namespace CZStudio.CommonLibrary.GeneralLibrary
 {
     /// <summary>
-    /// 数据类型判断与转换：checks and conversions of text that holds numbers or flags.
+    /// 数据类型判断与转换
     /// </summary>
     public static class DataTypeHelper
     {
         /// <summary>
-        /// True when the text is a whole number that fits in an Int32.
+        /// 是否Int32整数
         /// </summary>
         public static bool IsInt(string value)
         {
@@ -15,7 +15,7 @@ namespace CZStudio.CommonLibrary.GeneralLibrary
         }
 
         /// <summary>
-        /// True when the text is a whole number that fits in an Int64 (a handle value, an id).
+        /// 是否Int64整数（句柄值、ID）
         /// </summary>
         public static bool IsInt64(string value)
         {
@@ -24,7 +24,7 @@ namespace CZStudio.CommonLibrary.GeneralLibrary
         }
 
         /// <summary>
-        /// True when double.Parse would accept the text; null and empty text are not numbers.
+        /// 是否数字；null和空字符串不是数字
         /// </summary>
         public static bool IsDouble(this string value)
         {
@@ -33,7 +33,7 @@ namespace CZStudio.CommonLibrary.GeneralLibrary
         }
 
         /// <summary>
-        /// The number that the text holds, or 0 when it holds none.
+        /// 转为数字；不是数字时为0
         /// </summary>
         public static double ToDouble(this string value)
         {
@@ -46,8 +46,7 @@ namespace CZStudio.CommonLibrary.GeneralLibrary
         }
 
         /// <summary>
-        /// The flag that the text holds ("True"/"False" in any case, as bool.ToString writes
-        /// it); anything else, null and empty text included, is false.
+        /// 转为布尔值（True/False，不分大小写）；其它值为false
         /// </summary>
         public static bool ToBoolean(this string value)
         {

@@ -121,6 +121,22 @@ namespace FSCommon.DB
         }
 
         /// <summary>
+        /// 执行查询（同Execute）
+        /// </summary>
+        public DataSet ExecuteQuery(string sql)
+        {
+            return Execute(sql);
+        }
+
+        /// <summary>
+        /// 执行查询（同Execute）
+        /// </summary>
+        public DataSet ExecuteSqlQuery(string sql)
+        {
+            return Execute(sql);
+        }
+
+        /// <summary>
         /// 执行带参数的查询
         /// </summary>
         /// <param name="sql">查询语句，参数写作 @名称</param>

@@ -11,16 +11,13 @@ using FSCommon.DB;
 namespace FSConfig.Config
 {
     /// <summary>
-    /// 产品配置选择控件：a grid of a product's configuration items (each with the options to pick
-    /// from) and of its special items (ticked or not), read from the local catalogue database.
-    /// It works out prices, power and remarks from the picks and exports them as a
-    /// ProductConfig. Prices are shown and exported only as far as PriceShowPolicy and the
-    /// price right given to InitControl allow.
+    /// 产品配置选择控件：从本地数据库读取产品的配置项和特殊要求，
+    /// 按选择计算价格、功率和备注，导出为ProductConfig
     /// </summary>
     public class DataPicker : UserControl
     {
         /// <summary>
-        /// One option of a configuration item (a row of DSBASE_PRODUCT_CONFIGDATA_MAT).
+        /// 配置项的一个选项（DSBASE_PRODUCT_CONFIGDATA_MAT）
         /// </summary>
         private class PickOption
         {
@@ -36,7 +33,7 @@ namespace FSConfig.Config
             public bool IsDefault;
 
             /// <summary>
-            /// The text shown in the value cell: name and model.
+            /// 选项显示文字：名称和型号
             /// </summary>
             public string Text
             {
@@ -45,7 +42,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// One configuration item (a row of DSBASE_PRODUCT_CONFIGDATA) and the option picked for it.
+        /// 配置项（DSBASE_PRODUCT_CONFIGDATA）及所选选项
         /// </summary>
         private class PickItem
         {
@@ -55,7 +52,7 @@ namespace FSConfig.Config
             public int Picked = -1;
 
             /// <summary>
-            /// The option marked as default, else the first one.
+            /// 默认选项的下标，没有时为第一项
             /// </summary>
             public int DefaultIndex
             {
@@ -67,7 +64,7 @@ namespace FSConfig.Config
             }
 
             /// <summary>
-            /// The picked option, or null.
+            /// 所选选项，没有时为null
             /// </summary>
             public PickOption PickedOption
             {
@@ -76,7 +73,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// One special item (a row of DSBASE_PRODUCT_SPECIAL) and whether it is picked.
+        /// 特殊要求（DSBASE_PRODUCT_SPECIAL）及是否选中
         /// </summary>
         private class SpecialItem
         {
@@ -88,7 +85,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// The product (or, without one, the material) being configured.
+        /// 配置的产品（没有产品时为物料）
         /// </summary>
         private class ProductInfo
         {
@@ -118,7 +115,7 @@ namespace FSConfig.Config
         private emPriceShowPolicy m_priceShowPolicy;
 
         /// <summary>
-        /// 构造：an empty picker.
+        /// 构造函数
         /// </summary>
         public DataPicker()
         {
@@ -128,7 +125,7 @@ namespace FSConfig.Config
 
         #region 属性
         /// <summary>
-        /// 简洁显示：only the item and value columns, without caption, prices and totals.
+        /// 简洁显示：只显示配置项和配置值
         /// </summary>
         public bool IsSimpleShow
         {
@@ -141,7 +138,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// 价格显示策略：which prices may be shown and exported.
+        /// 价格显示策略
         /// </summary>
         public emPriceShowPolicy PriceShowPolicy
         {
@@ -154,7 +151,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// Sales prices may be shown and exported.
+        /// 可显示销售价
         /// </summary>
         private bool IsSalesAllowed
         {
@@ -162,8 +159,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// Internal prices may be shown and exported: the policy holds them and the caller
-        /// passed the internal-price right.
+        /// 可显示内部价：策略允许且有内部价权限
         /// </summary>
         private bool IsIniorAllowed
         {
@@ -173,11 +169,7 @@ namespace FSConfig.Config
 
         #region 功能函数
         /// <summary>
-        /// 初始化：loads the configuration items of a product (by PRODUCT_ID) for the given cost
-        /// template item and shows them. isLoadDefault picks each item's default option;
-        /// isReadOnly locks the values; isLoadSpecial adds the product's special items; a config,
-        /// when given, is loaded over the defaults. Returns false with errMsg set when the cost
-        /// template item or the product is not found or the database fails.
+        /// 初始化：载入产品的配置项并显示，失败时返回false并给出errMsg
         /// </summary>
         public bool InitControl(DBHandler db, string costTemplateItemId, string productId, emPriceShowPolicy policy, emGetDataType dataType, bool isLoadDefault, bool isAuthPrice, ref string errMsg, bool isReadOnly, bool isLoadSpecial, ProductConfig config, bool isEnglish)
         {
@@ -247,9 +239,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// 初始化特殊要求：shows only the special items of a product (by PRODUCT_ID) or, without
-        /// one, of a material (by MATERIAL_NO), read through AppInstance.localdb. Throws when the
-        /// database fails.
+        /// 初始化特殊要求：只显示产品（或物料）的特殊要求
         /// </summary>
         public void InitSpecialRemark(string productId, string materialNo)
         {
@@ -291,9 +281,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// 加载配置：picks the options and special items that a saved configuration holds (matched
-        /// by CONFIGDATA_ID/CONFIGDATA_MAT_ID and SPECIAL_ID; rows that no longer match are
-        /// skipped). Prices and power are worked out again from the catalogue.
+        /// 加载配置：按已存的配置选中选项和特殊要求
         /// </summary>
         public void LoadConfig(ProductConfig config)
         {
@@ -342,8 +330,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// 导出：the configuration that the current picks give, or null when nothing is loaded.
-        /// Prices that the price policy does not allow are exported as 0.
+        /// 导出配置；未载入时返回null
         /// </summary>
         public object Export(emGetRemarkPolicy policy)
         {
@@ -417,9 +404,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// 生成物料清单：the bill of materials of the current picks (the product's material and
-        /// each picked option's material with its quantity), exported with the configuration;
-        /// isShow also shows it in a dialog.
+        /// 生成物料清单，isShow时显示
         /// </summary>
         public void MakeBOM(bool isShow)
         {
@@ -454,7 +439,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// 恢复默认值：each item back to its default option, no special item picked.
+        /// 恢复默认值
         /// </summary>
         public void RestoreDefaultValue()
         {
@@ -475,7 +460,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// 清空：empties the picker and withdraws the price right given to InitControl.
+        /// 清空
         /// </summary>
         public void ClearControl()
         {
@@ -488,7 +473,7 @@ namespace FSConfig.Config
 
         #region 数据读取
         /// <summary>
-        /// Forgets the loaded product, items, picks and bill of materials.
+        /// 清除已载入的数据
         /// </summary>
         private void ResetData()
         {
@@ -501,8 +486,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// The product with its material's name and model; null with errMsg empty when there is
-        /// no such product, null with errMsg set when the database fails.
+        /// 读取产品及其物料名称、型号；没有或出错时返回null
         /// </summary>
         private ProductInfo LoadProduct(string productId, ref string errMsg)
         {
@@ -527,7 +511,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// The material (no price) by its number; null when there is none or the database fails.
+        /// 按物料编号读取物料；没有或出错时返回null
         /// </summary>
         private ProductInfo LoadMaterial(string materialNo, ref string errMsg)
         {
@@ -548,7 +532,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// The product's configuration items and their options, in ORDER_BY order.
+        /// 读取产品的配置项及选项
         /// </summary>
         private bool LoadItems(string productId, ref string errMsg)
         {
@@ -592,7 +576,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// The special items of the product or of the material, in ORDER_BY order.
+        /// 读取产品或物料的特殊要求
         /// </summary>
         private bool LoadSpecials(string productId, string materialNo, ref string errMsg)
         {
@@ -617,7 +601,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// The first table that the SQL reads, or null with errMsg set when the database fails.
+        /// 执行查询，返回第一个结果表；出错时返回null并给出errMsg
         /// </summary>
         private DataTable Query(ref string errMsg, string sql, params DBSPParamater[] paras)
         {
@@ -631,7 +615,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// A parameter; empty text is NULL, which matches nothing.
+        /// 生成参数；空字符串为NULL
         /// </summary>
         private static DBSPParamater Param(string name, string value)
         {
@@ -642,7 +626,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// The column's text, empty for NULL.
+        /// 列的文字，NULL时为空字符串
         /// </summary>
         private static string Str(object value)
         {
@@ -650,7 +634,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// The column's number, 0 for NULL or text that is not a number.
+        /// 列的数字，NULL或非数字时为0
         /// </summary>
         private static double Num(object value)
         {
@@ -667,7 +651,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// The English column when the picker runs in English and it has text, else the Chinese one.
+        /// 按界面语言取中文或英文列
         /// </summary>
         private string Lang(DataRow row, string zhColumn, string enColumn)
         {
@@ -676,7 +660,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// Chinese or English text as the picker runs.
+        /// 按界面语言取中文或英文文字
         /// </summary>
         private string T(string zh, string en)
         {
@@ -684,7 +668,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// The product's name and model.
+        /// 产品名称和型号
         /// </summary>
         private string ProductText()
         {
@@ -698,7 +682,7 @@ namespace FSConfig.Config
 
         #region 显示
         /// <summary>
-        /// Shows the items, their picks and the prices that may be shown.
+        /// 显示配置项、所选选项和价格
         /// </summary>
         private void FillGrid()
         {
@@ -743,7 +727,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// Writes the prices of a row's pick into its price cells, blank where not allowed.
+        /// 显示一行的价格
         /// </summary>
         private void ShowRowPrice(DataGridViewRow row)
         {
@@ -767,8 +751,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// Shows or hides the caption, the price columns and the totals as IsSimpleShow and the
-        /// price policy say, and writes the totals.
+        /// 按显示设置排布控件并计算合计
         /// </summary>
         private void ApplyLayout()
         {
@@ -814,7 +797,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// Shows the bill of materials in a dialog.
+        /// 显示物料清单
         /// </summary>
         private void ShowBOM()
         {
@@ -839,8 +822,7 @@ namespace FSConfig.Config
 
         #region 事件处理
         /// <summary>
-        /// Commits a picked option or a tick at once, so the value change is seen without
-        /// leaving the cell.
+        /// 选择后立即提交
         /// </summary>
         private void grid_CurrentCellDirtyStateChanged(object sender, EventArgs e)
         {
@@ -851,7 +833,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// Takes a new value of the value column into the picks and shows the new prices.
+        /// 配置值改变时更新选择和价格
         /// </summary>
         private void grid_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
@@ -876,7 +858,7 @@ namespace FSConfig.Config
         }
 
         /// <summary>
-        /// A value that the cell cannot show is left as it is instead of raising an error box.
+        /// 忽略单元格显示错误
         /// </summary>
         private void grid_DataError(object sender, DataGridViewDataErrorEventArgs e)
         {
@@ -885,7 +867,7 @@ namespace FSConfig.Config
         #endregion
 
         /// <summary>
-        /// Builds the caption, the grid and the totals line.
+        /// 初始化控件
         /// </summary>
         private void InitializeComponent()
         {

@@ -70,7 +70,6 @@ namespace ZenleVio.CAD.DrawingTools
                     return true;
                 }
             }
-            XDataTools.AddXData(axis, "Name", name);
             return true;
         }
 
@@ -98,12 +97,12 @@ namespace ZenleVio.CAD.DrawingTools
             int i = -1;
             ObjectId firstFloorId = ObjectId.Null;
             // The index counts every entry in the dictionary, including ones skipped as
-            // empty or erased. It therefore lines up with the order of Keys returned below.
+            // non-numeric or erased. It therefore lines up with the order of Keys returned below.
             foreach (string id in floorHeightAndIds.Values)
             {
                 i += 1;
-                if (string.IsNullOrEmpty(id)) continue;
-                firstFloorId = axisObjIds.FirstOrDefault(a => id == XDataTools.GetXDataValue(a, "GisFloorID"));
+                if (string.IsNullOrEmpty(id) || !DataTypeHelper.IsInt64(id)) continue;
+                firstFloorId = BlockTools.GetObjectId(long.Parse(id));
 
                 if (firstFloorId == ObjectId.Null || firstFloorId.IsErased) continue;
                 // Only the axis whose FloorNo XData equals this exact string is treated as the

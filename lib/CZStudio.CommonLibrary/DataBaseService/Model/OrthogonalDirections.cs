@@ -1,7 +1,7 @@
 namespace CZStudio.CommonLibrary.DataBaseService.Model
 {
     /// <summary>
-    /// 正交方向：the four sides of a drawing element (where an axis grid puts its tags).
+    /// 正交方向（轴网标注所在的一侧）
     /// </summary>
     public enum OrthogonalDirections
     {

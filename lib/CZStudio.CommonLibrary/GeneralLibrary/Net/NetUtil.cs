@@ -8,20 +8,17 @@ using Newtonsoft.Json.Linq;
 namespace CZStudio.CommonLibrary.GeneralLibrary.Net
 {
     /// <summary>
-    /// 网络工具：whether the maker's services can be reached.
+    /// 网络工具
     /// </summary>
     public static class NetUtil
     {
         /// <summary>
-        /// How long one service may take to accept a connection.
+        /// 连接一个服务的超时（毫秒）
         /// </summary>
         private const int ConnectTimeout = 1000;
 
         /// <summary>
-        /// True when a network connection other than the loopback is up, or, without one, when
-        /// a service named in the settings file next to this library
-        /// (Resources\Config\settings.json, e.g. the web service on 127.0.0.1) accepts a
-        /// connection.
+        /// 是否联网：有环回以外的网络连接，或者设置文件（Resources\Config\settings.json）中的某个服务可以连接
         /// </summary>
         public static bool IsConnectInternet()
         {
@@ -47,8 +44,7 @@ namespace CZStudio.CommonLibrary.GeneralLibrary.Net
         }
 
         /// <summary>
-        /// The http(s) addresses in the settings file, one per host and port; none when the file
-        /// is missing or unreadable.
+        /// 设置文件中的http(s)地址，每个主机和端口一个
         /// </summary>
         private static List<Uri> GetServiceUris()
         {
@@ -87,7 +83,7 @@ namespace CZStudio.CommonLibrary.GeneralLibrary.Net
         }
 
         /// <summary>
-        /// True when host:port accepts a TCP connection within the timeout.
+        /// 能否在超时内连接host:port
         /// </summary>
         private static bool CanConnect(string host, int port)
         {

@@ -4,12 +4,12 @@ using Newtonsoft.Json;
 namespace CZStudio.CommonLibrary.GeneralLibrary.Serializer
 {
     /// <summary>
-    /// JSON 序列化：turns objects into JSON text and back (Newtonsoft.Json).
+    /// JSON序列化
     /// </summary>
     public static class JsonHelper
     {
         /// <summary>
-        /// Settings that leave out members whose value is null, both ways.
+        /// 忽略值为null的成员
         /// </summary>
         private static readonly JsonSerializerSettings NotNullSettings = new JsonSerializerSettings
         {
@@ -17,7 +17,7 @@ namespace CZStudio.CommonLibrary.GeneralLibrary.Serializer
         };
 
         /// <summary>
-        /// The object as JSON text, without the members whose value is null.
+        /// 序列化为JSON，略去值为null的成员
         /// </summary>
         public static string SerializeNotNull(object obj)
         {
@@ -25,7 +25,7 @@ namespace CZStudio.CommonLibrary.GeneralLibrary.Serializer
         }
 
         /// <summary>
-        /// The object of the given type that the JSON text describes; null for empty text.
+        /// JSON转为对象；空字符串时为null
         /// </summary>
         public static object DeSerialize(string json, Type type)
         {
@@ -37,9 +37,7 @@ namespace CZStudio.CommonLibrary.GeneralLibrary.Serializer
         }
 
         /// <summary>
-        /// The object of the given type that the JSON text describes; null values in the text
-        /// are skipped, so those members keep the values that the type gives them. Null for
-        /// empty text.
+        /// JSON转为对象，跳过值为null的项；空字符串时为null
         /// </summary>
         public static object DeSerializeNotNull(this string json, Type type)
         {
