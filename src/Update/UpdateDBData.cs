@@ -326,7 +326,7 @@ namespace ZenleVio.Update
                         {
                             CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
                             para.Name = "@" + feild.FeildName;
-                            para.Value = (byte[])dr[feild.FeildName];
+                            para.Value = dr[feild.FeildName] as byte[];
                             params_list.Add(para);
                         }
                         if (feild.FeildType.Contains("TEXT") || feild.FeildType.Contains("CLOB"))
@@ -390,7 +390,7 @@ namespace ZenleVio.Update
                             {
                                 CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
                                 para.Name = "@" + feild.FeildName;
-                                para.Value = (byte[])dr[feild.FeildName];
+                                para.Value = dr[feild.FeildName] as byte[];
                                 params_list.Add(para);
                             }
                             if (feild.FeildType.Contains("TEXT") || feild.FeildType.Contains("CLOB"))

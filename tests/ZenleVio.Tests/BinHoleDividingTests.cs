@@ -154,10 +154,11 @@ namespace ZenleVio.Tests
 
         /// <summary>
         /// Job 41: a circle becomes a round bin ("cang" of the catalogue, all-direction style) placed on its outline and
-        /// sized to it, with the fallback height when no frame holds it; the outline is erased.
+        /// sized to it, with the fallback height when no frame holds it; the outline is erased. A rectangle becomes a
+        /// square bin ("Fcang"). MakeBin places the round bin's elevation in a point-hole frame and its hopper on it.
         /// </summary>
         [Fact]
-        public void Job41_OutlinesBecomeBins()
+        public void Job41_OutlinesBecomeBinsAndBinElevations()
         {
             Database db = TestHost.NewDrawing().Database;
             FreshLocalDatabase();
@@ -183,6 +184,30 @@ namespace ZenleVio.Tests
                 Assert.Equal(600d, Dyn(br, "直径"));
                 tr.Commit();
             }
+
+            Polyline outline = new Polyline();
+            outline.CreateRectangle(new Point3d(3000, 0, 0), new Point3d(4000, 500, 0));
+            ObjectId rectangle = LinqToCAD.AddToModelSpace(db, outline);
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                BlockReference square = (BlockReference)tr.GetObject(Assert.Single(BinDrawingTools.TransPolyLine2Bin(tr, new List<ObjectId> { rectangle }, ref type)), OpenMode.ForRead);
+                Assert.Equal(new object[] { emBinType.BIG_SMALL, "Fcang", 1000d, 500d }, new[] { type, XDataTools.GetXDataValue(square.ObjectId, "GroupName"), Dyn(square, "长"), Dyn(square, "宽") });
+                tr.Commit();
+            }
+
+            ObjectId plan = Place(db, "TK", Point3d.Origin, 5000, 5000, "DesignHeight", "3000");
+            ObjectId frame = Place(db, "TK", new Point3d(20000, 0, 0), 5000, 5000, "DrawingStyle", "HoleV");
+            Assert.True(BinDrawingTools.MakeBin(new Dictionary<ObjectId, List<ObjectId>> { { plan, new List<ObjectId> { bin } } }, frame, new List<ObjectId> { bin }, emBinType.ROUND, emBinType.ROUND));
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                BlockTableRecord space = (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForRead);
+                BlockReference[] placed = space.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>().Where(b => b.ObjectId != frame && XDataTools.GetXDataValue(b, "DrawingStyle") == "HoleV").ToArray();
+                Assert.Equal(new[] { "cang", "cangdou" }, placed.Select(b => XDataTools.GetXDataValue(b, "GroupName")));
+                Assert.All(placed, b => Assert.Equal(new Point3d(19300, 3000, 0), b.Position));
+                Assert.Equal(placed.Select(b => b.ObjectId), GroupTools.GetGroupItem(tr, placed[0].ObjectId));
+                tr.Commit();
+            }
+            Assert.Empty(TestHost.Dialogs);
         }
 
         /// <summary>

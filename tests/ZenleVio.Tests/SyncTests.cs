@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using CZStudio.CommonLibrary.DataBaseService;
 using FSCommon;
 using FSCommon.DB;
 using Mono.Data.Sqlite;
@@ -47,7 +49,8 @@ namespace ZenleVio.Tests
             MakeServer("INSERT INTO BASE_DRAWING (DRAWING_ID, CATALOG_ID, DRAWING_VERSION, ISCURVER, FILE_CONTENT, DRAW_STYLE, IMG_NAME, TITLE, SCALE_X, STATUS, TIME_STAMP) VALUES "
                 + "('DSYNC', 'C002', 2, 'Y', X'0102', 'VirticalView', 'SYNC001', '新', 1.5, '0', '" + now + "'), "
                 + "('DSYNC2', 'C002', 2, 'Y', X'03', 'VirticalView', 'SYNC002', '改', 1, '0', '" + now + "'), "
-                + "('DSYNC3', 'C002', 2, 'Y', X'04', 'VirticalView', 'SYNC003', '删', 1, '9', '" + now + "')");
+                + "('DSYNC3', 'C002', 2, 'Y', X'04', 'VirticalView', 'SYNC003', '删', 1, '9', '" + now + "'), "
+                + "('DSYNC4', 'C002', 1, 'Y', NULL, 'VirticalView', 'SYNC004', '无图', 1, '0', '" + now + "')");
             Server.ClockOffset = TimeSpan.FromHours(5);
             // the sync closes its progress form itself once it has written
             TestHost.Answering = form => form is FrmUpdateProcess;
@@ -58,17 +61,19 @@ namespace ZenleVio.Tests
                 Assert.Empty(TestHost.Dialogs);
 
                 DataRow[] rows = AppInstance.localdb.Execute("SELECT * FROM BASE_DRAWING WHERE DRAWING_ID LIKE 'DSYNC%' ORDER BY DRAWING_ID").Tables[0].Rows.Cast<DataRow>().ToArray();
-                Assert.Equal(new[] { "SYNC001", "SYNC002" }, rows.Select(r => r["IMG_NAME"]));
-                Assert.Equal(new[] { "新", "改" }, rows.Select(r => r["TITLE"]));
+                Assert.Equal(new[] { "SYNC001", "SYNC002", "SYNC004" }, rows.Select(r => r["IMG_NAME"]));
+                Assert.Equal(new[] { "新", "改", "无图" }, rows.Select(r => r["TITLE"]));
                 Assert.Equal(1.5, Convert.ToDouble(rows[0]["SCALE_X"]));
                 Assert.Equal(new byte[] { 1, 2 }, (byte[])rows[0]["FILE_CONTENT"]);
+                Assert.Equal(DBNull.Value, rows[2]["FILE_CONTENT"]);
                 Assert.InRange(DateTime.Parse(Version()), Server.Now.AddMinutes(-2), Server.Now);
             }
             finally
             {
                 TestHost.Answering = null;
                 Server.ClockOffset = TimeSpan.Zero;
-                AppInstance.localdb.Execute("DELETE FROM BASE_DRAWING WHERE DRAWING_ID LIKE 'DSYNC%'; UPDATE VERSION SET DatabaseVer = '" + before + "'", ref n);
+                AppInstance.localdb.dbobj.ExecuteSQL("DELETE FROM BASE_DRAWING WHERE DRAWING_ID LIKE 'DSYNC%'; UPDATE VERSION SET DatabaseVer = @VER", false,
+                    new List<DBSPParamater> { new DBSPParamater { Name = "@VER", Value = before } });
                 AppInstance.CloseDatabase();
                 File.Delete(Server.DataFile);
             }
