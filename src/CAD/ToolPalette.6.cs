@@ -11,6 +11,7 @@ using FSConfig;
 using System.Data;
 using ZenleVio.UserCtrl;
 using CZStudio.CommonLibrary.DataBaseService;
+using FSCommon.DB;
 
 namespace ZenleVio.CAD
 {
@@ -142,7 +143,7 @@ namespace ZenleVio.CAD
         /// </summary>
         void InitCommand()
         {
-            m_tblCmd = UICatalog.GetCommandTable();
+            m_tblCmd = DBHandler.CreateDB().DBCommand;
         }
 
         #region 分组

@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using CZStudio.CommonLibrary.DataBaseService;
 using FSCommon;
+using FSCommon.DB;
 
 namespace ZenleVio.CAD
 {
@@ -11,6 +12,14 @@ namespace ZenleVio.CAD
     /// </summary>
     public static class UICatalog
     {
+        extension(DBHandler db)
+        {
+            /// <summary>
+            /// 命令表，见GetCommandTable
+            /// </summary>
+            public Dictionary<string, DataTable> DBCommand => GetCommandTable();
+        }
+
         /// <summary>
         /// 命令表：每个命令组（CmdGroups）一张表，列为命令的no、name、cmd、help；没有配置时为空
         /// </summary>

@@ -7,8 +7,10 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.Runtime;
 using FSCommon;
 using FSCommon.DB;
 using Xunit;
@@ -16,11 +18,12 @@ using ZenleVio.CAD;
 using ZenleVio.Model;
 using ZenleVio.Property;
 using ZenleVio.UserCtrl;
+using AcApp = Autodesk.AutoCAD.ApplicationServices.Application;
 
 namespace ZenleVio.Tests
 {
     /// <summary>
-    /// Jobs 15, 16 and 17: the property-grid pickers, the axis-grid bay editor and the toolbox nav bar, on the sample
+    /// Jobs 15, 16 and 17: the property-grid pickers, the axis-grid bay editor and the toolbox, on the sample
     /// database. A picker's modal dialog is driven once it is up; the other forms are shown and driven by their user.
     /// </summary>
     public class PropertyPickerTests : IDisposable
@@ -153,32 +156,43 @@ namespace ZenleVio.Tests
             }
         }
 
-        /// <summary>Job 17: the nav bar shows one button and one list per group, a button click shows its group, and a click on an item sends its command.</summary>
+        /// <summary>
+        /// Job 17: started in AutoCAD Mechanical, the tool palette shows the toolbox tab with bar.dat's command groups, one
+        /// button and one list per group; a click on an item sends its command to the drawing.
+        /// </summary>
         [Fact]
-        public void NavBarShowsGroupsAndSendsTheClickedCommand()
+        public void ToolboxShowsTheCommandGroupsAndSendsTheClickedCommand()
         {
-            NavGroup draw = new NavGroup { No = "1", Name = "绘图", Items = new List<NavItem> { new NavItem { Name = "插入图例", Command = "zpb", Icon = new Bitmap(16, 16), IcoKey = "zpb" } } };
-            NavGroup compose = new NavGroup { No = "2", Name = "成套", Items = new List<NavItem> { new NavItem { Name = "放置组合", Command = "zpc", Icon = new Bitmap(16, 16), IcoKey = "zpc" } } };
-            List<string> sent = new List<string>();
-            using (Form host = new Form())
+            AcApp.SetSystemVariable("PRODUCT", "AutoCAD Mechanical");
+            IExtensionApplication start = StartTests.NewStart();
+            try
             {
-                NavBar bar = new NavBar { Dock = DockStyle.Fill };
-                bar.OnToolCommandExec += (cmd, e) => sent.Add(cmd);
-                host.Controls.Add(bar);
-                host.Show();
-                bar.RefreshData(new List<NavGroup> { draw, compose });
+                start.Initialize();
+                Control tool = PaletteTools.GetPalette(emPaletteType.Tool).PaletteObj;
+                PaletteTools.ActivePalette(emPaletteType.Tool);
+                TabControl tabs = tool.Controls.Find("tabControl1", true).OfType<TabControl>().Single();
+                TabPage page = tabs.TabPages[0];
+                // the user clicks the toolbox tab
+                tabs.SelectedIndex = 1;
+                tabs.SelectedIndex = 0;
+                NavBar bar = page.Controls.OfType<NavBar>().Single();
+                Assert.Equal("工具", page.Text);
+                Assert.Equal(new[] { "图库" }, bar.Controls.OfType<Button>().Select(b => b.Text));
 
-                Assert.Equal(new[] { "绘图", "成套" }, bar.Controls.OfType<Button>().Select(b => b.Text).OrderBy(t => t == "成套"));
-                Assert.Same(draw, bar.CurrentGroup);
-
-                compose.GroupBtn.PerformClick();
-                Assert.Same(compose, bar.CurrentGroup);
-                Assert.True(compose.ViewCtrl.Visible);
-                Assert.False(draw.ViewCtrl.Visible);
-                compose.ViewCtrl.Items[0].Selected = true;
-                typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(compose.ViewCtrl, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
-                Assert.Equal(new[] { "zpc" }, sent);
-                Assert.Same(compose.Items[0], bar.GetSelectData());
+                List<string> ended = new List<string>();
+                Document doc = TestHost.NewDrawing();
+                doc.CommandEnded += (s, e) => ended.Add(e.GlobalCommandName);
+                NavGroup group = bar.CurrentGroup;
+                group.GroupBtn.PerformClick();
+                group.ViewCtrl.Items[0].Selected = true;
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(group.ViewCtrl, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+                Assert.Equal(new[] { "ZPB" }, ended);
+            }
+            finally
+            {
+                start.Terminate();
+                AcApp.SetSystemVariable("PRODUCT", "AutoCAD");
+                BaseTools.ReadCADVersion();
             }
         }
 
