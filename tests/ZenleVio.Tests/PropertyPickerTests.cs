@@ -168,25 +168,31 @@ namespace ZenleVio.Tests
             try
             {
                 start.Initialize();
-                Control tool = PaletteTools.GetPalette(emPaletteType.Tool).PaletteObj;
-                PaletteTools.ActivePalette(emPaletteType.Tool);
-                TabControl tabs = tool.Controls.Find("tabControl1", true).OfType<TabControl>().Single();
-                TabPage page = tabs.TabPages[0];
-                // the user clicks the toolbox tab
-                tabs.SelectedIndex = 1;
-                tabs.SelectedIndex = 0;
-                NavBar bar = page.Controls.OfType<NavBar>().Single();
-                Assert.Equal("工具", page.Text);
-                Assert.Equal(new[] { "图库" }, bar.Controls.OfType<Button>().Select(b => b.Text));
+                // the tool palette as the start builds it; the set's own was built by the first start of this process
+                using (Form host = new Form())
+                {
+                    ToolPalette tool = new ToolPalette { Dock = DockStyle.Fill };
+                    host.Controls.Add(tool);
+                    host.Show();
+                    tool.Init();
+                    TabControl tabs = tool.Controls.Find("tabControl1", true).OfType<TabControl>().Single();
+                    TabPage page = tabs.TabPages[0];
+                    // the user clicks the toolbox tab
+                    tabs.SelectedIndex = 1;
+                    tabs.SelectedIndex = 0;
+                    NavBar bar = page.Controls.OfType<NavBar>().Single();
+                    Assert.Equal("工具", page.Text);
+                    Assert.Equal(new[] { "图库" }, bar.Controls.OfType<Button>().Select(b => b.Text));
 
-                List<string> ended = new List<string>();
-                Document doc = TestHost.NewDrawing();
-                doc.CommandEnded += (s, e) => ended.Add(e.GlobalCommandName);
-                NavGroup group = bar.CurrentGroup;
-                group.GroupBtn.PerformClick();
-                group.ViewCtrl.Items[0].Selected = true;
-                typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(group.ViewCtrl, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
-                Assert.Equal(new[] { "ZPB" }, ended);
+                    List<string> ended = new List<string>();
+                    Document doc = TestHost.NewDrawing();
+                    doc.CommandEnded += (s, e) => ended.Add(e.GlobalCommandName);
+                    NavGroup group = bar.CurrentGroup;
+                    group.GroupBtn.PerformClick();
+                    group.ViewCtrl.Items[0].Selected = true;
+                    typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(group.ViewCtrl, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+                    Assert.Equal(new[] { "ZPB" }, ended);
+                }
             }
             finally
             {
