@@ -64,8 +64,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
             {
                 if (copy)
                 {
+                    BlockTableRecord owner = (BlockTableRecord)tr.GetObject(entity.OwnerId, OpenMode.ForWrite);
                     entity = (Entity)entity.Clone();
-                    ((BlockTableRecord)tr.GetObject(entity.OwnerId.IsNull ? doc.Database.CurrentSpaceId : entity.OwnerId, OpenMode.ForWrite)).AppendEntity(entity);
+                    owner.AppendEntity(entity);
                     tr.AddNewlyCreatedDBObject(entity, true);
                 }
                 entity.TransformBy(displacement);
