@@ -92,6 +92,11 @@ namespace ZenleVio.CAD
         }
 
         /// <summary>
+        /// 设置扩展数据（文字）
+        /// </summary>
+        public static void SetXDataValue(ObjectId id, string key, string value) => AddXData(id, key, value);
+
+        /// <summary>
         /// 添加扩展数据：values为[1001 键, 值...]
         /// </summary>
         public static void AddXData(ObjectId id, string key, TypedValueList values)

@@ -66,7 +66,7 @@ namespace ZenleVio.CAD.DrawingTools
                     // texts keep their old string.
                     dbText.TextString = name;
                     dbText.DowngradeOpen();
-                    XDataTools.AddXData(axis, "Name", name);
+                    XDataTools.SetXDataValue(axis, "Name", name);
                     return true;
                 }
             }
