@@ -93,5 +93,21 @@ namespace ZenleVio
             get;
             set;
         }
+
+        /// <summary>
+        /// 线型名
+        /// </summary>
+        public string GetName()
+        {
+            return Name;
+        }
+
+        /// <summary>
+        /// 线型所用的颜色号
+        /// </summary>
+        public int GetId()
+        {
+            return ColorIndex;
+        }
     }
 }

@@ -11,6 +11,14 @@ namespace ZenleVio.CAD
     public static class AxisTools
     {
         /// <summary>
+        /// 轴网的名称（轴网图块名）
+        /// </summary>
+        public static string GetAxisName(ObjectId axis)
+        {
+            return BlockTools.BlockName(axis);
+        }
+
+        /// <summary>
         /// 寻找图纸上被标注为轴号的对象Id
         /// </summary>
         /// <returns>寻找到的轴号Id集</returns>

@@ -82,7 +82,7 @@ namespace ZenleVio.CAD
         {
             // When the layer is missing, only the names in LayerTools.LayerNames are created. A
             // name outside that list stays missing, and setting Layer on it fails.
-            bool flag = !LayerTools.IsHaveLayer(layerName);
+            bool flag = !layerName.LayerExists();
             if (flag)
             {
                 LayerTools.CreateLayers(LayerTools.LayerNames);
@@ -96,7 +96,7 @@ namespace ZenleVio.CAD
             // The attribute supplies the layer name, so an entity's layer follows its stored
             // attributes rather than any value chosen by the caller.
             string layerName = (string)attr.GetLayerName();
-            bool flag = !LayerTools.IsHaveLayer(layerName);
+            bool flag = !layerName.LayerExists();
             if (flag)
             {
                 LayerTools.CreateLayers(LayerTools.LayerNames);

@@ -391,7 +391,7 @@ namespace ZenleVio.CAD
                         // treated as a failed paste.
                         if (ids.Count == 0)
                         {
-                            FSCommon.Internationalize.GetResourceString("ERR_NOTFIND").WriteSystemInfoLn();
+                            "ERR_NOTFIND".GetString().WriteSystemInfoLn();
                             return false;
                         }
 

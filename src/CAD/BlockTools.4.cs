@@ -181,7 +181,7 @@ namespace ZenleVio.CAD
             EntityList entities = new EntityList(new Entity[0]);
             // The preview reference is never added to the database and exists only for the jigs to
             // draw.
-            entities.Add(new BlockReference(new Point3d(0.0, 0.0, 0.0), GetBlockTableRecordId(attr.GetBlockName())));
+            entities.Add(new BlockReference(new Point3d(0.0, 0.0, 0.0), attr.GetBlockName().GetBlockId()));
             //创建一个JIG类的实例来选择插入块的位置  
             EntsMoveJig entsJig = new EntsMoveJig(entities);
             PromptResult promptResult = editor.Drag(entsJig);
@@ -313,20 +313,20 @@ namespace ZenleVio.CAD
             Line line = trans.GetObject(objectId1, OpenMode.ForWrite) as Line;
 
             bool flag;
-            // The line type's ColorIndex serves as the colour index; a negative value leaves the
-            // colour unchanged.
+            // The value from GetId serves as the colour index; a negative id leaves the colour
+            // unchanged.
             if (lineType == null)
                 flag = false;
             else
-                flag = lineType.ColorIndex > -1;
+                flag = lineType.GetId() > -1;
 
             if (flag)
-                line.ColorIndex = lineType.ColorIndex;
+                line.ColorIndex = lineType.GetId();
 
             // The linetype is loaded into the working database, which may differ from the database
             // of spaceId.
             if (lineType != null)
-                line.LinetypeId = HostApplicationServices.WorkingDatabase.LoadLineType(lineType.Name);
+                line.LinetypeId = HostApplicationServices.WorkingDatabase.LoadLineType(lineType.GetName());
 
             // The entity must be registered with the transaction after being appended, or it is
             // not kept when the transaction commits.

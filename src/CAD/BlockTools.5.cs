@@ -126,6 +126,30 @@ namespace ZenleVio.CAD
 		} //GetAttributeInBlockReference
 
 		/// <summary>
+		/// 获取块参照的属性值（同ObjectId的GetAttributeInBlockReference）
+		/// </summary>
+		public static string GetAttributeInBlockReference(this BlockReference blockReference, string attributeName)
+		{
+			return blockReference.ObjectId.GetAttributeInBlockReference(attributeName);
+		}
+
+		/// <summary>
+		/// 获取块参照的属性值（文字）
+		/// </summary>
+		public static string GetAttributeStringValue(this BlockReference blockReference, string attributeName)
+		{
+			return blockReference.ObjectId.GetAttributeInBlockReference(attributeName);
+		}
+
+		/// <summary>
+		/// 获取块参照的属性值
+		/// </summary>
+		public static object GetAttributeValue(this BlockReference blockReference, string attributeName)
+		{
+			return blockReference.ObjectId.GetAttributeInBlockReference(attributeName);
+		}
+
+		/// <summary>
 		/// 按属性名修改块参照的属性值（没有的属性名跳过）
 		/// </summary>
 		/// <param name="blockReferenceId"></param>

@@ -55,12 +55,12 @@ namespace ZenleVio.CAD
 
                 if (string.IsNullOrEmpty(orSetXData))
                 {
-                    orSetXData = DictTools.GetXrecordByKey_value(blockReference.ExtensionDictionary, key);
+                    orSetXData = DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
                 }
             }
             else
             {
-                orSetXData = DictTools.GetXrecordByKey_value(blockReference.ExtensionDictionary, key);
+                orSetXData = DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
                 if (orSetXData == null)
                 {
                     orSetXData = XDataTools.GetXDataValue(id, key);
@@ -209,7 +209,7 @@ namespace ZenleVio.CAD
                     return null;
                 }
 
-                return DictTools.GetXrecordByKey_value(blockReference.ExtensionDictionary, keyStr);
+                return DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, keyStr);
             }
         }
 
@@ -236,7 +236,7 @@ namespace ZenleVio.CAD
                     return null;
                 }
 
-                return DictTools.GetXrecordByKey_value(blockReference.ExtensionDictionary, keyStr);
+                return DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, keyStr);
             }
         }
         /// <summary>
@@ -292,7 +292,7 @@ namespace ZenleVio.CAD
                 }
                 else
                 {
-                    return DictTools.GetXrecordByKey_value(blockReference.ExtensionDictionary, key);
+                    return DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
                 }
             }
         }
@@ -308,7 +308,7 @@ namespace ZenleVio.CAD
             BlockReference blockReference = (BlockReference)id.GetObject(OpenMode.ForRead);
             if (blockReference != null)
             {
-                string value = DictTools.GetXrecordByKey_value(blockReference.ExtensionDictionary, key);
+                string value = DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
                 // An empty dictionary value counts as missing, so XData is tried; here the XData
                 // read passes false, while the _YC variant below passes true.
                 if (string.IsNullOrEmpty(value))
@@ -324,7 +324,7 @@ namespace ZenleVio.CAD
             BlockReference blockReference = (BlockReference)id.GetObject(OpenMode.ForRead);
             if (blockReference != null)
             {
-                string value = DictTools.GetXrecordByKey_value(blockReference.ExtensionDictionary, key);
+                string value = DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
                 if (string.IsNullOrEmpty(value))
                 {
                     return XDataTools.GetXDataValue(id, key, true);
@@ -351,7 +351,7 @@ namespace ZenleVio.CAD
                 }
                 else
                 {
-                    return DictTools.GetXrecordByKey_value(blockReference.ExtensionDictionary, key);
+                    return DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
                 }
             }
             return null;

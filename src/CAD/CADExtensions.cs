@@ -13,6 +13,38 @@ namespace ZenleVio.CAD
     public static class CADExtensions
     {
         /// <summary>
+        /// 图块名的块表记录Id（同BlockTools.GetBlockTableRecordId）
+        /// </summary>
+        public static ObjectId GetBlockId(this string blockName)
+        {
+            return BlockTools.GetBlockTableRecordId(blockName);
+        }
+
+        /// <summary>
+        /// 轴网的绘制样式（同AxisDrawingTools.GetGridStyle）
+        /// </summary>
+        public static emEntityStyle GetEntityStyle(this BlockReference grid)
+        {
+            return DrawingTools.AxisDrawingTools.GetGridStyle(grid);
+        }
+
+        /// <summary>
+        /// 按资源名取当前语言的文字（同Internationalize.GetResourceString）
+        /// </summary>
+        public static string GetValueByDefaultToken(this string key)
+        {
+            return Internationalize.GetResourceString(key);
+        }
+
+        /// <summary>
+        /// 按资源名取当前语言的文字（同Internationalize.GetResourceString）
+        /// </summary>
+        public static string GetString(this string key)
+        {
+            return Internationalize.GetResourceString(key);
+        }
+
+        /// <summary>
         /// 模型空间中T类型的实体（在调用方事务中只读打开）
         /// </summary>
         public static List<T> GetEntsInModelSpace<T>(this Database db) where T : Entity

@@ -196,6 +196,14 @@ namespace ZenleVio.CAD
         }
 
         /// <summary>
+        /// 在指定字典id的对象上,获取xrecord里第一个数据（同GetXrecordByKey_value）
+        /// </summary>
+        public static string GetYCXrecordFromDict(this ObjectId dictId, string searchKey)
+        {
+            return GetXrecordByKey_value(dictId, searchKey);
+        }
+
+        /// <summary>
         /// 在指定字典id的对象上,获取xrecord里第一个数据.
         /// </summary>
         /// <param name="dictId"></param>

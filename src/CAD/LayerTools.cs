@@ -367,6 +367,14 @@ namespace ZenleVio.CAD
             }
         }
         /// <summary>
+        /// 判断图层是否存在（同IsHaveLayer）
+        /// </summary>
+        public static bool LayerExists(this string layerName)
+        {
+            return IsHaveLayer(layerName);
+        }
+
+        /// <summary>
         /// 判断图层是否存在
         /// </summary>
         /// <param name="layerName"></param>

@@ -216,6 +216,7 @@ namespace ZenleVio.CAD
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ToolPalette));
             System.Windows.Forms.TreeNode treeNode1 = new System.Windows.Forms.TreeNode("SFSP66*100锤片式粉碎机_俯视图", 3, 3);
             System.Windows.Forms.TreeNode treeNode2 = new System.Windows.Forms.TreeNode("锤片式粉碎机", 10, 10, new System.Windows.Forms.TreeNode[] {
             treeNode1});

@@ -94,7 +94,18 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 设置扩展数据（文字）
         /// </summary>
-        public static void SetXDataValue(ObjectId id, string key, string value) => AddXData(id, key, value);
+        public static void SetXDataValue(ObjectId id, string key, string value)
+        {
+            AddXData(id, key, value);
+        }
+
+        /// <summary>
+        /// 写入（没有时添加）文字扩展数据
+        /// </summary>
+        public static void AppendStringXdata(ObjectId id, string key, string value)
+        {
+            AddXData(id, key, value);
+        }
 
         /// <summary>
         /// 添加扩展数据：values为[1001 键, 值...]

@@ -285,6 +285,7 @@ namespace ZenleVio.UserCtrl
 
         private void InitializeComponent()
         {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ProdConfig));
             this.toolStrip1 = new System.Windows.Forms.ToolStrip();
             this.btnOK = new System.Windows.Forms.ToolStripButton();
             this.btnReset = new System.Windows.Forms.ToolStripButton();

@@ -92,7 +92,7 @@ namespace ZenleVio.CAD.DrawingTools
                 {
                     continue;
                 }
-                var groupName = point.ObjectId.GetAttributeInBlockReference("GroupName");
+                var groupName = point.GetAttributeStringValue("GroupName");
                 var position = point.Position;
                 var mirrored = point.ScaleFactors.X < 0;
                 var rotation = point.Rotation;

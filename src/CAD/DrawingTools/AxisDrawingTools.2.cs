@@ -179,7 +179,7 @@ namespace ZenleVio.CAD.DrawingTools
             {
                 Point3d p = blkEg.Position;
                 Point3d p2 = blkEg.Position;
-                emEntityStyle style = GetGridStyle(blkEg);
+                emEntityStyle style = blkEg.GetEntityStyle();
                 if (style == emEntityStyle.dobEG硬质铝单板立面)
                 {
                     // The search window covers the grid from the first to the last old floor
@@ -230,7 +230,7 @@ namespace ZenleVio.CAD.DrawingTools
             {
                 // The dimensions are redrawn after all tags have moved and use NewFloor, so the
                 // new heights are the ones labelled.
-                ObjectId dimId = ReDrawDimElevation(trans, blkEg, NewFloor, GetGridStyle(blkEg));
+                ObjectId dimId = ReDrawDimElevation(trans, blkEg, NewFloor, blkEg.GetEntityStyle());
                 if (dimId != ObjectId.Null)
                 {
                     backEgOId2 = dimId;

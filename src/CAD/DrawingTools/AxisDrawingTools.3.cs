@@ -43,7 +43,7 @@ namespace ZenleVio.CAD.DrawingTools
                     // the catch below, and XData already written in this loop stays.
                     if (ObjectId.Null == floor || floor.IsErased)
                     {
-                        throw new Exception(Internationalize.GetResourceString("ERR_NODEIGNHEIGHTORNOFLOOR"));
+                        throw new Exception("ERR_NODEIGNHEIGHTORNOFLOOR".GetValueByDefaultToken());
                     }
 
                     //标高层高不为0时，不更改层高
@@ -141,9 +141,9 @@ namespace ZenleVio.CAD.DrawingTools
             if (null == ids || ids.Count() == 0) return;
             foreach (ObjectId item in ids)
             {
-                XDataTools.AddXData(item, "FloorNo", floorNo);
-                XDataTools.AddXData(item, "Floor", floor);
-                XDataTools.AddXData(item, "DeviceFloor", deviceFloor.ToString());
+                XDataTools.AppendStringXdata(item, "FloorNo", floorNo);
+                XDataTools.AppendStringXdata(item, "Floor", floor);
+                XDataTools.AppendStringXdata(item, "DeviceFloor", deviceFloor.ToString());
             }
         }
 

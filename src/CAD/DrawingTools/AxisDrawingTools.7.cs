@@ -85,7 +85,7 @@ namespace ZenleVio.CAD.DrawingTools
                     ipt = Point3d.Origin;
                 }
                 //楼层轴线放置轴线号
-                axisId = PutAxis(trans, BlockTools.BlockName(floorObjId), ipt, emEntityStyle.LOCATE, string.Empty,
+                axisId = PutAxis(trans, AxisTools.GetAxisName(floorObjId), ipt, emEntityStyle.LOCATE, string.Empty,
                     bool.Parse(isSteel), bool.Parse(isOtherAxis), double.Parse(colWidth), wdirection, hDirection);
                 // If the copy cannot be placed, the method leaves and the remaining floors are not
                 // handled. Copies already made for earlier floors stay in place.
@@ -120,13 +120,13 @@ namespace ZenleVio.CAD.DrawingTools
                 axisRef.DowngradeOpen();
                 axisRef = (BlockReference)trans.GetObject(axisId, OpenMode.ForRead);
                 //放置轴号
-                tagName = BlockTools.BlockName(floorObjId) + "_X";
+                tagName = AxisTools.GetAxisName(floorObjId) + "_X";
                 // An X or Y tag is copied only when blocks named after the source axis with that
                 // suffix exist.
                 tags = FilterTools.ExecuteByBlockName(tagName);
                 if (tags != null && tags.Count > 0)
                     PutAxisTag(trans, tagName, axisRef.Position, emEntityStyle.LOCATE);
-                tagName = BlockTools.BlockName(floorObjId) + "_Y";
+                tagName = AxisTools.GetAxisName(floorObjId) + "_Y";
                 tags = FilterTools.ExecuteByBlockName(tagName);
                 if (tags != null && tags.Count > 0)
                     PutAxisTag(trans, tagName, axisRef.Position, emEntityStyle.LOCATE);

@@ -95,7 +95,7 @@ namespace ZenleVio.CAD.DrawingTools
                 if (baseAttr == null || baseAttr.DrawingType != emEntityType.Axis)
                     continue;
 
-                var groupName = ent.ObjectId.GetAttributeInBlockReference("GroupName");
+                var groupName = (string)ent.GetAttributeValue("GroupName");
                 var position = ent.Position;
                 var scale = ent.ScaleFactors;
                 var isMirrored = scale.X < 0;
