@@ -43,14 +43,13 @@ namespace ZenleVio.Tests
             TestHost.NewDrawing();
             AppInstance.localdb = DBHandler.CreateDB();
             string before = Version();
-            string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             int n = 0;
             AppInstance.localdb.Execute("INSERT INTO BASE_DRAWING (DRAWING_ID, TITLE, STATUS) VALUES ('DSYNC2', '旧', '0'), ('DSYNC3', '旧', '0')", ref n);
             MakeServer("INSERT INTO BASE_DRAWING (DRAWING_ID, CATALOG_ID, DRAWING_VERSION, ISCURVER, FILE_CONTENT, DRAW_STYLE, IMG_NAME, TITLE, SCALE_X, STATUS, TIME_STAMP) VALUES "
-                + "('DSYNC', 'C002', 2, 'Y', X'0102', 'VirticalView', 'SYNC001', '新', 1.5, '0', '" + now + "'), "
-                + "('DSYNC2', 'C002', 2, 'Y', X'03', 'VirticalView', 'SYNC002', '改', 1, '0', '" + now + "'), "
-                + "('DSYNC3', 'C002', 2, 'Y', X'04', 'VirticalView', 'SYNC003', '删', 1, '9', '" + now + "'), "
-                + "('DSYNC4', 'C002', 1, 'Y', NULL, 'VirticalView', 'SYNC004', '无图', 1, '0', '" + now + "')");
+                + "('DSYNC', 'C002', 2, 'Y', X'0102', 'VirticalView', 'SYNC001', '新', 1.5, '0', datetime('now', 'localtime')), "
+                + "('DSYNC2', 'C002', 2, 'Y', X'03', 'VirticalView', 'SYNC002', '改', 1, '0', datetime('now', 'localtime')), "
+                + "('DSYNC3', 'C002', 2, 'Y', X'04', 'VirticalView', 'SYNC003', '删', 1, '9', datetime('now', 'localtime')), "
+                + "('DSYNC4', 'C002', 1, 'Y', NULL, 'VirticalView', 'SYNC004', '无图', 1, '0', datetime('now', 'localtime'))");
             Server.ClockOffset = TimeSpan.FromHours(5);
             // the sync closes its progress form itself once it has written
             TestHost.Answering = form => form is FrmUpdateProcess;
