@@ -342,13 +342,14 @@ namespace ZenleVio.CAD
         {
             try
             {
-                // This database is replaced by the one Wblock returns, so only the Wblock result
-                // is saved.
+                // This database is disposed and replaced by the one Wblock returns, so only the
+                // Wblock result is saved; that one is disposed once saved.
                 Database mydwg = new Database(false, true);
 
                 var db = HostApplicationServices.WorkingDatabase;
 
                 //wblock(Acad 命令)
+                mydwg.Dispose();
                 mydwg = db.Wblock(ids, db.Insbase);
 
                 // Insbase stays at the source drawing's base point when ptBase is the origin, so
@@ -361,6 +362,7 @@ namespace ZenleVio.CAD
                 // Writes the drawing in the AC1800 DWG format; older hosts may not open a file in
                 // a newer format.
                 mydwg.SaveAs(path, DwgVersion.AC1800);
+                mydwg.Dispose();
             }
             catch (System.Exception error)
             {

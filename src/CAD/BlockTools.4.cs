@@ -258,12 +258,15 @@ namespace ZenleVio.CAD
             Editor editor = Application.DocumentManager.MdiActiveDocument.Editor;
             ObjectId id = ObjectId.Null;
             string name = attr.GetBlockPath(null);
-            // The document is locked only when CheckBlockName reports false for the block path.
+            // The document is locked only when CheckBlockName reports false for the block path,
+            // and unlocked once the block is inserted.
             bool check = !name.CheckBlockName();
+            DocumentLock docLock = null;
             if (check)
-                editor.Document.LockDocument();
+                docLock = editor.Document.LockDocument();
             // 256 is passed as the colour argument of InsertBlockReference.
             id = spaceId.InsertBlockReference(name, attr.GetBlockName(), basePoint, scale, rotate, 256);
+            docLock?.Dispose();
             // The handle of the new reference is stored on attr, so attr is changed by every
             // insert.
             attr.Handle = id.Handle.Value;
@@ -308,9 +311,9 @@ namespace ZenleVio.CAD
             // used only to reach its database.
             Autodesk.AutoCAD.DatabaseServices.BlockTableRecord blockTableRecord = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)trans.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
             ObjectId objectId1 = blockTableRecord.AppendEntity(curve);
-            // The cast gives null for any curve that is not a Line, and setting colour or linetype
-            // on it below would then throw.
-            Line line = trans.GetObject(objectId1, OpenMode.ForWrite) as Line;
+            // Opened as a Curve, so polylines and arcs take the colour and linetype below as lines
+            // do.
+            Curve line = trans.GetObject(objectId1, OpenMode.ForWrite) as Curve;
 
             bool flag;
             // The value from GetId serves as the colour index; a negative id leaves the colour

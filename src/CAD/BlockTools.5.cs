@@ -51,10 +51,9 @@ namespace ZenleVio.CAD
                     foreach (ObjectId attId in acBlkRef.AttributeCollection)
                     {
                         AttributeReference attRef = trans.GetObject(attId, OpenMode.ForRead) as AttributeReference;
-                        // SortedDictionary.Add throws ArgumentException on a repeated tag, so two
-                        // references of this block, or one reference holding the same tag twice,
-                        // make the whole call fail instead of merging values.
-                        attNames.Add(attRef.Tag, attRef.TextString);
+                        // A repeated tag (from two references of this block, or one reference
+                        // holding the same tag twice) keeps the value read last.
+                        attNames[attRef.Tag] = attRef.TextString;
                     }
                 }
                 trans.Commit();
@@ -79,9 +78,9 @@ namespace ZenleVio.CAD
 				foreach (ObjectId attId in acBlkRef.AttributeCollection)
 				{
 					AttributeReference attRef = trans.GetObject(attId, OpenMode.ForRead) as AttributeReference;
-					// A repeated tag throws here as well; keys are ordered by ordinal string
-					// comparison, so tags differing only in case stay separate.
-					attNames.Add(attRef.Tag, attRef.TextString);
+					// A repeated tag keeps the value read last here as well; keys are ordered by
+					// ordinal string comparison, so tags differing only in case stay separate.
+					attNames[attRef.Tag] = attRef.TextString;
 				}
 				trans.Commit();
 			}

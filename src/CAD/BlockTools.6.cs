@@ -386,7 +386,8 @@ namespace ZenleVio.CAD
                     {
                         using (BlockReference blockRef = new BlockReference(position, btrId))
                         {
-                            // Colour index 0 (ByBlock) takes the colour of the current layer.
+                            // Colour index 0 (ByBlock) takes the colour and line type of the current
+                            // layer.
                             LayerTableRecord obj = BaseTools.CADDB.Clayer.GetObject(OpenMode.ForRead) as LayerTableRecord;
                             // Colour 256 leaves the reference at its default ByLayer colour; any
                             // other value except 0 is applied as given.
@@ -395,7 +396,7 @@ namespace ZenleVio.CAD
                                 if (colorindex == 0)
                                 {
                                     blockRef.ColorIndex = obj.Color.ColorIndex;
-                                    blockRef.LinetypeId = LineTypeTools.LoadLineType(WorkingDatabase, obj.Name);
+                                    blockRef.LinetypeId = obj.LinetypeObjectId;
                                 }
                                 else
                                 {
@@ -403,9 +404,9 @@ namespace ZenleVio.CAD
                                 }
                             }
 
-                            // Scale3d's default is all zeros, so callers must pass a real scale or
-                            // the block is created with zero size.
-                            blockRef.ScaleFactors = scale;
+                            // Scale3d's default is all zeros; a scale left at it inserts the block
+                            // 1:1.
+                            blockRef.ScaleFactors = scale.X == 0 && scale.Y == 0 && scale.Z == 0 ? new Scale3d(1) : scale;
                             blockRef.Rotation = rotateAngle;
                             // The definition is opened for write, since Explodable is set on it.
                             BlockTableRecord blockTableRecord = (BlockTableRecord)btrId.GetObject(OpenMode.ForWrite);

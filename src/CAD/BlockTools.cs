@@ -3,6 +3,7 @@ using Autodesk.AutoCAD.Geometry;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using static ZenleVio.CAD.BaseTools;
 
@@ -96,10 +97,9 @@ namespace ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Extents3d CalcExtents(this ObjectId id, Transaction trans)
         {
-            // The running bounds start at zero, not at the first child's extents, so the box
-            // always includes the block's origin; a block whose parts lie entirely at positive
-            // coordinates still gets a minimum of (0,0).
-            double x_1 = 0.0, y_1 = 0.0, x_2 = 0.0, y_2 = 0.0;
+            // The running bounds start empty (min at the largest value, max at the smallest), so
+            // the box holds the children's extents only and not the block's origin.
+            double x_1 = double.MaxValue, y_1 = double.MaxValue, x_2 = double.MinValue, y_2 = double.MinValue;
             Extents3d extents;
             BlockReference block = (BlockReference)trans.GetObject(id, OpenMode.ForRead);
             BlockTableRecord record_1 = (BlockTableRecord)block.BlockTableRecord.GetObject(OpenMode.ForRead);
@@ -149,10 +149,9 @@ namespace ZenleVio.CAD
                     }
                     else
                     {
-                        // Child types other than curves, texts and block references contribute an
-                        // empty extents value to the min/max comparison below, and invisibility is
-                        // not checked for them.
-                        ext = new Extents3d();
+                        // Child types other than curves, texts and block references are left out
+                        // of the box, and invisibility is not checked for them.
+                        continue;
                     }
 
                     pt = ext.MinPoint;
@@ -175,10 +174,11 @@ namespace ZenleVio.CAD
                 if (enumer != null)
                     ((IDisposable)enumer).Dispose();
             }
-            // Only the insertion point is added to the block-local bounds; rotation and scale of
-            // the reference are not applied, and Z is always set to 0.
-            Point3d position = block.Position;
-            extents = new Extents3d(new Point3d(x_1 + position.X, y_1 + position.Y, 0), new Point3d(x_2 + position.X, y_2 + position.Y, 0));
+            // The corners of the block-local bounds are carried through the reference's transform
+            // (base point, insertion point, rotation and scale); Z is always set to 0.
+            Point3d[] corners = new[] { new Point3d(x_1, y_1, 0), new Point3d(x_2, y_1, 0), new Point3d(x_1, y_2, 0), new Point3d(x_2, y_2, 0) }
+                .Select(p => p.TransformBy(block.BlockTransform)).ToArray();
+            extents = new Extents3d(new Point3d(corners.Min(p => p.X), corners.Min(p => p.Y), 0), new Point3d(corners.Max(p => p.X), corners.Max(p => p.Y), 0));
             return extents;
         }
 
@@ -309,10 +309,8 @@ namespace ZenleVio.CAD
             //判断选取的对象是否具有 图块功能的对象类型
             bool isTrue = false;
             var entity = (DBObject)trans.GetObject(obj, OpenMode.ForRead, false);
-            // This reads the type of the ObjectId struct itself, so the name is always "ObjectId"
-            // and the check passes for every id; the result rests only on the entity type test
-            // below.
-            string typeName = obj.GetType().Name;
+            // The type of the opened object decides, so only block references pass.
+            string typeName = entity.GetType().Name;
             if (typeName == "BlockReference" || typeName == "ObjectId")
             {
                 //排除基本图元类型

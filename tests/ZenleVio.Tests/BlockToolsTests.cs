@@ -88,6 +88,23 @@ namespace ZenleVio.Tests
 
             BlockTools.ReplaceBlockName("B1", "B2");
             Assert.Equal("B2", id.BlockName());
+
+            // A second reference (default scale, colour 0: the current layer's) and its tags merged with the first's;
+            // a rotated, scaled block lying off its origin; an arc placed with a line type is no block.
+            ObjectId second = BlockTools.InsertBlockReference(db.CurrentSpaceId, "B2", "X", new Point3d(0, 2000, 0), colorindex: 0);
+            Assert.Equal(new[] { "TEXT" }, db.GetAttributesInBlock("B2").Keys);
+            DefineBlock(db, "B3", new Line(new Point3d(10, 20, 0), new Point3d(100, 50, 0)));
+            ObjectId turned = db.CurrentSpaceId.InsertBlockReference(null, "B3", new Point3d(1000, 0, 0), new Scale3d(2), System.Math.PI / 2, 256);
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                BlockReference placed = (BlockReference)tr.GetObject(second, OpenMode.ForRead);
+                Assert.Equal(new object[] { 1.0, 7 }, new object[] { placed.ScaleFactors.X, placed.ColorIndex });
+                Extents3d ext = turned.CalcExtents(tr);
+                Assert.Equal(new[] { 900.0, 20, 960, 200 }, new[] { ext.MinPoint.X, ext.MinPoint.Y, ext.MaxPoint.X, ext.MaxPoint.Y }.Select(v => System.Math.Round(v, 6)));
+                ObjectId arc = db.CurrentSpaceId.InsertBlockReference(tr, new Arc { Radius = 10, EndAngle = 1 }, new LineType { Name = "DASHED", ColorIndex = 3 });
+                Assert.Equal(3, ((Entity)tr.GetObject(arc, OpenMode.ForRead)).ColorIndex);
+                Assert.False(arc.IsBlock(tr));
+            }
         }
 
         /// <summary>
@@ -142,7 +159,13 @@ namespace ZenleVio.Tests
             {
                 BaseAttr attr = PropertyTools.NewAttr("D0001");
                 Database db = TestHost.NewDrawing().Database;
+                // The document locked for importing the block is unlocked again.
+                int locks = 0;
+                Autodesk.AutoCAD.ApplicationServices.DocumentLockModeChangedEventHandler count = (s, e) => locks++;
+                Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.DocumentLockModeChanged += count;
                 ObjectId atPoint = BlockTools.PutBlock(attr, new Point3d(2000, 1000, 0), new Scale3d(0, 0, 0));
+                Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.DocumentLockModeChanged -= count;
+                Assert.Equal(2, locks);
                 Assert.Equal(atPoint.Handle.Value, attr.Handle);
 
                 TestHost.Answer("3000,500");
