@@ -56,6 +56,12 @@ namespace ZenleVio.CAD
             opt.UserInputControls = UserInputControls.Accept3dCoordinates;
 
             PromptPointResult ppr = prompts.AcquirePoint(opt);
+            // Cancel is tested before the origin and area checks, so a cancel that reports the
+            // origin or comes outside the area still ends the drag.
+            if (ppr.Status == PromptStatus.Cancel)
+            {
+                return SamplerStatus.Cancel;
+            }
             Point3d cursorInfoPosition = ppr.Value;
             // A value exactly at the world origin is treated as no usable sample, so a block can
             // never be dragged onto 0,0,0.
@@ -70,12 +76,6 @@ namespace ZenleVio.CAD
             if (notInArea)
             {
                 return SamplerStatus.NoChange;
-            }
-            // Cancel is tested after the origin and area checks, so a cancel that reports the
-            // origin or comes outside the area yields NoChange instead.
-            if (ppr.Status == PromptStatus.Cancel)
-            {
-                return SamplerStatus.Cancel;
             }
             // Returning NoChange for an unchanged point keeps the host from redrawing on every
             // identical sample.

@@ -75,9 +75,9 @@ namespace ZenleVio.CAD
 
                                 // 块名加上文件名的后缀
                                 blockName = blockRecord.Name + blockName.Substring(index);
-                                // 如果块已经存在，直接返回
+                                // 如果块已经存在，跳过该块（其余的块照样导入）
                                 if (((Autodesk.AutoCAD.DatabaseServices.BlockTable)destDb.BlockTableId.GetObject(OpenMode.ForRead)).Has(blockName))
-                                    return str;
+                                    continue;
 
                                 // Renaming needs write access; the record was opened for read
                                 // above.
@@ -110,8 +110,8 @@ namespace ZenleVio.CAD
                 }
 
                 // Returning null here is distinct from the empty-string result of the catch block:
-                // null means the file held no eligible named block, empty means the read or lookup
-                // failed.
+                // null means the file held no eligible named block that the drawing lacks, empty
+                // means the read or lookup failed.
                 if (blockIds.Count == 0)
                     return null;
                 IdMapping idMap = new Autodesk.AutoCAD.DatabaseServices.IdMapping();
