@@ -430,6 +430,7 @@ namespace ZenleVio.CAD
                     ObjectId oriExtDictId = dbdict.ExtensionDictionary;
                     DBDictionary dbdictEnt = (DBDictionary)oriExtDictId.GetObject(OpenMode.ForWrite);
                     dbdictEnt.Remove(key);
+                    dbdictEnt.DowngradeOpen();
 
                     TypedValueList values = new TypedValueList();
                     values.Add(DxfCode.Text, value);
@@ -482,6 +483,7 @@ namespace ZenleVio.CAD
 
                         DBDictionary dbdict = (DBDictionary)extDictId.GetObject(OpenMode.ForWrite);
                         dbdict.Remove(key);
+                        dbdict.DowngradeOpen();
 
                         TypedValueList values = new TypedValueList();
                         values.Add(DxfCode.Text, value);
