@@ -245,6 +245,10 @@ namespace ZenleVio.CAD
                     {
                         returnLayer = layerName;
                     }
+                    else if (!isAttr)
+                    {
+                        returnLayer = "soltarel";
+                    }
                     else
                     {
                         // The cast assumes an EntityAttr at this point.
