@@ -248,9 +248,10 @@ namespace ZenleVio.CAD
                     continue;
                 if ("V".Equals(line_direction_ori) && "H".Equals(line_direction) && "PictureframeFloorLine".Equals(block_type))
                 {
-                    // For a vertical run, each matching floor line adds l_original to the result
-                    // again, so it can appear more than once.
-                    lines_rtn.Add(l_original);
+                    // For a vertical run, a matching floor line keeps l_original in the result,
+                    // once however many floor lines it crosses.
+                    if (!lines_rtn.Contains(l_original))
+                        lines_rtn.Add(l_original);
                     continue;
                 }
 
@@ -309,6 +310,8 @@ namespace ZenleVio.CAD
             // only contain l_original from line 1063.
             if (left_X.Count == 0 && right_X.Count == 0 && top_Y.Count == 0 && bottom_Y.Count == 0)
                 return lines_rtn;
+            // Hopped: the original is erased below, so only its pieces are returned.
+            lines_rtn.Remove(l_original);
 
             // left_X and right_X are sorted separately. Since every hop has the same width, index
             // i still pairs the two sides of the i-th crossing from the left.

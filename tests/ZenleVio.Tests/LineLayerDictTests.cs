@@ -73,6 +73,7 @@ namespace ZenleVio.Tests
         {
             Assert.Equal("默认图层", LayerTools.GetLayer(null, null));
             Assert.Equal("DIM", LayerTools.GetLayer(new AxisTagAttr(), null));
+            Assert.Equal("soltarel", LayerTools.GetLayer(new AxisAttr { DrawingStyle = emEntityStyle.AXIS }, null));
             Assert.Equal("buyer", LayerTools.GetLayer(new EntityAttr { DrawingStyle = emEntityStyle.hole, IsSelf = true, IsReserve = true }, null));
             Assert.Equal("DYM", LayerTools.GetLayer(new EntityAttr { DrawingStyle = emEntityStyle.show, DrawingType = emEntityType.CustomerOriginalFile, IsInvertedEmbed = true }, null));
             Assert.Equal("预留图层", LayerTools.GetLayer(new EntityAttr { IsReserve = true, IsSelf = true }, "默认图层"));
@@ -208,6 +209,7 @@ namespace ZenleVio.Tests
         /// Job 34: a route drawn with the jig is straightened into a horizontal and a vertical run in the chosen line type;
         /// the horizontal run hops a line it crosses, the vertical one (which crosses nothing) keeps a gap at a block.
         /// Three segments give an upright middle run (slip: the last run started at the raw end X, slanting it).
+        /// A vertical run passes two floor lines unhopped and hops another line; only live pieces come back, each once.
         /// </summary>
         [Fact]
         public void DrawnRouteIsStraightenedWithAHopAtACrossingAndAGapAtABlock()
@@ -239,6 +241,23 @@ namespace ZenleVio.Tests
             TestHost.Answer("0,0", "500,20", "520,400", "1000,410", "", "1");
             Assert.Equal(new[] { "0,0-500,0", "500,0-500,410", "500,410-1000,410" },
                 LineTools.DrawLine().OfType<Line>().Select(l => $"{l.StartPoint.X},{l.StartPoint.Y}-{l.EndPoint.X},{l.EndPoint.Y}"));
+
+            db = TestHost.NewDrawing().Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                foreach (double y in new[] { 1000.0, 2000 })
+                {
+                    LinqToCAD.AddToModelSpace(db, new Line(new Point3d(0, y, 0), new Point3d(2000, y, 0))).EditXrecord("BLOCK_TYPE", "PictureframeFloorLine");
+                }
+                LinqToCAD.AddToModelSpace(db, new Line(new Point3d(0, 3000, 0), new Point3d(2000, 3000, 0)));
+                LinqToCAD.AddToModelSpace(db, new BlockReference(new Point3d(500, 5000, 0), AddSquareBlock(db, tr, "PUMP", 100)));
+                tr.Commit();
+            }
+            TestHost.Answer("0,0", "400,20", "500,6000", "", "1");
+            curves = LineTools.DrawLine();
+            Assert.All(curves, c => Assert.False(c.IsErased));
+            Assert.Equal(new[] { "0,0-500,0", "500,0-500,2900", "500,3100-500,4800", "500,5100-500,6000" },
+                curves.OfType<Line>().Select(l => $"{l.StartPoint.X},{l.StartPoint.Y}-{l.EndPoint.X},{l.EndPoint.Y}").OrderBy(s => s, StringComparer.Ordinal));
         }
 
         /// <summary>Job 34: three picked points give two shortened legs and a quarter arc; an arrow block is placed at a line's end.</summary>
