@@ -740,7 +740,7 @@ namespace ZenleVio.CAD
             }
             else if (piType == "int32" || piType == "int64")
             {
-                val = int.Parse(value);
+                val = piType == "int64" ? (object)long.Parse(value) : int.Parse(value);
             }
             else if (piType == "decimal")
             {
