@@ -58,10 +58,12 @@ namespace ZenleVio.CAD.DrawingTools
             entList.Add(br);
             var etMo = new EntsMoveJig(entList);
             var deo = editor.Drag(etMo);
-            // A cancelled drag returns before anything reaches model space, but the new block
-            // definition is already in the table.
+            // A cancelled drag returns before anything reaches model space; the preview reference
+            // and the new block definition, already in the table, are dropped.
             if (deo.Status != PromptStatus.OK)
             {
+                br.Dispose();
+                blkrec.Erase();
                 return;
             }
 

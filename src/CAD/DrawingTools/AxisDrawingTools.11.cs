@@ -276,7 +276,7 @@ namespace ZenleVio.CAD.DrawingTools
                     CompatibilityTools.SetTextStyle(countDBL, textStyleTable["COMPLEX"]);
                     countDBL.Height = 600;
                     countDBL.Layer = "轴网_标注";
-                    countDBL.Color = Color.FromColorIndex(ColorMethod.ByColor, 255);
+                    countDBL.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
                     dimX.AppendEntity(countDBL);
                 }
             }

@@ -221,8 +221,9 @@ namespace ZenleVio.CAD.DrawingTools
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<double> GetFloorIndexs(Transaction trans)
         {
-            // GetFloors can return null, so this method throws when no level markers exist.
+            // GetFloors returns null when no level markers exist, and then the list is empty.
             Dictionary<BlockReference, double> dicts = GetFloors(trans);
+            if (dicts == null) return new List<double>();
             // The values are design elevations, not storey numbers, and they come out sorted in
             // ascending order.
             var results = dicts.Select(a => new

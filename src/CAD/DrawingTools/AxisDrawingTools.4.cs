@@ -124,6 +124,8 @@ namespace ZenleVio.CAD.DrawingTools
             {
                 var frmGrid = new FrmGrid(widths, depths, pillarWidth, isSteelStructure, W_TagDirection, D_TagDirection);
                 var dResult = Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(frmGrid);
+                // The results are plain fields of the form and stay readable once it is disposed.
+                frmGrid.Dispose();
                 // On cancel the method returns null before anything is saved or added to the
                 // drawing, so callers must check for null.
                 if (dResult != DialogResult.OK)

@@ -106,7 +106,7 @@ namespace ZenleVio.CAD.DrawingTools
                     {
                         // A construction axis on the same floor is queued only once, even when
                         // several selected main axes point to it.
-                        if (!ids.Contains(axisBlockRef.ObjectId))
+                        if (!ids.Contains(axisBlockRef.ObjectId) && !otherAxisIds.Contains(axisBlockRef.ObjectId))
                         {
                             otherAxisIds.Add(axisBlockRef.ObjectId);
                         }
@@ -231,9 +231,9 @@ namespace ZenleVio.CAD.DrawingTools
                             newNumsXTop = oldNumsXTop;
                             newNumsYLeft = oldNumsYLeft;
                         }
-                        // A second main axis on the same floor would throw here, because
-                        // Dictionary.Add rejects a duplicate key.
-                        constructFloorDict.Add(proAttr.DeviceFloor, blockNames);
+                        // A second main axis on the same floor replaces the entry, so the
+                        // construction axis takes the blocks of the last main axis redrawn.
+                        constructFloorDict[proAttr.DeviceFloor] = blockNames;
                         // Only the first main axis runs MakeAxis in edit mode; later axes reuse
                         // the settings it produced.
                         isEdit = false;
@@ -244,7 +244,7 @@ namespace ZenleVio.CAD.DrawingTools
                         break;
                     case emEntityStyle.ZeroConstructAxisX:
                         if (allLevelDict != null)
-                            blockNames = DrawMainAxis(trans, numsYLeft, allLevelDict.Keys.ToList(), isSteel, emEntityStyle.ZeroConstructAxisX.ToString() + "_" + Utilities.GuidTo16String(), proAttr.Name, proAttr.WDirection, proAttr.HDirection);
+                            blockNames = DrawMainAxis(trans, numsYLeft, allLevelDict.Keys.ToList(), isSteel, emEntityStyle.ZeroConstructAxisX.ToString() + "_" + Utilities.GuidTo16String(), proAttr.Name, wDirection, hDirection);
                         break;
                     default:
                         break;
@@ -258,7 +258,7 @@ namespace ZenleVio.CAD.DrawingTools
                 axisStatusAttr = new AxisStatusAttr();
                 axisStatusAttr.AxisPosition = blockRef.Position;
                 axisStatusAttr.Name = BlockTools.BlockName(blockRef);
-                axisStatusAttr.Attr = (AxisAttr)PropertyTools.GetProperty(blockRef.ObjectId, trans);
+                axisStatusAttr.Attr = (AxisAttr)PropertyTools.GetProperty(blockRef.ObjectId, trans) ?? proAttr;
                 axisStatusAttr.oldDepths = newNumsXTop;
                 axisStatusAttr.oldWidths = newNumsYLeft;
                 axisStatusAttr.newGridWidths = numsYLeft;
@@ -307,7 +307,7 @@ namespace ZenleVio.CAD.DrawingTools
                 foreach (string blockName in blockNames)
                 {
                     //轴线
-                    if (basePosition == Point3d.Origin)
+                    if (blockName == blockNames[0])
                     {
                         obj = PutAxis(trans, blockName, axisStatusAttr.AxisPosition, axisStatusAttr.Attr.DrawingStyle, string.Empty, isSteel, isOtherAxis, colWidth, wDirection, hDirection);
                         // If the body cannot be placed, its tags are skipped as well, since they

@@ -69,10 +69,9 @@ namespace ZenleVio.CAD.DrawingTools
             List<ObjectId> axisIds = new List<ObjectId>();
             foreach (string axisName in axisNames)
             {
-                // The origin doubles as a "first axis not yet placed" flag; the first block's
-                // actual position becomes the base for all later axes, so every later axis is
-                // inserted at the same point.
-                if (basePoint == Point3d.Origin)
+                // The first name is the grid itself; its actual position becomes the base for all
+                // later axes, so every later axis is inserted at the same point.
+                if (axisIds.Count == 0)
                 {
                     axisId = PutAxis(trans, axisName, basePoint, style, string.Empty, isSteel, isMakeOther, axisWidth, wDirection, hDirection);
                     if (axisId == ObjectId.Null)

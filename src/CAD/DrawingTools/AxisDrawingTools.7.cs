@@ -155,25 +155,26 @@ namespace ZenleVio.CAD.DrawingTools
             string tmp = null;
             Dictionary<BlockReference, List<Curve>> divs =
                  DividingDrawingTools.CopyDividing(trans, list, sourceObj, ref tmp, ref refHeights);
-            // Nothing is done when no dividing line gives a height. An empty refHeights is also
-            // returned before the try, so the finally never runs against an empty divs.
-            if (refHeights == null || refHeights.Count == 0) return;
+            // Nothing is done when no dividing line gives a height or no frame holds the lines.
+            // Both return before the try, so the finally never runs against an empty divs.
+            if (divs == null || refHeights == null || refHeights.Count == 0) return;
             List<double> values = refHeights.Values.ToList();
-            // The bottom elevation returned by CopyDividing must be numeric. It is added to the
-            // heights only once, even if a line already sits at that value.
-            if (!DataTypeHelper.IsDouble(tmp)) return;//必须是数字
-            if (!values.Contains(double.Parse(tmp)))
-                values.Add(double.Parse(tmp));//把底标高加入判断
             try
             {
+                // The bottom elevation returned by CopyDividing must be numeric. It is added to the
+                // heights only once, even if a line already sits at that value.
+                if (!DataTypeHelper.IsDouble(tmp)) return;//必须是数字
+                if (!values.Contains(double.Parse(tmp)))
+                    values.Add(double.Parse(tmp));//把底标高加入判断
                 bool isSteel = false;
                 List<ObjectId> axisList = AxisTools.FindAllAxis(emEntityStyle.AXIS, emEntityType.AXIS);
                 //非钢筋转钢筋在钢筋上细化轴线
                 if (axisList != null && axisList.Count > 0)
                 {
                     string xdata = XDataTools.GetXDataValue(axisList[0], "IsSteel", false);
-                    // IsSteel is read only from the first axis found. If its value is missing or
-                    // is not "True" or "False", bool.Parse throws.
+                    // IsSteel is read only from the first axis found. A missing value counts as
+                    // false; any other text than "True" or "False" makes bool.Parse throw.
+                    if (string.IsNullOrEmpty(xdata)) xdata = bool.FalseString;
                     isSteel = bool.Parse(xdata);
                 }
 
@@ -199,7 +200,7 @@ namespace ZenleVio.CAD.DrawingTools
 
                     // The first entry makes the axis block at the origin. Its actual position
                     // becomes the base for every later entry, and those are placed as tags only.
-                    if (basePt == Point3d.Origin)
+                    if (axisId == ObjectId.Null)
                     {
                         axisId = PutAxis(trans, axisJson, basePt, style, axisName, false, false, 800,wdirection, hdirection);
                         firstAxisRef = trans.GetObject(axisId, OpenMode.ForRead) as BlockReference;

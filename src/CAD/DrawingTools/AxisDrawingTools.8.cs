@@ -104,12 +104,14 @@ namespace ZenleVio.CAD.DrawingTools
                 line1.EndPoint = new Point3d(BasePoint.X, BasePoint.Y, 0);
                 line1.ColorIndex = 7;
                 btr.AppendEntity(line1);
+                trans.AddNewlyCreatedDBObject(line1, true);
 
                 Line line2 = new Line();
                 line2.StartPoint = new Point3d(BasePoint.X - len, BasePoint.Y, 0);
                 line2.EndPoint = new Point3d(BasePoint.X - len - n, BasePoint.Y, 0);
                 line2.ColorIndex = 7;
                 btr.AppendEntity(line2);
+                trans.AddNewlyCreatedDBObject(line2, true);
                 foreach (double floor in Floors)
                 {
                     Line line = new Line();
@@ -119,6 +121,7 @@ namespace ZenleVio.CAD.DrawingTools
                     line.EndPoint = new Point3d(BasePoint.X - len - b / 2, BasePoint.Y + floor, 0);
                     line.ColorIndex = 7;
                     btr.AppendEntity(line);
+                    trans.AddNewlyCreatedDBObject(line, true);
                     // Floors at or below 0 always get the plain rectangle, even when isSteel is
                     // true. The cage shape appears only above ground.
                     if (floor <= 0)
@@ -142,6 +145,7 @@ namespace ZenleVio.CAD.DrawingTools
                             polyline.Closed = true;
                             polyline.ColorIndex = 7;
                             btr.AppendEntity(polyline);
+                            trans.AddNewlyCreatedDBObject(polyline, true);
                         }
                     }
                     else
@@ -179,6 +183,7 @@ namespace ZenleVio.CAD.DrawingTools
                                 polyline.SetBulgeAt(9, -bulge);
                                 polyline.SetBulgeAt(15, -bulge);
                                 btr.AppendEntity(polyline);
+                                trans.AddNewlyCreatedDBObject(polyline, true);
                             }
                         }
                         else
@@ -197,6 +202,7 @@ namespace ZenleVio.CAD.DrawingTools
                                 polyline.Closed = true;
                                 polyline.ColorIndex = 7;
                                 btr.AppendEntity(polyline);
+                                trans.AddNewlyCreatedDBObject(polyline, true);
                             }
                         }
                     }
@@ -216,12 +222,14 @@ namespace ZenleVio.CAD.DrawingTools
                 line1.EndPoint = new Point3d(BasePoint.X, BasePoint.Y, 0);
                 line1.ColorIndex = 7;
                 btr.AppendEntity(line1);
+                trans.AddNewlyCreatedDBObject(line1, true);
 
                 Line line2 = new Line();
                 line2.StartPoint = new Point3d(BasePoint.X + len, BasePoint.Y, 0);
                 line2.EndPoint = new Point3d(BasePoint.X + len + n, BasePoint.Y, 0);
                 line2.ColorIndex = 7;
                 btr.AppendEntity(line2);
+                trans.AddNewlyCreatedDBObject(line2, true);
 
 
 
@@ -232,6 +240,7 @@ namespace ZenleVio.CAD.DrawingTools
                     line.EndPoint = new Point3d(BasePoint.X + len + b / 2, BasePoint.Y + floor, 0);
                     line.ColorIndex = 7;
                     btr.AppendEntity(line);
+                    trans.AddNewlyCreatedDBObject(line, true);
                     if (floor <= 0)
                     {
                         // This loop walks xStarts, built from Widths. The rectangle is still sized
@@ -250,6 +259,7 @@ namespace ZenleVio.CAD.DrawingTools
                             polyline.Closed = true;
                             polyline.ColorIndex = 7;
                             btr.AppendEntity(polyline);
+                            trans.AddNewlyCreatedDBObject(polyline, true);
                         }
                     }
                     else
@@ -281,6 +291,7 @@ namespace ZenleVio.CAD.DrawingTools
                                 polyline.SetBulgeAt(9, -bulge);
                                 polyline.SetBulgeAt(15, -bulge);
                                 btr.AppendEntity(polyline);
+                                trans.AddNewlyCreatedDBObject(polyline, true);
                             }
                         }
                         else
@@ -300,6 +311,7 @@ namespace ZenleVio.CAD.DrawingTools
                                 polyline.Closed = true;
                                 polyline.ColorIndex = 7;
                                 btr.AppendEntity(polyline);
+                                trans.AddNewlyCreatedDBObject(polyline, true);
                             }
                         }
                     }

@@ -64,10 +64,14 @@ namespace ZenleVio.CAD.DrawingTools
 
             var jig = new EntsMoveJig(moveEnts);
             var result = editor.Drag(jig);
-            // Nothing has been added to model space yet if the drag is cancelled, but the
-            // anonymous block record stays in the block table.
+            // Nothing has been added to model space yet if the drag is cancelled; the preview
+            // reference and the anonymous block record are dropped.
             if (result.Status != PromptStatus.OK)
+            {
+                blkRef.Dispose();
+                newblk.Erase();
                 return;
+            }
 
             var modelSpace = trans.GetObject(bA[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
 

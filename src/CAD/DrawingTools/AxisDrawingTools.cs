@@ -70,7 +70,7 @@ namespace ZenleVio.CAD.DrawingTools
                     return true;
                 }
             }
-            return true;
+            return false;
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace ZenleVio.CAD.DrawingTools
                 // The first handle places the header grid at the old grid's position. Its
                 // resulting position then becomes the base point for every later tag, so the order
                 // of handleStrings decides which entry becomes the header.
-                if (basePoint == Point3d.Origin)
+                if (newGridId == ObjectId.Null)
                 {
                     newGridId = PutAxis(trans, handle, oldGrid.Position, gridStyle, name, false, false, double.Parse(colWidth), wdirection, hdirection);
                     headerBr = trans.GetObject(newGridId, OpenMode.ForRead) as BlockReference;
