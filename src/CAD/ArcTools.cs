@@ -60,10 +60,11 @@ namespace ZenleVio.CAD
             Point3d center = circularArc3d.Center;
             arc.Center = center;
             arc.Radius = circularArc3d.Radius;
-            // Only the start and end angles are kept, so the point on the arc does not decide
-            // which way the arc runs.
-            arc.StartAngle = GeTools.AngleFromXAxis(startPoint, center);
-            arc.EndAngle = GeTools.AngleFromXAxis(endPoint, center);
+            // The arc runs counter-clockwise from its start angle to its end angle, so when the
+            // point on the arc lies on the clockwise side the start and end points change places.
+            bool clockwise = startPoint.GetVectorTo(pointOnArc).CrossProduct(startPoint.GetVectorTo(endPoint)).Z < 0;
+            arc.StartAngle = GeTools.AngleFromXAxis(clockwise ? endPoint : startPoint, center);
+            arc.EndAngle = GeTools.AngleFromXAxis(clockwise ? startPoint : endPoint, center);
         }
         #endregion
     }

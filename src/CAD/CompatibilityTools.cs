@@ -78,8 +78,8 @@ public class CompatibilityTools
             return false;
         }
 
-        // A drawing saved through the dialog uses a different DWG format than one saved in place.
-        doc.Database.SaveAs(fileDialog.FileName, DwgVersion.AC1800);
+        // A drawing saved through the dialog uses the same DWG format as one saved in place.
+        doc.Database.SaveAs(fileDialog.FileName, DwgVersion.AC1027);
         return true;
 
     }

@@ -193,7 +193,7 @@ namespace ZenleVio.CAD
             // The query is deferred: each enumeration opens every reactor again, so Count()
             // followed by a loop or First() does the work twice.
             return from ObjectId id1 in objs
-                   let reactor = id1.GetObject(OpenMode.ForRead)
+                   let reactor = id1.GetObject(OpenMode.ForRead, true)
                    where reactor is Group
                    select id1;
         }
@@ -228,8 +228,8 @@ namespace ZenleVio.CAD
             {
                 Group e = (Group)trans.GetObject((ObjectId)entry.Value, OpenMode.ForRead);
                 // Groups whose name contains "PART-", or unnamed groups with exactly two members,
-                // count as part groups.
-                if (e.Name.Contains("PART-") || (e.IsAnonymous && e.NumEntities == 2))
+                // count as part groups; only those whose name holds groupName are deleted.
+                if (e.Name.Contains(groupName) && (e.Name.Contains("PART-") || (e.IsAnonymous && e.NumEntities == 2)))
                 {
                     //是否要进行打断
                     if (!isOnlyBreak)
@@ -268,7 +268,7 @@ namespace ZenleVio.CAD
                 {
                     // Only the first group of each object is erased; an object in several groups
                     // keeps the others.
-                    g = (Group)trans.GetObject(groups.First(), OpenMode.ForWrite);
+                    g = (Group)trans.GetObject(groups.First(), OpenMode.ForWrite, true);
                     // Two chosen objects may share a group, so a group already erased for an
                     // earlier object is skipped.
                     if (!g.IsErased)

@@ -70,9 +70,11 @@ namespace ZenleVio.CAD
         {
             using (Transaction trans = BaseTools.CADDB.TransactionManager.StartTransaction())
             {
+                bool built = false;
                 try
                 {
-                    LinetypeTable linetypeTable = trans.GetObject(BaseTools.CADDB.LinetypeTableId, OpenMode.ForWrite) as LinetypeTable;
+                    // Opened for read: AddLineType upgrades the table itself to add the record.
+                    LinetypeTable linetypeTable = trans.GetObject(BaseTools.CADDB.LinetypeTableId, OpenMode.ForRead) as LinetypeTable;
                     //如果名字为 item.Name 的线型已存在，就不用建了。
                     bool is_exist = linetypeTable.Has(item.Name);
                     if (is_exist)
@@ -119,6 +121,7 @@ namespace ZenleVio.CAD
                     type_record.SetTextAt(1, item.Text);
 
                     linetypeTable.DowngradeOpen();
+                    built = true;
                 }
                 catch (System.Exception e)
                 {
@@ -126,9 +129,12 @@ namespace ZenleVio.CAD
                 }
                 finally
                 {
-                    // Commit runs even after an exception, so any part already written, such as a
-                    // new empty record or some dash lengths, stays in the drawing.
-                    trans.Commit();
+                    // Only a line type built in full is committed; after an exception the
+                    // transaction is aborted on dispose, so no half-built record stays in the drawing.
+                    if (built)
+                    {
+                        trans.Commit();
+                    }
                 }
             }
 

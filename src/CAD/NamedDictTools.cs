@@ -33,6 +33,11 @@ namespace ZenleVio.CAD
             // sub-dictionary itself, so this second hop mirrors how AddOrUpdateValues stores them.
             id = ((DBObject)id.GetObject(OpenMode.ForRead)).ExtensionDictionary;
             dict = (DBDictionary)id.GetObject(OpenMode.ForRead);
+            // A property never saved in the group gives null too.
+            if (!dict.Contains(propName))
+            {
+                return null;
+            }
             id = dict.GetAt(propName); //使用属性名作为键
 
             var xrec = (Xrecord)id.GetObject(OpenMode.ForRead);

@@ -103,6 +103,29 @@ namespace ZenleVio.Tests
             }
         }
 
+        /// <summary>Job 25: a TEXT line type that cannot be built in full (its text style is missing) is not kept half-built.</summary>
+        [Fact]
+        public void LineTypeThatFailsToBuildIsNotKept()
+        {
+            Database db = TestHost.NewDrawing().Database;
+            LineType broken = new LineType { Name = "NOSTYLE", Type = "TEXT", NumDashes = 2, DashLength = new List<double> { 250, -100 }, ShapeOffset = new List<double> { 0, 0 }, FontName = "NoSuchStyle", Text = "N" };
+            ConfigHelper.Config.Settings.LineTypes.Add(broken);
+            try
+            {
+                LineTypeTools.CreateLineType();
+            }
+            finally
+            {
+                ConfigHelper.Config.Settings.LineTypes.Remove(broken);
+            }
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                LinetypeTable table = (LinetypeTable)tr.GetObject(db.LinetypeTableId, OpenMode.ForRead);
+                Assert.False(table.Has("NOSTYLE"));
+                Assert.True(table.Has("DI"));
+            }
+        }
+
         /// <summary>
         /// Job 26: text values kept as Xrecords in an entity's extension dictionary, in a named dictionary (as ProjectTools
         /// saves the project info, twice) and in a named group (as the axis grid keeps its bays); a second write replaces.
@@ -134,6 +157,7 @@ namespace ZenleVio.Tests
                 NamedDictTools.AddOrUpdateValues("GridInfo", "GridWidths", new TypedValueList { new TypedValue((int)DxfCode.Int32, 3000) });
                 NamedDictTools.AddOrUpdateValues("GridInfo", "GridWidths", new TypedValueList { new TypedValue((int)DxfCode.Int32, 6000) });
                 Assert.Equal(6000, NamedDictTools.GetValues("GridInfo", "GridWidths").Single().Value);
+                Assert.Null(NamedDictTools.GetValues("GridInfo", "GridDepths"));
                 tr.Commit();
             }
         }

@@ -90,8 +90,10 @@ namespace ZenleVio.Tests
                 Assert.False(GroupTools.IsGroupExists(tr, "PART-B"));
                 Assert.False(ids[2].IsErased);
                 GroupTools.AddGroup(tr, "PART-C", new List<ObjectId> { ids[2], ids[3] });
+                GroupTools.AddGroup(tr, "PART-D", new List<ObjectId> { ids[0], ids[1] });
                 GroupTools.DeleteGroup(tr, "PART-C", false);
                 Assert.False(GroupTools.IsGroupExists(tr, "PART-C"));
+                Assert.True(GroupTools.IsGroupExists(tr, "PART-D"));
                 Assert.True(ids[3].IsErased);
                 Assert.False(ids[1].IsErased);
                 tr.Commit();
@@ -108,6 +110,9 @@ namespace ZenleVio.Tests
             Assert.Equal(10, arc.Radius, 9);
             Assert.Equal(0, arc.StartAngle, 9);
             Assert.Equal(Math.PI, arc.EndAngle, 9);
+            // through the same top point, given clockwise: still the upper half
+            arc.CreateArc(new Point3d(-10, 0, 0), new Point3d(0, 10, 0), new Point3d(10, 0, 0));
+            Assert.Equal(new[] { 0, Math.PI }, new[] { arc.StartAngle, arc.EndAngle });
             arc.CreateArc(new Point3d(0, 5, 0), Point3d.Origin, Math.PI / 2);
             Assert.Equal(Math.PI, arc.EndAngle, 9);
 
