@@ -155,9 +155,15 @@ namespace ZenleVio.CAD
             {
                 return;
             }
-            foreach (var obj in OldSelBlocks)
+            // The references were opened in a transaction that has ended, so each is opened again
+            // (also when erased since) to take its highlight off.
+            using (Transaction tr = OldSelBlocks[0].Database.TransactionManager.StartTransaction())
             {
-                obj.Unhighlight();
+                foreach (var obj in OldSelBlocks)
+                {
+                    ((BlockReference)tr.GetObject(obj.ObjectId, OpenMode.ForRead, true)).Unhighlight();
+                }
+                tr.Commit();
             }
             // Emptied after unhighlighting, so the same references are not unhighlighted again on
             // the next selection.

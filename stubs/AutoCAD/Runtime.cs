@@ -136,6 +136,7 @@ namespace Autodesk.AutoCAD.Runtime
     /// <summary>Status codes of the host's errors.</summary>
     public enum ErrorStatus
     {
+        OK = 0,
         InvalidInput = 3,
         KeyNotFound = 8,
         InvalidIndex = 10,
@@ -143,6 +144,7 @@ namespace Autodesk.AutoCAD.Runtime
         WrongObjectType = 20,
         WasErased = 81,
         NotOpenForWrite = 82,
+        NotOpenForRead = 83,
         NoDatabase = 88,
         WrongDatabase = 90,
         AlreadyInDb = 99,

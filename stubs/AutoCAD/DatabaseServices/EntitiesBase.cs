@@ -58,14 +58,25 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get { return highlighted; }
         }
 
+        /// <summary>As in the host, only an open entity can be highlighted.</summary>
         public void Highlight()
         {
+            AssertOpen();
             highlighted = true;
         }
 
         public void Unhighlight()
         {
+            AssertOpen();
             highlighted = false;
+        }
+
+        private void AssertOpen()
+        {
+            if (db != null && openMode == 0)
+            {
+                throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NotOpenForRead);
+            }
         }
 
         /// <summary>The world box of the entity; throws NullExtents for an entity without geometry.</summary>
