@@ -55,17 +55,20 @@ namespace ZenleVio.CAD
         public static PromptSelectionResult CustomSelSelect(string title, Dictionary<string, string> values, string defaultValue)
         {
             PromptSelectionOptions pso = new PromptSelectionOptions();
+            pso.MessageForAdding = title;
             
             int _Index = 0;
             foreach (KeyValuePair<string, string> item in values)
             {
                 int _i = _Index;
-                // Keywords here are offered alongside object picking, so the result may be a
-                // keyword rather than a selection and the caller has to check its status.
+                // Keywords here are offered alongside object picking. A typed keyword reaches only
+                // KeywordInput, which ends the prompt with an exception whose message is the
+                // keyword's global name, so the caller catches it to learn the choice.
                 pso.Keywords.Add(_Index.ToString(), item.Value, item.Key);
                 _Index = _i + 1;
             }
             pso.Keywords.Default = defaultValue;
+            pso.KeywordInput += (s, e) => { throw new Autodesk.AutoCAD.Runtime.Exception(Autodesk.AutoCAD.Runtime.ErrorStatus.OK, e.Input); };
             return BaseTools.ActiveEditor.GetSelection(pso);
         }
 

@@ -49,6 +49,8 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public delegate void SelectionAddedEventHandler(object sender, SelectionAddedEventArgs e);
 
+    public delegate void SelectionTextInputEventHandler(object sender, SelectionTextInputEventArgs e);
+
     /// <summary>Raised for each point the user gives.</summary>
     public class PointMonitorEventArgs : EventArgs
     {
@@ -77,6 +79,17 @@ namespace Autodesk.AutoCAD.EditorInput
         }
 
         public SelectionSet Selection { get; }
+    }
+
+    /// <summary>A keyword typed at a selection prompt (its global name).</summary>
+    public class SelectionTextInputEventArgs : EventArgs
+    {
+        internal SelectionTextInputEventArgs(string input)
+        {
+            Input = input;
+        }
+
+        public string Input { get; }
     }
 
     /// <summary>Objects removed from a selection being made (the stand-in never removes any).</summary>
@@ -210,6 +223,14 @@ namespace Autodesk.AutoCAD.EditorInput
         public string MessageForAdding { get; set; }
 
         public KeywordCollection Keywords { get; } = new KeywordCollection();
+
+        /// <summary>As in the host, a keyword typed at the prompt only raises this event, and the prompt goes on.</summary>
+        public event SelectionTextInputEventHandler KeywordInput;
+
+        internal void OnKeywordInput(object sender, string input)
+        {
+            KeywordInput?.Invoke(sender, new SelectionTextInputEventArgs(input));
+        }
     }
 
     /// <summary>Result of a prompt.</summary>
@@ -684,14 +705,16 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             WriteMessage(options.MessageForAdding ?? "\nSelect objects: ");
             string text = ReadAnswer();
+            Keyword keyword;
+            while (text != null && (keyword = options.Keywords.Match(text)) != null)
+            {
+                options.OnKeywordInput(this, keyword.GlobalName);
+                text = ReadAnswer();
+            }
             PromptSelectionResult result;
             if (text == null)
             {
                 result = new PromptSelectionResult(PromptStatus.Cancel, null);
-            }
-            else if (options.Keywords.Match(text) != null)
-            {
-                result = new PromptSelectionResult(PromptStatus.Keyword, null);
             }
             else
             {

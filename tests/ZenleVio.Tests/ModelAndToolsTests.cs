@@ -164,6 +164,9 @@ namespace ZenleVio.Tests
             Assert.Equal("1", PromptTools.CustomWordsSelect("方向", new Dictionary<string, string> { { "左面", "左" }, { "右面", "右" } }, "0").StringResult);
             Assert.Equal(new List<ObjectId> { lineId }, PromptTools.SelectObjectList("选择对象"));
             Assert.Equal("A-01", PromptTools.InputString("名称"));
+            // a keyword typed at a selection prompt reaches the caller
+            TestHost.Answer("右");
+            Assert.Equal("1", Assert.Throws<Autodesk.AutoCAD.Runtime.Exception>(() => PromptTools.CustomSelSelect("选择对象或方向", new Dictionary<string, string> { { "左面", "左" }, { "右面", "右" } }, "0")).Message);
 
             TestHost.Answer("", "", "", "FFFFF");
             Assert.Null(PromptTools.InputString("名称"));
