@@ -94,7 +94,8 @@ namespace ZenleVio.CAD
                     if (cmd.newrow)
                     {
                         // A "newrow" command starts a fresh row panel; later standard-size
-                        // commands keep joining it until another newrow or a large command.
+                        // commands keep joining it until another newrow, a large command or a
+                        // command of another group.
                         rowPanel = new Autodesk.Windows.RibbonRowPanel();
                     }
                 }
@@ -117,6 +118,12 @@ namespace ZenleVio.CAD
                     }
                     else
                     {
+                        // A row panel already placed in another group's panel stays there; this
+                        // group's standard buttons start a row panel of their own.
+                        if (rowPanel.Items.Count > 0 && !panelSource.Items.Contains(rowPanel))
+                        {
+                            rowPanel = new Autodesk.Windows.RibbonRowPanel();
+                        }
                         rowPanel.Items.Add(btn);
                         // Each button in a row panel is followed by a row break, so stacked
                         // standard buttons appear one per line.
