@@ -229,9 +229,10 @@ namespace ZenleVio.CAD
             string filePath = string.Empty;
             if (fileList.Length > 0)
             {
-                // The order is by plain string comparison, not by number, so "Box_9.dwg" comes
-                // before "Box_10.dwg". The version read below comes from this first entry.
-                var orderedList = fileList.OrderByDescending(a => a);
+                // The names differ only in the version, so a longer name holds a larger number and
+                // the newest version comes first ("Box_10.dwg" before "Box_9.dwg"). The version
+                // read below comes from this first entry.
+                var orderedList = fileList.OrderByDescending(a => a.Length).ThenByDescending(a => a);
 
                 int startIndex = orderedList.First().LastIndexOf('_');
                 int endIndex = orderedList.First().LastIndexOf('.');
@@ -246,13 +247,13 @@ namespace ZenleVio.CAD
                     filePath = folder + imgName + "_" + drawingRow["DRAWING_VERSION"].ToString() + ".dwg";
 
                     // 删除旧数据
-                    if (System.IO.File.Exists(fileList[0]))
-                        System.IO.File.Delete(fileList[0]);
+                    if (System.IO.File.Exists(orderedList.First()))
+                        System.IO.File.Delete(orderedList.First());
                 }
                 else
                 {
-                    // The file returned here is also fileList[0], not orderedList.First().
-                    return fileList[0];
+                    // The file returned is the one whose version was read.
+                    return orderedList.First();
                 }
 
             }

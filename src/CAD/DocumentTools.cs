@@ -271,10 +271,10 @@ namespace ZenleVio.CAD
             #region 设备
 
             // An empty selection or a hidden panel clears the panel rather than refreshing it with
-            // stale ids.
+            // stale ids; a panel not yet made has nothing to clear.
             if (impliedSelIds == null || impliedSelIds.Count == 0 || famParamPanel == null || !famParamPanel.IsShow)
             {
-                ((PaletteBase)famParamPanel.PaletteObj).Clear();
+                ((PaletteBase)famParamPanel?.PaletteObj)?.Clear();
                 return;
             }
             ((EntityPalette)famParamPanel.PaletteObj).RefreshData(impliedSelIds);

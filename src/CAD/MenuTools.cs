@@ -46,8 +46,8 @@ namespace ZenleVio.CAD
 
             CustomizationSection customSect = null;
 
-            // A new drawing is opened from this template to host the work. On the build path it is
-            // closed after the load, and its changes are discarded.
+            // A new drawing is opened from this template to host the work. It is closed after the
+            // load, or at once when the menus are already loaded, and its changes are discarded.
             Document doc = Application.DocumentManager.Add("acadiso.dwt");
 
             customSect = CUITools.AddCui(BaseTools.ActiveDocment, CUITools.CuiFile, FSCommon.Constant.con_menugroup_name);
@@ -72,6 +72,7 @@ namespace ZenleVio.CAD
             else
             {
                 BaseTools.ActiveEditor.WriteMessage("\n \u00A0已加载插件！");
+                doc.CloseAndDiscard();
             }
             // Reaching here reports success whether or not anything was built.
             successLoad = true;
