@@ -116,28 +116,42 @@ namespace ZenleVio.Tests
 
         /// <summary>
         /// Job 39, concealed/exposed holes: the hole drawing passes Up and Down, which MoveHoleFrameTarget reads as Shag
-        /// and Embed, so an existing counterpart follows its device; a device without GroupName is passed over
-        /// without ending the run.
+        /// and Embed, so an existing counterpart follows its device; a device without GroupName, one without links after
+        /// one with links (slip: it took over the earlier device's counterpart), one without links or image row (slip: the
+        /// run ended), and an inverted one with no frame of its floor to go by (slip: an error) are passed over without
+        /// ending the run.
         /// </summary>
         [Fact]
         public void Job39_HoleDrawingMovesTheCounterpartsInBothDirections()
         {
             Database db = TestHost.NewDrawing().Database;
+            AppInstance.localdb = FSCommon.DB.DBHandler.CreateDB();
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
                 ObjectId upper = Frame(db, new Point3d(0, 0, 0), "Upper", "一层", "00904-06", 0);
                 ObjectId under = Frame(db, new Point3d(20000, 0, 0), "Under", "一层", "00904-06", 0);
+                Frame(db, new Point3d(0, 40000, 0), "HoleHFrmae", "二层", "00904-06", 4000);
                 ObjectId up = Device(db, new Point3d(1000, 1000, 0), "DIM", "00904-06");
                 ObjectId upCounterpart = Device(db, new Point3d(99000, 0, 0), "HoleVFrmae", "00904-06");
                 ObjectId down = Device(db, new Point3d(21000, 2000, 0), "DIM", "00904-06");
                 ObjectId downCounterpart = Device(db, new Point3d(99000, 0, 0), "HoleHFrmae", "00904-06");
                 ObjectId nameless = Device(db, new Point3d(22000, 2000, 0), "DIM", "00904-06");
                 XDataTools.RemoveXData(nameless, "GroupName");
+                ObjectId lone = Device(db, new Point3d(3000, 3000, 0), "DIM", "00904-06");
+                ObjectId loneDown = Device(db, new Point3d(23000, 3000, 0), "DIM", "00904-06");
+                ObjectId upInverted = Device(db, new Point3d(4000, 4000, 0), "DIM", "00904-06");
+                ObjectId upInvertedCounterpart = Device(db, new Point3d(99000, 0, 0), "HoleVFrmae", "00904-06");
+                XDataTools.AddXData(upInvertedCounterpart, "IsInvertedEmbed", "True");
+                ObjectId downInverted = Device(db, new Point3d(24000, 4000, 0), "DIM", "00904-06");
+                XDataTools.AddXData(downInverted, "IsInvertedEmbed", "True");
+                XDataTools.AddXData(downInverted, "Floor", "二层");
                 Link(up, upCounterpart);
                 Link(down, downCounterpart);
+                Link(upInverted, upInvertedCounterpart);
+                Link(downInverted, Device(db, new Point3d(99000, 0, 0), "HoleHFrmae", "00904-06"));
 
-                HoleDrawingTools.MakeVirticalViewAndHoleView(tr, emEntityType.DrawingAxis, "一层", emHoleDirection.Up, new List<ObjectId> { up });
-                HoleDrawingTools.MakeVirticalViewAndHoleView(tr, emEntityType.DrawingAxis, "一层", emHoleDirection.Down, new List<ObjectId> { nameless, down });
+                HoleDrawingTools.MakeVirticalViewAndHoleView(tr, emEntityType.DrawingAxis, "一层", emHoleDirection.Up, new List<ObjectId> { upInverted, up, lone });
+                HoleDrawingTools.MakeVirticalViewAndHoleView(tr, emEntityType.DrawingAxis, "一层", emHoleDirection.Down, new List<ObjectId> { nameless, loneDown, downInverted, down });
 
                 Assert.Equal(new Point3d(21000, 1000, 0), Position(tr, upCounterpart));
                 Assert.Equal(new Point3d(1000, 2000, 0), Position(tr, downCounterpart));
@@ -174,7 +188,8 @@ namespace ZenleVio.Tests
         /// <summary>
         /// Job 39, RefHandle and floor lookups (slips): the style lookup gives Null, not the last object looked at, when no
         /// linked object has the style on that floor; FindFloor finds frames by the Floor name it is given (not FloorNo);
-        /// the link walk follows links at any depth.
+        /// floors are ordered by GisFloorID as numbers (not as text, which put 10 before 2); the link walk follows links at
+        /// any depth; a RefHandle ending in ';' is read as in RefHandleTools (not an error).
         /// </summary>
         [Fact]
         public void Job39_LinkAndFloorLookupsAnswerByStyleFloorAndDepth()
@@ -196,6 +211,12 @@ namespace ZenleVio.Tests
                 Assert.Equal(second, MakeDrawingBase.FindFloor(tr, emEntityStyle.HoleHFrmae, emEntityType.Frame, "二层").ObjectId);
                 Assert.Equal(first, MakeDrawingBase.FindFloor(tr, emEntityStyle.HoleHFrmae, emEntityType.Frame, "二层", emFindFloor.PreviousFloor).ObjectId);
                 Assert.Null(MakeDrawingBase.FindFloor(tr, emEntityStyle.HoleHFrmae, emEntityType.Frame, "二层", emFindFloor.NextFloor));
+                ObjectId tenth = Frame(db, new Point3d(0, 40000, 0), "HoleHFrmae", "十层", "00904-15", 36000);
+                XDataTools.AddXData(tenth, "GisFloorID", "10");
+                Assert.Equal(tenth, MakeDrawingBase.FindFloor(tr, emEntityStyle.HoleHFrmae, emEntityType.Frame, "二层", emFindFloor.NextFloor).ObjectId);
+                Assert.Equal(second, MakeDrawingBase.FindFloor(tr, emEntityStyle.HoleHFrmae, emEntityType.Frame, "十层", emFindFloor.PreviousFloor).ObjectId);
+                foreach (ObjectId f in new[] { first, second, tenth }) XDataTools.AddXData(f, "IsExportGis", "1");
+                Assert.Equal(new[] { first, second, tenth }, MakeDrawingBase.FindFloors(new List<ObjectId> { tenth, second, first }));
 
                 ObjectId c = Device(db, new Point3d(0, 0, 0), "DIM", "00904-06");
                 ObjectId d = Device(db, new Point3d(0, 0, 0), "DIM", "00904-06");
@@ -203,6 +224,67 @@ namespace ZenleVio.Tests
                 Link(b, c);
                 Link(c, d);
                 Assert.Equal(new[] { a, b, c, d }, MakeDrawingBase.GetRefHandleDevice(tr, a, false));
+
+                XDataTools.ModXData(a, "RefHandle", b.Handle.Value + ";");
+                Assert.Equal(new[] { b }, MakeDrawingBase.FindDeviceByRefHandle(tr, a, emEntityStyle.HoleHFrmae).Select(br => br.ObjectId));
+                Assert.Equal(new[] { b }, MakeDrawingBase.FindDeviceByRefHandle(tr, a, emEntityStyle.HoleHFrmae, emEntityType.Device));
+                tr.Commit();
+            }
+        }
+
+        /// <summary>
+        /// Job 39, moves after a grid change: a device left of the first X line still follows the changed depths, and one
+        /// below the first Y line the changed widths (slips: either was left where it was).
+        /// </summary>
+        [Fact]
+        public void Job39_GridChangeMovesADeviceOutsideTheFirstLineAlongTheOtherAxis()
+        {
+            Database db = TestHost.NewDrawing().Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                ObjectId left = Device(db, new Point3d(-1000, 7000, 0), "DIM", "00904-06");
+                ObjectId below = Device(db, new Point3d(8000, -1000, 0), "DIM", "00904-06");
+                List<BlockReference> devices = new[] { left, below }.Select(id => (BlockReference)tr.GetObject(id, OpenMode.ForRead)).ToList();
+                HashSet<long> moved = new HashSet<long>();
+                MakeDrawingBase.MoveDevicesForGridChanged(tr, devices, null, Point3d.Origin, new List<int> { 6000, 6000 }, new List<int> { 5000 },
+                    new List<int> { 7000, 6000 }, new List<int> { 6000 }, ref moved);
+
+                Assert.Equal(new Point3d(-1000, 8000, 0), Position(tr, left));
+                Assert.Equal(new Point3d(9000, -1000, 0), Position(tr, below));
+                tr.Commit();
+            }
+        }
+
+        /// <summary>
+        /// Job 39, elevation copies: a move in the elevation view passes over a linked device in no frame of the other view
+        /// (slip: an error) and one whose frame has no design height (slip: the run ended), and moves the device after them;
+        /// an element's floor is taken from its bottom edge, or its top edge when CalcFloorPosition says so (slip: swapped).
+        /// </summary>
+        [Fact]
+        public void Job39_ElevationMovesPassOverDevicesWithoutFrameOrHeightAndFloorsGoByTheEdge()
+        {
+            Database db = TestHost.NewDrawing().Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                ObjectId elevation = Frame(db, new Point3d(0, 0, 0), "ElevationView", "一层", "00904-06", 0);
+                Frame(db, new Point3d(0, 20000, 0), "PlaneGraph", "一层", "00904-06", 0);
+                XDataTools.RemoveXData(Frame(db, new Point3d(20000, 20000, 0), "PlaneGraph", "二层", "00904-07", 4000), "DesignHeight");
+                ObjectId moved = Device(db, new Point3d(1000, 1500, 0), "ElevationView", "00904-06");
+                ObjectId linked = Device(db, new Point3d(3000, 21000, 0), "PlaneGraph", "00904-06");
+                Link(moved, Device(db, new Point3d(50000, 0, 0), "PlaneGraph", "00904-06"));
+                Link(moved, Device(db, new Point3d(21000, 21000, 0), "PlaneGraph", "00904-07"));
+                Link(moved, linked);
+
+                MakeDrawingBase.MoveElevationDeviceByElevationView(tr, elevation, emEntityStyle.ElevationView, emEntityStyle.PlaneGraph, new List<ObjectId> { moved });
+                MakeDrawingBase.MoveVirticalViewByElevationDevice(tr, elevation, emEntityStyle.ElevationView, emEntityStyle.PlaneGraph, new List<ObjectId> { moved });
+                Assert.Equal(new Point3d(1000, 21500, 0), Position(tr, linked));
+
+                BlockReference grid = (BlockReference)tr.GetObject(elevation, OpenMode.ForRead);
+                ObjectId element = Device(db, new Point3d(500, 2900, 0), "DIM", "00904-06");
+                double offset = 0;
+                Assert.Equal(0, MakeDrawingBase.CalcFloorIndexInElevation(tr, (BlockReference)tr.GetObject(element, OpenMode.ForRead), grid, new List<double> { 0, 3000 }, ref offset));
+                XDataTools.AddXData(element, "CalcFloorPosition", emCalcFloorPosition.顶部.ToString());
+                Assert.Equal(1, MakeDrawingBase.CalcFloorIndexInElevation(tr, (BlockReference)tr.GetObject(element, OpenMode.ForRead), grid, new List<double> { 0, 3000 }, ref offset));
                 tr.Commit();
             }
         }

@@ -104,11 +104,10 @@ namespace ZenleVio.CAD.DrawingTools
                 // Walk left to the last old grid line at or below the device; the shift is taken
                 // from the old grid, not the new one.
                 while (currX < oldXs[indexOfX]) { indexOfX = indexOfX - 1; if (indexOfX == -1) break; }
-                // A device left of the first grid line is not moved at all, so its Y shift is
-                // skipped too.
-                if (indexOfX == -1) continue;//设备基点矩阵左侧
+                // A device left of the first grid line follows that line, the base line, which
+                // does not move; its Y shift is still worked out.
                 //X轴偏移距离计算
-                bool isRight = true;
+                bool isRight = indexOfX != -1;//设备基点矩阵左侧
                 // Left or Mid anchored devices follow the grid line to their right; others follow
                 // the line to their left.
                 if (Anchors[i] == emAnchor.Left || Anchors[i] == emAnchor.Mid) { isRight = false; }
@@ -124,11 +123,10 @@ namespace ZenleVio.CAD.DrawingTools
                 // index.
                 indexOfX = Math.Min(oldYs.Count, newYs.Count) - 1;
                 while (currY < oldYs[indexOfX]) { indexOfX = indexOfX - 1; if (indexOfX == -1) break; }
-                // A device below the first grid line is left unmoved, even though its X shift was
-                // already worked out.
-                if (indexOfX == -1) continue;//设备基点矩阵下方
+                // A device below the first grid line follows that line, the base line, which does
+                // not move; its X shift still applies.
                 //Y轴偏移距离计算
-                bool isUp = true;
+                bool isUp = indexOfX != -1;//设备基点矩阵下方
                 // Left or Up anchored devices follow the line above; others follow the line below.
                 if (Anchors[i] == emAnchor.Left || Anchors[i] == emAnchor.Up) { isUp = false; }
                 if (indexOfX + 1 > oldYs.Count - 1 || indexOfX + 1 > newYs.Count - 1) { isUp = true; }

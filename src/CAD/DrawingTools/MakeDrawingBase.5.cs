@@ -107,9 +107,9 @@ namespace ZenleVio.CAD.DrawingTools
                 else
                 {
                     List<ObjectId> subids = RefHandleTools.GetRefHandleIds(id, true) as List<ObjectId>;
-                    // If any linked block has no links of its own, the whole method returns.
-                    // Parameters are then copied to none of the gathered ids.
-                    if (subids == null || subids.Count == 0) return;
+                    // A linked block with no links of its own adds nothing more; the other
+                    // children are still gathered.
+                    if (subids == null || subids.Count == 0) continue;
 
                     foreach (ObjectId item in subids)
                     {
@@ -344,7 +344,7 @@ namespace ZenleVio.CAD.DrawingTools
                                     prop.Value = Convert.ToInt16(propItems.First().Value);
                                     break;
                                 case (short)DxfCode.Int32:
-                                    prop.Value = Convert.ToInt64(propItems.First().Value);
+                                    prop.Value = Convert.ToInt32(propItems.First().Value);
                                     break;
                                 case (short)DxfCode.Real:
                                     prop.Value = Convert.ToDouble(propItems.First().Value);

@@ -161,7 +161,7 @@ namespace ZenleVio.CAD.DrawingTools
                                         continue;
                                     }
                                     // The value is converted by the target's PropertyTypeCode: 40
-                                    // to Double, 70 to Int16, 90 to Int64. Any other code gets the
+                                    // to Double, 70 to Int16, 90 to Int32. Any other code gets the
                                     // source value as is.
                                     switch (target_p.PropertyTypeCode)//Rotation属性值转换//类型识别的时候会把Double类型的单位一起识别出来
                                     {
@@ -172,7 +172,7 @@ namespace ZenleVio.CAD.DrawingTools
                                             target_p.Value = Convert.ToInt16(source.Value);
                                             break;
                                         case 90:
-                                            target_p.Value = Convert.ToInt64(source.Value);
+                                            target_p.Value = Convert.ToInt32(source.Value);
                                             break;
                                         default:
                                             target_p.Value = source.Value;
@@ -306,14 +306,14 @@ namespace ZenleVio.CAD.DrawingTools
                                         continue;
                                     }
                                     // Same type-code conversion as in the overload above: 70 to
-                                    // Int16, 90 to Int64, 40 to Double, anything else unchanged.
+                                    // Int16, 90 to Int32, 40 to Double, anything else unchanged.
                                     switch (targetProperty.PropertyTypeCode)//Rotation属性值转换//类型识别的时候会把Double类型的单位一起识别出来
                                     {
                                         case 70:
                                             targetProperty.Value = Convert.ToInt16(blockProp.Value);//传入中转保存
                                             break;
                                         case 90:
-                                            targetProperty.Value = Convert.ToInt64(blockProp.Value);//传入中转保存
+                                            targetProperty.Value = Convert.ToInt32(blockProp.Value);//传入中转保存
                                             break;
                                         case 40:
                                             targetProperty.Value = Convert.ToDouble(blockProp.Value);

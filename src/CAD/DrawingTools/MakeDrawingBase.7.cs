@@ -49,7 +49,7 @@ namespace ZenleVio.CAD.DrawingTools
                 // this check never skips the device itself.
                 if (!string.IsNullOrEmpty(keyValuePair.Value.RefHandle))
                 {
-                    refHandlesArray = keyValuePair.Value.RefHandle.Split(';');
+                    refHandlesArray = keyValuePair.Value.RefHandle.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (var refHandle in refHandlesArray)
                     {
                         findAxis = BlockTools.GetObjectId(long.Parse(refHandle));
@@ -177,9 +177,10 @@ namespace ZenleVio.CAD.DrawingTools
                 // frame to the other.
                 Point3d virticalPoint = handleType == emEntityType.Frame ? GetAxisAnchorPoint(virticalFrame) : GetFrameAnchorPoint(virticalFrame);
                 Point3d holePoint = handleType == emEntityType.Frame ? GetAxisAnchorPoint(holeFrame) : GetFrameAnchorPoint(holeFrame);
-                // refhandle keeps its value from the previous device when no linked devices are
-                // found. It is reset only at declaration.
+                // refhandle is empty when no linked devices are found, so a device never reuses
+                // the links of the one before it.
                 var findDevices = FindAllDeviceByRefHandle(trans, id, true);
+                refhandle = string.Empty;
                 if (findDevices != null && findDevices.Count > 0)
                     refhandle = string.Join(";", findDevices.Select(m => m.Handle.Value.ToString()).ToArray());
                 bool findExisted = false;
@@ -270,7 +271,7 @@ namespace ZenleVio.CAD.DrawingTools
                     {
                         row = CADUtilities.GetImageRowForGroupName(groupName, emEntityStyle.HoleHFrmae.ToString());
                         if (row == null)
-                            return null;
+                            continue;
                         newId = PutTargetObject(trans, row, groupName, id, holePoint, virticalPoint);
                         findExisted = true;
                     }
@@ -327,13 +328,13 @@ namespace ZenleVio.CAD.DrawingTools
                     if (holeDirection == emHoleDirection.Embed)
                     {
                         // An inverted embed device is positioned against the horizontal frame of
-                        // the vertical frame's floor. FindFloor must return a frame here, or
-                        // Position is read from null.
+                        // the vertical frame's floor; without such a frame it is not moved.
                         if (IsInvertedEmbed(id))
                         {
                             string hframeFloor = XDataTools.GetXDataValue(virticalFrame, "Floor");
                             findHFrame = FindFloor(trans, emEntityStyle.HoleHFrmae, handleType, hframeFloor, emFindFloor.Horizontal);
-                            UpdateObjectPosition(trans, id, newId, holePoint, findHFrame.Position);
+                            if (findHFrame != null)
+                                UpdateObjectPosition(trans, id, newId, holePoint, findHFrame.Position);
                         }
                         else
                             UpdateObjectPosition(trans, id, newId, holePoint, virticalPoint);
@@ -341,12 +342,13 @@ namespace ZenleVio.CAD.DrawingTools
                     else if (holeDirection == emHoleDirection.Shag)
                     {
                         // In the Shag direction the inverted flag is read from the counterpart,
-                        // not from the source.
+                        // not from the source; without a vertical frame it is not moved.
                         if (IsInvertedEmbed(newId))
                         {
                             string hframeFloor = XDataTools.GetXDataValue(holeFrame, "Floor");
                             findHFrame = FindFloor(trans, emEntityStyle.HoleVFrmae, handleType, hframeFloor, emFindFloor.Verttical);
-                            UpdateObjectPosition(trans, id, newId, virticalPoint, findHFrame.Position);
+                            if (findHFrame != null)
+                                UpdateObjectPosition(trans, id, newId, virticalPoint, findHFrame.Position);
                         }
                         else
                             UpdateObjectPosition(trans, id, newId, virticalPoint, holePoint);

@@ -103,9 +103,9 @@ namespace ZenleVio.CAD.DrawingTools
             axis = AxisTools.FindAllAxis(style, emEntityType.Axis);
             if (axis == null || axis.Count == 0) return br;
             List<ObjectId> floorIdList;
-            // Floors are sorted by GisFloorID as a string, not as a number, so "10" sorts before
-            // "9"; the previous and next floor are neighbours in this string order.
-            floorIdList = axis.OrderBy(n => XDataTools.GetXDataValue(n, "GisFloorID")).ToList();
+            // Floors are sorted by GisFloorID as a number, so "9" sorts before "10"; the previous
+            // and next floor are neighbours in this order.
+            floorIdList = axis.OrderBy(n => XDataTools.GetXDataValue(n, "GisFloorID").ToDouble()).ToList();
             ObjectId floorId = ObjectId.Null;
             if (isFindPreviousFloor)
             {
@@ -190,7 +190,7 @@ namespace ZenleVio.CAD.DrawingTools
             var axis = frames.Where(p =>
                XDataTools.GetXDataValue(p, "IsExportGis").IsDouble()
                 && XDataTools.GetXDataValue(p, "GisFloorID").ToDouble() != 0
-                ).OrderBy(q => XDataTools.GetXDataValue(q, "GisFloorID"));
+                ).OrderBy(q => XDataTools.GetXDataValue(q, "GisFloorID").ToDouble());
             if (axis == null || axis.Count() == 0) return null;
             return axis.ToList();
         }
@@ -205,7 +205,7 @@ namespace ZenleVio.CAD.DrawingTools
             var axis = frames.Where(p =>
                 XDataTools.GetXDataValue(p, "IsExportGis").IsDouble()
                 && XDataTools.GetXDataValue(p, "GisFloorID").ToDouble() != 0
-                ).OrderBy(q => XDataTools.GetXDataValue(q, "GisFloorID")).Select(s => new
+                ).OrderBy(q => XDataTools.GetXDataValue(q, "GisFloorID").ToDouble()).Select(s => new
                 {
                     k = XDataTools.GetXDataValue(s, "GisFloorDesignHeight").ToDouble(),
                     v = XDataTools.GetXDataValue(s, "GisFloorID")
@@ -334,7 +334,7 @@ namespace ZenleVio.CAD.DrawingTools
         {
             var refheadle = XDataTools.GetXDataValue(source,"RefHandle");
             if (string.IsNullOrEmpty(refheadle)) return null;
-            var relatedHandle = refheadle.Split(';');
+            var relatedHandle = refheadle.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             if (relatedHandle == null || relatedHandle.Length == 0) return null;
             List<ObjectId> tmpIdList = new List<ObjectId>();
             ObjectId objectId = ObjectId.Null;
@@ -413,7 +413,7 @@ namespace ZenleVio.CAD.DrawingTools
         {
             var refheadle = XDataTools.GetXDataValue(source, "RefHandle");
             if (string.IsNullOrEmpty(refheadle)) return null;
-            var relatedHandle = refheadle.Split(';');
+            var relatedHandle = refheadle.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             if (relatedHandle == null || relatedHandle.Length == 0) return null;
             List<BlockReference> tmpIdList = new List<BlockReference>();
             string drawingStyle = null;

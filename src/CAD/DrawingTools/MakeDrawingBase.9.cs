@@ -74,8 +74,9 @@ namespace ZenleVio.CAD.DrawingTools
             {
                 if (deviceList[i] == null) { continue; }
                 findFrameId = FindFrameBySelectDevice(trans, emEntityType.ImageFrame, deviceList[i].ObjectId, axiss.ConvertAll(x => x.ObjectId));
-                // The result of FindFrameBySelectDevice is opened without a null check, unlike in
+                // Devices with no frame found are skipped without stopping the loop, as in
                 // MoveVirticalViewByElevationDevice.
+                if (findFrameId == ObjectId.Null) continue;
                 findFrame = (BlockReference)trans.GetObject(findFrameId, OpenMode.ForRead);
                 if (!deviceList[i].IsWriteEnabled) deviceList[i].UpgradeOpen();
                 // The offset is taken from the source frame, not from the device's own frame.
@@ -286,9 +287,8 @@ namespace ZenleVio.CAD.DrawingTools
                         designHeightValue = XDataTools.GetXDataValue(frameNew, "DesignHeight");//检查设标高的值
                 }
 
-                // This return ends the whole loop, not just this device, so later devices are left
-                // unmoved.
-                if (string.IsNullOrEmpty(designHeightValue)) return;
+                // A device without a design height is skipped; later devices are still moved.
+                if (string.IsNullOrEmpty(designHeightValue)) continue;
                 deviceNewPositon = GetDeviceNewPositionForElevationMoved(deviceList[i].Position, framePosition, movedResult, double.Parse(designHeightValue), out offset);
                 // The device is opened for write only when it is not already writable;
                 // DowngradeOpen then returns it to read so the transaction keeps going on

@@ -306,13 +306,13 @@ namespace ZenleVio.CAD.DrawingTools
                 {
                     if (!br.IsDynamicBlock)
                     {
-                        val = br.GeometricExtents.MaxPoint.Y;
+                        val = br.GeometricExtents.MinPoint.Y;
                     }
                     else
                     {
                         // Dynamic blocks get their extents from BlockTools rather than from
                         // GeometricExtents.
-                        val = BlockTools.CalcExtents(br.ObjectId, trans).MaxPoint.Y;
+                        val = BlockTools.CalcExtents(br.ObjectId, trans).MinPoint.Y;
                     }
                 }
                 else if (attr.CalcFloorPosition == emCalcFloorPosition.中心)
@@ -331,11 +331,11 @@ namespace ZenleVio.CAD.DrawingTools
                 {
                     if (!br.IsDynamicBlock)
                     {
-                        val = br.GeometricExtents.MinPoint.Y;
+                        val = br.GeometricExtents.MaxPoint.Y;
                     }
                     else
                     {
-                        val = BlockTools.CalcExtents(br.ObjectId, trans).MinPoint.Y;
+                        val = BlockTools.CalcExtents(br.ObjectId, trans).MaxPoint.Y;
                     }
                 }
             }
