@@ -39,10 +39,9 @@ namespace ZenleVio.CAD
         public override void Init()
         {
             this.Clear();
-            // This runs right after Clear, when the tree has no nodes, so the row height is not
-            // recalculated here.
-            this.RefreshFont();
             this.LoadData();
+            // This runs after LoadData, so the row height is measured from the first group node.
+            this.RefreshFont();
         }
         /// <summary>
         /// 清除函数
@@ -182,8 +181,6 @@ namespace ZenleVio.CAD
                 {
                     return;
                 }
-                m_beforeClickTime = DateTime.Now;
-
                 TreeViewHitTestInfo item = this.treeData.HitTest(e.X, e.Y);
                 if (item == null || item.Node == null)
                 {
@@ -203,6 +200,7 @@ namespace ZenleVio.CAD
                     return;
                 }
 
+                m_beforeClickTime = DateTime.Now;
                 // The drawing id is handed over through a static before the command is sent. The
                 // trailing newline submits "zpc" at the command line, and the command then reads
                 // this id.
@@ -217,7 +215,7 @@ namespace ZenleVio.CAD
 
         private void treeData_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
         {
-            if (this.treeData.SelectedNode == null)
+            if (e.Node == null)
             {
                 return;
             }

@@ -28,8 +28,8 @@ namespace ZenleVio.CAD
         private System.Windows.Forms.TabPage tbConfig;
         private System.Windows.Forms.PropertyGrid propertyGrid1;
         /// <summary>
-        /// Config panel placed inside the basic tab, not the config tab; it is filled by LoadConfig
-        /// and emptied by Clear.
+        /// Config panel placed inside the config tab; it is filled by LoadConfig and emptied by
+        /// Clear.
         /// </summary>
         private ProdConfig prodConfig1;
 

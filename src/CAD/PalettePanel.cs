@@ -83,21 +83,17 @@ namespace ZenleVio.CAD
         {
             int index = 0;
 
-            switch (type)
+            // Tabs are added in the order the panels are first shown, so the index is the position
+            // of this type's palette in the set. Preset and unknown types fall back to the first tab.
+            PalettePanel panel = PaletteTools.GetPalette(type);
+            int i = 0;
+            foreach (var obj in this.ps)
             {
-                case emPaletteType.Tool:
-                    index = 0;
-                    break;
-                case emPaletteType.CAD:
-                    index = 1;
-                    break;
-                case emPaletteType.Compose:
-                    index = 2;
-                    break;
-                // Preset and unknown types fall back to the first tab.
-                default:
-                    index = 0;
-                    break;
+                if (panel != null && obj == panel._palette)
+                {
+                    index = i;
+                }
+                i++;
             }
 
             return index;
@@ -120,9 +116,10 @@ namespace ZenleVio.CAD
         /// <param name="type"></param>
         public void Active(emPaletteType type)
         {
-            // Showing goes through the CAD panel, so the shared palette set is visible and its tab
-            // exists before a tab index is activated. If it were already showing, Show is skipped.
-            PalettePanel prePalette = PaletteTools.GetPalette(emPaletteType.CAD);
+            // Showing goes through the CAD panel (this panel while no CAD panel is registered), so the
+            // shared palette set is visible before a tab index is activated. If it were already
+            // showing, Show is skipped.
+            PalettePanel prePalette = PaletteTools.GetPalette(emPaletteType.CAD) ?? this;
 
             bool bShowed = prePalette.IsShow;
 
@@ -131,8 +128,7 @@ namespace ZenleVio.CAD
                 prePalette.Show();
             }
 
-            // The index must match the order the tabs were added to the set. It only holds if
-            // Tool, CAD and Compose were shown in that order.
+            // The index is the tab's position in the set, whatever order the panels were shown in.
             this.ps.Activate(PaletteIndex(type));
         }
 

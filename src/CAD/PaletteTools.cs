@@ -25,8 +25,8 @@ namespace ZenleVio.CAD
         public static Font PaletteFont { get; set; }
 
         /// <summary>
-        /// Stays null until the first ShowPalette call, so GetPalette, ActivePalette, PaletteIsShow
-        /// and ClosePalette throw NullReferenceException if they run before it.
+        /// Stays null until the first ShowPalette call; before it GetPalette returns null, PaletteIsShow
+        /// false, and ActivePalette and ClosePalette do nothing.
         /// </summary>
         public static Dictionary<emPaletteType, PalettePanel> palettes
         {
@@ -72,7 +72,7 @@ namespace ZenleVio.CAD
             PalettePanel palettePanel;
             // A type that has never been shown yields null here rather than a
             // KeyNotFoundException.
-            flag = palettes.ContainsKey(paletteType);
+            flag = palettes != null && palettes.ContainsKey(paletteType);
             if (flag)
             {
                 palettePanel = palettes[paletteType];
@@ -91,8 +91,11 @@ namespace ZenleVio.CAD
         public static void ActivePalette(emPaletteType paletteType)
         {
             PalettePanel panel = (PalettePanel)GetPaletteObject(paletteType);
-            // A type with no panel yet passes null through, and the cast inside ActivatePanel then
-            // throws NullReferenceException.
+            // A type with no panel yet has nothing to activate.
+            if (panel == null)
+            {
+                return;
+            }
             ActivatePanel(panel, paletteType);
         }
 
@@ -103,7 +106,7 @@ namespace ZenleVio.CAD
         public static bool PaletteIsShow(emPaletteType paletteType)
         {
             PalettePanel panel = null;
-            if (!palettes.ContainsKey(paletteType))
+            if (palettes == null || !palettes.ContainsKey(paletteType))
             {
                 // A type that has never been shown counts as not shown.
                 return false;
@@ -151,8 +154,7 @@ namespace ZenleVio.CAD
             InitPaletteSet();
             if (palettes == null)
             {
-                // The dictionary is created lazily here, which makes this the only method that
-                // works on a fresh session.
+                // The dictionary is created lazily here, on the first show.
                 palettes = new Dictionary<emPaletteType, PalettePanel>();
             }
             panel = null;
@@ -182,7 +184,7 @@ namespace ZenleVio.CAD
         public static void ClosePalette(emPaletteType paletteType)
         {
             PalettePanel panel = null;
-            if (!palettes.ContainsKey(paletteType))
+            if (palettes == null || !palettes.ContainsKey(paletteType))
             {
                 // Closing a type that was never shown does nothing.
                 return;

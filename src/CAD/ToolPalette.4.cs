@@ -42,9 +42,6 @@ namespace ZenleVio.CAD
             {
                 return;
             }
-            // The time is stored only after the readiness check passes, so clicks made while the
-            // document is not ready do not restart the one second wait.
-            timestamp = DateTime.Now;
             TreeViewHitTestInfo treeViewHitTestInfo = treeData.HitTest(e.X, e.Y);
             if (treeViewHitTestInfo == null || treeViewHitTestInfo.Node == null)
             {
@@ -61,6 +58,9 @@ namespace ZenleVio.CAD
             {
                 return;
             }
+            // The time is stored only for a click that inserts a drawing, so clicks on a group, on
+            // empty space or while the document is not ready do not restart the one second wait.
+            timestamp = DateTime.Now;
             // The drawing must be queued before the command is sent, because the command reads the
             // pending drawing when it runs.
             CADInstance.LastDrawingID = treeNode.Name;
@@ -89,7 +89,6 @@ namespace ZenleVio.CAD
             {
                 return;
             }
-            timestamp = DateTime.Now;
             ListViewHitTestInfo listViewHitTestInfo = lvImage.HitTest(e.X, e.Y);
             if (listViewHitTestInfo == null || listViewHitTestInfo.Item == null)
             {
@@ -100,6 +99,7 @@ namespace ZenleVio.CAD
             {
                 return;
             }
+            timestamp = DateTime.Now;
             CADInstance.LastDrawingID = listViewItem.Tag.ToString();
             CommandTools.SendCommand(BaseTools.ActiveDocment, "zpb\n");
             BaseTools.SetFocus();
@@ -156,7 +156,7 @@ namespace ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void treeData_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
         {
-            TreeNode treeNode = treeData.SelectedNode;
+            TreeNode treeNode = e.Node;
             if (treeNode == null)
             {
                 return;

@@ -524,7 +524,7 @@ namespace ZenleVio.CAD
         public ToolPalette GetPalette(emPaletteType paletteType)
         {
             // The cast throws if the palette registered for this type is not a ToolPalette.
-            return (ToolPalette)PaletteTools.GetPalette(paletteType).PaletteObj;
+            return (ToolPalette)PaletteTools.GetPalette(paletteType)?.PaletteObj;
         }
 
         /// <summary>
@@ -646,7 +646,7 @@ namespace ZenleVio.CAD
                         item.Font = CmbDash.Font;
                     }
 
-                    if (String.IsNullOrEmpty(item.Tag.ToString() ))
+                    if (String.IsNullOrEmpty(Convert.ToString(item.Tag) ))
                       RecurseMenuItemFont(item);
                     else
                         item.Text = UICatalog.GetCatalogName(_strFlag + item.Tag.ToString());
@@ -654,7 +654,7 @@ namespace ZenleVio.CAD
             }
 
             // Group menus with an empty Tag keep their own caption.
-            if (String.IsNullOrEmpty(menu.Tag.ToString() ))
+            if (String.IsNullOrEmpty(Convert.ToString(menu.Tag) ))
             {
                 return;
             }

@@ -11,6 +11,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
+using Autodesk.AutoCAD.Windows;
 using FSCommon;
 using FSConfig.Config;
 using WebApi;
@@ -43,7 +44,8 @@ namespace ZenleVio.Tests
 
         /// <summary>
         /// Job 10: the start shows the Tool, CAD and Compose palettes as tabs of one palette set; one is activated,
-        /// queried, closed and shown again; Terminate closes them.
+        /// queried, closed and shown again; Terminate closes them. The calls also hold before any palette is shown, and
+        /// with the palettes shown in another order.
         /// </summary>
         [Fact]
         public void PalettesAreShownActivatedQueriedAndClosed()
@@ -65,6 +67,32 @@ namespace ZenleVio.Tests
             start.Terminate();
             Assert.False(types.Any(PaletteTools.PaletteIsShow));
             start.Initialize();
+
+            // A set where nothing was shown yet (slip: each call threw), then shown Compose first: Tool is activated on
+            // its own tab (slips: through the unshown CAD panel, by a fixed index).
+            PaletteSet shared = PaletteTools.ps;
+            Dictionary<emPaletteType, PalettePanel> panels = PaletteTools.palettes;
+            PaletteTools.ps = new PaletteSet("TOOLS", Guid.NewGuid());
+            PaletteTools.palettes = null;
+            try
+            {
+                Assert.False(PaletteTools.PaletteIsShow(emPaletteType.Tool));
+                Assert.Null(PaletteTools.GetPalette(emPaletteType.Tool));
+                PaletteTools.ActivePalette(emPaletteType.Tool);
+                PaletteTools.ClosePalette(emPaletteType.Tool);
+                PaletteTools.ShowPalette(emPaletteType.Compose);
+                PaletteTools.ShowPalette(emPaletteType.Tool);
+                PaletteTools.ActivePalette(emPaletteType.Tool);
+                Control tool = PaletteTools.GetPalette(emPaletteType.Tool).PaletteObj;
+                Assert.Same(tool.Parent, ((TabControl)tool.Parent.Parent).SelectedTab);
+            }
+            finally
+            {
+                PaletteTools.ps.Visible = false;
+                PaletteTools.palettes?.Values.ToList().ForEach(p => p.PaletteObj.Dispose());
+                PaletteTools.ps = shared;
+                PaletteTools.palettes = panels;
+            }
         }
 
         /// <summary>
@@ -72,7 +100,7 @@ namespace ZenleVio.Tests
         /// one inserts it where the user drags it (slips: the click read the node's Tag, and the lazy load called
         /// LoadNodeDrawings); a keyword search (a blank matches anything, a quote is kept in the text), the recent
         /// drawings of the list style, the catalogue and style filters, the font size (slip: no size was checked at
-        /// first) and deleting a drawing.
+        /// first; a dash group without a Tag stopped RefreshFont) and deleting a drawing.
         /// </summary>
         [Fact]
         public void DrawingLibraryIsBrowsedSearchedFilteredAndInserts()
@@ -101,6 +129,12 @@ namespace ZenleVio.Tests
                 Get<ToolStripDropDownButton>(tool, "btnFont").DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "12").PerformClick();
                 Assert.Equal(12, tree.Font.Size);
                 Assert.Equal(12, Get<TreeView>(PaletteTools.GetPalette(emPaletteType.Compose).PaletteObj, "treeData").Font.Size);
+                DashComboBox dash = Get<DashComboBox>(tool, "CmbDash");
+                ToolStripMenuItem group = new ToolStripMenuItem("组", null, new ToolStripMenuItem("子项"));
+                dash.DropDownItems.Add(group);
+                tool.RefreshFont();
+                dash.DropDownItems.Remove(group);
+                Assert.Equal(dash.Font, group.DropDownItems[0].Font);
 
                 ToolStripTextBox key = Get<ToolStripTextBox>(tool, "tbKey");
                 key.Text = "室内 箱";
@@ -163,8 +197,8 @@ namespace ZenleVio.Tests
 
         /// <summary>
         /// Job 13: the configuration tab of the object-properties palette restores the device's saved configuration (the
-        /// larger motor); 确认 saves it with its power, remark and prices (slip: nothing listened to 确认), and gives it
-        /// to the selected device of the same product.
+        /// larger motor); 确认 saves it with its power, remark and prices (slips: nothing listened to 确认; the configuration
+        /// sat on the basic tab), and gives it to the selected device of the same product.
         /// </summary>
         [Fact]
         public void ConfigurationIsRestoredSavedAndCopiedToTheSameProduct()
@@ -186,7 +220,9 @@ namespace ZenleVio.Tests
             CADInstance.LastSelIds = new List<ObjectId> { a, b };
             TabControl tabs = Get<TabControl>(palette, "tabControl1");
             tabs.SelectedIndex = 1;
-            Get<ZenleVio.UserCtrl.ProdConfig>(palette, "prodConfig1").Controls.OfType<ToolStrip>().Single().Items[0].PerformClick();
+            ZenleVio.UserCtrl.ProdConfig config = Get<ZenleVio.UserCtrl.ProdConfig>(palette, "prodConfig1");
+            Assert.Same(tabs.SelectedTab, config.Parent);
+            config.Controls.OfType<ToolStrip>().Single().Items[0].PerformClick();
             tabs.SelectedIndex = 0;
 
             foreach (EntityAttr result in new[] { Read(a), Read(b) })
@@ -203,7 +239,7 @@ namespace ZenleVio.Tests
         /// Job 14: the compose palette lists the compose groups and, on a click, their composes (slip: its style
         /// filter started empty and found none); a click on a compose places it (zpc). A selection of a block, a text
         /// and a line becomes a compose (slip: every item was taken for a block), which is saved and dragged into
-        /// the drawing.
+        /// the drawing; a compose of an empty selection is saved and places nothing (slip: it threw).
         /// </summary>
         [Fact]
         public void ComposesAreBrowsedPlacedParsedSavedAndDragged()
@@ -229,10 +265,11 @@ namespace ZenleVio.Tests
             ids.Add(LinqToCAD.AddToModelSpace(db, new Line(new Point3d(0, 0, 0), new Point3d(500, 0, 0))));
             PropertyTools.AddUpdateProperty(ids[1], "BlockName", "TEXT");
             PropertyTools.AddUpdateProperty(ids[2], "BlockName", "LINE");
-            dsbase_compose compose;
+            dsbase_compose compose, empty;
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
                 compose = ComposeTools.ParseCompose(tr, ids, new Point3d(100, 0, 0));
+                empty = ComposeTools.ParseCompose(tr, new List<ObjectId>(), Point3d.Origin);
             }
             Assert.Equal(new[] { "BlockReference", "DBText", "Line" }, compose.items.Select(i => i.img_type));
             Assert.Equal("D0001", compose.items[0].drawing_id);
@@ -244,6 +281,7 @@ namespace ZenleVio.Tests
             try
             {
                 Assert.True(ComposeTools.SaveCompose(compose));
+                Assert.True(ComposeTools.SaveCompose(empty));
             }
             finally
             {
@@ -252,6 +290,7 @@ namespace ZenleVio.Tests
             int before = Blocks(db).Count;
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
+                Assert.Equal(Point3d.Origin, ComposeTools.MoveJigEnts(tr, empty.compose_id));
                 TestHost.Answer("5000,0");
                 Assert.Equal(new Point3d(5000, 0, 0), ComposeTools.MoveJigEnts(tr, compose.compose_id));
                 tr.Commit();
