@@ -174,6 +174,9 @@ namespace ZenleVio.CAD
                 if (enumer != null)
                     ((IDisposable)enumer).Dispose();
             }
+            // A block with nothing measured in it keeps a box at its local origin.
+            if (x_1 > x_2)
+                x_1 = y_1 = x_2 = y_2 = 0.0;
             // The corners of the block-local bounds are carried through the reference's transform
             // (base point, insertion point, rotation and scale); Z is always set to 0.
             Point3d[] corners = new[] { new Point3d(x_1, y_1, 0), new Point3d(x_2, y_1, 0), new Point3d(x_1, y_2, 0), new Point3d(x_2, y_2, 0) }

@@ -203,7 +203,8 @@ namespace ZenleVio.CAD
             // Only items with status '0' are read from the local store, matching the status
             // ParseCompose assigns.
             List<base_dbtable> coll = composeitem.SearchLocalModel("COMPOSE_ID = '" + SqlText(composeID) + "' AND STATUS = '0'");
-            // 组合集没有子项（如由空实体集生成）时没有可拖动的图元，与取消一样返回原点
+            // A compose without items (e.g. saved from an empty selection) has nothing to drag and
+            // returns the origin, as a cancelled drag does.
             if (coll == null) return Point3d.Origin;
              
             EntityList ents = new EntityList(new Entity[0]);
@@ -273,7 +274,7 @@ namespace ZenleVio.CAD
                 // A cancelled drag returns the origin, so callers cannot tell it apart from a real
                 // placement at the origin.
                 newPt = Point3d.Origin;
-                // 取消时，未加入图纸的临时图元随即释放
+                // The temporary references never reach the drawing, so they are disposed here.
                 foreach (Entity ent in ents)
                 {
                     ent.Dispose();

@@ -233,9 +233,10 @@ namespace ZenleVio.CAD.DrawingTools
                 //删除复制标高带
                 Curve divCurve = null;
                 // The copied dividing lines are erased even when an exception is thrown, so the
-                // temporary copies do not remain in the drawing.
+                // temporary copies do not remain in the drawing; the picked lines themselves stay.
                 foreach (List<Curve> divList in divs.Values)
                 {
+                    if (divList == list) continue;
                     foreach (Curve cur in divList)
                     {
                         divCurve = (Curve)trans.GetObject(cur.ObjectId, OpenMode.ForWrite);
