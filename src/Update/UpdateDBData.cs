@@ -202,10 +202,10 @@ namespace ZenleVio.Update
         /// </summary>
         private void Init(DataTable table, string item, FrmUpdateProcess process)
         {
-            // If the progress form is missing or already closed, the table is skipped without
-            // error and the sync still commits.
+            // If the progress form is missing or already closed by the user, the sync stops here
+            // and the caller rolls back every table, so the sync time is not advanced.
             if (process == null || process.IsDisposed)
-                return;
+                throw new Exception(item + ":更新已取消");
 
             List<string> primaryKeys = new List<string>();
             List<Feild> feilds = new List<Feild>();
@@ -431,19 +431,21 @@ namespace ZenleVio.Update
         }
         /// <summary>
         /// cid 1 drives the table bar and cid 2 drives the row bar. This spins until the form
-        /// thread has created the form and its handle, then marshals the call onto that thread with
-        /// Invoke.
+        /// thread has created the form and its handle, then posts the call to that thread with
+        /// BeginInvoke, without waiting, so a form closed meanwhile cannot hold the sync.
         /// </summary>
         public void SetProgress(int cid, int n, int t)
         {
             while (process == null) { }
-            while (!process.IsHandleCreated) { }
+            // A form closed by the user is disposed and never gets a handle again; BeginInvoke
+            // then throws, which makes the caller roll back.
+            while (!process.IsHandleCreated && !process.IsDisposed) { }
 
             Action<int, int, int> setprogress = delegate (int c, int i, int all)
             {
                 process.SetProgress(c, i, all);
             };
-            process.Invoke(setprogress, new object[] { cid, n, t });
+            process.BeginInvoke(setprogress, new object[] { cid, n, t });
         }
         /// <summary>
         /// Waits like SetProgress does. Exceptions are only written out, so a form already closed
@@ -454,12 +456,12 @@ namespace ZenleVio.Update
             try
             {
                 while (process == null) { }
-                while (!process.IsHandleCreated) { }
+                while (!process.IsHandleCreated && !process.IsDisposed) { }
                 Action setprogress = delegate ()
                 {
                     process.Close();
                 };
-                process.Invoke(setprogress);
+                process.BeginInvoke(setprogress);
             }
             catch (Exception ex)
             {
@@ -470,6 +472,8 @@ namespace ZenleVio.Update
         {
             process = new FrmUpdateProcess();
             process.ShowDialog();
+            // Disposed once closed, so the sync can tell that the user closed it.
+            process.Dispose();
         }
     }
 }

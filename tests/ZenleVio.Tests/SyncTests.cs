@@ -35,7 +35,8 @@ namespace ZenleVio.Tests
 
         /// <summary>
         /// Job 22: a new server row is inserted locally, a changed one updates its local row, and one marked deleted
-        /// (STATUS 9) removes it; the new sync time is the server's clock (SYSTIMESTAMP), not this machine's.
+        /// (STATUS 9) removes it; the new sync time is the server's clock (SYSTIMESTAMP), not this machine's. A sync whose
+        /// progress form the user closes keeps nothing (slip: it hung, or committed without the remaining tables).
         /// </summary>
         [Fact]
         public void ChangedServerRowsReachTheLocalDatabaseStampedWithTheServersClock()
@@ -49,12 +50,21 @@ namespace ZenleVio.Tests
                 + "('DSYNC', 'C002', 2, 'Y', X'0102', 'VirticalView', 'SYNC001', '新', 1.5, '0', datetime('now', 'localtime')), "
                 + "('DSYNC2', 'C002', 2, 'Y', X'03', 'VirticalView', 'SYNC002', '改', 1, '0', datetime('now', 'localtime')), "
                 + "('DSYNC3', 'C002', 2, 'Y', X'04', 'VirticalView', 'SYNC003', '删', 1, '9', datetime('now', 'localtime')), "
-                + "('DSYNC4', 'C002', 1, 'Y', NULL, 'VirticalView', 'SYNC004', '无图', 1, '0', datetime('now', 'localtime'))");
+                + "('DSYNC4', 'C002', 1, 'Y', NULL, 'VirticalView', 'SYNC004', '无图', 1, '0', datetime('now', 'localtime')), "
+                + string.Join(", ", Enumerable.Range(0, 1000).Select(i => "('FSYNC" + i + "', 'C002', 1, 'Y', NULL, 'VirticalView', 'F', 'F', 1, '0', datetime('now', 'localtime'))")));
             Server.ClockOffset = TimeSpan.FromHours(5);
-            // the sync closes its progress form itself once it has written
-            TestHost.Answering = form => form is FrmUpdateProcess;
             try
             {
+                // the user closes the progress form while the sync writes: nothing is kept and the sync time stays
+                TestHost.Answering = form => form is FrmUpdateProcess && form.BeginInvoke(new Action(form.Close)) != null;
+                new UpdateDBData().BeginUpdate();
+                Wait(() => TestHost.Dialogs.Count > 0);
+                Assert.Equal(before, Version());
+                Assert.Equal(2L, AppInstance.localdb.Execute("SELECT COUNT(*) FROM BASE_DRAWING WHERE DRAWING_ID LIKE '_SYNC%'").Tables[0].Rows[0][0]);
+                TestHost.Dialogs.Clear();
+
+                // the sync closes its progress form itself once it has written
+                TestHost.Answering = form => form is FrmUpdateProcess;
                 new UpdateDBData().BeginUpdate();
                 Wait(() => Version() != before && !System.Windows.Forms.Application.OpenForms.OfType<FrmUpdateProcess>().Any());
                 Assert.Empty(TestHost.Dialogs);
@@ -71,7 +81,7 @@ namespace ZenleVio.Tests
             {
                 TestHost.Answering = null;
                 Server.ClockOffset = TimeSpan.Zero;
-                AppInstance.localdb.dbobj.ExecuteSQL("DELETE FROM BASE_DRAWING WHERE DRAWING_ID LIKE 'DSYNC%'; UPDATE VERSION SET DatabaseVer = @VER", false,
+                AppInstance.localdb.dbobj.ExecuteSQL("DELETE FROM BASE_DRAWING WHERE DRAWING_ID LIKE '_SYNC%'; UPDATE VERSION SET DatabaseVer = @VER", false,
                     new List<DBSPParamater> { new DBSPParamater { Name = "@VER", Value = before } });
                 AppInstance.CloseDatabase();
                 File.Delete(Server.DataFile);
