@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Windows.Forms;
 using FSCommon;
 using FSCommon.DB;
 using WebApi;
@@ -41,15 +42,19 @@ namespace ZenleVio.Tests
             server.Start(new Uri(AppInstance.SaveDataUrl).GetLeftPart(UriPartial.Authority));
             string id = Utilities.GuidTo16String();
             string cond = "COMPOSE_ID = '" + id + "'";
-            dsbase_compose compose = new dsbase_compose { compose_id = id, compose_group_id = "CG001", compose_name = "测试组合", basepos_x = 1500.5, status = "0" };
+            dsbase_compose compose = new dsbase_compose { compose_id = id, compose_group_id = "CG001", compose_name = "测试+组合", basepos_x = 1500.5, status = "0" };
             dsbase_compose_item item = new dsbase_compose_item { compose_item_id = id + "-1", compose_id = id, drawing_id = "D0001", img_name = "SB001", offset_x = 250, seq = 1, text_str = "it's", handle = "2A", status = "0" };
 
             // as ComposeTools.SaveCompose: the service first, then the local database
             Assert.True(compose.SaveDatabase(new List<base_dbtable> { compose, item }));
-            Assert.True(compose.SaveLocalDatabase(new Dictionary<base_dbtable, List<base_dbtable>> { { compose, new List<base_dbtable> { item } } }));
+            Dictionary<base_dbtable, List<base_dbtable>> rows = new Dictionary<base_dbtable, List<base_dbtable>> { { compose, new List<base_dbtable> { item } } };
+            Assert.True(compose.SaveLocalDatabase(rows));
+            // saved again, its keys are taken: the save fails
+            Assert.False(compose.SaveLocalDatabase(rows));
 
-            DataRow remote = new dsbase_compose().SearchData(cond, "compose_name", true).Tables[0].Rows.Cast<DataRow>().Single();
-            Assert.Equal("测试组合", remote["compose_name"]);
+            // the search's values reach the service as written
+            DataRow remote = new dsbase_compose().SearchData(cond + " AND compose_name = '测试+组合'", "compose_name", true).Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal("测试+组合", remote["compose_name"]);
             Assert.Equal("1500.5", remote["basepos_x"]);
             dsbase_compose_item local = (dsbase_compose_item)new dsbase_compose_item().SearchLocalModel(cond + " AND STATUS = '0'").Single();
             Assert.Equal(new object[] { 250.0, 1, "SB001", "it's", null }, new object[] { local.offset_x, local.seq, local.img_name, local.text_str, local.handle });
@@ -60,6 +65,13 @@ namespace ZenleVio.Tests
             Assert.Equal(0, new dsbase_compose().SearchData(cond, null, false).Tables[0].Rows.Count);
             Assert.Null(new dsbase_compose_item().SearchLocalModel(cond));
             Assert.Null(new dsbase_compose().SearchLocalModel(cond));
+
+            // text boxes bound to a number and to a text
+            Panel panel = new Panel();
+            panel.Controls.Add(new TextBox { Tag = "basepos_x", Text = "12.5" });
+            panel.Controls.Add(new TextBox { Tag = "compose_name", Text = "改名" });
+            compose.MakeModel(panel);
+            Assert.Equal(new object[] { 12.5, "改名" }, new object[] { compose.basepos_x, compose.compose_name });
         }
 
         /// <summary>

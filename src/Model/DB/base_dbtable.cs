@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Windows.Forms;
 
@@ -88,22 +89,30 @@ namespace ZenleVio.Model.DB
                 }
             }
             int rows = 0;
+            bool saved = true;//有语句失败时返回false
             if (sqls.Count > 0)
             {
                 foreach (var item in sqls)
                 {
                     if (!AppInstance.localdb.Execute(item, ref rows))
+                    {
+                        saved = false;
                         Utilities.MsgBox(AppInstance.localdb.dbobj.LastDBErrorInfo);
+                    }
                 }
             }
             if (sqls1.Count > 0)
             {
                 foreach (var item in sqls1)
                 {
-                    if (!AppInstance.localdb.Execute(item, ref rows)) Utilities.MsgBox(AppInstance.localdb.dbobj.LastDBErrorInfo);
+                    if (!AppInstance.localdb.Execute(item, ref rows))
+                    {
+                        saved = false;
+                        Utilities.MsgBox(AppInstance.localdb.dbobj.LastDBErrorInfo);
+                    }
                 }
             }
-            return true;
+            return saved;
         }
 
         /// <summary>
@@ -171,8 +180,8 @@ namespace ZenleVio.Model.DB
             {
                 string saveUrl = AppInstance.SearchDataUrl;
                 string json = "table_name=" + GetClassName(this);
-                json += "&orderByFieldName=" + (orderby == null ? string.Empty : orderby);
-                json += "&filter=" + (condition == null ? string.Empty : condition);
+                json += "&orderByFieldName=" + (orderby == null ? string.Empty : WebUtility.UrlEncode(orderby));
+                json += "&filter=" + (condition == null ? string.Empty : WebUtility.UrlEncode(condition));
                 if (isPermis) json += "&is_permis=" + (isPermis ? "Y" : "N");
 
                 string result = Utilities.PostData(saveUrl, json, true, 15000);
@@ -249,6 +258,13 @@ namespace ZenleVio.Model.DB
                             break;
                         case "Double":
                             item1.SetValue(model, item[item1.Name] != DBNull.Value ? double.Parse(item[item1.Name].ToString()) : (double)0, null);
+                            break;
+                        case "Decimal":
+                        case "DateTime":
+                        case "Boolean":
+                        case "Nullable`1":
+                            //可空类型按其基础类型转换，空值保持默认
+                            if (item[item1.Name] != DBNull.Value) item1.SetValue(model, Convert.ChangeType(item[item1.Name], Nullable.GetUnderlyingType(item1.PropertyType) ?? item1.PropertyType), null);
                             break;
                     }
                 }
@@ -365,7 +381,8 @@ namespace ZenleVio.Model.DB
                     switch (item.GetType().Name)
                     {
                         case "TextBox":
-                            value = item.Text;
+                            //文本转换为属性的类型，非文本属性的空文本取默认值
+                            value = item.Text.Length == 0 && test.First().Key.PropertyType != typeof(string) ? null : Convert.ChangeType(item.Text, test.First().Key.PropertyType);
                             break;
                         case "ComboBox":
                             value = (item as ComboBox).SelectedValue;
