@@ -140,8 +140,8 @@ namespace ZenleVio.Property {
 
             // n is chosen so the longer total side spans 200 px, leaving about 8 px of margin in
             // the 216 px bitmap. For example, widths totalling 12000 against depths of 9000 give n
-            // = 60.
-            var n = Math.Max(widths_xy.Last(), heights_xy.Last()) / 200f;//放大倍数
+            // = 60. With no bays at all the total is taken as 1, so n is never zero.
+            var n = Math.Max(Math.Max(widths_xy.Last(), heights_xy.Last()), 1) / 200f;//放大倍数
 
             // The bitmap matches the 216 x 216 picture box, so there is no scaling when it is
             // shown.

@@ -112,8 +112,8 @@ namespace ZenleVio.Property
                 {
                     try
                     {
-                        // The edited item is usually part of LastSelIds, so it passes both filters
-                        // and is saved a second time with the same values.
+                        // The edited item is usually part of LastSelIds; it is skipped, as the
+                        // caller has saved it with its own configuration.
                         foreach (ObjectId id in CAD.CADInstance.LastSelIds)
                         {
                             BaseAttr baseAttr = (BaseAttr)CAD.PropertyTools.GetProperty(id, transaction);
@@ -128,7 +128,7 @@ namespace ZenleVio.Property
                                 EntityAttr entityAttr = (EntityAttr)baseAttr;
                                 // Copying is limited to the same catalogue, so a product from one
                                 // catalogue never lands on an item of another.
-                                bool flag = (string)baseAttr.CatalogNo != (string)attr.CatalogNo;
+                                bool flag = (string)baseAttr.CatalogNo != (string)attr.CatalogNo || id.Handle.Value == attr.Handle;
                                 if (flag)
                                 {
                                     continue;

@@ -46,7 +46,8 @@ namespace ZenleVio.Tests
         /// Job 15: the model picker of a device's property grid, by the catalogue's search policy: from the catalogue
         /// (FrmProduct; slip: its headers named the wrong columns), the materials or the configured models; the pick is
         /// saved on the device and given to the other selected devices of its catalogue, past a text in the selection
-        /// (slip: it threw there). The cost-subject, dictionary and long-text pickers write the pick onto the record.
+        /// (slip: it threw there), and not given back to the device itself (slip: that cleared its configuration). The
+        /// cost-subject, dictionary and long-text pickers write the pick onto the record.
         /// </summary>
         [Fact]
         public void PickersWriteThePickOntoTheDevices()
@@ -78,6 +79,16 @@ namespace ZenleVio.Tests
                 Assert.Equal(new object[] { "P0001", "MAT-0001", "IS80-65-160", "S001", "水泵", 7.5 }, new object[] { saved.ProductID, saved.MaterialNo, saved.DeviceModel, saved.SubjectsNo, saved.SubjectsName, saved.Power });
             }
             Assert.Equal("", ((EntityAttr)Read(elsewhere)).DeviceModel ?? "");
+            // the same model picked again: the edited device keeps its configuration
+            attr.ConfigData = "cfg";
+            OnNextDialog<FrmProduct>(form =>
+            {
+                Get<ListView>(form, "listView1").Items[0].Selected = true;
+                Call(form, "listView1_Click");
+                Get<Button>(form, "btnOK").PerformClick();
+            });
+            Assert.Equal("IS80-65-160", Edit(new PropertyProductSelector(), attr, "DeviceModel"));
+            Assert.Equal("cfg", ((EntityAttr)Read(picked)).ConfigData);
             Assert.Empty(TestHost.Dialogs);
 
             attr.SearchPolicyNo = "00269-03";
@@ -123,7 +134,10 @@ namespace ZenleVio.Tests
             Assert.Equal(350.0, Edit(new PropertyTxtEditorSelector(), attr, "OffsetHeight"));
         }
 
-        /// <summary>Job 16: bays are added, replaced and deleted; OK returns the lists, the pillar, the structure and the tag sides.</summary>
+        /// <summary>
+        /// Job 16: bays are added, replaced and deleted; OK returns the lists, the pillar, the structure and the tag sides.
+        /// Opened without bays, the preview still draws (slip: its scale was zero).
+        /// </summary>
         [Fact]
         public void GridDialogReturnsTheEditedBays()
         {
@@ -153,6 +167,12 @@ namespace ZenleVio.Tests
                 Assert.True(form.IsSteel);
                 Assert.Equal("Top", form.W_TagDirection);
                 Assert.Equal("Right", form.D_TagDirection);
+            }
+            // opened without bays, the preview shows the origin
+            using (FrmGrid form = new FrmGrid(null, null, 0, false, null, null))
+            {
+                form.Show();
+                Assert.Equal(Color.White.ToArgb(), ((Bitmap)Get<PictureBox>(form, "pictureBox_View").Image).GetPixel(8, 207).ToArgb());
             }
         }
 
