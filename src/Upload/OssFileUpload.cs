@@ -16,10 +16,10 @@ namespace ZenleVio.Upload
     public class OssFileUpload : UserControl
     {
         /// <summary>
-        /// Static, so every instance of this control shares one uploader. Each call to UploadFile
-        /// hooks the shared uploader's events to the control that called it.
+        /// Each instance of this control has its own uploader, so one control's handlers never
+        /// react to another control's upload. Each call to UploadFile hooks its events.
         /// </summary>
-        private static AliOssUpload _upload = null;
+        private AliOssUpload _upload = null;
         /// <summary>
         /// 文件路径
         /// </summary>
@@ -115,7 +115,7 @@ namespace ZenleVio.Upload
             {
                 _upload = new AliOssUpload();
             }
-            // Removing before adding keeps each handler attached at most once on the shared static
+            // Removing before adding keeps each handler attached at most once on this control's
             // uploader. A repeat upload from this control would otherwise raise progress, error
             // and completion events twice.
             _upload.OnUploadProgress -= this.HandleUploadProgress;

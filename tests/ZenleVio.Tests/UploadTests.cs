@@ -42,7 +42,7 @@ namespace ZenleVio.Tests
         /// details: with the service down the file is in OSS, but the project info is not saved and no completion is
         /// raised (the user is told each time). With the service up the file goes to the project's folder in OSS, its
         /// details (key, length, catalogue, design hours) are registered once, and the project info is stored in the
-        /// drawing with its end time.
+        /// drawing with its end time. Another control's upload is not answered by the first (slip: they shared handlers).
         /// </summary>
         [Fact]
         public void DrawingFileIsUploadedRegisteredAndProjectInfoStored()
@@ -78,6 +78,12 @@ namespace ZenleVio.Tests
             ProjectItem info = ProjectTools.GetProjectInfo();
             Assert.Equal(new[] { "测试工程", pi.BEGIN_DATETIME }, new[] { info.PROJECT_NAME, info.BEGIN_DATETIME });
             Assert.False(string.IsNullOrEmpty(info.END_DATETIME));
+
+            // another control uploads: the first one takes no part in it
+            complete = false;
+            new OssFileUpload().UploadFile(info, file);
+            Assert.False(complete);
+            Assert.Equal(2, server.GetRows(WebApiServer.FileInfoTable).Count);
         }
 
         private static ProjectItem NewProject()
