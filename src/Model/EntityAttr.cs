@@ -35,7 +35,7 @@ namespace ZenleVio.Model
         [DisplayName("A编码位置")]
         [Category("编码策略")]
         [TypeConverter(typeof(EnumConverter))]
-        [DefaultValue("设备左面")]
+        [DefaultValue(emCodePos.Left)]
         [JsonIgnore]
         [Description("CODE-00903")]
         public emCodePos CodePos { get; set; }
@@ -184,7 +184,7 @@ namespace ZenleVio.Model
         /// 产量
         /// </summary>
         [DisplayName("H产量")]
-        [DefaultValue(0)]
+        [DefaultValue("0")]
         [Category("业务数据")]
         [Description("设备产量")]
         public string Capacity { get; set; }

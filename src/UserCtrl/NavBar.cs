@@ -32,7 +32,7 @@ namespace ZenleVio.UserCtrl
         }
         public void ClearData()
         {
-            while (this.Controls.Count > 0) this.Controls.Remove(this.Controls[0]);
+            while (this.Controls.Count > 0) this.Controls[0].Dispose();
         }
         public void RefreshData(List<NavGroup> groups)
         {

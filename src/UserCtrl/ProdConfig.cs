@@ -19,6 +19,7 @@ namespace ZenleVio.UserCtrl
 		ProductConfig prodConfig;
 		private EntityAttr m_EntityAttr;
 		private double m_totalPrice, m_totalInitPrice, power;
+		private bool m_hasInitPrice;
 		public event ConfigComplete OnConfigComplete;
 		private IContainer components = null;
 		private ToolStrip toolStrip1;
@@ -214,6 +215,7 @@ namespace ZenleVio.UserCtrl
                 this.power = this.m_EntityAttr.Power;
             }
 
+            this.m_hasInitPrice = this.m_totalInitPrice > 0;
             prodPrice = null;
             if (!string.IsNullOrEmpty(this.m_EntityAttr.ConfigData))
             {
@@ -261,9 +263,9 @@ namespace ZenleVio.UserCtrl
             foreach (DataRow row in this.prodConfig.SpecialConfig.Rows)
             {
                 price += row["PRICE"] == DBNull.Value ? 0 : double.Parse(row["PRICE"].ToString());
-                // Internal prices are added only while the running internal total is above zero,
+                // Internal prices are added only when the stored internal total was above zero,
                 // which matches the deduction rule in LoadBasePrice.
-                if (initPrice > 0)
+                if (this.m_hasInitPrice)
                 {
                     initPrice += row["INIOR_PRICE"] == DBNull.Value ? 0 : double.Parse(row["INIOR_PRICE"].ToString());
                 }
