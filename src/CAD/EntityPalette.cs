@@ -531,9 +531,9 @@ namespace ZenleVio.CAD
                             // The floor design heights are captured before and after
                             // ChangeAllDesignHeight. The index from the first capture tells which
                             // elevation view to rebuild.
-                            AxisDrawingTools.OldFloor = AxisDrawingTools.SetFloorDesignHeight(trans, ref oldFloorIndex);
+                            AxisDrawingTools.OldFloor = AxisDrawingTools.GetFloorDesignHeights(trans, ref oldFloorIndex);
                             AxisDrawingTools.ChangeAllDesignHeight(trans, axis.DrawingStyle, axis.FloorHeight, axis.PickHigh);
-                            AxisDrawingTools.NewFloor = AxisDrawingTools.SetFloorDesignHeight(trans, ref newFloorIndex);
+                            AxisDrawingTools.NewFloor = AxisDrawingTools.GetFloorDesignHeights(trans, ref newFloorIndex);
                             AxisDrawingTools.ReBuildElevationViewForFloorHeightChanged(trans, oldFloorIndex);
                             // The axis may be replaced by the rebuild, so it is looked up again by
                             // its old insertion point. If it is not found, the panel is cleared.
@@ -546,9 +546,9 @@ namespace ZenleVio.CAD
                         }
                         else if ("FloorHeight".Equals(key))
                         {
-                            AxisDrawingTools.OldFloor = AxisDrawingTools.SetFloorDesignHeight(trans, ref oldFloorIndex);
+                            AxisDrawingTools.OldFloor = AxisDrawingTools.GetFloorDesignHeights(trans, ref oldFloorIndex);
                             AxisDrawingTools.ChangeAllDesignHeight(trans, axis.DrawingStyle, axis.FloorHeight, axis.PickHigh);
-                            AxisDrawingTools.NewFloor = AxisDrawingTools.SetFloorDesignHeight(trans, ref newFloorIndex);
+                            AxisDrawingTools.NewFloor = AxisDrawingTools.GetFloorDesignHeights(trans, ref newFloorIndex);
                             AxisDrawingTools.ReBuildElevationViewForFloorHeightChanged(trans, oldFloorIndex);
                             // A floor height change also moves all copied virtual devices. Their
                             // dynamic states are gathered into definedlist for restoring later.

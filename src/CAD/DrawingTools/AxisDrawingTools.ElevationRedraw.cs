@@ -46,7 +46,7 @@ namespace ZenleVio.CAD.DrawingTools
                 // The floor list is rebuilt before redrawing, so the dimensions use the current
                 // floor heights. NewFloor is shared state, and
                 // ReBuildElevationViewForFloorHeightChanged also reads it.
-                NewFloor = SetFloorDesignHeight(trans, ref floorNum);
+                NewFloor = GetFloorDesignHeights(trans, ref floorNum);
                 ReDrawDimElevation(trans, trans.GetObject(oid, OpenMode.ForRead, false) as BlockReference, NewFloor, axisAttr.DrawingStyle);
             }
         }

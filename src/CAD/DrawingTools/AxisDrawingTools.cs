@@ -79,7 +79,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="trans"></param>
         /// <param name="firstFloorIndex">输出为int值，已经按楼层排序，-1代表未设置</param>
         /// <returns>所有楼层标高集合</returns>
-        public static List<Double> SetFloorDesignHeight(Transaction trans, ref int firstFloorIndex)
+        public static List<Double> GetFloorDesignHeights(Transaction trans, ref int firstFloorIndex)
         {
             firstFloorIndex = -1;
             List<ObjectId> uniqueIds = AxisTools.FindAllAxis();

@@ -115,12 +115,12 @@ namespace ZenleVio.CAD.DrawingTools
                 // The pick height is read before any design height changes, so
                 // ChangeAllDesignHeight receives the value from before the floor was removed.
                 double curHigh = AxisDrawingTools.GetPickHigh(trans);                
-                AxisDrawingTools.OldFloor = AxisDrawingTools.SetFloorDesignHeight(trans, ref oldFixDesignHeight);                
+                AxisDrawingTools.OldFloor = AxisDrawingTools.GetFloorDesignHeights(trans, ref oldFixDesignHeight);                
                 // If the floor design height cannot be found, nothing is recalculated. The floor
                 // marks and axes erased above stay erased in the caller's transaction.
                 if (AxisDrawingTools.OldFloor == null || oldFixDesignHeight == -1) return false;
                 AxisDrawingTools.ChangeAllDesignHeight(trans, emEntityStyle.SECTIONVIEWAXIS, floorHeight, curHigh);                
-                AxisDrawingTools.NewFloor = AxisDrawingTools.SetFloorDesignHeight(trans, ref newFixDesignHeight);
+                AxisDrawingTools.NewFloor = AxisDrawingTools.GetFloorDesignHeights(trans, ref newFixDesignHeight);
                 // The rebuild uses the fixed design height captured before the change. Reading
                 // both the old and the new value requires the calls in exactly this order.
                 AxisDrawingTools.ReBuildElevationViewForFloorHeightChanged(trans, oldFixDesignHeight);                
