@@ -219,7 +219,7 @@ namespace ZenleVio.CAD.DrawingTools
 
         //取得标高下标列表
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<double> GetFloorIndexs(Transaction trans)
+        public static List<double> GetFloorElevations(Transaction trans)
         {
             // GetFloors returns null when no level markers exist, and then the list is empty.
             Dictionary<BlockReference, double> dicts = GetFloors(trans);
@@ -234,9 +234,9 @@ namespace ZenleVio.CAD.DrawingTools
 
             results = results.OrderBy(a => a.index).ToList();
 
-            List<double> floorIndexs = results.Select(a => a.index).ToList();
+            List<double> floorElevations = results.Select(a => a.index).ToList();
 
-            return floorIndexs;
+            return floorElevations;
         }
 
         //取得标高宽度

@@ -54,7 +54,7 @@ namespace ZenleVio.CAD.DrawingTools
             // Same floor list without entries whose FloorNo is "00904-99"; SceneDIM copies count
             // floor offsets against this list, DIM copies against axis400.
             var axis400_nocellar = alllist.Where(x => !x.IsNull && !x.IsErased && !XDataTools.GetXDataValue(x, "FloorNo").Equals("00904-99")).OrderBy(x => XDataTools.GetXDataValue(x, "FloorNo")).ToList();
-            var floorExt = AxisDrawingTools.GetFloorIndexs(trans);
+            var floorExt = AxisDrawingTools.GetFloorElevations(trans);
             // When the last sorted floor is not "00904-99", its design height plus floor height is
             // added to floorExt as one more elevation above the top floor. double.Parse throws on
             // a missing or non-numeric value, and Last() throws when no floor frame exists.
