@@ -24,13 +24,13 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="transaction"></param>
         /// <param name="widths"></param>
         /// <param name="depths">规定Y坐标从小到大</param>
-        /// <param name="isIncludePatition"></param>
+        /// <param name="isSteel"></param>
         /// <param name="name"></param>
         /// <param name="titleStr"></param>
-        /// <param name="top_DividerLayout">顶部排布类型</param>
-        /// <param name="left_DividerLayout">左侧排布类型</param>
+        /// <param name="wDirection">开间标号方向（Bottom/Top）</param>
+        /// <param name="hDirection">进深标号方向（Right/Left）</param>
         /// <returns></returns>
-        private static List<string> DrawMainAxis(Transaction transaction, List<int> widths, List<double> depths, bool isIncludePatition, string name, string titleStr, string top_DividerLayout, string left_DividerLayout)
+        private static List<string> DrawMainAxis(Transaction transaction, List<int> widths, List<double> depths, bool isSteel, string name, string titleStr, string wDirection, string hDirection)
         {
             Database targetDatabase = BaseTools.CADDB;
 
@@ -42,17 +42,17 @@ namespace ZenleVio.CAD.DrawingTools
             #endregion
 
             #region 处理数据
-            // This is the same value as widsthsPoints.Last(). The right-hand level annotations are
+            // This is the same value as widthPoints.Last(). The right-hand level annotations are
             // offset from it.
             int sumWidths = widths.Sum();
             //2.每个坐标点
-            List<int> widsthsPoints = new List<int>() { 0 };
+            List<int> widthPoints = new List<int>() { 0 };
             foreach (var wid in widths)
             {
                 // Running total of the widths gives each column axis its X position. For example,
                 // widths 3600 and 4200 give 0, 3600 and 7800. With no widths the list stays {0},
                 // so one axis line and one bubble are still drawn.
-                widsthsPoints.Add(widsthsPoints.Last() + wid);
+                widthPoints.Add(widthPoints.Last() + wid);
             }
             #endregion
 
@@ -181,10 +181,10 @@ namespace ZenleVio.CAD.DrawingTools
 
             //绘制房间 绘制线 & 绘制墙   注意块记得赋名称
             MakeFloorLines(transaction, mainAxis, emEntityStyle.Axis,
-                isIncludePatition, GetWidths(transaction).Select(x => (double)x).ToList(), GetDepths(transaction).Select(x => (double)x).ToList(), depths, new Point3d(0, 0, 0));
+                isSteel, GetWidths(transaction).Select(x => (double)x).ToList(), GetDepths(transaction).Select(x => (double)x).ToList(), depths, new Point3d(0, 0, 0));
 
             //竖向轴网 绘制线
-            foreach (int w in widsthsPoints)
+            foreach (int w in widthPoints)
             {
                 Line line = new Line();
                 // Axis lines run from 2700 below the lowest level up to the highest level. The
@@ -201,7 +201,7 @@ namespace ZenleVio.CAD.DrawingTools
             titleDBT.VerticalMode = TextVerticalMode.TextVerticalMid;
             // The title sits 9000 below the lowest level, centred on the grid. The integer
             // division truncates an odd total width by half a unit.
-            titleDBT.AlignmentPoint = new Point3d(widsthsPoints.Last() / 2, depths.First() - 9000, 0);
+            titleDBT.AlignmentPoint = new Point3d(widthPoints.Last() / 2, depths.First() - 9000, 0);
             if (!string.IsNullOrEmpty(titleStr)) titleDBT.TextString = titleStr;
             CompatibilityTools.SetTextStyle(titleDBT, textStyleTable["COMPLEX"]);
             titleDBT.Height = 800;
@@ -217,19 +217,19 @@ namespace ZenleVio.CAD.DrawingTools
 
             #region 横向轴网
             // A null or empty layout means bottom, which is the same as passing "Bottom".
-            if (top_DividerLayout == null || top_DividerLayout == "") top_DividerLayout = "Bottom";
+            if (wDirection == null || wDirection == "") wDirection = "Bottom";
             BlockTableRecord dimX = mainAxis;
-            if (top_DividerLayout == "Bottom")
+            if (wDirection == "Bottom")
             {
                 dimX = new BlockTableRecord();
                 dimX.Name = name + "_X";
                 blockNames.Add(dimX.Name);
 
-                for (int i = 0; i < widsthsPoints.Count - 1; i++)
+                for (int i = 0; i < widthPoints.Count - 1; i++)
                 {
                     AlignedDimension ad = new AlignedDimension();
-                    ad.XLine1Point = new Point3d(widsthsPoints[i], depths.First() - 2700, 0);
-                    ad.XLine2Point = new Point3d(widsthsPoints[i + 1], depths.First() - 2700, 0);
+                    ad.XLine1Point = new Point3d(widthPoints[i], depths.First() - 2700, 0);
+                    ad.XLine2Point = new Point3d(widthPoints[i + 1], depths.First() - 2700, 0);
                     // The per-bay chain sits 1250 below the axis ends. The overall dimension sits
                     // 2500 below them, so the chain stays nearer the grid.
                     ad.DimLinePoint = new Point3d((ad.XLine1Point.X + ad.XLine2Point.X) / 2, ad.XLine1Point.Y - 1250, 0);
@@ -239,15 +239,15 @@ namespace ZenleVio.CAD.DrawingTools
                 }
 
                 AlignedDimension ad1 = new AlignedDimension();
-                ad1.XLine1Point = new Point3d(widsthsPoints.First(), depths.First() - 2700, 0);
-                ad1.XLine2Point = new Point3d(widsthsPoints.Last(), depths.First() - 2700, 0);
+                ad1.XLine1Point = new Point3d(widthPoints.First(), depths.First() - 2700, 0);
+                ad1.XLine2Point = new Point3d(widthPoints.Last(), depths.First() - 2700, 0);
                 ad1.DimLinePoint = new Point3d((ad1.XLine1Point.X + ad1.XLine2Point.X) / 2, ad1.XLine1Point.Y - 2500, 0);
                 ad1.DimensionStyle = DIMN150_ID;
                 ad1.Layer = "轴网_标注";
                 dimX.AppendEntity(ad1);
 
                 int count = 1;
-                foreach (int w in widsthsPoints)
+                foreach (int w in widthPoints)
                 {
                     Line line = new Line();
                     // The leader runs from 3150 down to 6700 below the lowest level. The bubble
@@ -270,7 +270,7 @@ namespace ZenleVio.CAD.DrawingTools
                     countDBL.HorizontalMode = TextHorizontalMode.TextCenter;
                     countDBL.VerticalMode = TextVerticalMode.TextVerticalMid;
                     countDBL.AlignmentPoint = new Point3d(w, depths.First() - 7300, 0);
-                    // Bubbles are numbered 1, 2, 3 … from left to right, following widsthsPoints.
+                    // Bubbles are numbered 1, 2, 3 … from left to right, following widthPoints.
                     if (!string.IsNullOrEmpty(count.ToString())) countDBL.TextString = count.ToString();
                     count++;
                     CompatibilityTools.SetTextStyle(countDBL, textStyleTable["COMPLEX"]);
@@ -280,34 +280,34 @@ namespace ZenleVio.CAD.DrawingTools
                     dimX.AppendEntity(countDBL);
                 }
             }
-            if (top_DividerLayout == "Top")
+            if (wDirection == "Top")
             {
                 dimX = new BlockTableRecord();
                 dimX.Name = name + "_X";
                 blockNames.Add(dimX.Name);
 
-                for (int i = 0; i < widsthsPoints.Count - 1; i++)
+                for (int i = 0; i < widthPoints.Count - 1; i++)
                 {
                     AlignedDimension ad2 = new AlignedDimension();
                     // Mirror of the bottom layout, measured from 1700 above the highest level
                     // instead of 2700 below the lowest.
-                    ad2.XLine1Point = new Point3d(widsthsPoints[i], depths.Last() + 1700, 0);
-                    ad2.XLine2Point = new Point3d(widsthsPoints[i + 1], depths.Last() + 1700, 0);
+                    ad2.XLine1Point = new Point3d(widthPoints[i], depths.Last() + 1700, 0);
+                    ad2.XLine2Point = new Point3d(widthPoints[i + 1], depths.Last() + 1700, 0);
                     ad2.DimLinePoint = new Point3d((ad2.XLine1Point.X + ad2.XLine2Point.X) / 2, ad2.XLine1Point.Y + 1250, 0);
                     ad2.DimensionStyle = DIMN150_ID;
                     ad2.Layer = "轴网_标注";
                     dimX.AppendEntity(ad2);
                 }
                 AlignedDimension ad3 = new AlignedDimension();
-                ad3.XLine1Point = new Point3d(widsthsPoints.First(), depths.Last() + 1700, 0);
-                ad3.XLine2Point = new Point3d(widsthsPoints.Last(), depths.Last() + 1700, 0);
+                ad3.XLine1Point = new Point3d(widthPoints.First(), depths.Last() + 1700, 0);
+                ad3.XLine2Point = new Point3d(widthPoints.Last(), depths.Last() + 1700, 0);
                 ad3.DimLinePoint = new Point3d((ad3.XLine1Point.X + ad3.XLine2Point.X) / 2, ad3.XLine1Point.Y + 2500, 0);
                 ad3.DimensionStyle = DIMN150_ID;
                 ad3.Layer = "轴网_标注";
                 dimX.AppendEntity(ad3);
 
                 int count = 1;
-                foreach (int w in widsthsPoints)
+                foreach (int w in widthPoints)
                 {
                     Line line = new Line();
                     line.StartPoint = new Point3d(w, depths.Last() + 2150, 0);
@@ -347,9 +347,9 @@ namespace ZenleVio.CAD.DrawingTools
 
             #region 纵向轴网
             // A null or empty layout means right, which is the same as passing "Right".
-            if (left_DividerLayout == null || left_DividerLayout == "") left_DividerLayout = "Right";
+            if (hDirection == null || hDirection == "") hDirection = "Right";
             BlockTableRecord dimY = dimX;
-            if (left_DividerLayout == "Right")
+            if (hDirection == "Right")
             {
                 dimY = new BlockTableRecord();
                 dimY.Name = name + "_Y";
@@ -452,7 +452,7 @@ namespace ZenleVio.CAD.DrawingTools
                 if (!blockTable.IsWriteEnabled) blockTable.UpgradeOpen();
                 blockTable.Add(dimY);
             }
-            if (left_DividerLayout == "Left")
+            if (hDirection == "Left")
             {
                 dimY = new BlockTableRecord();
                 dimY.Name = name + "_Y";
