@@ -354,15 +354,15 @@ namespace ZenleVio.CAD.DrawingTools
                 //钢结构预埋板位置
                 if (isSteelStructure)
                 {
-                    var Pillarheight = 30.0;//钢柱法兰半高
-                    var Baserarmheight = 30.0;//预埋板与钢柱法兰间距
+                    var flangeHalfHeight = 30.0;//钢柱法兰半高
+                    var plateFlangeGap = 30.0;//预埋板与钢柱法兰间距
                     // A bulge of tan(π/8) is tan of a quarter of 90°, so each bulged segment
                     // becomes a quarter-circle arc.
-                    var Barsquare = Math.Tan(Math.PI / 8);
-                    var Topsquaresize = 400.0; //顶部正方长宽度
+                    var bulge = Math.Tan(Math.PI / 8);
+                    var topSquareSize = 400.0; //顶部正方长宽度
                     // This is the half-side of the base-plate square. For a column width of 400 it
                     // is (400+400)/2 = 400, which gives an 800 × 800 square.
-                    var Baserarmleft = (pillarWidth + Topsquaresize) / 2;
+                    var plateHalfSide = (pillarWidth + topSquareSize) / 2;
 
                     // For 墙体中心 with steel, only the base-plate squares are drawn, without flange
                     // outlines.
@@ -374,10 +374,10 @@ namespace ZenleVio.CAD.DrawingTools
                             {
                                 var polyline = new Polyline();
                                 //绘制四边形
-                                polyline.AddVertexAt(0, new Point2d(xx - Baserarmleft, yy + Baserarmleft), 0, 0, 0);
-                                polyline.AddVertexAt(1, new Point2d(xx + Baserarmleft, yy + Baserarmleft), 0, 0, 0);
-                                polyline.AddVertexAt(2, new Point2d(xx + Baserarmleft, yy - Baserarmleft), 0, 0, 0);
-                                polyline.AddVertexAt(3, new Point2d(xx - Baserarmleft, yy - Baserarmleft), 0, 0, 0);
+                                polyline.AddVertexAt(0, new Point2d(xx - plateHalfSide, yy + plateHalfSide), 0, 0, 0);
+                                polyline.AddVertexAt(1, new Point2d(xx + plateHalfSide, yy + plateHalfSide), 0, 0, 0);
+                                polyline.AddVertexAt(2, new Point2d(xx + plateHalfSide, yy - plateHalfSide), 0, 0, 0);
+                                polyline.AddVertexAt(3, new Point2d(xx - plateHalfSide, yy - plateHalfSide), 0, 0, 0);
                                 polyline.Closed = true;
                                 polyline.ColorIndex = 255;
                                 symTableRecG.AppendEntity(polyline);
@@ -396,10 +396,10 @@ namespace ZenleVio.CAD.DrawingTools
                                 {
                                     var polyline = new Polyline();
                                     //绘制四边形
-                                    polyline.AddVertexAt(0, new Point2d(xx - Baserarmleft, yy + Baserarmleft), 0, 0, 0);
-                                    polyline.AddVertexAt(1, new Point2d(xx + Baserarmleft, yy + Baserarmleft), 0, 0, 0);
-                                    polyline.AddVertexAt(2, new Point2d(xx + Baserarmleft, yy - Baserarmleft), 0, 0, 0);
-                                    polyline.AddVertexAt(3, new Point2d(xx - Baserarmleft, yy - Baserarmleft), 0, 0, 0);
+                                    polyline.AddVertexAt(0, new Point2d(xx - plateHalfSide, yy + plateHalfSide), 0, 0, 0);
+                                    polyline.AddVertexAt(1, new Point2d(xx + plateHalfSide, yy + plateHalfSide), 0, 0, 0);
+                                    polyline.AddVertexAt(2, new Point2d(xx + plateHalfSide, yy - plateHalfSide), 0, 0, 0);
+                                    polyline.AddVertexAt(3, new Point2d(xx - plateHalfSide, yy - plateHalfSide), 0, 0, 0);
                                     polyline.Closed = true;
                                     polyline.ColorIndex = 255;
                                     symTableRecG.AppendEntity(polyline);
@@ -411,29 +411,29 @@ namespace ZenleVio.CAD.DrawingTools
 
                         var VertexPoint = new List<Vector2d>();
                         // These are the flange leg lengths. For a column width of 400 they give
-                        // UDsquare = (400-30)/2 - 60 = 125 and HCsquare = 400 - 60 - 60 = 280.
-                        var UDsquare = (pillarWidth - Pillarheight) / 2 - Baserarmheight * 2;
-                        var HCsquare = pillarWidth - Pillarheight * 2 - Baserarmheight * 2;
+                        // flangeLegX = (400-30)/2 - 60 = 125 and flangeLegY = 400 - 60 - 60 = 280.
+                        var flangeLegX = (pillarWidth - flangeHalfHeight) / 2 - plateFlangeGap * 2;
+                        var flangeLegY = pillarWidth - flangeHalfHeight * 2 - plateFlangeGap * 2;
 
                         // These are relative steps walked from the top-left corner. The x and y
                         // steps each sum to zero, so the 16 vertices (0 to 15) close back on the
                         // start. Changing any step breaks both that closure and the bulge indices
                         // below.
                         VertexPoint.Add(new Vector2d(pillarWidth, 0));
-                        VertexPoint.Add(new Vector2d(-Baserarmheight, -Pillarheight));
-                        VertexPoint.Add(new Vector2d(-UDsquare, 0));
-                        VertexPoint.Add(new Vector2d(-Baserarmheight, -Baserarmheight));
-                        VertexPoint.Add(new Vector2d(0, -HCsquare));
-                        VertexPoint.Add(new Vector2d(Baserarmheight, -Baserarmheight));
-                        VertexPoint.Add(new Vector2d(UDsquare, 0));
-                        VertexPoint.Add(new Vector2d(Baserarmheight, -Pillarheight));
+                        VertexPoint.Add(new Vector2d(-plateFlangeGap, -flangeHalfHeight));
+                        VertexPoint.Add(new Vector2d(-flangeLegX, 0));
+                        VertexPoint.Add(new Vector2d(-plateFlangeGap, -plateFlangeGap));
+                        VertexPoint.Add(new Vector2d(0, -flangeLegY));
+                        VertexPoint.Add(new Vector2d(plateFlangeGap, -plateFlangeGap));
+                        VertexPoint.Add(new Vector2d(flangeLegX, 0));
+                        VertexPoint.Add(new Vector2d(plateFlangeGap, -flangeHalfHeight));
                         VertexPoint.Add(new Vector2d(-pillarWidth, 0));
-                        VertexPoint.Add(new Vector2d(Baserarmheight, Pillarheight));
-                        VertexPoint.Add(new Vector2d(UDsquare, 0));
-                        VertexPoint.Add(new Vector2d(Baserarmheight, Baserarmheight));
-                        VertexPoint.Add(new Vector2d(0, HCsquare));
-                        VertexPoint.Add(new Vector2d(-Baserarmheight, Baserarmheight));
-                        VertexPoint.Add(new Vector2d(-UDsquare, 0));
+                        VertexPoint.Add(new Vector2d(plateFlangeGap, flangeHalfHeight));
+                        VertexPoint.Add(new Vector2d(flangeLegX, 0));
+                        VertexPoint.Add(new Vector2d(plateFlangeGap, plateFlangeGap));
+                        VertexPoint.Add(new Vector2d(0, flangeLegY));
+                        VertexPoint.Add(new Vector2d(-plateFlangeGap, plateFlangeGap));
+                        VertexPoint.Add(new Vector2d(-flangeLegX, 0));
 
                         foreach (int yy in Y)//四边位置线
                         {
@@ -443,30 +443,29 @@ namespace ZenleVio.CAD.DrawingTools
 
                                 // The walk starts at the top-left corner of the column square
                                 // centred on the intersection.
-                                var _point2D = new Point2d(xx - yz, yy + yz);
+                                var point = new Point2d(xx - yz, yy + yz);
                                 var i = 0;
-                                pPLine.AddVertexAt(i, _point2D, 0, 0, 0);
+                                pPLine.AddVertexAt(i, point, 0, 0, 0);
 
                                 foreach (var v in VertexPoint)
                                 {
-                                    var n = i;
-                                    i = n + 1;
-                                    _point2D = _point2D + v;
-                                    pPLine.AddVertexAt(i, _point2D, 0, 0, 0);
+                                    i = i + 1;
+                                    point = point + v;
+                                    pPLine.AddVertexAt(i, point, 0, 0, 0);
                                 }
 
                                 pPLine.Closed = true;
                                 pPLine.ColorIndex = 255;
 
                                 //设置凸度值
-                                pPLine.SetBulgeAt(3, Barsquare);
-                                pPLine.SetBulgeAt(5, Barsquare);
-                                pPLine.SetBulgeAt(11, Barsquare);
-                                pPLine.SetBulgeAt(13, Barsquare);
-                                pPLine.SetBulgeAt(1, -Barsquare);
-                                pPLine.SetBulgeAt(7, -Barsquare);
-                                pPLine.SetBulgeAt(9, -Barsquare);
-                                pPLine.SetBulgeAt(15, -Barsquare);
+                                pPLine.SetBulgeAt(3, bulge);
+                                pPLine.SetBulgeAt(5, bulge);
+                                pPLine.SetBulgeAt(11, bulge);
+                                pPLine.SetBulgeAt(13, bulge);
+                                pPLine.SetBulgeAt(1, -bulge);
+                                pPLine.SetBulgeAt(7, -bulge);
+                                pPLine.SetBulgeAt(9, -bulge);
+                                pPLine.SetBulgeAt(15, -bulge);
 
                                 symTableRecG.AppendEntity(pPLine);
                             }
