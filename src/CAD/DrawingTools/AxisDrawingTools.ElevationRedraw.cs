@@ -112,9 +112,9 @@ namespace ZenleVio.CAD.DrawingTools
                 return ObjectId.Null;
             }
 
-            List<int> floorHeight = GetWidths(trans);
+            List<int> widths = GetWidths(trans);
 
-            List<int> floorTh = GetDepths(trans);
+            List<int> depths = GetDepths(trans);
 
             if (OldFloor == null)
             {
@@ -122,9 +122,9 @@ namespace ZenleVio.CAD.DrawingTools
             }
 
             int changedIndex = -1;
-            double FloorOffset = 0;
-            int xAxisIndex = floorHeight.Sum();
-            int yAxisIndex = floorTh.Sum();
+            double floorOffset = 0;
+            int totalWidth = widths.Sum();
+            int totalDepth = depths.Sum();
 
             // Floors below oneFloorIndex are searched first, nearest first, and only if none
             // changed is the search run upward from oneFloorIndex. So a change below the reference
@@ -139,7 +139,7 @@ namespace ZenleVio.CAD.DrawingTools
                     // The offset is the change in that one floor's value. For example, 3000
                     // becoming 3300 moves tags up by 300, and 3000 becoming 2700 moves them down
                     // by 300.
-                    FloorOffset = NewFloor[i] - OldFloor[i];
+                    floorOffset = NewFloor[i] - OldFloor[i];
                     break;
                 }
             }
@@ -150,7 +150,7 @@ namespace ZenleVio.CAD.DrawingTools
                     if (NewFloor[i] != OldFloor[i])
                     {
                         changedIndex = i;
-                        FloorOffset = NewFloor[i] - OldFloor[i];
+                        floorOffset = NewFloor[i] - OldFloor[i];
                         break;
                     }
                 }
@@ -160,7 +160,7 @@ namespace ZenleVio.CAD.DrawingTools
                 return ObjectId.Null;
             }
 
-            Vector3d v = new Vector3d(0.0, FloorOffset, 0.0);
+            Vector3d v = new Vector3d(0.0, floorOffset, 0.0);
             List<BlockReference> allEgs = GetAllElevationGrids(trans);
             List<string> allFloorNos = ((DataTable)DataDicTools.GetDataDic("00904-")).AsEnumerable()
                 .Select(t => t["DATADIC_NO"].ToString())
@@ -186,11 +186,11 @@ namespace ZenleVio.CAD.DrawingTools
                     // value, with a margin of 1 on each side. The horizontal span is the sum of
                     // the widths for this style and the sum of the depths for the other style.
                     p = p + new Vector3d(-1.0, OldFloor.First() - 1.0, 0.0);
-                    p2 = p2 + new Vector3d(xAxisIndex + 1, OldFloor.Last() + 1.0, 0.0);
+                    p2 = p2 + new Vector3d(totalWidth + 1, OldFloor.Last() + 1.0, 0.0);
                 }
                 else if (style == emEntityStyle.dobEG铝板立面)
                 {
-                    p = p + new Vector3d(-yAxisIndex - 1, OldFloor.First() - 1.0, 0.0);
+                    p = p + new Vector3d(-totalDepth - 1, OldFloor.First() - 1.0, 0.0);
                     p2 = p2 + new Vector3d(1.0, OldFloor.Last() + 1.0, 0.0);
                 }
                 List<BlockReference> allBlocks = FilterTools.ExecuteBlockReferenceByPolygon(trans, "DeviceTag", p, p2, OpenMode.ForWrite);
@@ -203,20 +203,20 @@ namespace ZenleVio.CAD.DrawingTools
                     string floorNoStr = XDataTools.GetXDataValue(blkTag.ObjectId, "FloorNo", false);
                     // A tag whose FloorNo is not in the list gets -1, so it counts as below every
                     // boundary.
-                    int dFloorIndex = allFloorNos.IndexOf(floorNoStr);
+                    int tagFloorIndex = allFloorNos.IndexOf(floorNoStr);
                     bool needMove;
                     if (isBelow)
                     {
                         // For a change below the reference floor, the tags under the boundary
                         // move. On the boundary floor itself, every tag moves except the top tag.
-                        needMove = dFloorIndex == boundaryIndex ? !IsTopTag(blkTag) : dFloorIndex < boundaryIndex;
+                        needMove = tagFloorIndex == boundaryIndex ? !IsTopTag(blkTag) : tagFloorIndex < boundaryIndex;
                     }
                     else
                     {
                         // For a change at or above the reference floor, floors from the boundary
                         // upward move. On the floor just below the boundary, only its top tag
                         // moves.
-                        needMove = dFloorIndex == boundaryIndex - 1 ? IsTopTag(blkTag) : dFloorIndex >= boundaryIndex;
+                        needMove = tagFloorIndex == boundaryIndex - 1 ? IsTopTag(blkTag) : tagFloorIndex >= boundaryIndex;
                     }
                     if (needMove)
                     {
@@ -225,7 +225,7 @@ namespace ZenleVio.CAD.DrawingTools
                 }
             }
 
-            ObjectId backEgOId2 = ObjectId.Null;
+            ObjectId lastDimId = ObjectId.Null;
             foreach (BlockReference blkEg in allEgs)
             {
                 // The dimensions are redrawn after all tags have moved and use NewFloor, so the
@@ -233,10 +233,10 @@ namespace ZenleVio.CAD.DrawingTools
                 ObjectId dimId = ReDrawDimElevation(trans, blkEg, NewFloor, blkEg.GetEntityStyle());
                 if (dimId != ObjectId.Null)
                 {
-                    backEgOId2 = dimId;
+                    lastDimId = dimId;
                 }
             }
-            return backEgOId2;
+            return lastDimId;
         }
 
         /// <summary>
