@@ -183,11 +183,11 @@ namespace ZenleVio.CAD.DrawingTools
                 string hdirection = axisList != null && axisList.Count > 0 ? XDataTools.GetXDataValue(axisList[0], "HDirection", false) : null;
                 if (string.IsNullOrEmpty(hdirection)) hdirection = "Left";
                 List<string> elevationList = null;
-                string groupTmpId=style.ToString()+"_"+Utilities.GuidTo16String();
+                string groupName=style.ToString()+"_"+Utilities.GuidTo16String();
                 if (style == emEntityStyle.ELEVATION_WIDTH)
-                    elevationList = DrawMainAxis(trans, GetWidths(trans), values, isSteel, groupTmpId, axisName, wdirection, hdirection);
+                    elevationList = DrawMainAxis(trans, GetWidths(trans), values, isSteel, groupName, axisName, wdirection, hdirection);
                 else if (style == emEntityStyle.ELEVATION_DEPTH)
-                    elevationList = DrawMainAxis(trans, GetDepths(trans), values, isSteel, groupTmpId, axisName, wdirection, hdirection);
+                    elevationList = DrawMainAxis(trans, GetDepths(trans), values, isSteel, groupName, axisName, wdirection, hdirection);
 
                 //生成轴线
                 ObjectId axisId = ObjectId.Null;
@@ -195,20 +195,20 @@ namespace ZenleVio.CAD.DrawingTools
                 BlockReference firstAxisRef = null;
                 // Only ELEVATION_WIDTH and ELEVATION_DEPTH fill elevationList. Any other style
                 // leaves it null, and the foreach then throws.
-                foreach (string axisJson in elevationList)
+                foreach (string blockName in elevationList)
                 {
 
                     // The first entry makes the axis block at the origin. Its actual position
                     // becomes the base for every later entry, and those are placed as tags only.
                     if (axisId == ObjectId.Null)
                     {
-                        axisId = PutAxis(trans, axisJson, basePt, style, axisName, false, false, 800,wdirection, hdirection);
+                        axisId = PutAxis(trans, blockName, basePt, style, axisName, false, false, 800,wdirection, hdirection);
                         firstAxisRef = trans.GetObject(axisId, OpenMode.ForRead) as BlockReference;
                         basePt = firstAxisRef.Position;
                     }
                     else
                     {
-                        PutAxisTag(trans, axisJson, basePt, style);
+                        PutAxisTag(trans, blockName, basePt, style);
                     }
                 }
                 //生成图元孔洞：孔洞嵌入墙中
