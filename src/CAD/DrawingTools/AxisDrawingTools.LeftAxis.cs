@@ -23,7 +23,7 @@ namespace ZenleVio.CAD.DrawingTools
             // The new reference line's length is the source block's height less 2400, so a block
             // 10000 tall gives a line from (-7600,0) to the origin. A block shorter than 2400
             // gives a line pointing right instead.
-            double X = blkref.GeometricExtents.MaxPoint.Y - blkref.GeometricExtents.MinPoint.Y - 2400;
+            double length = blkref.GeometricExtents.MaxPoint.Y - blkref.GeometricExtents.MinPoint.Y - 2400;
             //打开图块表，读取
             var bt = (BlockTable)db.BlockTableId.GetObject(OpenMode.ForRead);
             //定义图块表记录，用于放置图块表记录的ID
@@ -32,7 +32,7 @@ namespace ZenleVio.CAD.DrawingTools
             blkrec.Name = "*U";
 
             var line = new Line();
-            line.StartPoint = new Point3d(-X, 0, 0);
+            line.StartPoint = new Point3d(-length, 0, 0);
             line.EndPoint = new Point3d(0, 0, 0);
             line.ColorIndex = 7;
 
@@ -56,11 +56,11 @@ namespace ZenleVio.CAD.DrawingTools
             //将移动对象放入列表
             var entList = new EntityList(new Entity[0]);
             entList.Add(br);
-            var etMo = new EntsMoveJig(entList);
-            var deo = editor.Drag(etMo);
+            var jig = new EntsMoveJig(entList);
+            var result = editor.Drag(jig);
             // A cancelled drag returns before anything reaches model space; the preview reference
             // and the new block definition, already in the table, are dropped.
-            if (deo.Status != PromptStatus.OK)
+            if (result.Status != PromptStatus.OK)
             {
                 br.Dispose();
                 blkrec.Erase();
@@ -70,10 +70,10 @@ namespace ZenleVio.CAD.DrawingTools
             //打开模型空间
             var btr = (BlockTableRecord)trans.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
 
-            var bgPoint = etMo.OldPosition;
+            var bgPoint = jig.OldPosition;
             var basePoint = blkref.Position;
-            var newId = btr.AppendEntity(etMo.EntityList[0]);
-            trans.AddNewlyCreatedDBObject(etMo.EntityList[0], true);
+            var newId = btr.AppendEntity(jig.EntityList[0]);
+            trans.AddNewlyCreatedDBObject(jig.EntityList[0], true);
 
             // This is cast straight to AxisOtherAttr with no null check, so the source block must
             // carry that entity data.
@@ -85,19 +85,19 @@ namespace ZenleVio.CAD.DrawingTools
 
             // Only block references inside the source block's extents that are tagged as axis
             // numbers are copied.
-            var points = FilterTools.ExecuteByPolygon(trans, "", blkref.GeometricExtents.MinPoint, blkref.GeometricExtents.MaxPoint);
-            var doubleIds = new List<string>();
-            foreach (var point in points)
+            var ents = FilterTools.ExecuteByPolygon(trans, "", blkref.GeometricExtents.MinPoint, blkref.GeometricExtents.MaxPoint);
+            var itemIds = new List<string>();
+            foreach (var ent in ents)
             {
-                var baseAttr = (BaseAttr)PropertyTools.GetProperty(point.ObjectId, trans);
+                var baseAttr = (BaseAttr)PropertyTools.GetProperty(ent.ObjectId, trans);
                 if (baseAttr == null || baseAttr.DrawingType != emEntityType.AxisNum)
                 {
                     continue;
                 }
-                var groupName = point.GetAttributeStringValue("GroupName");
-                var position = point.Position;
-                var mirrored = point.ScaleFactors.X < 0;
-                var rotation = point.Rotation;
+                var groupName = ent.GetAttributeStringValue("GroupName");
+                var position = ent.Position;
+                var mirrored = ent.ScaleFactors.X < 0;
+                var rotation = ent.Rotation;
                 var entityAttr = (EntityAttr)baseAttr;
                 var offset = entityAttr.OffsetHeight;
                 var style = GetLeftElevationFlag(mirrored, rotation);
@@ -106,20 +106,20 @@ namespace ZenleVio.CAD.DrawingTools
                 // distance from the dragged point, and its OffsetY becomes the vertical shift.
                 var insertPoint = new Point3d(bgPoint.X - (position.Y - basePoint.Y), bgPoint.Y + offset, 0);
 
-                var blkrecInc = PutTargetObject(trans, targetName, groupName, point, insertPoint, 0);
+                var copyId = PutTargetObject(trans, targetName, groupName, ent, insertPoint, 0);
                 entityAttr.DrawingStyle = emEntityStyle.Left;
-                entityAttr.Handle = blkrecInc.Handle.Value;
-                entityAttr.BlockName = BlockTools.BlockName(blkrecInc);
-                // Each copy stores its original's handle, and line 107 stores the copies' handles
-                // on the new line, separated by semicolons.
-                entityAttr.RefHandle = point.ObjectId.Handle.Value.ToString();
-                PropertyTools.AddUpdateProperty(blkrecInc, entityAttr);
-                CopyAttributes(blkrecInc, point.ObjectId);
-                PropertyTools.AddUpdateProperty(blkrecInc, entityAttr);
-                doubleIds.Add(blkrecInc.Handle.Value.ToString());
+                entityAttr.Handle = copyId.Handle.Value;
+                entityAttr.BlockName = BlockTools.BlockName(copyId);
+                // Each copy stores its original's handle, and the new line's RefHandle lists the copies'
+                // handles, separated by semicolons.
+                entityAttr.RefHandle = ent.ObjectId.Handle.Value.ToString();
+                PropertyTools.AddUpdateProperty(copyId, entityAttr);
+                CopyAttributes(copyId, ent.ObjectId);
+                PropertyTools.AddUpdateProperty(copyId, entityAttr);
+                itemIds.Add(copyId.Handle.Value.ToString());
             }
 
-            otherAttr.RefHandle = string.Join(";", doubleIds);
+            otherAttr.RefHandle = string.Join(";", itemIds);
             PropertyTools.AddUpdateProperty(newId, otherAttr);
         }
 
