@@ -36,7 +36,7 @@ namespace ZenleVio.CAD.DrawingTools
             // width; for an extent of 0..30000 the line runs from 0 to 27600.
             var length = blk.GeometricExtents.MaxPoint.X - blk.GeometricExtents.MinPoint.X - 2400;
 
-            var bA = db.BlockTableId.GetObject(OpenMode.ForRead) as BlockTable;
+            var blockTable = db.BlockTableId.GetObject(OpenMode.ForRead) as BlockTable;
 
             var newblk = new BlockTableRecord();
             // "*U" makes the block table give the record an anonymous name, which is read back
@@ -51,11 +51,11 @@ namespace ZenleVio.CAD.DrawingTools
 
             // The block table was opened read-only above and must be writable before the record is
             // added.
-            if (!bA.IsWriteEnabled)
-                bA.UpgradeOpen();
-            bA.Add(newblk);
+            if (!blockTable.IsWriteEnabled)
+                blockTable.UpgradeOpen();
+            blockTable.Add(newblk);
             trans.AddNewlyCreatedDBObject(newblk, true);
-            string entname = newblk.Name;
+            string blockName = newblk.Name;
 
             //添加图块参照和修改属性
             var blkRef = new BlockReference(Point3d.Origin, newblk.ObjectId);
@@ -73,7 +73,7 @@ namespace ZenleVio.CAD.DrawingTools
                 return;
             }
 
-            var modelSpace = trans.GetObject(bA[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
+            var modelSpace = trans.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
 
             Point3d basePoint = jig.OldPosition;
             Point3d originPosition = blk.Position;
@@ -84,7 +84,7 @@ namespace ZenleVio.CAD.DrawingTools
             //扩展属性
             var attr = (AxisOtherAttr)PropertyTools.GetProperty(oid, trans);
             attr.DrawingStyle = emEntityStyle.Front;
-            attr.BlockName = entname;
+            attr.BlockName = blockName;
             attr.Handle = newblkId.Handle.Value;
             attr.RefHandle = "";
 
