@@ -178,7 +178,7 @@ namespace ZenleVio.CAD.DrawingTools
             // skipFloorLine makes the method return false even when a current-floor marker exists.
             if (axisData == ObjectId.Null || skipFloorLine) return false;
 
-            AxisAttr axisAttr = (AxisAttr)IFStoreyDAO.Read1FloorLine(axisData, trans);
+            AxisAttr axisAttr = IFStoreyDAO.Read1FloorLine(axisData, trans);
 
             // A list that is null in the stored attributes leaves the caller's list as it was
             // passed in.

@@ -27,8 +27,7 @@ namespace ZenleVio.CAD.DrawingTools
             BaseAttr baseAttr = null;
             // A main axis carries a name and directions. An "other" axis stores only sizes and
             // column width.
-            bool isSecond = !isOtherAxis;
-            if (isSecond)
+            if (!isOtherAxis)
             {
                 baseAttr = PropertyTools.NewAxisAttr(style, blockName, axisName, GetWidths(trans), GetDepths(trans), isSteel, colWidth, wDirection, hDirection);
             }
@@ -59,7 +58,7 @@ namespace ZenleVio.CAD.DrawingTools
         public static ObjectId PutAxisTag(Transaction trans, string blockName, Point3d basePosition, emEntityStyle style)
         {
             //查找数据库预先定义的属性
-            AxisTagAttr baseAttr = (AxisTagAttr)PropertyTools.NewAxisTagAttr(style, blockName);
+            AxisTagAttr baseAttr = PropertyTools.NewAxisTagAttr(style, blockName);
             baseAttr.BlockName = blockName;
             ObjectId objId = BlockTools.PutBlock(baseAttr, basePosition, new Scale3d(0, 0, 0), 0);
             if (objId == ObjectId.Null)
@@ -87,8 +86,7 @@ namespace ZenleVio.CAD.DrawingTools
             if (isEditAll)
             {
                 // The edit-all path takes every axis found in the drawing, not just the selection.
-                var temp = axisObjIds.OrderBy(t => t.GetXDataValue<emEntityStyle>(DxfCodeXdata.DrawingStyle)).ToList();
-                ids = temp.ToList();
+                ids = axisObjIds.OrderBy(t => t.GetXDataValue<emEntityStyle>(DxfCodeXdata.DrawingStyle)).ToList();
             }
             else
             {
@@ -124,8 +122,7 @@ namespace ZenleVio.CAD.DrawingTools
             // Ids are sorted by drawing style so each grid's main axis is rebuilt first; the ref
             // grid counts that construction axes need are only filled once a main axis has run
             // through MakeAxis.
-            var Newids = ids.OrderBy(t => t.GetXDataValue<emEntityStyle>(DxfCodeXdata.DrawingStyle)).ToList();
-            ids = Newids.ToList();
+            ids = ids.OrderBy(t => t.GetXDataValue<emEntityStyle>(DxfCodeXdata.DrawingStyle)).ToList();
             //获取第一个轴线的信息
             BlockReference blockRef = (BlockReference)trans.GetObject(ids.First(), OpenMode.ForRead);
             AxisAttr proAttr = (AxisAttr)PropertyTools.GetProperty(ids.First(), trans);

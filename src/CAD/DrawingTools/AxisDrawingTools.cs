@@ -199,7 +199,7 @@ namespace ZenleVio.CAD.DrawingTools
             if (dtNotation == null || dtNotation.Rows.Count == 0)
                 return false;
 
-            groupName = (string)device.GetAttributeInBlockReference("GroupName");
+            groupName = device.GetAttributeInBlockReference("GroupName");
 
             if (string.IsNullOrEmpty(groupName))
                 return false;
