@@ -151,18 +151,18 @@ namespace ZenleVio.CAD.DrawingTools
             AxisStatusAttr axisStatusAttr = null;
             List<string> blockNames = null;
             List<ObjectId> idsX = null;
-            // 轴网顶部数量
-            List<int> numsXTop = null;
-            // 原先的顶部数量
-            List<int> newNumsXTop = null;
-            // 轴网左侧数量
-            List<int> numsYLeft = null;
-            // 原先的左侧数量
-            List<int> newNumsYLeft = null;
-            // 重绘前的左侧数量
-            List<int> oldNumsYLeft = null;
-            // 重绘前的顶部数量
-            List<int> oldNumsXTop = null;
+            // 生成的进深数据
+            List<int> newDepths = null;
+            // 第一个主轴网重绘前的进深数据
+            List<int> firstOldDepths = null;
+            // 生成的开间数据
+            List<int> newWidths = null;
+            // 第一个主轴网重绘前的开间数据
+            List<int> firstOldWidths = null;
+            // 重绘前的开间数据
+            List<int> oldWidths = null;
+            // 重绘前的进深数据
+            List<int> oldDepths = null;
             BlockReference blockRefY = null;
             Point3d basePosition = Point3d.Origin;
             HashSet<long> alreadyMoveDevices = new HashSet<long>();
@@ -205,28 +205,28 @@ namespace ZenleVio.CAD.DrawingTools
                             // F3 uses the grid, and F21 is the basement. Non-steel grids only tell
                             // the basement apart from everything else.
                             if (proAttr.DeviceFloor == emFloor.F1 || proAttr.DeviceFloor == emFloor.F2)
-                                blockNames = MakeAxis(trans, null, ref colWidth, ref isSteel, isOtherAxis, emFloorType.NoUseGrid, true, isEdit, ref oldNumsYLeft, ref oldNumsXTop, ref numsYLeft, ref numsXTop, ref wDirection, ref hDirection);
+                                blockNames = MakeAxis(trans, null, ref colWidth, ref isSteel, isOtherAxis, emFloorType.NoUseGrid, true, isEdit, ref oldWidths, ref oldDepths, ref newWidths, ref newDepths, ref wDirection, ref hDirection);
                             else if (proAttr.DeviceFloor == emFloor.F3)
-                                blockNames = MakeAxis(trans, null, ref colWidth, ref isSteel, isOtherAxis, emFloorType.UseGrid, true, isEdit, ref oldNumsYLeft, ref oldNumsXTop, ref numsYLeft, ref numsXTop, ref wDirection, ref hDirection);
+                                blockNames = MakeAxis(trans, null, ref colWidth, ref isSteel, isOtherAxis, emFloorType.UseGrid, true, isEdit, ref oldWidths, ref oldDepths, ref newWidths, ref newDepths, ref wDirection, ref hDirection);
                             else if (proAttr.DeviceFloor == emFloor.F21)
-                                blockNames = MakeAxis(trans, null, ref colWidth, ref isSteel, isOtherAxis, emFloorType.Basement, true, isEdit, ref oldNumsYLeft, ref oldNumsXTop, ref numsYLeft, ref numsXTop, ref wDirection, ref hDirection);
+                                blockNames = MakeAxis(trans, null, ref colWidth, ref isSteel, isOtherAxis, emFloorType.Basement, true, isEdit, ref oldWidths, ref oldDepths, ref newWidths, ref newDepths, ref wDirection, ref hDirection);
                             else
-                                blockNames = MakeAxis(trans, null, ref colWidth, ref isSteel, isOtherAxis, emFloorType.NoFloor, true, isEdit, ref oldNumsYLeft, ref oldNumsXTop, ref numsYLeft, ref numsXTop, ref wDirection, ref hDirection);
+                                blockNames = MakeAxis(trans, null, ref colWidth, ref isSteel, isOtherAxis, emFloorType.NoFloor, true, isEdit, ref oldWidths, ref oldDepths, ref newWidths, ref newDepths, ref wDirection, ref hDirection);
                         }
                         else
                         {
                             if (proAttr.DeviceFloor == emFloor.F21)
-                                blockNames = MakeAxis(trans, null, ref colWidth, ref isSteel, isOtherAxis, emFloorType.Basement, true, isEdit, ref oldNumsYLeft, ref oldNumsXTop, ref numsYLeft, ref numsXTop, ref wDirection, ref hDirection);
+                                blockNames = MakeAxis(trans, null, ref colWidth, ref isSteel, isOtherAxis, emFloorType.Basement, true, isEdit, ref oldWidths, ref oldDepths, ref newWidths, ref newDepths, ref wDirection, ref hDirection);
                             else
-                                blockNames = MakeAxis(trans, null, ref colWidth, ref isSteel, isOtherAxis, emFloorType.NoFloor, true, isEdit, ref oldNumsYLeft, ref oldNumsXTop, ref numsYLeft, ref numsXTop, ref wDirection, ref hDirection);
+                                blockNames = MakeAxis(trans, null, ref colWidth, ref isSteel, isOtherAxis, emFloorType.NoFloor, true, isEdit, ref oldWidths, ref oldDepths, ref newWidths, ref newDepths, ref wDirection, ref hDirection);
                         }
                         // The grid counts from before the redraw are captured only from the first
                         // main axis, so every device move compares against the original grid
                         // rather than an intermediate one.
-                        if (newNumsXTop == null)
+                        if (firstOldDepths == null)
                         {
-                            newNumsXTop = oldNumsXTop;
-                            newNumsYLeft = oldNumsYLeft;
+                            firstOldDepths = oldDepths;
+                            firstOldWidths = oldWidths;
                         }
                         // A second main axis on the same floor replaces the entry, so the
                         // construction axis takes the blocks of the last main axis redrawn.
@@ -237,11 +237,11 @@ namespace ZenleVio.CAD.DrawingTools
                         break;
                     case emEntityStyle.ZeroConstructAxisY:
                         if (allLevelDict != null)
-                            blockNames = DrawMainAxis(trans, numsXTop, allLevelDict.Keys.ToList(), isSteel, emEntityStyle.ZeroConstructAxisY.ToString() + "_" + Utilities.GuidTo16String(), proAttr.Name, wDirection, hDirection);
+                            blockNames = DrawMainAxis(trans, newDepths, allLevelDict.Keys.ToList(), isSteel, emEntityStyle.ZeroConstructAxisY.ToString() + "_" + Utilities.GuidTo16String(), proAttr.Name, wDirection, hDirection);
                         break;
                     case emEntityStyle.ZeroConstructAxisX:
                         if (allLevelDict != null)
-                            blockNames = DrawMainAxis(trans, numsYLeft, allLevelDict.Keys.ToList(), isSteel, emEntityStyle.ZeroConstructAxisX.ToString() + "_" + Utilities.GuidTo16String(), proAttr.Name, wDirection, hDirection);
+                            blockNames = DrawMainAxis(trans, newWidths, allLevelDict.Keys.ToList(), isSteel, emEntityStyle.ZeroConstructAxisX.ToString() + "_" + Utilities.GuidTo16String(), proAttr.Name, wDirection, hDirection);
                         break;
                     default:
                         break;
@@ -256,10 +256,10 @@ namespace ZenleVio.CAD.DrawingTools
                 axisStatusAttr.AxisPosition = blockRef.Position;
                 axisStatusAttr.Name = BlockTools.BlockName(blockRef);
                 axisStatusAttr.Attr = (AxisAttr)PropertyTools.GetProperty(blockRef.ObjectId, trans) ?? proAttr;
-                axisStatusAttr.oldDepths = newNumsXTop;
-                axisStatusAttr.oldWidths = newNumsYLeft;
-                axisStatusAttr.newGridWidths = numsYLeft;
-                axisStatusAttr.newGridDepths = numsXTop;
+                axisStatusAttr.oldDepths = firstOldDepths;
+                axisStatusAttr.oldWidths = firstOldWidths;
+                axisStatusAttr.newGridWidths = newWidths;
+                axisStatusAttr.newGridDepths = newDepths;
                 // Devices are collected from the old block's extents before it is erased, so their
                 // positions can be remapped to the new grid afterwards.
                 axisStatusAttr.Devices = FilterTools.ExecuteBlockReferenceByPolygon(trans, "DeviceTag", blockRef.GeometricExtents.MinPoint, blockRef.GeometricExtents.MaxPoint);
@@ -315,8 +315,8 @@ namespace ZenleVio.CAD.DrawingTools
                         //赋值相关属性
                         axisStatusAttr.Attr.BlockName = BlockTools.BlockName(obj);
                         axisStatusAttr.Attr.Handle = obj.Handle.Value;
-                        axisStatusAttr.Attr.Widths = numsYLeft;
-                        axisStatusAttr.Attr.Depths = numsXTop;
+                        axisStatusAttr.Attr.Widths = newWidths;
+                        axisStatusAttr.Attr.Depths = newDepths;
                         axisStatusAttr.Attr.IsSteel = isSteel;
                         axisStatusAttr.Attr.ColWidth = colWidth;
                         axisStatusAttr.Attr.WDirection = wDirection;
