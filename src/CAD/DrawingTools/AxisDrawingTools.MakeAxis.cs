@@ -224,33 +224,33 @@ namespace ZenleVio.CAD.DrawingTools
             // DIM_FONT is guaranteed to exist here, either found or created above.
             var textStyleID = textStyleTable["DIM_FONT"];
 
-            var BlkTable = (BlockTable)db.BlockTableId.GetObject(OpenMode.ForRead);
+            var blockTable = (BlockTable)db.BlockTableId.GetObject(OpenMode.ForRead);
             // The tick block must exist before DIMN150 is created, because that style references
             // it as its arrow block.
-            if (!BlkTable.Has("_ArchTick"))
+            if (!blockTable.Has("_ArchTick"))
             {
                 var symTableRec = new BlockTableRecord
                 {
                     Name = "_ArchTick"
                 };
-                var symblocDim1 = new Polyline();
+                var tick = new Polyline();
                 // This is a short slanted stroke of width 0.15 from (-0.5,-0.5) to (0.5,0.5). It
                 // is drawn in unit size so that Dimasz scales it.
-                symblocDim1.ConstantWidth = 0.15;
-                symblocDim1.AddVertexAt(0, new Point2d(-0.5, -0.5), 0, 0.15, 0.15);
-                symblocDim1.AddVertexAt(1, new Point2d(0.5, 0.5), 0, 0.15, 0.15);
-                symblocDim1.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
-                symTableRec.AppendEntity(symblocDim1);
-                if (!BlkTable.IsWriteEnabled) BlkTable.UpgradeOpen();
-                BlkTable.Add(symTableRec);
+                tick.ConstantWidth = 0.15;
+                tick.AddVertexAt(0, new Point2d(-0.5, -0.5), 0, 0.15, 0.15);
+                tick.AddVertexAt(1, new Point2d(0.5, 0.5), 0, 0.15, 0.15);
+                tick.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                symTableRec.AppendEntity(tick);
+                if (!blockTable.IsWriteEnabled) blockTable.UpgradeOpen();
+                blockTable.Add(symTableRec);
                 db.TransactionManager.AddNewlyCreatedDBObject(symTableRec, true);
-                BlkTable.DowngradeOpen();
+                blockTable.DowngradeOpen();
             }
 
-            var DimStyleTable = (DimStyleTable)db.DimStyleTableId.GetObject(OpenMode.ForRead);
+            var dimStyleTable = (DimStyleTable)db.DimStyleTableId.GetObject(OpenMode.ForRead);
             // An existing DIMN150 is reused as it stands. These settings apply only when the style
             // is first created.
-            if (!DimStyleTable.Has("DIMN150"))
+            if (!dimStyleTable.Has("DIMN150"))
             {
                 var dimTableRec = new DimStyleTableRecord
                 {
@@ -269,13 +269,13 @@ namespace ZenleVio.CAD.DrawingTools
                     Dimdec = 0
                 };
 
-                if (!DimStyleTable.IsWriteEnabled) DimStyleTable.UpgradeOpen();
-                DimStyleTable.Add(dimTableRec);
+                if (!dimStyleTable.IsWriteEnabled) dimStyleTable.UpgradeOpen();
+                dimStyleTable.Add(dimTableRec);
                 db.TransactionManager.AddNewlyCreatedDBObject(dimTableRec, true);
-                DimStyleTable.DowngradeOpen();
+                dimStyleTable.DowngradeOpen();
             }
 
-            var dimID = DimStyleTable["DIMN150"];
+            var dimID = dimStyleTable["DIMN150"];
 
             #endregion 创建标注样式
 
@@ -499,10 +499,10 @@ namespace ZenleVio.CAD.DrawingTools
             // The grid block is registered before the label blocks. Only "Bottom" and "Top" (for
             // X), or "Left" and "Right" (for Y), produce contents, so any other direction yields
             // an empty label block.
-            if (!BlkTable.IsWriteEnabled) BlkTable.UpgradeOpen();
-            BlkTable.Add(symTableRecG);
+            if (!blockTable.IsWriteEnabled) blockTable.UpgradeOpen();
+            blockTable.Add(symTableRecG);
             db.TransactionManager.AddNewlyCreatedDBObject(symTableRecG, true);
-            BlkTable.DowngradeOpen();
+            blockTable.DowngradeOpen();
 
             //轴号
             var symTableRecX = new BlockTableRecord
@@ -670,10 +670,10 @@ namespace ZenleVio.CAD.DrawingTools
 
             // The X label block is added even when no direction matched, so its name is always
             // valid in the returned list.
-            if (!BlkTable.IsWriteEnabled) BlkTable.UpgradeOpen();
-            BlkTable.Add(symTableRecX);
+            if (!blockTable.IsWriteEnabled) blockTable.UpgradeOpen();
+            blockTable.Add(symTableRecX);
             db.TransactionManager.AddNewlyCreatedDBObject(symTableRecX, true);
-            BlkTable.DowngradeOpen();
+            blockTable.DowngradeOpen();
 
             //轴号Y
             var symTableRecY = new BlockTableRecord
@@ -837,10 +837,10 @@ namespace ZenleVio.CAD.DrawingTools
             #endregion Y方向轴号
 
             // The Y label block is always added, empty if the direction matched neither case.
-            if (!BlkTable.IsWriteEnabled) BlkTable.UpgradeOpen();
-            BlkTable.Add(symTableRecY);
+            if (!blockTable.IsWriteEnabled) blockTable.UpgradeOpen();
+            blockTable.Add(symTableRecY);
             db.TransactionManager.AddNewlyCreatedDBObject(symTableRecY, true);
-            BlkTable.DowngradeOpen();
+            blockTable.DowngradeOpen();
 
             #endregion 创建网格
 
