@@ -105,7 +105,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// ObjectId.Null when nothing changed or OldFloor is empty.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static ObjectId ReBuildElevationViewForFloorHeightChanged(Transaction trans, int oneFloorIndex)
+        public static ObjectId ReBuildElevationViewForFloorHeightChanged(Transaction trans, int firstFloorIndex)
         {
             if (OldFloor == null || OldFloor.Count == 0)
             {
@@ -126,10 +126,10 @@ namespace ZenleVio.CAD.DrawingTools
             int totalWidth = widths.Sum();
             int totalDepth = depths.Sum();
 
-            // Floors below oneFloorIndex are searched first, nearest first, and only if none
-            // changed is the search run upward from oneFloorIndex. So a change below the reference
+            // Floors below firstFloorIndex are searched first, nearest first, and only if none
+            // changed is the search run upward from firstFloorIndex. So a change below the reference
             // floor wins over one above it.
-            int i = oneFloorIndex;
+            int i = firstFloorIndex;
             while (i > 0)
             {
                 i--;
@@ -145,7 +145,7 @@ namespace ZenleVio.CAD.DrawingTools
             }
             if (changedIndex == -1)
             {
-                for (i = oneFloorIndex; i < OldFloor.Count; i++)
+                for (i = firstFloorIndex; i < OldFloor.Count; i++)
                 {
                     if (NewFloor[i] != OldFloor[i])
                     {
@@ -166,14 +166,14 @@ namespace ZenleVio.CAD.DrawingTools
                 .Select(t => t["DATADIC_NO"].ToString())
                 .OrderBy(t => t)
                 .ToList();
-            // Floor numbers are sorted as strings, and oneFloorIndex is lined up with the position
+            // Floor numbers are sorted as strings, and firstFloorIndex is lined up with the position
             // of "00904-06" in that list. boundaryIndex turns the changed floor into a position in
             // that sorted list.
             int baseFloorIndex = allFloorNos.IndexOf("00904-06");
-            // Example: if "00904-06" is at position 5, oneFloorIndex is 2 and changedIndex is 0,
+            // Example: if "00904-06" is at position 5, firstFloorIndex is 2 and changedIndex is 0,
             // then boundaryIndex is 5 + 0 - 2 = 3.
-            int boundaryIndex = baseFloorIndex + changedIndex - oneFloorIndex;
-            bool isBelow = changedIndex < oneFloorIndex;
+            int boundaryIndex = baseFloorIndex + changedIndex - firstFloorIndex;
+            bool isBelow = changedIndex < firstFloorIndex;
 
             foreach (BlockReference blkEg in allEgs)
             {

@@ -201,15 +201,15 @@ namespace ZenleVio.CAD.DrawingTools
             List<BlockReference> axis = GetAxis(trans, ids, emEntityStyle.LEVEL);
             if (axis == null || axis.Count == 0) return null;//真正是没找到
             if (dict == null) dict = new Dictionary<BlockReference, double>();
-            string sFloorNo = null;
+            string sFloor = null;
             string sDesignHeight = null;
             foreach (BlockReference item in axis)
             {
-                sFloorNo = XDataTools.GetXDataValue(item.ObjectId, "Floor");
+                sFloor = XDataTools.GetXDataValue(item.ObjectId, "Floor");
                 sDesignHeight = XDataTools.GetXDataValue(item.ObjectId, "DesignHeight");
                 // Every LEVEL marker must have a Floor value and a numeric DesignHeight. One bad
                 // marker throws for all of them.
-                if (!(!string.IsNullOrEmpty(sFloorNo) && !string.IsNullOrEmpty(sDesignHeight) &&
+                if (!(!string.IsNullOrEmpty(sFloor) && !string.IsNullOrEmpty(sDesignHeight) &&
                     DataTypeHelper.IsDouble(sDesignHeight))) throw new Exception(Internationalize.GetResourceString("ERR_MUSTDESIGNHEIGHT"));
 
                 dict.Add(item, double.Parse(sDesignHeight));
