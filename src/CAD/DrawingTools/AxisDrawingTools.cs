@@ -231,40 +231,40 @@ namespace ZenleVio.CAD.DrawingTools
             //轴网当前楼层
             BlockReference brOtherAxis = GetAxis(trans, otherAxisFloorIds, FSCommon.emEntityStyle.LineAxis, currentFloor);
             // A line axis found for the F2 floor description overrides the old grid's own IsSteel
-            // value. The resulting flag decides whether the widths or depths are laid out rotated.
+            // value. The resulting flag is passed to DrawMainAxis as its steel flag.
             if (brOtherAxis != null) isSteel = XDataTools.GetXDataValue(brOtherAxis, "IsSteel");
 
-            bool isRotate = false;
-            if (!string.IsNullOrEmpty(isSteel)) isRotate = bool.Parse(isSteel);
+            bool isSteelGrid = false;
+            if (!string.IsNullOrEmpty(isSteel)) isSteelGrid = bool.Parse(isSteel);
 
             string wdirection = XDataTools.GetXDataValue(oldGrid, "WDirection");
             if (string.IsNullOrEmpty(wdirection)) wdirection = "Left";
             string hdirection = XDataTools.GetXDataValue(oldGrid, "HDirection");
             if (string.IsNullOrEmpty(hdirection)) hdirection = "Bottom";
 
-            List<string> handleStrings = null;
+            List<string> blockNames = null;
             // A fresh GUID suffix keeps the group name of the redrawn grid distinct from every
             // earlier group, for example "ElevationGridHoriz_" followed by 16 characters.
             string groupName = gridStyle.ToString() + "_" + FSCommon.Utilities.GuidTo16String();
             if (gridStyle == FSCommon.emEntityStyle.ElevationGridHoriz)
-                handleStrings = DrawMainAxis(trans, GetWidths(trans), heights, isRotate, groupName, name, wdirection, hdirection);
+                blockNames = DrawMainAxis(trans, GetWidths(trans), heights, isSteelGrid, groupName, name, wdirection, hdirection);
             else if (gridStyle == FSCommon.emEntityStyle.ElevationGridVert)
-                handleStrings = DrawMainAxis(trans, GetDepths(trans), heights, isRotate, groupName, name, wdirection, hdirection);
+                blockNames = DrawMainAxis(trans, GetDepths(trans), heights, isSteelGrid, groupName, name, wdirection, hdirection);
 
-            foreach (string handle in handleStrings)
+            foreach (string blockName in blockNames)
             {
-                // The first handle places the header grid at the old grid's position. Its
+                // The first block name places the header grid at the old grid's position. Its
                 // resulting position then becomes the base point for every later tag, so the order
-                // of handleStrings decides which entry becomes the header.
+                // of blockNames decides which entry becomes the header.
                 if (newGridId == ObjectId.Null)
                 {
-                    newGridId = PutAxis(trans, handle, oldGrid.Position, gridStyle, name, false, false, double.Parse(colWidth), wdirection, hdirection);
+                    newGridId = PutAxis(trans, blockName, oldGrid.Position, gridStyle, name, false, false, double.Parse(colWidth), wdirection, hdirection);
                     headerBr = trans.GetObject(newGridId, OpenMode.ForRead) as BlockReference;
                     basePoint = headerBr.Position;
                 }
                 else
                 {
-                    PutAxisTag(trans, handle, basePoint, gridStyle);
+                    PutAxisTag(trans, blockName, basePoint, gridStyle);
                 }
             }
 
