@@ -70,24 +70,24 @@ namespace ZenleVio.CAD.DrawingTools
             // segment supplies the last corner. The height is 30 + 30 + 530 + 30 + 30 = 650 = f.
             List<Vector2d> ss = new List<Vector2d>();
             // With e = 250, h = 30 and offsetAmount = 30: (250 - 30) / 2 - 60 = 50.
-            double vsteel_xeb = (e - h) / 2 - offsetAmount * 2;
+            double cageLegX = (e - h) / 2 - offsetAmount * 2;
             // With f = 650: (650 - 60) - 60 = 530.
-            double vsteel_yt = (f - h * 2) - offsetAmount * 2;
+            double cageLegY = (f - h * 2) - offsetAmount * 2;
             ss.Add(new Vector2d(b, 0));
             ss.Add(new Vector2d(-offsetAmount, -h));
-            ss.Add(new Vector2d(-vsteel_xeb, 0));
+            ss.Add(new Vector2d(-cageLegX, 0));
             ss.Add(new Vector2d(-offsetAmount, -offsetAmount));
-            ss.Add(new Vector2d(0, -vsteel_yt));
+            ss.Add(new Vector2d(0, -cageLegY));
             ss.Add(new Vector2d(offsetAmount, -offsetAmount));
-            ss.Add(new Vector2d(vsteel_xeb, 0));
+            ss.Add(new Vector2d(cageLegX, 0));
             ss.Add(new Vector2d(offsetAmount, -h));
             ss.Add(new Vector2d(-b, 0));
             ss.Add(new Vector2d(offsetAmount, h));
-            ss.Add(new Vector2d(vsteel_xeb, 0));
+            ss.Add(new Vector2d(cageLegX, 0));
             ss.Add(new Vector2d(offsetAmount, offsetAmount));
-            ss.Add(new Vector2d(0, vsteel_yt));
+            ss.Add(new Vector2d(0, cageLegY));
             ss.Add(new Vector2d(-offsetAmount, offsetAmount));
-            ss.Add(new Vector2d(-vsteel_xeb, 0));
+            ss.Add(new Vector2d(-cageLegX, 0));
             #endregion
 
             #region KZ轴线及width情况绘制
