@@ -178,7 +178,7 @@ namespace ZenleVio.CAD.DrawingTools
             // skipFloorLine makes the method return false even when a current-floor marker exists.
             if (axisData == ObjectId.Null || skipFloorLine) return false;
 
-            AxisAttr axisAttr = (AxisAttr)IFStoreyDAO.Read1FloorLine(axisData, trans);
+            AxisAttr axisAttr = IFStoreyDAO.Read1FloorLine(axisData, trans);
 
             // A list that is null in the stored attributes leaves the caller's list as it was
             // passed in.
@@ -201,15 +201,15 @@ namespace ZenleVio.CAD.DrawingTools
             List<BlockReference> axis = GetAxis(trans, ids, emEntityStyle.LEVEL);
             if (axis == null || axis.Count == 0) return null;//真正是没找到
             if (dict == null) dict = new Dictionary<BlockReference, double>();
-            string sFloorNo = null;
+            string sFloor = null;
             string sDesignHeight = null;
             foreach (BlockReference item in axis)
             {
-                sFloorNo = XDataTools.GetXDataValue(item.ObjectId, "Floor");
+                sFloor = XDataTools.GetXDataValue(item.ObjectId, "Floor");
                 sDesignHeight = XDataTools.GetXDataValue(item.ObjectId, "DesignHeight");
                 // Every LEVEL marker must have a Floor value and a numeric DesignHeight. One bad
                 // marker throws for all of them.
-                if (!(!string.IsNullOrEmpty(sFloorNo) && !string.IsNullOrEmpty(sDesignHeight) &&
+                if (!(!string.IsNullOrEmpty(sFloor) && !string.IsNullOrEmpty(sDesignHeight) &&
                     DataTypeHelper.IsDouble(sDesignHeight))) throw new Exception(Internationalize.GetResourceString("ERR_MUSTDESIGNHEIGHT"));
 
                 dict.Add(item, double.Parse(sDesignHeight));
@@ -219,7 +219,7 @@ namespace ZenleVio.CAD.DrawingTools
 
         //取得标高下标列表
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<double> GetFloorIndexs(Transaction trans)
+        public static List<double> GetFloorElevations(Transaction trans)
         {
             // GetFloors returns null when no level markers exist, and then the list is empty.
             Dictionary<BlockReference, double> dicts = GetFloors(trans);
@@ -234,9 +234,9 @@ namespace ZenleVio.CAD.DrawingTools
 
             results = results.OrderBy(a => a.index).ToList();
 
-            List<double> floorIndexs = results.Select(a => a.index).ToList();
+            List<double> floorElevations = results.Select(a => a.index).ToList();
 
-            return floorIndexs;
+            return floorElevations;
         }
 
         //取得标高宽度
