@@ -276,7 +276,7 @@ namespace ZenleVio.Tests
                 Link(moved, linked);
 
                 MakeDrawingBase.MoveElevationDeviceByElevationView(tr, elevation, emEntityStyle.ElevationView, emEntityStyle.PlaneGraph, new List<ObjectId> { moved });
-                MakeDrawingBase.MoveVirticalViewByElevationDevice(tr, elevation, emEntityStyle.ElevationView, emEntityStyle.PlaneGraph, new List<ObjectId> { moved });
+                MakeDrawingBase.MoveVerticalViewByElevationDevice(tr, elevation, emEntityStyle.ElevationView, emEntityStyle.PlaneGraph, new List<ObjectId> { moved });
                 Assert.Equal(new Point3d(1000, 21500, 0), Position(tr, linked));
 
                 BlockReference grid = (BlockReference)tr.GetObject(elevation, OpenMode.ForRead);

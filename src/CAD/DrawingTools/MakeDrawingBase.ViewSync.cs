@@ -75,7 +75,7 @@ namespace ZenleVio.CAD.DrawingTools
                 if (deviceList[i] == null) { continue; }
                 findFrameId = FindFrameBySelectDevice(trans, emEntityType.ImageFrame, deviceList[i].ObjectId, axiss.ConvertAll(x => x.ObjectId));
                 // Devices with no frame found are skipped without stopping the loop, as in
-                // MoveVirticalViewByElevationDevice.
+                // MoveVerticalViewByElevationDevice.
                 if (findFrameId == ObjectId.Null) continue;
                 findFrame = (BlockReference)trans.GetObject(findFrameId, OpenMode.ForRead);
                 if (!deviceList[i].IsWriteEnabled) deviceList[i].UpgradeOpen();
@@ -121,7 +121,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="ids">需要修改的定位轴、设备、图框id列表</param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void MoveVirticalDeviceByVirticalView(Transaction trans, ObjectId frame, emEntityStyle style, List<ObjectId> ids)
+        public static void MoveVerticalDeviceByVerticalView(Transaction trans, ObjectId frame, emEntityStyle style, List<ObjectId> ids)
         {
             List<ObjectId> axisIds = AxisTools.FindAllAxis(emEntityStyle.ElevationView, emEntityType.ImageFrame);//获取所有标高定位轴
             if (axisIds.Count == 0) throw new System.Exception(Internationalize.GetResourceString("ERR_NOTFRAME"));
@@ -188,7 +188,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="style">绘图样式</param>
         /// <param name="ids">需要修改的id列表</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void MoveElevationDeviceByVirticalView(Transaction trans, ObjectId frame, emEntityStyle style, List<ObjectId> ids, List<DynamicItem> dynamicItems, bool isOnlyMove = false)
+        public static void MoveElevationDeviceByVerticalView(Transaction trans, ObjectId frame, emEntityStyle style, List<ObjectId> ids, List<DynamicItem> dynamicItems, bool isOnlyMove = false)
         {
             #region 检查参数
             string designHeightValue = XDataTools.GetXDataValue(frame, "DesignHeight");//检查设标高的值
@@ -220,7 +220,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="style"></param>
         /// <param name="ids"></param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void MoveVirticalViewByElevationDevice(Transaction trans, ObjectId frame, emEntityStyle style, emEntityStyle targetStyle, List<ObjectId> ids)
+        public static void MoveVerticalViewByElevationDevice(Transaction trans, ObjectId frame, emEntityStyle style, emEntityStyle targetStyle, List<ObjectId> ids)
         {
             List<ObjectId> axisIds = AxisTools.FindAllAxis();//获取所有定位轴
             List<BlockReference> axiss = GetAxis(trans, axisIds, targetStyle);
