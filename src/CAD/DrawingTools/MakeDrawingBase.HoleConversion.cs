@@ -21,7 +21,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// 通用转化图纸
         /// </summary>
         /// <param name="trans"></param>
-        /// <param name="virticalFrame"></param>
+        /// <param name="verticalFrame"></param>
         /// <param name="targetFrame"></param>
         /// <param name="devices"></param>
         /// <param name="style"></param>
@@ -29,7 +29,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="isMakeBin">是否创建施工器材转化</param>
         /// <returns></returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static Dictionary<long, List<ObjectId>> PutOtherBlock(Transaction trans, BlockReference virticalFrame, BlockReference targetFrame, Dictionary<ObjectId, BaseAttr> devices,
+        public static Dictionary<long, List<ObjectId>> PutOtherBlock(Transaction trans, BlockReference verticalFrame, BlockReference targetFrame, Dictionary<ObjectId, BaseAttr> devices,
                                                                             emEntityStyle style, ref List<DynamicItem> dynamicItems, bool isMakeBin = false)
         {
             // Converts each source device into its counterpart in the target drawing style.
@@ -80,7 +80,7 @@ namespace ZenleVio.CAD.DrawingTools
                         List<ObjectId> newids = null;
                         // newids is filled by reference, so the second call below appends to the
                         // same list. The map entry then holds the blocks placed in both frames.
-                        List<ObjectId> holeFrames = MoveHoleFrameTarget(trans, emEntityType.Frame, new List<ObjectId>() { keyValuePair.Key }, virticalFrame, targetFrame, emHoleDirection.Shag, null, ref newids);
+                        List<ObjectId> holeFrames = MoveHoleFrameTarget(trans, emEntityType.Frame, new List<ObjectId>() { keyValuePair.Key }, verticalFrame, targetFrame, emHoleDirection.Shag, null, ref newids);
                         if (holeFrames != null && holeFrames.Count > 0)
                         {
                             // The candidate frames are the axis objects tagged with the target
@@ -107,7 +107,7 @@ namespace ZenleVio.CAD.DrawingTools
                                     // inverted in the first frame, this makes the
                                     // "IsInvertedEmbed" path place a real block here instead of
                                     // deferring it again.
-                                    MoveHoleFrameTarget(trans, emEntityType.Frame, new List<ObjectId>() { keyValuePair.Key }, virticalFrame,
+                                    MoveHoleFrameTarget(trans, emEntityType.Frame, new List<ObjectId>() { keyValuePair.Key }, verticalFrame,
                                         nextTargetFrame, emHoleDirection.Shag, holeFrames, ref newids);
                                 }
                             }
@@ -119,8 +119,8 @@ namespace ZenleVio.CAD.DrawingTools
                         BlockReference blkref = (BlockReference)trans.GetObject(keyValuePair.Key, OpenMode.ForRead);
                         // DesignHeight must be present and numeric on the vertical frame, or
                         // Double.Parse throws.
-                        string designH = XDataTools.GetXDataValue(virticalFrame, "DesignHeight");
-                        backInvertedDic.Add(keyValuePair.Key.Handle.Value, PutAndMoveElevationDeviceByFloor(trans, style, new List<BlockReference>() { blkref }, Double.Parse(designH), virticalFrame, targetFrame, ref dynamicItems, false, isMakeBin));
+                        string designH = XDataTools.GetXDataValue(verticalFrame, "DesignHeight");
+                        backInvertedDic.Add(keyValuePair.Key.Handle.Value, PutAndMoveElevationDeviceByFloor(trans, style, new List<BlockReference>() { blkref }, Double.Parse(designH), verticalFrame, targetFrame, ref dynamicItems, false, isMakeBin));
                         break;
                 }
             }
@@ -134,14 +134,14 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="trans"></param>
         /// <param name="handleType"></param>
         /// <param name="devicelist"></param>
-        /// <param name="virticalFrame"></param>
+        /// <param name="verticalFrame"></param>
         /// <param name="holeFrame"></param>
         /// <param name="holeDirection"></param>
         /// <param name="curInvertedList"></param>
         /// <param name="newids"></param>
         /// <returns></returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected static List<ObjectId> MoveHoleFrameTarget(Transaction trans, emEntityType handleType, List<ObjectId> devicelist, BlockReference virticalFrame,
+        protected static List<ObjectId> MoveHoleFrameTarget(Transaction trans, emEntityType handleType, List<ObjectId> devicelist, BlockReference verticalFrame,
                                                         BlockReference holeFrame, emHoleDirection holeDirection, List<ObjectId> curInvertedList, ref List<ObjectId> newids)
         {
             // Places or updates the counterpart of each device between the vertical frame and
@@ -175,7 +175,7 @@ namespace ZenleVio.CAD.DrawingTools
                 // Frame handling uses the axis anchor and other types use the frame anchor. Both
                 // points are used as the pair of reference points that shift a device from one
                 // frame to the other.
-                Point3d virticalPoint = handleType == emEntityType.Frame ? GetAxisAnchorPoint(virticalFrame) : GetFrameAnchorPoint(virticalFrame);
+                Point3d verticalPoint = handleType == emEntityType.Frame ? GetAxisAnchorPoint(verticalFrame) : GetFrameAnchorPoint(verticalFrame);
                 Point3d holePoint = handleType == emEntityType.Frame ? GetAxisAnchorPoint(holeFrame) : GetFrameAnchorPoint(holeFrame);
                 // refhandle is empty when no linked devices are found, so a device never reuses
                 // the links of the one before it.
@@ -263,7 +263,7 @@ namespace ZenleVio.CAD.DrawingTools
                         }
                         else
                         {
-                            newId = PutTargetObject(trans, row, groupName, id, virticalPoint, holePoint);
+                            newId = PutTargetObject(trans, row, groupName, id, verticalPoint, holePoint);
                             findExisted = true;
                         }
                     }
@@ -272,7 +272,7 @@ namespace ZenleVio.CAD.DrawingTools
                         row = CADUtilities.GetImageRowForGroupName(groupName, emEntityStyle.HoleHFrmae.ToString());
                         if (row == null)
                             continue;
-                        newId = PutTargetObject(trans, row, groupName, id, holePoint, virticalPoint);
+                        newId = PutTargetObject(trans, row, groupName, id, holePoint, verticalPoint);
                         findExisted = true;
                     }
                 }
@@ -284,7 +284,7 @@ namespace ZenleVio.CAD.DrawingTools
                     if (holeDirection == emHoleDirection.Embed)
                         newId = FindStyleObjForRefHandle(handles, emEntityStyle.HoleHFrmae, XDataTools.GetXDataValue(holeFrame, "FloorNo"));
                     else
-                        newId = FindStyleObjForRefHandle(handles, emEntityStyle.HoleVFrmae, XDataTools.GetXDataValue(virticalFrame, "FloorNo"));
+                        newId = FindStyleObjForRefHandle(handles, emEntityStyle.HoleVFrmae, XDataTools.GetXDataValue(verticalFrame, "FloorNo"));
 
                     if (newId == ObjectId.Null)
                     {
@@ -331,13 +331,13 @@ namespace ZenleVio.CAD.DrawingTools
                         // the vertical frame's floor; without such a frame it is not moved.
                         if (IsInvertedEmbed(id))
                         {
-                            string hframeFloor = XDataTools.GetXDataValue(virticalFrame, "Floor");
+                            string hframeFloor = XDataTools.GetXDataValue(verticalFrame, "Floor");
                             findHFrame = FindFloor(trans, emEntityStyle.HoleHFrmae, handleType, hframeFloor, emFindFloor.Horizontal);
                             if (findHFrame != null)
                                 UpdateObjectPosition(trans, id, newId, holePoint, findHFrame.Position);
                         }
                         else
-                            UpdateObjectPosition(trans, id, newId, holePoint, virticalPoint);
+                            UpdateObjectPosition(trans, id, newId, holePoint, verticalPoint);
                     }
                     else if (holeDirection == emHoleDirection.Shag)
                     {
@@ -348,10 +348,10 @@ namespace ZenleVio.CAD.DrawingTools
                             string hframeFloor = XDataTools.GetXDataValue(holeFrame, "Floor");
                             findHFrame = FindFloor(trans, emEntityStyle.HoleVFrmae, handleType, hframeFloor, emFindFloor.Verttical);
                             if (findHFrame != null)
-                                UpdateObjectPosition(trans, id, newId, virticalPoint, findHFrame.Position);
+                                UpdateObjectPosition(trans, id, newId, verticalPoint, findHFrame.Position);
                         }
                         else
-                            UpdateObjectPosition(trans, id, newId, virticalPoint, holePoint);
+                            UpdateObjectPosition(trans, id, newId, verticalPoint, holePoint);
                     }
 
                     #endregion
