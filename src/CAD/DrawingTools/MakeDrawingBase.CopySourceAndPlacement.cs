@@ -326,7 +326,7 @@ namespace ZenleVio.CAD.DrawingTools
         {
             // Every placed block goes on this fixed layer, whatever layer the source block is on.
             string targetLayer = "已选配图层";
-            ObjectId targetId = GetAnonnymousBlock(path);
+            ObjectId targetId = GetAnonymousBlock(path);
             // A block that cannot be loaded from the path yields the null id, and nothing is
             // placed.
             if (targetId.IsNull) return ObjectId.Null;
@@ -343,7 +343,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <summary>
         /// 把图块文件(dwg)的模型空间作为匿名块定义插入当前图纸；文件不存在或读取失败时为Null
         /// </summary>
-        public static ObjectId GetAnonnymousBlock(string path)
+        public static ObjectId GetAnonymousBlock(string path)
         {
             if (string.IsNullOrEmpty(path) || !System.IO.File.Exists(path)) return ObjectId.Null;
             try

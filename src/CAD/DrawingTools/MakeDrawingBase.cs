@@ -88,7 +88,7 @@ namespace ZenleVio.CAD.DrawingTools
         protected static void RemoveAndRebuildHoleTag(Transaction trans, BlockReference br)
         {
             // Old tags are erased first so the rebuild does not leave duplicates in the group.
-            RemoveHoleTagFormGroup(trans, br);
+            RemoveHoleTagFromGroup(trans, br);
 
             RebuildHoleTag(trans, new List<BlockReference> { br }, emHoleTagStyle.Plat);
         }
@@ -103,7 +103,7 @@ namespace ZenleVio.CAD.DrawingTools
         {
             // Opened for read; the erase step opens the group members for write itself.
             var br = (BlockReference)trans.GetObject(objid, OpenMode.ForRead);
-            RemoveHoleTagFormGroup(trans, br);
+            RemoveHoleTagFromGroup(trans, br);
 
             RebuildHoleTag(trans, new List<BlockReference> { br }, tagStyle);
         }
@@ -114,7 +114,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="trans"></param>
         /// <param name="br"></param>
         /// <returns></returns>
-        protected static void RemoveHoleTagFormGroup(Transaction trans, BlockReference br)
+        protected static void RemoveHoleTagFromGroup(Transaction trans, BlockReference br)
         {
             // Only plate-opening blocks have tags to clear; other styles return untouched.
             var findBool = emEntityStyle.板开洞.ToString().Equals(XDataTools.GetXDataValue(br.ObjectId, "DrawingStyle", false));
