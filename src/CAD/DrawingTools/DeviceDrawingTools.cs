@@ -188,7 +188,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <summary>
         /// 两个楼层编号在楼层图框列表（按FloorNo排序）中相差的层数：to − from；任一楼层不在列表中时为0
         /// </summary>
-        public static int CalcFloorDiff2(Transaction trans, List<ObjectId> floors, string fromFloorNo, string toFloorNo)
+        public static int CalcFloorDiffInFrames(Transaction trans, List<ObjectId> floors, string fromFloorNo, string toFloorNo)
         {
             List<string> floorNos = FloorNos(floors);
             int from = floorNos.IndexOf(fromFloorNo);

@@ -21,7 +21,7 @@ namespace ZenleVio.CAD.DrawingTools
 		/// written. It is empty when the style pair has no branch or the wanted floor is past the
 		/// top.
 		/// </summary>
-		private static List<ObjectId> MakeDevice2Axis2(Transaction trans, ObjectId rootBRId, ObjectId rootFrameBRId, ObjectId srcBRId, ObjectId srcFrameBRId, ref ObjectId newObjId, ObjectId targetFrameBRId, bool isUpperCopy, List<double> allFloorHeights, List<ObjectId> allFrames, List<ObjectId> allElevations, int floorIndex)
+		private static List<ObjectId> CopyDeviceToFrame(Transaction trans, ObjectId rootBRId, ObjectId rootFrameBRId, ObjectId srcBRId, ObjectId srcFrameBRId, ref ObjectId newObjId, ObjectId targetFrameBRId, bool isUpperCopy, List<double> allFloorHeights, List<ObjectId> allFrames, List<ObjectId> allElevations, int floorIndex)
 		{
 			BlockReference blockReference = trans.GetObject(rootBRId, OpenMode.ForRead) as BlockReference;
 			if (blockReference == null)

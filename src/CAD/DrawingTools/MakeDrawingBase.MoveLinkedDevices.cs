@@ -144,12 +144,12 @@ namespace ZenleVio.CAD.DrawingTools
                     {
                         if (emEntityStyle.DIM.ToString().Equals(XDataTools.GetXDataValue(myObjectId, "DrawingStyle")))
                         {
-                            floorDiff = DeviceDrawingTools.CalcFloorDiff2(trans, axis400, existDeviceFloorNo, nodeFloorNo);
+                            floorDiff = DeviceDrawingTools.CalcFloorDiffInFrames(trans, axis400, existDeviceFloorNo, nodeFloorNo);
 
                         }
                         if (emEntityStyle.SceneDIM.ToString().Equals(XDataTools.GetXDataValue(myObjectId, "DrawingStyle")))
                         {
-                            floorDiff = DeviceDrawingTools.CalcFloorDiff2(trans, axis400_nocellar, existDeviceFloorNo, nodeFloorNo);
+                            floorDiff = DeviceDrawingTools.CalcFloorDiffInFrames(trans, axis400_nocellar, existDeviceFloorNo, nodeFloorNo);
 
                         }
                     }
@@ -208,9 +208,9 @@ namespace ZenleVio.CAD.DrawingTools
                             isSameDevice = true;
                             sameDeviceFloorNo = XDataTools.GetXDataValue(targetDeviceOid, "FloorNo");
                         }
-                        // MakeDevice2Axis2 may replace targetDeviceOid through ref, so the
+                        // CopyDeviceToFrame may replace targetDeviceOid through ref, so the
                         // dynamic-property and floor reads below use the device it returns.
-                        DYMDeviceIds = MakeDevice2Axis2(trans, existDeviceOid, existDeviceTargetFrameOid, myObjectId, targetFrameOid, ref targetDeviceOid, nodeFrameoid, isdym, floorExt, axis400, axis400_nocellar, diff1);
+                        DYMDeviceIds = CopyDeviceToFrame(trans, existDeviceOid, existDeviceTargetFrameOid, myObjectId, targetFrameOid, ref targetDeviceOid, nodeFrameoid, isdym, floorExt, axis400, axis400_nocellar, diff1);
                         if(isModifyDynamic) ModifyDynamicProp(trans, myObjectId, targetDeviceOid);
                         BinDrawingTools.ModifyBinDynamicProp(trans, DYMDeviceIds);
                         if (isSameDevice)
