@@ -20,7 +20,7 @@ namespace ZenleVio.CAD.DrawingTools
         public static void ModifyPropBlockForRefHandle(Transaction trans, ObjectId source)
         {
             //如果不是动态块就不参与计算
-            if (!IsNotDynamic(source, trans))
+            if (!IsDynamicEnabled(source, trans))
                 return;
 
             List<ObjectId> ids_all = new List<ObjectId>();
@@ -141,8 +141,8 @@ namespace ZenleVio.CAD.DrawingTools
                 if (outids.Contains(child))
                     continue;
 
-                // Parameters are copied only when both source and child pass IsNotDynamic.
-                if (IsNotDynamic(source) && IsNotDynamic(child))
+                // Parameters are copied only when both source and child pass IsDynamicEnabled.
+                if (IsDynamicEnabled(source) && IsDynamicEnabled(child))
                 {
                     ModifyDynamicProp(trans, source, child, true);
                 }
@@ -152,7 +152,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <summary>
         /// 是否参与动态块计算：是动态块，且没有标记IsNotDynamic
         /// </summary>
-        public static bool IsNotDynamic(ObjectId id, Transaction trans)
+        public static bool IsDynamicEnabled(ObjectId id, Transaction trans)
         {
             var br = trans.GetObject(id, OpenMode.ForRead) as BlockReference;
             return br != null && br.IsDynamicBlock && !true.ToString().ToUpper().Equals(XDataTools.GetXDataValue(id, "IsNotDynamic", false).ToUpper());
@@ -161,9 +161,9 @@ namespace ZenleVio.CAD.DrawingTools
         /// <summary>
         /// 是否参与动态块计算（在当前事务中打开对象）
         /// </summary>
-        public static bool IsNotDynamic(ObjectId id)
+        public static bool IsDynamicEnabled(ObjectId id)
         {
-            return IsNotDynamic(id, id.Database.TransactionManager.TopTransaction);
+            return IsDynamicEnabled(id, id.Database.TransactionManager.TopTransaction);
         }
 
         /// <summary>
