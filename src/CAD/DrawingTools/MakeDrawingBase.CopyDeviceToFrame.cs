@@ -102,12 +102,12 @@ namespace ZenleVio.CAD.DrawingTools
 				{
 					List<BlockReference> list2 = (from d in allFrames
 												  select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-					List<i<double, ObjectId, BlockReference>> list3 = (from b in list2
-																	   select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-					list3 = list3.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+					List<HeightItem<double, ObjectId, BlockReference>> list3 = (from b in list2
+																	   select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					list3 = list3.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 					// The root frame must be one of allFrames, or the floor order cannot be found
 					// and the copy is aborted.
-					int num5 = list3.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == rootFrameBRId);
+					int num5 = list3.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == rootFrameBRId);
 					if (num5 < 0)
 					{
 						throw new Exception("取根设备楼层序号异常!" + num5);
@@ -147,15 +147,15 @@ namespace ZenleVio.CAD.DrawingTools
 					{
 						List<BlockReference> list4 = (from d in allFrames
 													  select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-						List<i<double, ObjectId, BlockReference>> list5 = (from b in list4
-																		   select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-						list5 = list5.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+						List<HeightItem<double, ObjectId, BlockReference>> list5 = (from b in list4
+																		   select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						list5 = list5.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 						List<BlockReference> list6 = (from d in allElevations
 													  select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-						List<i<double, ObjectId, BlockReference>> list7 = (from b in list6
-																		   select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-						list7 = list7.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
-						int num7 = list5.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == srcFrameBRId);
+						List<HeightItem<double, ObjectId, BlockReference>> list7 = (from b in list6
+																		   select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						list7 = list7.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						int num7 = list5.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == srcFrameBRId);
 						if (num7 < 0)
 						{
 							throw new Exception("计算根设备所在轴网异常!" + num7);
@@ -370,10 +370,10 @@ namespace ZenleVio.CAD.DrawingTools
 				{
 					List<BlockReference> list9 = (from d in allFrames
 												  select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-					List<i<double, ObjectId, BlockReference>> list10 = (from b in list9
-																		select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-					list10 = list10.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
-					int num5 = list10.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == rootFrameBRId);
+					List<HeightItem<double, ObjectId, BlockReference>> list10 = (from b in list9
+																		select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					list10 = list10.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					int num5 = list10.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == rootFrameBRId);
 					if (num5 < 0)
 					{
 						throw new Exception("取根设备楼层序号异常!" + num5);
@@ -394,17 +394,17 @@ namespace ZenleVio.CAD.DrawingTools
 					{
 						List<BlockReference> list11 = (from d in allFrames
 													   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-						List<i<double, ObjectId, BlockReference>> list12 = (from b in list11
-																			select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-						list12 = list12.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+						List<HeightItem<double, ObjectId, BlockReference>> list12 = (from b in list11
+																			select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						list12 = list12.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 						List<BlockReference> list13 = (from d in allElevations
 													   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-						List<i<double, ObjectId, BlockReference>> list14 = (from b in list13
-																			select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-						list14 = list14.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+						List<HeightItem<double, ObjectId, BlockReference>> list14 = (from b in list13
+																			select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						list14 = list14.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 						// Here the source frame is located by rank among the elevations, and the
 						// plan frame is taken at that rank, or one rank lower for an upward copy.
-						int num7 = list14.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == srcFrameBRId);
+						int num7 = list14.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == srcFrameBRId);
 						if (num7 < 0)
 						{
 							throw new Exception("计算根设备洞孔所在轴网异常!" + num7);
@@ -439,15 +439,15 @@ namespace ZenleVio.CAD.DrawingTools
 					{
 						List<BlockReference> list15 = (from d in allFrames
 													   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-						List<i<double, ObjectId, BlockReference>> list16 = (from b in list15
-																			select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-						list16 = list16.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+						List<HeightItem<double, ObjectId, BlockReference>> list16 = (from b in list15
+																			select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						list16 = list16.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 						List<BlockReference> list17 = (from d in allElevations
 													   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-						List<i<double, ObjectId, BlockReference>> list18 = (from b in list17
-																			select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-						list18 = list18.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
-						int num8 = list16.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == srcFrameBRId);
+						List<HeightItem<double, ObjectId, BlockReference>> list18 = (from b in list17
+																			select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						list18 = list18.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						int num8 = list16.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == srcFrameBRId);
 						if (num8 < 0)
 						{
 							throw new Exception("计算根设备所在轴网异常!" + num8);
@@ -613,9 +613,9 @@ namespace ZenleVio.CAD.DrawingTools
 				{
 					List<BlockReference> list16 = (from d in allFrames
 												   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-					List<i<double, ObjectId, BlockReference>> list17 = (from b in list16
-																		select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-					list17 = list17.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+					List<HeightItem<double, ObjectId, BlockReference>> list17 = (from b in list16
+																		select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					list17 = list17.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 					double num7 = blockReference3.Position.X - blockReference4.Position.X;
 					// The plane-graph Y offset is taken from where the copy already sits relative
 					// to the target frame. An elevation has no plan Y to supply it.
@@ -665,7 +665,7 @@ namespace ZenleVio.CAD.DrawingTools
 						// A non-root copy lands floorIndex floors away from the target frame's
 						// rank. A negative result aborts. A result past the top floor returns
 						// without moving anything.
-						int num10 = list17.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
+						int num10 = list17.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
 						num10 += floorIndex;
 						if (num10 < 0)
 						{
@@ -693,12 +693,12 @@ namespace ZenleVio.CAD.DrawingTools
 				{
 					List<BlockReference> list22 = (from d in allElevations
 												   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-					List<i<double, ObjectId, BlockReference>> list23 = (from b in list22
-																		select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-					list23 = list23.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+					List<HeightItem<double, ObjectId, BlockReference>> list23 = (from b in list22
+																		select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					list23 = list23.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 					double num = blockReference3.Position.X - blockReference4.Position.X;
 					double num2 = blockReference5.Position.Y - blockReference6.Position.Y;
-					int num5 = list23.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
+					int num5 = list23.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
 					num5 += floorIndex;
 					if (num5 < 0)
 					{
@@ -754,9 +754,9 @@ namespace ZenleVio.CAD.DrawingTools
 				{
 					List<BlockReference> list20 = (from d in allFrames
 												   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-					List<i<double, ObjectId, BlockReference>> list21 = (from b in list20
-																		select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-					list21 = list21.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+					List<HeightItem<double, ObjectId, BlockReference>> list21 = (from b in list20
+																		select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					list21 = list21.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 					double x = blockReference5.Position.X - blockReference6.Position.X;
 					// Left elevation X corresponds to plan Y with its sign reversed, so the plan Y
 					// is the frame X minus the source X.
@@ -796,7 +796,7 @@ namespace ZenleVio.CAD.DrawingTools
 					}
 					else
 					{
-						int num8 = list21.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
+						int num8 = list21.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
 						num8 += floorIndex;
 						if (num8 < 0)
 						{
@@ -823,12 +823,12 @@ namespace ZenleVio.CAD.DrawingTools
 				{
 					List<BlockReference> list24 = (from d in allElevations
 												   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-					List<i<double, ObjectId, BlockReference>> list25 = (from b in list24
-																		select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-					list25 = list25.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+					List<HeightItem<double, ObjectId, BlockReference>> list25 = (from b in list24
+																		select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					list25 = list25.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 					double x2 = blockReference5.Position.X - blockReference6.Position.X;
 					double y2 = blockReference4.Position.X - blockReference3.Position.X;
-					int num9 = list25.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
+					int num9 = list25.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
 					num9 += floorIndex;
 					if (num9 < 0)
 					{

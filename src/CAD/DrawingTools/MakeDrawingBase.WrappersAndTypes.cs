@@ -162,9 +162,9 @@ namespace ZenleVio.CAD.DrawingTools
         /// <summary>
         /// 三元组：标高H、对象ID、块参照BR（用于按标高排序图框）
         /// </summary>
-        public class i<T1, T2, T3>
+        public class HeightItem<T1, T2, T3>
         {
-            public i(T1 h, T2 id, T3 br)
+            public HeightItem(T1 h, T2 id, T3 br)
             {
                 H = h;
                 ID = id;
