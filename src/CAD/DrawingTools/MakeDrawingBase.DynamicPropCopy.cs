@@ -68,7 +68,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="trans"></param>
         /// <param name="target"></param>
         /// <param name="sourceProps"></param>
-        public static bool SetDynamicProp(Transaction trans, ObjectId target, DynamicBlockReferencePropertyCollection sourceProps, bool isIgnorOrigin = true)
+        public static bool SetDynamicProp(Transaction trans, ObjectId target, DynamicBlockReferencePropertyCollection sourceProps, bool isIgnoreOrigin = true)
         {
             // A block whose IsNotDynamic XData equals "TRUE", ignoring case, is left untouched and
             // reported as false. Any other value, or no value, lets the update run.
@@ -133,9 +133,9 @@ namespace ZenleVio.CAD.DrawingTools
                         // moves on. One bad property never stops the rest.
                         try
                         {
-                            // With isIgnorOrigin set, Origin entries on the source are never
+                            // With isIgnoreOrigin set, Origin entries on the source are never
                             // copied onto the target.
-                            if (isIgnorOrigin && ("Origin".Equals(target_p.PropertyName) || "Origin".Equals(source.PropertyName)))
+                            if (isIgnoreOrigin && ("Origin".Equals(target_p.PropertyName) || "Origin".Equals(source.PropertyName)))
                             {
                                 continue;
                             }
@@ -201,14 +201,14 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="trans"></param>
         /// <param name="source"></param>
         /// <param name="target"></param>
-        /// <param name="isIgnorOrigin"></param>
+        /// <param name="isIgnoreOrigin"></param>
         /// <param name="matchPropName"></param>
         /// <returns></returns>
         public static bool ModifyDynamicProp(
             Transaction trans,
             ObjectId source,
             ObjectId target,
-            bool isIgnorOrigin = true,
+            bool isIgnoreOrigin = true,
             Dictionary<string, string> matchPropName = null)
         {
             // The IsNotDynamic flag is read from the source block, not the target.
@@ -280,7 +280,7 @@ namespace ZenleVio.CAD.DrawingTools
                     {
                         try
                         {
-                            if (isIgnorOrigin && ("Origin".Equals(targetProperty.PropertyName) || "Origin".Equals(blockProp.PropertyName)))
+                            if (isIgnoreOrigin && ("Origin".Equals(targetProperty.PropertyName) || "Origin".Equals(blockProp.PropertyName)))
                             {
                                 continue;
                             }

@@ -332,9 +332,9 @@ namespace ZenleVio.CAD.DrawingTools
         /// <returns></returns>
         public static List<ObjectId> FindDeviceByRefHandle(Transaction trans, ObjectId source,emEntityStyle style,emEntityType type, bool isHaveSelf = false)
         {
-            var refheadle = XDataTools.GetXDataValue(source,"RefHandle");
-            if (string.IsNullOrEmpty(refheadle)) return null;
-            var relatedHandle = refheadle.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            var refHandle = XDataTools.GetXDataValue(source,"RefHandle");
+            if (string.IsNullOrEmpty(refHandle)) return null;
+            var relatedHandle = refHandle.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             if (relatedHandle == null || relatedHandle.Length == 0) return null;
             List<ObjectId> tmpIdList = new List<ObjectId>();
             ObjectId objectId = ObjectId.Null;
@@ -411,9 +411,9 @@ namespace ZenleVio.CAD.DrawingTools
         /// <returns></returns>
         public static List<BlockReference> FindDeviceByRefHandle(Transaction trans, ObjectId source, emEntityStyle style, int level = 0, BlockReference framebr = null)
         {
-            var refheadle = XDataTools.GetXDataValue(source, "RefHandle");
-            if (string.IsNullOrEmpty(refheadle)) return null;
-            var relatedHandle = refheadle.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            var refHandle = XDataTools.GetXDataValue(source, "RefHandle");
+            if (string.IsNullOrEmpty(refHandle)) return null;
+            var relatedHandle = refHandle.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             if (relatedHandle == null || relatedHandle.Length == 0) return null;
             List<BlockReference> tmpIdList = new List<BlockReference>();
             string drawingStyle = null;

@@ -239,7 +239,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <summary>
         /// 设置图元块的动态属性
         /// </summary>
-        public static bool SetDynamicProp(Transaction trans, ObjectId target, List<DynamicPropItem> sourceProps, bool isIgnorOrigin = true)
+        public static bool SetDynamicProp(Transaction trans, ObjectId target, List<DynamicPropItem> sourceProps, bool isIgnoreOrigin = true)
         {
             // The target must be a BlockReference, or the cast throws. It is opened for write
             // because its properties are changed in place.

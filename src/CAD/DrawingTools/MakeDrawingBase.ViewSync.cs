@@ -257,7 +257,7 @@ namespace ZenleVio.CAD.DrawingTools
             ObjectId findFrameId = ObjectId.Null;
             BlockReference findFrame = null;
             double[] movedResult = null;
-            Point3d deviceNewPositon = Point3d.Origin;
+            Point3d deviceNewPosition = Point3d.Origin;
             double offset = 0;
             for (int i = 0; i < deviceList.Count; i++)//响应修改设备列表获取对应轴，通过轴找图框，计算增量，重定位标高位置
             {
@@ -289,12 +289,12 @@ namespace ZenleVio.CAD.DrawingTools
 
                 // A device without a design height is skipped; later devices are still moved.
                 if (string.IsNullOrEmpty(designHeightValue)) continue;
-                deviceNewPositon = GetDeviceNewPositionForElevationMoved(deviceList[i].Position, framePosition, movedResult, double.Parse(designHeightValue), out offset);
+                deviceNewPosition = GetDeviceNewPositionForElevationMoved(deviceList[i].Position, framePosition, movedResult, double.Parse(designHeightValue), out offset);
                 // The device is opened for write only when it is not already writable;
                 // DowngradeOpen then returns it to read so the transaction keeps going on
                 // read-opened objects.
                 if (!deviceList[i].IsWriteEnabled) deviceList[i].UpgradeOpen();
-                deviceList[i].Position = deviceNewPositon;
+                deviceList[i].Position = deviceNewPosition;
                 // Here the offset comes from the recalculated position, not from the source's
                 // XData as in MoveElevationDeviceByElevationView.
                 XDataTools.ModXData(deviceList[i], "OffsetHeight", offset);

@@ -34,20 +34,20 @@ namespace ZenleVio.CAD.DrawingTools
         /// </summary>
         /// <param name="trans"></param>
         /// <param name="id"></param>
-        /// <param name="otherAxixs"></param>
-        public static void ChangeOtherDeviceProp(Transaction trans, ObjectId id, List<ObjectId> otherAxixs = null)
+        /// <param name="otherAxes"></param>
+        public static void ChangeOtherDeviceProp(Transaction trans, ObjectId id, List<ObjectId> otherAxes = null)
         {
             // Only smoke-detector entities are handled; anything else returns with no change.
             if (id == ObjectId.Null || !emEntityType.烟感.ToString().Equals(XDataTools.GetXDataValue(id, "DrawingType", false)))
                 return;
             // Callers working through many devices can pass the axis list in to avoid searching
             // again for each one.
-            var axixs = otherAxixs ?? AxisTools.FindOtherAxis();
+            var axes = otherAxes ?? AxisTools.FindOtherAxis();
             object isOtherAxis;
             //检查与之相关的轴线对象是否为跨层轴线
-            if (axixs != null && axixs.Count > 0)
+            if (axes != null && axes.Count > 0)
             {
-                var axis = FindFrameBySelectDevice(trans, emEntityType.划弧剪力墙, id, axixs);
+                var axis = FindFrameBySelectDevice(trans, emEntityType.划弧剪力墙, id, axes);
                 // When no related frame is found, the property is left as it was rather than
                 // reset.
                 if (axis == ObjectId.Null)
@@ -204,14 +204,14 @@ namespace ZenleVio.CAD.DrawingTools
         /// </summary>
         /// <param name="trans"></param>
         /// <param name="id"></param>
-        /// <param name="odlValue"></param>
+        /// <param name="oldValue"></param>
         /// <param name="newValue"></param>
-        public static void ModifyOffsetHeight(Transaction trans, ObjectId id, object odlValue, object newValue)
+        public static void ModifyOffsetHeight(Transaction trans, ObjectId id, object oldValue, object newValue)
         {
             var attr = (EntityAttr)PropertyTools.GetProperty(id, trans);
             // Y is the elevation axis here, so the move is the change in offset. Example: old 100,
             // new 250 moves blocks up by 150. Both values must parse as numbers or Convert throws.
-            var matrix3D = Matrix3d.Displacement(new Vector3d(0, Convert.ToDouble(newValue.ToString()) - Convert.ToDouble(odlValue.ToString()), 0));
+            var matrix3D = Matrix3d.Displacement(new Vector3d(0, Convert.ToDouble(newValue.ToString()) - Convert.ToDouble(oldValue.ToString()), 0));
 
             var findRef = attr.DrawingStyle == emEntityStyle.Wall;
             if (findRef)
