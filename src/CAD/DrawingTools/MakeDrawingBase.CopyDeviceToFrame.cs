@@ -57,9 +57,9 @@ namespace ZenleVio.CAD.DrawingTools
 			// Both views are decided by the "DrawingStyle" XData on the frames, not on the blocks.
 			// Enum.Parse throws if that value is missing or is not an emEntityStyle name, so every
 			// frame must carry it.
-			emEntityStyle left = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), XDataTools.GetXDataValue(srcFrameBRId, "DrawingStyle", false));
-			emEntityStyle left2 = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), XDataTools.GetXDataValue(targetFrameBRId, "DrawingStyle", false));
-			if (left == emEntityStyle.PlaneGraph)
+			emEntityStyle srcFrameStyle = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), XDataTools.GetXDataValue(srcFrameBRId, "DrawingStyle", false));
+			emEntityStyle targetFrameStyle = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), XDataTools.GetXDataValue(targetFrameBRId, "DrawingStyle", false));
+			if (srcFrameStyle == emEntityStyle.PlaneGraph)
 			{
 				//在平面复制
 				double num = blockReference3.Position.X - blockReference4.Position.X;
@@ -121,7 +121,7 @@ namespace ZenleVio.CAD.DrawingTools
 					//多层携带设备高度
 					num4 = list3[num6].H;
 				}
-				if (left2 == emEntityStyle.PlaneGraph)
+				if (targetFrameStyle == emEntityStyle.PlaneGraph)
 				{
 					// BlockTransform also carries the translation. It is set first so the copy
 					// takes the source's rotation, scale and mirror, and the next line then
@@ -136,7 +136,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.HoleGraph)
+				else if (targetFrameStyle == emEntityStyle.HoleGraph)
 				{
 					EntityAttr entityAttr = PropertyTools.GetProperty(blockReference5.ObjectId, trans) as EntityAttr;
 					// Unless the element is marked for vertical copy, the target frame is
@@ -186,7 +186,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.FrontElevation)
+				else if (targetFrameStyle == emEntityStyle.FrontElevation)
 				{
 					BaseAttr property6 = PropertyTools.GetProperty(newObjId, trans);
 					string blockName = property6.BlockName;
@@ -270,7 +270,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.LeftElevation)
+				else if (targetFrameStyle == emEntityStyle.LeftElevation)
 				{
 					BaseAttr property9 = PropertyTools.GetProperty(newObjId, trans);
 					string blockName2 = property9.BlockName;
@@ -338,7 +338,7 @@ namespace ZenleVio.CAD.DrawingTools
 					return list;
 				}
 			}
-			else if (left == emEntityStyle.HoleGraph)
+			else if (srcFrameStyle == emEntityStyle.HoleGraph)
 			{
 				double num = blockReference3.Position.X - blockReference4.Position.X;
 				double num2 = blockReference3.Position.Y - blockReference4.Position.Y;
@@ -387,7 +387,7 @@ namespace ZenleVio.CAD.DrawingTools
 					//多层携带设备高度
 					num4 = list10[num6].H;
 				}
-				if (left2 == emEntityStyle.PlaneGraph)
+				if (targetFrameStyle == emEntityStyle.PlaneGraph)
 				{
 					EntityAttr entityAttr = PropertyTools.GetProperty(blockReference5.ObjectId, trans) as EntityAttr;
 					if (!entityAttr.IsCopyVirtical)
@@ -432,7 +432,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.HoleGraph)
+				else if (targetFrameStyle == emEntityStyle.HoleGraph)
 				{
 					EntityAttr entityAttr2 = PropertyTools.GetProperty(blockReference5.ObjectId, trans) as EntityAttr;
 					if (!entityAttr2.IsCopyVirtical)
@@ -476,7 +476,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.FrontElevation)
+				else if (targetFrameStyle == emEntityStyle.FrontElevation)
 				{
 					BaseAttr property8 = PropertyTools.GetProperty(blockReference5.ObjectId, trans);
 					string blockName = property8.BlockName;
@@ -527,7 +527,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.LeftElevation)
+				else if (targetFrameStyle == emEntityStyle.LeftElevation)
 				{
 					BaseAttr property9 = PropertyTools.GetProperty(blockReference5.ObjectId, trans);
 					string blockName2 = property9.BlockName;
@@ -575,12 +575,12 @@ namespace ZenleVio.CAD.DrawingTools
 					return list;
 				}
 			}
-			else if (left == emEntityStyle.FrontElevation)
+			else if (srcFrameStyle == emEntityStyle.FrontElevation)
 			{
 				// The root's attributes supply the floor and height for every copy made out of an
 				// elevation.
 				EntityAttr entityAttr13 = PropertyTools.GetProperty(rootBRId, trans) as EntityAttr;
-				if (left2 == emEntityStyle.FrontElevation)
+				if (targetFrameStyle == emEntityStyle.FrontElevation)
 				{
 					blockReference5.BlockTransform = blockReference3.BlockTransform;
 					// Within the same kind of elevation, the copy keeps the source's full offset
@@ -595,7 +595,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.LeftElevation)
+				else if (targetFrameStyle == emEntityStyle.LeftElevation)
 				{
 					// Between front and left elevation, the horizontal axes differ. Only the
 					// height (Y) is carried over, and the copy keeps its own X and a Z of 0.
@@ -609,7 +609,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.PlaneGraph)
+				else if (targetFrameStyle == emEntityStyle.PlaneGraph)
 				{
 					List<BlockReference> list16 = (from d in allFrames
 												   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
@@ -689,7 +689,7 @@ namespace ZenleVio.CAD.DrawingTools
 						list.Add(newObjId);
 					}
 				}
-				else if (left2 == emEntityStyle.HoleGraph)
+				else if (targetFrameStyle == emEntityStyle.HoleGraph)
 				{
 					List<BlockReference> list22 = (from d in allElevations
 												   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
@@ -722,10 +722,10 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 				}
 			}
-			else if (left == emEntityStyle.LeftElevation)
+			else if (srcFrameStyle == emEntityStyle.LeftElevation)
 			{
 				EntityAttr entityAttr19 = PropertyTools.GetProperty(rootBRId, trans) as EntityAttr;
-				if (left2 == emEntityStyle.LeftElevation)
+				if (targetFrameStyle == emEntityStyle.LeftElevation)
 				{
 					blockReference5.BlockTransform = blockReference3.BlockTransform;
 					blockReference5.Position = blockReference6.Position + (blockReference3.Position - blockReference4.Position);
@@ -738,7 +738,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.FrontElevation)
+				else if (targetFrameStyle == emEntityStyle.FrontElevation)
 				{
 					blockReference5.Position = new Point3d(blockReference5.Position.X, blockReference6.Position.Y + blockReference3.Position.Y - blockReference4.Position.Y, 0.0);
 					EntityAttr entityAttr2 = PropertyTools.GetProperty(newObjId, trans) as EntityAttr;
@@ -750,7 +750,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.PlaneGraph)
+				else if (targetFrameStyle == emEntityStyle.PlaneGraph)
 				{
 					List<BlockReference> list20 = (from d in allFrames
 												   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
@@ -819,7 +819,7 @@ namespace ZenleVio.CAD.DrawingTools
 						list.Add(newObjId);
 					}
 				}
-				else if (left2 == emEntityStyle.HoleGraph)
+				else if (targetFrameStyle == emEntityStyle.HoleGraph)
 				{
 					List<BlockReference> list24 = (from d in allElevations
 												   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
