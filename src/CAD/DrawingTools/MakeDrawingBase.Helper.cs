@@ -58,31 +58,31 @@ namespace ZenleVio.CAD.DrawingTools
             string leaderStyleStr = "Embedded_LEADER";
             ObjectId tagstyleId = ObjectId.Null;
 
-            DBDictionary devstytbl = (DBDictionary)db.MLeaderStyleDictionaryId.GetObject(OpenMode.ForRead);
-            if (devstytbl.Contains(leaderStyleStr) == false)
+            DBDictionary leaderStyleDict = (DBDictionary)db.MLeaderStyleDictionaryId.GetObject(OpenMode.ForRead);
+            if (leaderStyleDict.Contains(leaderStyleStr) == false)
             {
                 // The new leader style is copied from "Standard", so the drawing must still
                 // contain a style of that name.
-                MLeaderStyle retstystd = devstytbl.GetAt("Standard").GetObject(OpenMode.ForRead) as MLeaderStyle;
+                MLeaderStyle standardStyle = leaderStyleDict.GetAt("Standard").GetObject(OpenMode.ForRead) as MLeaderStyle;
 
-                MLeaderStyle gdgstysta = new MLeaderStyle(retstystd);
-                if (!gdgstysta.IsWriteEnabled) gdgstysta.UpgradeOpen();
+                MLeaderStyle leaderStyle = new MLeaderStyle(standardStyle);
+                if (!leaderStyle.IsWriteEnabled) leaderStyle.UpgradeOpen();
 
-                gdgstysta.ArrowSize = 150;
-                gdgstysta.EnableDogleg = true;
-                gdgstysta.LandingGap = 10;
-                gdgstysta.SetTextAttachmentType(TextAttachmentType.AttachmentBottomOfBottom, LeaderDirectionType.LeftLeader);
-                gdgstysta.SetTextAttachmentType(TextAttachmentType.AttachmentBottomOfBottom, LeaderDirectionType.RightLeader);
-                gdgstysta.TextHeight = 130;
+                leaderStyle.ArrowSize = 150;
+                leaderStyle.EnableDogleg = true;
+                leaderStyle.LandingGap = 10;
+                leaderStyle.SetTextAttachmentType(TextAttachmentType.AttachmentBottomOfBottom, LeaderDirectionType.LeftLeader);
+                leaderStyle.SetTextAttachmentType(TextAttachmentType.AttachmentBottomOfBottom, LeaderDirectionType.RightLeader);
+                leaderStyle.TextHeight = 130;
                 //引线样式
-                gdgstysta.TextStyleId = tstbl[tagStyleStr];
+                leaderStyle.TextStyleId = tstbl[tagStyleStr];
 
                 // If posting the style fails, tagstyleId stays null, and the leaders are then
                 // drawn without a style assigned (see the check before MLeaderStyle is set).
                 try
                 {
-                    tagstyleId = gdgstysta.PostMLeaderStyleToDb(db, leaderStyleStr);
-                    db.TransactionManager.AddNewlyCreatedDBObject(gdgstysta, true);
+                    tagstyleId = leaderStyle.PostMLeaderStyleToDb(db, leaderStyleStr);
+                    db.TransactionManager.AddNewlyCreatedDBObject(leaderStyle, true);
                 }
                 catch (System.Exception ex)
                 {
@@ -91,7 +91,7 @@ namespace ZenleVio.CAD.DrawingTools
             }
             else
             {
-                tagstyleId = devstytbl.GetAt(leaderStyleStr);
+                tagstyleId = leaderStyleDict.GetAt(leaderStyleStr);
             }
 
             BlockTable bt = (BlockTable)trans.GetObject(db.BlockTableId, OpenMode.ForRead);
@@ -251,10 +251,10 @@ namespace ZenleVio.CAD.DrawingTools
             //获取同荷载的预埋件数量
             var dicEmbeddedModel = new Dictionary<EmbeddedTypeModel, List<Vector3d>>();
 
-            var bt = (BlockTableRecord)trans.GetObject(embedded.BlockTableRecord, OpenMode.ForRead);
-            Point3d embeddedOrigin = bt.Origin;
+            var embeddedBtr = (BlockTableRecord)trans.GetObject(embedded.BlockTableRecord, OpenMode.ForRead);
+            Point3d embeddedOrigin = embeddedBtr.Origin;
 
-            foreach (ObjectId item in bt)
+            foreach (ObjectId item in embeddedBtr)
             {
                 var bf = trans.GetObject(item, OpenMode.ForRead) as BlockReference;
                 if (bf == null) continue;
