@@ -165,13 +165,13 @@ namespace ZenleVio.CAD.DrawingTools
                                     // source value as is.
                                     switch (target_p.PropertyTypeCode)//Rotation属性值转换//类型识别的时候会把Double类型的单位一起识别出来
                                     {
-                                        case 40:
+                                        case (short)DxfCode.Real:
                                             target_p.Value = Convert.ToDouble(source.Value);
                                             break;
-                                        case 70:
+                                        case (short)DxfCode.Int16:
                                             target_p.Value = Convert.ToInt16(source.Value);
                                             break;
-                                        case 90:
+                                        case (short)DxfCode.Int32:
                                             target_p.Value = Convert.ToInt32(source.Value);
                                             break;
                                         default:
@@ -309,13 +309,13 @@ namespace ZenleVio.CAD.DrawingTools
                                     // Int16, 90 to Int32, 40 to Double, anything else unchanged.
                                     switch (targetProperty.PropertyTypeCode)//Rotation属性值转换//类型识别的时候会把Double类型的单位一起识别出来
                                     {
-                                        case 70:
+                                        case (short)DxfCode.Int16:
                                             targetProperty.Value = Convert.ToInt16(blockProp.Value);//传入中转保存
                                             break;
-                                        case 90:
+                                        case (short)DxfCode.Int32:
                                             targetProperty.Value = Convert.ToInt32(blockProp.Value);//传入中转保存
                                             break;
-                                        case 40:
+                                        case (short)DxfCode.Real:
                                             targetProperty.Value = Convert.ToDouble(blockProp.Value);
                                             break;
                                         default:
