@@ -26,7 +26,7 @@ namespace ZenleVio.CAD.DrawingTools
             List<ObjectId> ids_all = new List<ObjectId>();
             IEnumerable<ObjectId> idsdis = null;
 
-            List<ObjectId> childids = RefHandleTools.GetRefHandleIds(source, true) as List<ObjectId>;
+            List<ObjectId> childids = RefHandleTools.GetRefHandleIds(source, true);
             if (childids == null || childids.Count == 0)
                 return;
 
@@ -75,7 +75,7 @@ namespace ZenleVio.CAD.DrawingTools
                 return;
 
             List<ObjectId> ids_all = new List<ObjectId>();
-            List<ObjectId> childids = RefHandleTools.GetRefHandleIds(source, true) as List<ObjectId>;
+            List<ObjectId> childids = RefHandleTools.GetRefHandleIds(source, true);
             if (childids == null || childids.Count == 0)
                 return;
 
@@ -106,7 +106,7 @@ namespace ZenleVio.CAD.DrawingTools
                 }
                 else
                 {
-                    List<ObjectId> subids = RefHandleTools.GetRefHandleIds(id, true) as List<ObjectId>;
+                    List<ObjectId> subids = RefHandleTools.GetRefHandleIds(id, true);
                     // A linked block with no links of its own adds nothing more; the other
                     // children are still gathered.
                     if (subids == null || subids.Count == 0) continue;

@@ -149,7 +149,7 @@ namespace ZenleVio.CAD.DrawingTools
                                 // The device itself is skipped here because it is erased below,
                                 // after its group members.
                                 if (ldevice.Handle.Value == id.Handle.Value) continue;
-                                object o1 = ((Transaction)trans).GetObject(id, OpenMode.ForWrite);
+                                object o1 = trans.GetObject(id, OpenMode.ForWrite);
                                 if (o1 is MLeader)
                                 {
                                     MLeader m = (MLeader)o1;
@@ -295,7 +295,7 @@ namespace ZenleVio.CAD.DrawingTools
                             // Single quotes are doubled because both values are placed directly
                             // into the SQL text.
                             sqlExecute = string.Format(sqlExecuteSelect, XDataTools.GetXDataValue(pbr, "CompleteID").Replace("'", "''"), XDataTools.GetXDataValue(pbr, "Seq").Replace("'", "''"));
-                            ds = ((DBHandler)FSCommon.AppInstance.localdb).Execute(sqlExecute);
+                            ds = FSCommon.AppInstance.localdb.Execute(sqlExecute);
                             if (ds != null && ds.Tables[0].Rows.Count > 0)
                             {
                                 dynamic = ds.Tables[0].Rows[0]["DYNAMIC_JSON_F"] == DBNull.Value ? string.Empty : ds.Tables[0].Rows[0]["DYNAMIC_JSON_F"].ToString();
