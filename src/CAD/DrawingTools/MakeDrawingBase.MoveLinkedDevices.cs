@@ -50,18 +50,18 @@ namespace ZenleVio.CAD.DrawingTools
             var otherlist = AxisTools.FindOtherAxis();
             // Floors sorted by the text of FloorNo, so order follows string comparison of the
             // floor codes rather than a parsed number.
-            var axis400 = alllist.Where(x => !x.IsNull && !x.IsErased).OrderBy(x => XDataTools.GetXDataValue(x, "FloorNo")).ToList();
+            var floorFrames = alllist.Where(x => !x.IsNull && !x.IsErased).OrderBy(x => XDataTools.GetXDataValue(x, "FloorNo")).ToList();
             // Same floor list without entries whose FloorNo is "00904-99"; SceneDIM copies count
-            // floor offsets against this list, DIM copies against axis400.
-            var axis400_nocellar = alllist.Where(x => !x.IsNull && !x.IsErased && !XDataTools.GetXDataValue(x, "FloorNo").Equals("00904-99")).OrderBy(x => XDataTools.GetXDataValue(x, "FloorNo")).ToList();
+            // floor offsets against this list, DIM copies against floorFrames.
+            var floorFramesNoRoof = alllist.Where(x => !x.IsNull && !x.IsErased && !XDataTools.GetXDataValue(x, "FloorNo").Equals("00904-99")).OrderBy(x => XDataTools.GetXDataValue(x, "FloorNo")).ToList();
             var floorExt = AxisDrawingTools.GetFloorIndexs(trans);
             // When the last sorted floor is not "00904-99", its design height plus floor height is
             // added to floorExt as one more elevation above the top floor. double.Parse throws on
             // a missing or non-numeric value, and Last() throws when no floor frame exists.
-            if (!"00904-99".Equals(XDataTools.GetXDataValue(axis400.Last(), "FloorNo")))
+            if (!"00904-99".Equals(XDataTools.GetXDataValue(floorFrames.Last(), "FloorNo")))
             {
-                var designheightLast = double.Parse(XDataTools.GetXDataValue(axis400.Last(), "DesignHeight"));
-                var floorheightLast = double.Parse((XDataTools.GetXDataValue(axis400.Last(), "FloorHeight")));
+                var designheightLast = double.Parse(XDataTools.GetXDataValue(floorFrames.Last(), "DesignHeight"));
+                var floorheightLast = double.Parse((XDataTools.GetXDataValue(floorFrames.Last(), "FloorHeight")));
                 floorExt.Add(designheightLast + floorheightLast);
             }
             List<ObjectId> ids = null;
@@ -78,7 +78,7 @@ namespace ZenleVio.CAD.DrawingTools
 
             // Offset carried between copies of the same device; it is reset for each edited device
             // and set only after a copy that matched the isSameDevice test has been moved.
-            int diff1 = 0;   //判断同楼层楼变数
+            int sameDeviceFloorDiff = 0;   //判断同楼层楼变数
 
             bool isSameDevice = false;
             string  sameDeviceFloorNo = null;
@@ -132,7 +132,7 @@ namespace ZenleVio.CAD.DrawingTools
                     int floorDiff = 0;
                     // Per-device state is reset so values from the previous selected device do not
                     // leak into this one.
-                    diff1 = 0;
+                    sameDeviceFloorDiff = 0;
                     isSameDevice = false;
                     sameDeviceFloorNo = string.Empty;
 
@@ -144,12 +144,12 @@ namespace ZenleVio.CAD.DrawingTools
                     {
                         if (emEntityStyle.DIM.ToString().Equals(XDataTools.GetXDataValue(myObjectId, "DrawingStyle")))
                         {
-                            floorDiff = DeviceDrawingTools.CalcFloorDiffInFrames(trans, axis400, existDeviceFloorNo, nodeFloorNo);
+                            floorDiff = DeviceDrawingTools.CalcFloorDiffInFrames(trans, floorFrames, existDeviceFloorNo, nodeFloorNo);
 
                         }
                         if (emEntityStyle.SceneDIM.ToString().Equals(XDataTools.GetXDataValue(myObjectId, "DrawingStyle")))
                         {
-                            floorDiff = DeviceDrawingTools.CalcFloorDiffInFrames(trans, axis400_nocellar, existDeviceFloorNo, nodeFloorNo);
+                            floorDiff = DeviceDrawingTools.CalcFloorDiffInFrames(trans, floorFramesNoRoof, existDeviceFloorNo, nodeFloorNo);
 
                         }
                     }
@@ -182,14 +182,14 @@ namespace ZenleVio.CAD.DrawingTools
                         // such floor is skipped.
                         if (emEntityStyle.DIM.ToString().Equals(XDataTools.GetXDataValue(oid, "DrawingStyle")))
                         {
-                            nodeFrameoid = DeviceDrawingTools.CalcFloorFromDiff(trans, axis400, XDataTools.GetXDataValue(nodeFrameoid, "FloorNo"), floorDiff);
+                            nodeFrameoid = DeviceDrawingTools.CalcFloorFromDiff(trans, floorFrames, XDataTools.GetXDataValue(nodeFrameoid, "FloorNo"), floorDiff);
                             if (nodeFrameoid == ObjectId.Null) continue;
                         }
 
                         if (emEntityStyle.SceneDIM.ToString().Equals(XDataTools.GetXDataValue(oid, "DrawingStyle")))
                         {
 
-                            nodeFrameoid = DeviceDrawingTools.CalcFloorFromDiff(trans, axis400_nocellar, XDataTools.GetXDataValue(nodeFrameoid, "FloorNo"), floorDiff);
+                            nodeFrameoid = DeviceDrawingTools.CalcFloorFromDiff(trans, floorFramesNoRoof, XDataTools.GetXDataValue(nodeFrameoid, "FloorNo"), floorDiff);
                             if (nodeFrameoid == ObjectId.Null) continue;
                         }
 
@@ -210,14 +210,14 @@ namespace ZenleVio.CAD.DrawingTools
                         }
                         // CopyDeviceToFrame may replace targetDeviceOid through ref, so the
                         // dynamic-property and floor reads below use the device it returns.
-                        DYMDeviceIds = CopyDeviceToFrame(trans, existDeviceOid, existDeviceTargetFrameOid, myObjectId, targetFrameOid, ref targetDeviceOid, nodeFrameoid, isdym, floorExt, axis400, axis400_nocellar, diff1);
+                        DYMDeviceIds = CopyDeviceToFrame(trans, existDeviceOid, existDeviceTargetFrameOid, myObjectId, targetFrameOid, ref targetDeviceOid, nodeFrameoid, isdym, floorExt, floorFrames, floorFramesNoRoof, sameDeviceFloorDiff);
                         if(isModifyDynamic) ModifyDynamicProp(trans, myObjectId, targetDeviceOid);
                         BinDrawingTools.ModifyBinDynamicProp(trans, DYMDeviceIds);
                         if (isSameDevice)
                         {
                             // The reference device's floor change becomes the offset passed to the
                             // remaining copies of this edited device.
-                            diff1 = DeviceDrawingTools.CalcFloorDiff(sameDeviceFloorNo, XDataTools.GetXDataValue(targetDeviceOid, "FloorNo"));
+                            sameDeviceFloorDiff = DeviceDrawingTools.CalcFloorDiff(sameDeviceFloorNo, XDataTools.GetXDataValue(targetDeviceOid, "FloorNo"));
                             isSameDevice = false;
                         }
 
