@@ -183,7 +183,7 @@ namespace ZenleVio.CAD.DrawingTools
                 refhandle = string.Empty;
                 if (findDevices != null && findDevices.Count > 0)
                     refhandle = string.Join(";", findDevices.Select(m => m.Handle.Value.ToString()).ToArray());
-                bool findExisted = false;
+                bool isNewPlaced = false;
                 List<string> handles = null;
                 //暗装转明装增加一个判断条件，看refhandle中已转过的施工器材是否与当前视角中已转的施工器材是同一个，这样才
                 //可以不用转，否则要转了
@@ -252,19 +252,19 @@ namespace ZenleVio.CAD.DrawingTools
                         {
                             // Placement is based on the frame that actually contains the device
                             // rather than on the vertical frame's anchor.
-                            ObjectId refbr = FindFrameBySelectDevice(trans, emEntityType.Frame, id, null);
-                            if (refbr == ObjectId.Null)
+                            ObjectId deviceFrameId = FindFrameBySelectDevice(trans, emEntityType.Frame, id, null);
+                            if (deviceFrameId == ObjectId.Null)
                             {
                                 continue;
                             }
-                            BlockReference br = (BlockReference)trans.GetObject(refbr, OpenMode.ForRead);
+                            BlockReference br = (BlockReference)trans.GetObject(deviceFrameId, OpenMode.ForRead);
                             newId = PutTargetObject(trans, row, groupName, id, br.Position, holePoint);
-                            findExisted = true;
+                            isNewPlaced = true;
                         }
                         else
                         {
                             newId = PutTargetObject(trans, row, groupName, id, verticalPoint, holePoint);
-                            findExisted = true;
+                            isNewPlaced = true;
                         }
                     }
                     else
@@ -273,7 +273,7 @@ namespace ZenleVio.CAD.DrawingTools
                         if (row == null)
                             continue;
                         newId = PutTargetObject(trans, row, groupName, id, holePoint, verticalPoint);
-                        findExisted = true;
+                        isNewPlaced = true;
                     }
                 }
 
@@ -304,7 +304,7 @@ namespace ZenleVio.CAD.DrawingTools
                 // A newly placed block takes its floor data from holeFrame and copy flags from the
                 // source. It is linked to the source in both directions, so each side can find the
                 // other through RefHandle.
-                if (findExisted)
+                if (isNewPlaced)
                 {
                     attr = PropertyTools.NewAttr(row, BlockTools.BlockName(newId));
                     attr.Handle = newId.Handle.Value;

@@ -117,8 +117,8 @@ namespace ZenleVio.CAD.DrawingTools
         protected static void RemoveHoleTagFromGroup(Transaction trans, BlockReference br)
         {
             // Only plate-opening blocks have tags to clear; other styles return untouched.
-            var findBool = emEntityStyle.板开洞.ToString().Equals(XDataTools.GetXDataValue(br.ObjectId, "DrawingStyle", false));
-            if (!findBool)
+            var isPlateOpening = emEntityStyle.板开洞.ToString().Equals(XDataTools.GetXDataValue(br.ObjectId, "DrawingStyle", false));
+            if (!isPlateOpening)
                 return;
             var lst = GroupTools.GetGroupItem(trans, br.ObjectId);
             if (lst != null && lst.Count() > 0)
@@ -175,8 +175,8 @@ namespace ZenleVio.CAD.DrawingTools
             var otherAttr = (AxisAttr)PropertyTools.GetProperty(br.ObjectId, trans);
             // When the wall axis has no attribute, nothing is written to the element or its
             // devices.
-            var isAdd = otherAttr == null;
-            if (isAdd)
+            var hasNoAxisAttr = otherAttr == null;
+            if (hasNoAxisAttr)
                 return;
 
             var oldVal = otherAttr.DesignHeight;
