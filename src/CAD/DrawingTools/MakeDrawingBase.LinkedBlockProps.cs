@@ -89,7 +89,7 @@ namespace ZenleVio.CAD.DrawingTools
             ids_all.AddRange(childids);
 
             List<ObjectId> outids = new List<ObjectId>();
-            var type3 = FSCommon.emEntityStyle.CopyWithDynamic;
+            var copyWithDynamic = FSCommon.emEntityStyle.CopyWithDynamic;
             foreach (ObjectId id in childids)
             {
                 if (id == ObjectId.Null || id.IsErased) //删除的对象
@@ -100,7 +100,7 @@ namespace ZenleVio.CAD.DrawingTools
                 {
                     outids.Add(id);
                 }
-                else if (type3.ToString() == XDataTools.GetXDataValue(source, "DrawingStyle") && type3.ToString() == XDataTools.GetXDataValue(id, "DrawingStyle"))
+                else if (copyWithDynamic.ToString() == XDataTools.GetXDataValue(source, "DrawingStyle") && copyWithDynamic.ToString() == XDataTools.GetXDataValue(id, "DrawingStyle"))
                 {
                     outids.Add(id);
                 }
@@ -123,7 +123,7 @@ namespace ZenleVio.CAD.DrawingTools
                         if (ids_all.Contains(item))
                             continue;
 
-                        if (type3.ToString() == XDataTools.GetXDataValue(source, "DrawingStyle") && type3.ToString() == XDataTools.GetXDataValue(item, "DrawingStyle"))
+                        if (copyWithDynamic.ToString() == XDataTools.GetXDataValue(source, "DrawingStyle") && copyWithDynamic.ToString() == XDataTools.GetXDataValue(item, "DrawingStyle"))
                         {
                             outids.Add(item);
                         }

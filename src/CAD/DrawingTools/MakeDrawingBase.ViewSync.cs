@@ -37,8 +37,8 @@ namespace ZenleVio.CAD.DrawingTools
             if (objs == null || objs.Count == 0) return;
             BlockReference frameBr = (BlockReference)trans.GetObject(frame, OpenMode.ForRead);
             List<ObjectId> axisIds = AxisTools.FindAllAxis();//获取所有定位轴
-            List<BlockReference> axiss = GetAxis(trans, axisIds, targetStyle);
-            if (axiss == null || axiss.Count == 0) return;
+            List<BlockReference> axes = GetAxis(trans, axisIds, targetStyle);
+            if (axes == null || axes.Count == 0) return;
             #endregion
 
             List<BlockReference> deviceList = new List<BlockReference>();
@@ -73,7 +73,7 @@ namespace ZenleVio.CAD.DrawingTools
             for (int i = 0; i < deviceList.Count; i++)//响应修改设备列表获取对应轴，通过轴找图框，计算增量，重定位标高位置
             {
                 if (deviceList[i] == null) { continue; }
-                findFrameId = FindFrameBySelectDevice(trans, emEntityType.ImageFrame, deviceList[i].ObjectId, axiss.ConvertAll(x => x.ObjectId));
+                findFrameId = FindFrameBySelectDevice(trans, emEntityType.ImageFrame, deviceList[i].ObjectId, axes.ConvertAll(x => x.ObjectId));
                 // Devices with no frame found are skipped without stopping the loop, as in
                 // MoveVerticalViewByElevationDevice.
                 if (findFrameId == ObjectId.Null) continue;
@@ -98,10 +98,10 @@ namespace ZenleVio.CAD.DrawingTools
                 // OffsetHeight is copied from the source device, and then to every object linked
                 // by RefHandle, so all views record the same offset.
                 XDataTools.ModXData(deviceList[i], "OffsetHeight", XDataTools.GetXDataValue(objs[i], "OffsetHeight"));
-                List<ObjectId> ids2 = RefHandleTools.GetRefHandleIds(deviceList[i].ObjectId, true);
-                if (ids2 != null && ids2.Count > 0)
+                List<ObjectId> linkedIds = RefHandleTools.GetRefHandleIds(deviceList[i].ObjectId, true);
+                if (linkedIds != null && linkedIds.Count > 0)
                 {
-                    foreach (ObjectId item in ids2) XDataTools.ModXData(item, "OffsetHeight", XDataTools.GetXDataValue(objs[i], "OffsetHeight"));
+                    foreach (ObjectId item in linkedIds) XDataTools.ModXData(item, "OffsetHeight", XDataTools.GetXDataValue(objs[i], "OffsetHeight"));
                 }
                 // The device is downgraded before ModifyDynamicProp runs, and that call opens the
                 // two blocks by id on its own.
@@ -195,9 +195,9 @@ namespace ZenleVio.CAD.DrawingTools
             // Without a DesignHeight on the vertical frame there is no reference height, so
             // nothing is moved. The value must parse as a double, or double.Parse throws.
             if (string.IsNullOrEmpty(designHeightValue)) return;
-            List<ObjectId> axissIds = AxisTools.FindAllAxis();//找到所有标高视图的轴
-            List<BlockReference> axiss = GetAxis(trans, axissIds, style);
-            if (axiss == null || axiss.Count == 0) return;
+            List<ObjectId> axisIds = AxisTools.FindAllAxis();//找到所有标高视图的轴
+            List<BlockReference> axes = GetAxis(trans, axisIds, style);
+            if (axes == null || axes.Count == 0) return;
             BlockReference vframe = (BlockReference)trans.GetObject(frame, OpenMode.ForRead);
             List<BlockReference> objs = BlockTools.TransObject(trans, ids);
             if (objs == null || objs.Count == 0) return;
@@ -206,7 +206,7 @@ namespace ZenleVio.CAD.DrawingTools
 
             // Each elevation-view axis is handled on its own. dynamicItems is passed by ref, so
             // changes made for one axis are visible to the next.
-            foreach (BlockReference item in axiss)//响应修改设备列表获取对应轴，通过轴找图框，计算重新定位标高位置
+            foreach (BlockReference item in axes)//响应修改设备列表获取对应轴，通过轴找图框，计算重新定位标高位置
             {
                 PutAndMoveElevationDeviceByFloor(trans, style, objs, double.Parse(designHeightValue), vframe, item, ref dynamicItems, isOnlyMove);
             }
@@ -223,8 +223,8 @@ namespace ZenleVio.CAD.DrawingTools
         public static void MoveVerticalViewByElevationDevice(Transaction trans, ObjectId frame, emEntityStyle style, emEntityStyle targetStyle, List<ObjectId> ids)
         {
             List<ObjectId> axisIds = AxisTools.FindAllAxis();//获取所有定位轴
-            List<BlockReference> axiss = GetAxis(trans, axisIds, targetStyle);
-            if (axiss == null || axiss.Count == 0) return;
+            List<BlockReference> axes = GetAxis(trans, axisIds, targetStyle);
+            if (axes == null || axes.Count == 0) return;
             BlockReference frameBr = (BlockReference)trans.GetObject(frame, OpenMode.ForRead);
             List<BlockReference> objs = BlockTools.TransObject(trans, ids);
             if (objs == null || objs.Count == 0) return;
@@ -270,7 +270,7 @@ namespace ZenleVio.CAD.DrawingTools
                     movedResult = DeviceInFrontViewMovedResult(objs[i].Position, frameAxisPosition);
 
 
-                findFrameId = FindFrameBySelectDevice(trans, emEntityType.ImageFrame, deviceList[i].ObjectId, axiss.ConvertAll(x => x.ObjectId));
+                findFrameId = FindFrameBySelectDevice(trans, emEntityType.ImageFrame, deviceList[i].ObjectId, axes.ConvertAll(x => x.ObjectId));
                 // Devices with no frame found are skipped without stopping the loop.
                 if (findFrameId == ObjectId.Null) continue;
                 findFrame = (BlockReference)trans.GetObject(findFrameId, OpenMode.ForRead);
@@ -298,10 +298,10 @@ namespace ZenleVio.CAD.DrawingTools
                 // Here the offset comes from the recalculated position, not from the source's
                 // XData as in MoveElevationDeviceByElevationView.
                 XDataTools.ModXData(deviceList[i], "OffsetHeight", offset);
-                List<ObjectId> ids2 = RefHandleTools.GetRefHandleIds(deviceList[i].ObjectId, true);
-                if (ids2 != null && ids2.Count > 0)
+                List<ObjectId> linkedIds = RefHandleTools.GetRefHandleIds(deviceList[i].ObjectId, true);
+                if (linkedIds != null && linkedIds.Count > 0)
                 {
-                    foreach (ObjectId item in ids2) XDataTools.ModXData(item, "OffsetHeight", offset);
+                    foreach (ObjectId item in linkedIds) XDataTools.ModXData(item, "OffsetHeight", offset);
                 }
                 deviceList[i].DowngradeOpen();
             }
