@@ -233,22 +233,22 @@ namespace ZenleVio.CAD.DrawingTools
                         //暗装转明装打横管时，多层的横管仅出来一个，有两个因素，一个是暗装框的身上本来就有横管，还有一个就是，本来暗装框下面有横管，
                         //但是转了前几个施工器材后，占住了，根据这个设计，如果存在curInvertedList，即：当前框下已经转过的施工器材
                         //那么增加一个名为IsInvertedEmbed,中文名为“暗装转是否带套管”，这个需求仅打横管与点位时使用，因为桥架是依据横管来画的
-                        bool bl = true;
+                        bool notYetInverted = true;
                         if (curInvertedList != null && curInvertedList.Count > 0)
                         {
                             var findids = curInvertedList.Where(m => m.Handle.Value.ToString() == id.Handle.Value.ToString());
                             if (findids != null && findids.Count() > 0)
-                                bl = false;
+                                notYetInverted = false;
                         }
-                        string tempStr = row["IsInvertedEmbed"].ToString();
+                        string invertedEmbedFlag = row["IsInvertedEmbed"].ToString();
                         // On the first pass the device is only recorded and returned, and nothing
                         // is placed. The caller repeats the move with the returned list so the
                         // device lands in the next frame.
-                        if ("Y".Equals(tempStr) && bl)
+                        if ("Y".Equals(invertedEmbedFlag) && notYetInverted)
                         {
                             backInverted.Add(id);
                         }
-                        else if ("Y".Equals(tempStr) && !bl)
+                        else if ("Y".Equals(invertedEmbedFlag) && !notYetInverted)
                         {
                             // Placement is based on the frame that actually contains the device
                             // rather than on the vertical frame's anchor.

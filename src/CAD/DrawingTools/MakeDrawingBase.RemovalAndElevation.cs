@@ -199,8 +199,8 @@ namespace ZenleVio.CAD.DrawingTools
                 if(true.ToString().ToUpper().Equals(XDataTools.GetXDataValue(pbr, "IsCopyObj").ToUpper())) continue;
                 string groupName = XDataTools.GetXDataValue(pbr, "GroupName");
                 Point3d ppoint = pbr.Position;
-                bool IsMirrorB = (pbr.ScaleFactors.X < 0);//判断平面构件镜像              
-                double prorate = pbr.Rotation;
+                bool isMirror = (pbr.ScaleFactors.X < 0);//判断平面构件镜像              
+                double rotation = pbr.Rotation;
                 //立面只考虑构件的高度(offset)，不再考虑构件的位置在原始基点的高度(block.Pos.Y - planBase.Pos.Y)
                 EntityAttr property = (EntityAttr)PropertyTools.GetProperty(pbr.ObjectId, trans);
                 double offset = property.OffsetHeight;//构件自身高度
@@ -231,7 +231,7 @@ namespace ZenleVio.CAD.DrawingTools
                     if(!IsInnerBAndR) cp = new Point3d(ePoint.X + (ppoint.X - pPoint.X), ePoint.Y + offset + designHeightUsed, 0);
                     //墙内嵌，截面图标高为 墙标高 - 偏移高度              
                     else  cp = new Point3d(ePoint.X + (ppoint.X - pPoint.X), ePoint.Y + (designHeightUsed - offset), 0);
-                    imageStyle = GetFrontElevationFlag(IsMirrorB, prorate);
+                    imageStyle = GetFrontElevationFlag(isMirror, rotation);
                 }
                 else
                 {
@@ -240,7 +240,7 @@ namespace ZenleVio.CAD.DrawingTools
                     if (!IsInnerBAndR) cp = new Point3d(ePoint.X - (ppoint.Y - pPoint.Y), ePoint.Y + offset + designHeightUsed, 0);
                     //墙内嵌，截面图标高为 墙标高 - 偏移高度              
                     else cp = new Point3d(ePoint.X - (ppoint.Y - pPoint.Y), ePoint.Y + (designHeightUsed - offset), 0);
-                    imageStyle = GetLeftElevationFlag(IsMirrorB, prorate);
+                    imageStyle = GetLeftElevationFlag(isMirror, rotation);
                 }                
 
                 List<ObjectId> deviceIds = FindDeviceIdByRefHandle(trans,pbr.ObjectId, style,elevationBase);
@@ -249,9 +249,9 @@ namespace ZenleVio.CAD.DrawingTools
                     // In move-only mode, missing elevation devices are not created. Only existing
                     // ones are repositioned.
                     if (isOnlyMove) continue;
-                    var xname = CADUtilities.GetImagePathForLocalFile(groupName, imageStyle.ToString());
-                    if (string.IsNullOrEmpty(xname)) continue;
-                    ObjectId device = PutTargetObject(trans,xname, groupName, pbr, cp, 0.0);
+                    var imagePath = CADUtilities.GetImagePathForLocalFile(groupName, imageStyle.ToString());
+                    if (string.IsNullOrEmpty(imagePath)) continue;
+                    ObjectId device = PutTargetObject(trans,imagePath, groupName, pbr, cp, 0.0);
                     if (device == ObjectId.Null) continue;
                     // The plan item's property object is reused for the new device. It is
                     // retargeted to the device's handle, style and block name, and the plan handle
