@@ -112,8 +112,7 @@ namespace ZenleVio.CAD.DrawingTools
 					{
 						throw new Exception("取根设备楼层序号异常!" + num5);
 					}
-					int floorIndex2 = num5;
-					int num6 = floorIndex2 + 1;
+					int num6 = num5 + 1;
 					if (num6 > list3.Count - 1)
 					{
 						num6 = list3.Count - 1;
@@ -378,8 +377,7 @@ namespace ZenleVio.CAD.DrawingTools
 					{
 						throw new Exception("取根设备楼层序号异常!" + num5);
 					}
-					int floorIndex2 = num5;
-					int num6 = floorIndex2 + 1;
+					int num6 = num5 + 1;
 					if (num6 > list10.Count - 1)
 					{
 						num6 = list10.Count - 1;

@@ -22,8 +22,7 @@ namespace ZenleVio.CAD.DrawingTools
             y = DevicePoint.Y;
             z = DevicePoint.Z;
 
-            bool isMoveX = false;
-            isMoveX = MidResult[0] != 0;
+            bool isMoveX = MidResult[0] != 0;
 
             if (isMoveX)
             {
@@ -38,8 +37,7 @@ namespace ZenleVio.CAD.DrawingTools
             }
             // Example: a height result of 3500 on a floor at 3000 gives a height of 500.
             Height = MidResult[2] - FloorHeight;
-            var newDeviceBasePoint = new Point3d(x, y, z);
-            return newDeviceBasePoint;
+            return new Point3d(x, y, z);
         }
 
         /// <summary>

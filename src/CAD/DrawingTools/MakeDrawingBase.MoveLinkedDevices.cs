@@ -17,8 +17,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <returns></returns>
         public static ObjectId FindRootObjByRefHandle(ObjectId id)
         {
-            List<ObjectId> objs = null;
-            objs = RefHandleTools.GetRefHandleIds(id, true);
+            List<ObjectId> objs = RefHandleTools.GetRefHandleIds(id, true);
             if (objs == null)
             {
                 return ObjectId.Null;
@@ -27,15 +26,12 @@ namespace ZenleVio.CAD.DrawingTools
             {
                 return ObjectId.Null;
             }
-            IEnumerable<ObjectId> queryobjs = null;
-            ObjectId oid = ObjectId.Null;
-            queryobjs = objs.Where(x => !x.IsNull && !x.IsErased);
+            IEnumerable<ObjectId> queryobjs = objs.Where(x => !x.IsNull && !x.IsErased);
             if (queryobjs == null || queryobjs.Count() == 0)
             {
                 return ObjectId.Null;
             }
-            oid = queryobjs.First();
-            return oid;
+            return queryobjs.First();
         }
 
         /// <summary>
