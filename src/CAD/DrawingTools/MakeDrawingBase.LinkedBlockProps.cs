@@ -24,7 +24,7 @@ namespace ZenleVio.CAD.DrawingTools
                 return;
 
             List<ObjectId> ids_all = new List<ObjectId>();
-            IEnumerable<ObjectId> idsdis = null;
+            IEnumerable<ObjectId> blockIds = null;
 
             List<ObjectId> childids = RefHandleTools.GetRefHandleIds(source, true);
             if (childids == null || childids.Count == 0)
@@ -32,10 +32,10 @@ namespace ZenleVio.CAD.DrawingTools
 
             // The first linked id that opens as a BlockReference is removed before copying. Every
             // id in the query is opened inside the active transaction.
-            idsdis = childids.Where(m => m.IsOk() && m.GetObject(OpenMode.ForRead) is BlockReference);
-            if (idsdis != null && idsdis.Count() > 0)
+            blockIds = childids.Where(m => m.IsOk() && m.GetObject(OpenMode.ForRead) is BlockReference);
+            if (blockIds != null && blockIds.Count() > 0)
             {
-                childids.Remove(idsdis.First());
+                childids.Remove(blockIds.First());
             }
             ids_all.AddRange(childids);
 
