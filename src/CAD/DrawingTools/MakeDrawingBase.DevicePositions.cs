@@ -42,10 +42,10 @@ namespace ZenleVio.CAD.DrawingTools
 
         /// <summary>
         /// 正视图设备基点相对于平面图整图基点移动的距离：dist（width,height）
-        /// 同时也是该构件在高程绘制前图上时，定位基点上对应的移动前的postion
+        /// 同时也是该构件在高程绘制前图上时，定位基点上对应的移动前的position
         /// </summary>
-        /// <param name="DevicePosition">设备基点的postion</param>
-        /// <param name="ElevationBasePoint">高程图基点的postion</param>
+        /// <param name="DevicePosition">设备基点的position</param>
+        /// <param name="ElevationBasePoint">高程图基点的position</param>
         public static double[] DeviceInFrontViewMovedResult(Point3d DevicePosition, Point3d ElevationBasePoint)
         {
             double[] dist = new double[3];
@@ -58,8 +58,8 @@ namespace ZenleVio.CAD.DrawingTools
         /// 左视图设备基点相对于平面图整图基点移动的距离：dist（width,height）
         /// 同时也是该构件在高程绘制前图上时，定位基点上对应的移动前的viewDistance
         /// </summary>
-        /// <param name="DevicePosition">设备基点的postion</param>
-        /// <param name="ElevationBasePoint">高程图基点的postion</param>
+        /// <param name="DevicePosition">设备基点的position</param>
+        /// <param name="ElevationBasePoint">高程图基点的position</param>
         public static double[] DeviceInLeftViewMovedResult(Point3d DevicePosition, Point3d ElevationBasePoint)
         {
             double[] dist = new double[3];
