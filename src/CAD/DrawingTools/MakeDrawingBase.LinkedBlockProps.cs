@@ -20,22 +20,22 @@ namespace ZenleVio.CAD.DrawingTools
         public static void ModifyPropBlockForRefHandle(Transaction trans, ObjectId source)
         {
             //如果不是动态块就不参与计算
-            if (!IsNotDynamic(source, trans))
+            if (!IsDynamicEnabled(source, trans))
                 return;
 
             List<ObjectId> ids_all = new List<ObjectId>();
-            IEnumerable<ObjectId> idsdis = null;
+            IEnumerable<ObjectId> blockIds = null;
 
-            List<ObjectId> childids = RefHandleTools.GetRefHandleIds(source, true) as List<ObjectId>;
+            List<ObjectId> childids = RefHandleTools.GetRefHandleIds(source, true);
             if (childids == null || childids.Count == 0)
                 return;
 
             // The first linked id that opens as a BlockReference is removed before copying. Every
             // id in the query is opened inside the active transaction.
-            idsdis = childids.Where(m => m.IsOk() && m.GetObject(OpenMode.ForRead) is BlockReference);
-            if (idsdis != null && idsdis.Count() > 0)
+            blockIds = childids.Where(m => m.IsOk() && m.GetObject(OpenMode.ForRead) is BlockReference);
+            if (blockIds != null && blockIds.Count() > 0)
             {
-                childids.Remove(idsdis.First());
+                childids.Remove(blockIds.First());
             }
             ids_all.AddRange(childids);
 
@@ -75,7 +75,7 @@ namespace ZenleVio.CAD.DrawingTools
                 return;
 
             List<ObjectId> ids_all = new List<ObjectId>();
-            List<ObjectId> childids = RefHandleTools.GetRefHandleIds(source, true) as List<ObjectId>;
+            List<ObjectId> childids = RefHandleTools.GetRefHandleIds(source, true);
             if (childids == null || childids.Count == 0)
                 return;
 
@@ -89,7 +89,7 @@ namespace ZenleVio.CAD.DrawingTools
             ids_all.AddRange(childids);
 
             List<ObjectId> outids = new List<ObjectId>();
-            var type3 = FSCommon.emEntityStyle.CopyWithDynamic;
+            var copyWithDynamic = FSCommon.emEntityStyle.CopyWithDynamic;
             foreach (ObjectId id in childids)
             {
                 if (id == ObjectId.Null || id.IsErased) //删除的对象
@@ -100,13 +100,13 @@ namespace ZenleVio.CAD.DrawingTools
                 {
                     outids.Add(id);
                 }
-                else if (type3.ToString() == XDataTools.GetXDataValue(source, "DrawingStyle") && type3.ToString() == XDataTools.GetXDataValue(id, "DrawingStyle"))
+                else if (copyWithDynamic.ToString() == XDataTools.GetXDataValue(source, "DrawingStyle") && copyWithDynamic.ToString() == XDataTools.GetXDataValue(id, "DrawingStyle"))
                 {
                     outids.Add(id);
                 }
                 else
                 {
-                    List<ObjectId> subids = RefHandleTools.GetRefHandleIds(id, true) as List<ObjectId>;
+                    List<ObjectId> subids = RefHandleTools.GetRefHandleIds(id, true);
                     // A linked block with no links of its own adds nothing more; the other
                     // children are still gathered.
                     if (subids == null || subids.Count == 0) continue;
@@ -123,7 +123,7 @@ namespace ZenleVio.CAD.DrawingTools
                         if (ids_all.Contains(item))
                             continue;
 
-                        if (type3.ToString() == XDataTools.GetXDataValue(source, "DrawingStyle") && type3.ToString() == XDataTools.GetXDataValue(item, "DrawingStyle"))
+                        if (copyWithDynamic.ToString() == XDataTools.GetXDataValue(source, "DrawingStyle") && copyWithDynamic.ToString() == XDataTools.GetXDataValue(item, "DrawingStyle"))
                         {
                             outids.Add(item);
                         }
@@ -141,8 +141,8 @@ namespace ZenleVio.CAD.DrawingTools
                 if (outids.Contains(child))
                     continue;
 
-                // Parameters are copied only when both source and child pass IsNotDynamic.
-                if (IsNotDynamic(source) && IsNotDynamic(child))
+                // Parameters are copied only when both source and child pass IsDynamicEnabled.
+                if (IsDynamicEnabled(source) && IsDynamicEnabled(child))
                 {
                     ModifyDynamicProp(trans, source, child, true);
                 }
@@ -152,7 +152,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <summary>
         /// 是否参与动态块计算：是动态块，且没有标记IsNotDynamic
         /// </summary>
-        public static bool IsNotDynamic(ObjectId id, Transaction trans)
+        public static bool IsDynamicEnabled(ObjectId id, Transaction trans)
         {
             var br = trans.GetObject(id, OpenMode.ForRead) as BlockReference;
             return br != null && br.IsDynamicBlock && !true.ToString().ToUpper().Equals(XDataTools.GetXDataValue(id, "IsNotDynamic", false).ToUpper());
@@ -161,9 +161,9 @@ namespace ZenleVio.CAD.DrawingTools
         /// <summary>
         /// 是否参与动态块计算（在当前事务中打开对象）
         /// </summary>
-        public static bool IsNotDynamic(ObjectId id)
+        public static bool IsDynamicEnabled(ObjectId id)
         {
-            return IsNotDynamic(id, id.Database.TransactionManager.TopTransaction);
+            return IsDynamicEnabled(id, id.Database.TransactionManager.TopTransaction);
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <summary>
         /// 设置图元块的动态属性
         /// </summary>
-        public static bool SetDynamicProp(Transaction trans, ObjectId target, List<DynamicPropItem> sourceProps, bool isIgnorOrigin = true)
+        public static bool SetDynamicProp(Transaction trans, ObjectId target, List<DynamicPropItem> sourceProps, bool isIgnoreOrigin = true)
         {
             // The target must be a BlockReference, or the cast throws. It is opened for write
             // because its properties are changed in place.

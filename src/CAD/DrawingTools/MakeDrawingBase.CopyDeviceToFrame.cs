@@ -21,7 +21,7 @@ namespace ZenleVio.CAD.DrawingTools
 		/// written. It is empty when the style pair has no branch or the wanted floor is past the
 		/// top.
 		/// </summary>
-		private static List<ObjectId> MakeDevice2Axis2(Transaction trans, ObjectId rootBRId, ObjectId rootFrameBRId, ObjectId srcBRId, ObjectId srcFrameBRId, ref ObjectId newObjId, ObjectId targetFrameBRId, bool isUpperCopy, List<double> allFloorHeights, List<ObjectId> allFrames, List<ObjectId> allElevations, int floorIndex)
+		private static List<ObjectId> CopyDeviceToFrame(Transaction trans, ObjectId rootBRId, ObjectId rootFrameBRId, ObjectId srcBRId, ObjectId srcFrameBRId, ref ObjectId newObjId, ObjectId targetFrameBRId, bool isUpperCopy, List<double> allFloorHeights, List<ObjectId> allFrames, List<ObjectId> allElevations, int floorIndex)
 		{
 			BlockReference blockReference = trans.GetObject(rootBRId, OpenMode.ForRead) as BlockReference;
 			if (blockReference == null)
@@ -57,9 +57,9 @@ namespace ZenleVio.CAD.DrawingTools
 			// Both views are decided by the "DrawingStyle" XData on the frames, not on the blocks.
 			// Enum.Parse throws if that value is missing or is not an emEntityStyle name, so every
 			// frame must carry it.
-			emEntityStyle left = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), XDataTools.GetXDataValue(srcFrameBRId, "DrawingStyle", false));
-			emEntityStyle left2 = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), XDataTools.GetXDataValue(targetFrameBRId, "DrawingStyle", false));
-			if (left == emEntityStyle.PlaneGraph)
+			emEntityStyle srcFrameStyle = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), XDataTools.GetXDataValue(srcFrameBRId, "DrawingStyle", false));
+			emEntityStyle targetFrameStyle = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), XDataTools.GetXDataValue(targetFrameBRId, "DrawingStyle", false));
+			if (srcFrameStyle == emEntityStyle.PlaneGraph)
 			{
 				//在平面复制
 				double num = blockReference3.Position.X - blockReference4.Position.X;
@@ -102,18 +102,17 @@ namespace ZenleVio.CAD.DrawingTools
 				{
 					List<BlockReference> list2 = (from d in allFrames
 												  select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-					List<i<double, ObjectId, BlockReference>> list3 = (from b in list2
-																	   select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-					list3 = list3.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+					List<HeightItem<double, ObjectId, BlockReference>> list3 = (from b in list2
+																	   select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					list3 = list3.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 					// The root frame must be one of allFrames, or the floor order cannot be found
 					// and the copy is aborted.
-					int num5 = list3.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == rootFrameBRId);
+					int num5 = list3.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == rootFrameBRId);
 					if (num5 < 0)
 					{
 						throw new Exception("取根设备楼层序号异常!" + num5);
 					}
-					int floorIndex2 = num5;
-					int num6 = floorIndex2 + 1;
+					int num6 = num5 + 1;
 					if (num6 > list3.Count - 1)
 					{
 						num6 = list3.Count - 1;
@@ -121,7 +120,7 @@ namespace ZenleVio.CAD.DrawingTools
 					//多层携带设备高度
 					num4 = list3[num6].H;
 				}
-				if (left2 == emEntityStyle.PlaneGraph)
+				if (targetFrameStyle == emEntityStyle.PlaneGraph)
 				{
 					// BlockTransform also carries the translation. It is set first so the copy
 					// takes the source's rotation, scale and mirror, and the next line then
@@ -136,7 +135,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.HoleGraph)
+				else if (targetFrameStyle == emEntityStyle.HoleGraph)
 				{
 					EntityAttr entityAttr = PropertyTools.GetProperty(blockReference5.ObjectId, trans) as EntityAttr;
 					// Unless the element is marked for vertical copy, the target frame is
@@ -147,15 +146,15 @@ namespace ZenleVio.CAD.DrawingTools
 					{
 						List<BlockReference> list4 = (from d in allFrames
 													  select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-						List<i<double, ObjectId, BlockReference>> list5 = (from b in list4
-																		   select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-						list5 = list5.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+						List<HeightItem<double, ObjectId, BlockReference>> list5 = (from b in list4
+																		   select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						list5 = list5.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 						List<BlockReference> list6 = (from d in allElevations
 													  select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-						List<i<double, ObjectId, BlockReference>> list7 = (from b in list6
-																		   select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-						list7 = list7.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
-						int num7 = list5.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == srcFrameBRId);
+						List<HeightItem<double, ObjectId, BlockReference>> list7 = (from b in list6
+																		   select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						list7 = list7.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						int num7 = list5.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == srcFrameBRId);
 						if (num7 < 0)
 						{
 							throw new Exception("计算根设备所在轴网异常!" + num7);
@@ -186,7 +185,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.FrontElevation)
+				else if (targetFrameStyle == emEntityStyle.FrontElevation)
 				{
 					BaseAttr property6 = PropertyTools.GetProperty(newObjId, trans);
 					string blockName = property6.BlockName;
@@ -270,7 +269,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.LeftElevation)
+				else if (targetFrameStyle == emEntityStyle.LeftElevation)
 				{
 					BaseAttr property9 = PropertyTools.GetProperty(newObjId, trans);
 					string blockName2 = property9.BlockName;
@@ -338,7 +337,7 @@ namespace ZenleVio.CAD.DrawingTools
 					return list;
 				}
 			}
-			else if (left == emEntityStyle.HoleGraph)
+			else if (srcFrameStyle == emEntityStyle.HoleGraph)
 			{
 				double num = blockReference3.Position.X - blockReference4.Position.X;
 				double num2 = blockReference3.Position.Y - blockReference4.Position.Y;
@@ -370,16 +369,15 @@ namespace ZenleVio.CAD.DrawingTools
 				{
 					List<BlockReference> list9 = (from d in allFrames
 												  select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-					List<i<double, ObjectId, BlockReference>> list10 = (from b in list9
-																		select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-					list10 = list10.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
-					int num5 = list10.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == rootFrameBRId);
+					List<HeightItem<double, ObjectId, BlockReference>> list10 = (from b in list9
+																		select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					list10 = list10.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					int num5 = list10.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == rootFrameBRId);
 					if (num5 < 0)
 					{
 						throw new Exception("取根设备楼层序号异常!" + num5);
 					}
-					int floorIndex2 = num5;
-					int num6 = floorIndex2 + 1;
+					int num6 = num5 + 1;
 					if (num6 > list10.Count - 1)
 					{
 						num6 = list10.Count - 1;
@@ -387,24 +385,24 @@ namespace ZenleVio.CAD.DrawingTools
 					//多层携带设备高度
 					num4 = list10[num6].H;
 				}
-				if (left2 == emEntityStyle.PlaneGraph)
+				if (targetFrameStyle == emEntityStyle.PlaneGraph)
 				{
 					EntityAttr entityAttr = PropertyTools.GetProperty(blockReference5.ObjectId, trans) as EntityAttr;
 					if (!entityAttr.IsCopyVirtical)
 					{
 						List<BlockReference> list11 = (from d in allFrames
 													   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-						List<i<double, ObjectId, BlockReference>> list12 = (from b in list11
-																			select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-						list12 = list12.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+						List<HeightItem<double, ObjectId, BlockReference>> list12 = (from b in list11
+																			select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						list12 = list12.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 						List<BlockReference> list13 = (from d in allElevations
 													   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-						List<i<double, ObjectId, BlockReference>> list14 = (from b in list13
-																			select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-						list14 = list14.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+						List<HeightItem<double, ObjectId, BlockReference>> list14 = (from b in list13
+																			select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						list14 = list14.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 						// Here the source frame is located by rank among the elevations, and the
 						// plan frame is taken at that rank, or one rank lower for an upward copy.
-						int num7 = list14.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == srcFrameBRId);
+						int num7 = list14.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == srcFrameBRId);
 						if (num7 < 0)
 						{
 							throw new Exception("计算根设备洞孔所在轴网异常!" + num7);
@@ -432,22 +430,22 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.HoleGraph)
+				else if (targetFrameStyle == emEntityStyle.HoleGraph)
 				{
 					EntityAttr entityAttr2 = PropertyTools.GetProperty(blockReference5.ObjectId, trans) as EntityAttr;
 					if (!entityAttr2.IsCopyVirtical)
 					{
 						List<BlockReference> list15 = (from d in allFrames
 													   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-						List<i<double, ObjectId, BlockReference>> list16 = (from b in list15
-																			select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-						list16 = list16.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+						List<HeightItem<double, ObjectId, BlockReference>> list16 = (from b in list15
+																			select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						list16 = list16.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 						List<BlockReference> list17 = (from d in allElevations
 													   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-						List<i<double, ObjectId, BlockReference>> list18 = (from b in list17
-																			select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-						list18 = list18.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
-						int num8 = list16.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == srcFrameBRId);
+						List<HeightItem<double, ObjectId, BlockReference>> list18 = (from b in list17
+																			select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						list18 = list18.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
+						int num8 = list16.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == srcFrameBRId);
 						if (num8 < 0)
 						{
 							throw new Exception("计算根设备所在轴网异常!" + num8);
@@ -476,7 +474,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.FrontElevation)
+				else if (targetFrameStyle == emEntityStyle.FrontElevation)
 				{
 					BaseAttr property8 = PropertyTools.GetProperty(blockReference5.ObjectId, trans);
 					string blockName = property8.BlockName;
@@ -527,7 +525,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.LeftElevation)
+				else if (targetFrameStyle == emEntityStyle.LeftElevation)
 				{
 					BaseAttr property9 = PropertyTools.GetProperty(blockReference5.ObjectId, trans);
 					string blockName2 = property9.BlockName;
@@ -575,12 +573,12 @@ namespace ZenleVio.CAD.DrawingTools
 					return list;
 				}
 			}
-			else if (left == emEntityStyle.FrontElevation)
+			else if (srcFrameStyle == emEntityStyle.FrontElevation)
 			{
 				// The root's attributes supply the floor and height for every copy made out of an
 				// elevation.
 				EntityAttr entityAttr13 = PropertyTools.GetProperty(rootBRId, trans) as EntityAttr;
-				if (left2 == emEntityStyle.FrontElevation)
+				if (targetFrameStyle == emEntityStyle.FrontElevation)
 				{
 					blockReference5.BlockTransform = blockReference3.BlockTransform;
 					// Within the same kind of elevation, the copy keeps the source's full offset
@@ -595,7 +593,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.LeftElevation)
+				else if (targetFrameStyle == emEntityStyle.LeftElevation)
 				{
 					// Between front and left elevation, the horizontal axes differ. Only the
 					// height (Y) is carried over, and the copy keeps its own X and a Z of 0.
@@ -609,13 +607,13 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.PlaneGraph)
+				else if (targetFrameStyle == emEntityStyle.PlaneGraph)
 				{
 					List<BlockReference> list16 = (from d in allFrames
 												   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-					List<i<double, ObjectId, BlockReference>> list17 = (from b in list16
-																		select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-					list17 = list17.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+					List<HeightItem<double, ObjectId, BlockReference>> list17 = (from b in list16
+																		select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					list17 = list17.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 					double num7 = blockReference3.Position.X - blockReference4.Position.X;
 					// The plane-graph Y offset is taken from where the copy already sits relative
 					// to the target frame. An elevation has no plan Y to supply it.
@@ -665,7 +663,7 @@ namespace ZenleVio.CAD.DrawingTools
 						// A non-root copy lands floorIndex floors away from the target frame's
 						// rank. A negative result aborts. A result past the top floor returns
 						// without moving anything.
-						int num10 = list17.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
+						int num10 = list17.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
 						num10 += floorIndex;
 						if (num10 < 0)
 						{
@@ -689,16 +687,16 @@ namespace ZenleVio.CAD.DrawingTools
 						list.Add(newObjId);
 					}
 				}
-				else if (left2 == emEntityStyle.HoleGraph)
+				else if (targetFrameStyle == emEntityStyle.HoleGraph)
 				{
 					List<BlockReference> list22 = (from d in allElevations
 												   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-					List<i<double, ObjectId, BlockReference>> list23 = (from b in list22
-																		select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-					list23 = list23.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+					List<HeightItem<double, ObjectId, BlockReference>> list23 = (from b in list22
+																		select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					list23 = list23.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 					double num = blockReference3.Position.X - blockReference4.Position.X;
 					double num2 = blockReference5.Position.Y - blockReference6.Position.Y;
-					int num5 = list23.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
+					int num5 = list23.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
 					num5 += floorIndex;
 					if (num5 < 0)
 					{
@@ -722,10 +720,10 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 				}
 			}
-			else if (left == emEntityStyle.LeftElevation)
+			else if (srcFrameStyle == emEntityStyle.LeftElevation)
 			{
 				EntityAttr entityAttr19 = PropertyTools.GetProperty(rootBRId, trans) as EntityAttr;
-				if (left2 == emEntityStyle.LeftElevation)
+				if (targetFrameStyle == emEntityStyle.LeftElevation)
 				{
 					blockReference5.BlockTransform = blockReference3.BlockTransform;
 					blockReference5.Position = blockReference6.Position + (blockReference3.Position - blockReference4.Position);
@@ -738,7 +736,7 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.FrontElevation)
+				else if (targetFrameStyle == emEntityStyle.FrontElevation)
 				{
 					blockReference5.Position = new Point3d(blockReference5.Position.X, blockReference6.Position.Y + blockReference3.Position.Y - blockReference4.Position.Y, 0.0);
 					EntityAttr entityAttr2 = PropertyTools.GetProperty(newObjId, trans) as EntityAttr;
@@ -750,13 +748,13 @@ namespace ZenleVio.CAD.DrawingTools
 					list.Add(newObjId);
 					return list;
 				}
-				else if (left2 == emEntityStyle.PlaneGraph)
+				else if (targetFrameStyle == emEntityStyle.PlaneGraph)
 				{
 					List<BlockReference> list20 = (from d in allFrames
 												   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-					List<i<double, ObjectId, BlockReference>> list21 = (from b in list20
-																		select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-					list21 = list21.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+					List<HeightItem<double, ObjectId, BlockReference>> list21 = (from b in list20
+																		select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					list21 = list21.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 					double x = blockReference5.Position.X - blockReference6.Position.X;
 					// Left elevation X corresponds to plan Y with its sign reversed, so the plan Y
 					// is the frame X minus the source X.
@@ -796,7 +794,7 @@ namespace ZenleVio.CAD.DrawingTools
 					}
 					else
 					{
-						int num8 = list21.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
+						int num8 = list21.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
 						num8 += floorIndex;
 						if (num8 < 0)
 						{
@@ -819,16 +817,16 @@ namespace ZenleVio.CAD.DrawingTools
 						list.Add(newObjId);
 					}
 				}
-				else if (left2 == emEntityStyle.HoleGraph)
+				else if (targetFrameStyle == emEntityStyle.HoleGraph)
 				{
 					List<BlockReference> list24 = (from d in allElevations
 												   select trans.GetObject(d, OpenMode.ForRead) as BlockReference).ToList<BlockReference>();
-					List<i<double, ObjectId, BlockReference>> list25 = (from b in list24
-																		select new i<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<i<double, ObjectId, BlockReference>>();
-					list25 = list25.OrderBy((i<double, ObjectId, BlockReference> v) => v.H).ToList<i<double, ObjectId, BlockReference>>();
+					List<HeightItem<double, ObjectId, BlockReference>> list25 = (from b in list24
+																		select new HeightItem<double, ObjectId, BlockReference>(XDataTools.GetXDataDouble(b.ObjectId, "DesignHeight"), b.ObjectId, b)).ToList<HeightItem<double, ObjectId, BlockReference>>();
+					list25 = list25.OrderBy((HeightItem<double, ObjectId, BlockReference> v) => v.H).ToList<HeightItem<double, ObjectId, BlockReference>>();
 					double x2 = blockReference5.Position.X - blockReference6.Position.X;
 					double y2 = blockReference4.Position.X - blockReference3.Position.X;
-					int num9 = list25.FindIndex((i<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
+					int num9 = list25.FindIndex((HeightItem<double, ObjectId, BlockReference> v) => v.BR.ObjectId == blockReference6.ObjectId);
 					num9 += floorIndex;
 					if (num9 < 0)
 					{

@@ -37,8 +37,8 @@ namespace ZenleVio.CAD.DrawingTools
             if (objs == null || objs.Count == 0) return;
             BlockReference frameBr = (BlockReference)trans.GetObject(frame, OpenMode.ForRead);
             List<ObjectId> axisIds = AxisTools.FindAllAxis();//获取所有定位轴
-            List<BlockReference> axiss = GetAxis(trans, axisIds, targetStyle);
-            if (axiss == null || axiss.Count == 0) return;
+            List<BlockReference> axes = GetAxis(trans, axisIds, targetStyle);
+            if (axes == null || axes.Count == 0) return;
             #endregion
 
             List<BlockReference> deviceList = new List<BlockReference>();
@@ -73,9 +73,9 @@ namespace ZenleVio.CAD.DrawingTools
             for (int i = 0; i < deviceList.Count; i++)//响应修改设备列表获取对应轴，通过轴找图框，计算增量，重定位标高位置
             {
                 if (deviceList[i] == null) { continue; }
-                findFrameId = FindFrameBySelectDevice(trans, emEntityType.ImageFrame, deviceList[i].ObjectId, axiss.ConvertAll(x => x.ObjectId));
+                findFrameId = FindFrameBySelectDevice(trans, emEntityType.ImageFrame, deviceList[i].ObjectId, axes.ConvertAll(x => x.ObjectId));
                 // Devices with no frame found are skipped without stopping the loop, as in
-                // MoveVirticalViewByElevationDevice.
+                // MoveVerticalViewByElevationDevice.
                 if (findFrameId == ObjectId.Null) continue;
                 findFrame = (BlockReference)trans.GetObject(findFrameId, OpenMode.ForRead);
                 if (!deviceList[i].IsWriteEnabled) deviceList[i].UpgradeOpen();
@@ -98,10 +98,10 @@ namespace ZenleVio.CAD.DrawingTools
                 // OffsetHeight is copied from the source device, and then to every object linked
                 // by RefHandle, so all views record the same offset.
                 XDataTools.ModXData(deviceList[i], "OffsetHeight", XDataTools.GetXDataValue(objs[i], "OffsetHeight"));
-                List<ObjectId> ids2 = RefHandleTools.GetRefHandleIds(deviceList[i].ObjectId, true);
-                if (ids2 != null && ids2.Count > 0)
+                List<ObjectId> linkedIds = RefHandleTools.GetRefHandleIds(deviceList[i].ObjectId, true);
+                if (linkedIds != null && linkedIds.Count > 0)
                 {
-                    foreach (ObjectId item in ids2) XDataTools.ModXData(item, "OffsetHeight", XDataTools.GetXDataValue(objs[i], "OffsetHeight"));
+                    foreach (ObjectId item in linkedIds) XDataTools.ModXData(item, "OffsetHeight", XDataTools.GetXDataValue(objs[i], "OffsetHeight"));
                 }
                 // The device is downgraded before ModifyDynamicProp runs, and that call opens the
                 // two blocks by id on its own.
@@ -121,7 +121,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="ids">需要修改的定位轴、设备、图框id列表</param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void MoveVirticalDeviceByVirticalView(Transaction trans, ObjectId frame, emEntityStyle style, List<ObjectId> ids)
+        public static void MoveVerticalDeviceByVerticalView(Transaction trans, ObjectId frame, emEntityStyle style, List<ObjectId> ids)
         {
             List<ObjectId> axisIds = AxisTools.FindAllAxis(emEntityStyle.ElevationView, emEntityType.ImageFrame);//获取所有标高定位轴
             if (axisIds.Count == 0) throw new System.Exception(Internationalize.GetResourceString("ERR_NOTFRAME"));
@@ -188,16 +188,16 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="style">绘图样式</param>
         /// <param name="ids">需要修改的id列表</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void MoveElevationDeviceByVirticalView(Transaction trans, ObjectId frame, emEntityStyle style, List<ObjectId> ids, List<DynamicItem> dynamicItems, bool isOnlyMove = false)
+        public static void MoveElevationDeviceByVerticalView(Transaction trans, ObjectId frame, emEntityStyle style, List<ObjectId> ids, List<DynamicItem> dynamicItems, bool isOnlyMove = false)
         {
             #region 检查参数
             string designHeightValue = XDataTools.GetXDataValue(frame, "DesignHeight");//检查设标高的值
             // Without a DesignHeight on the vertical frame there is no reference height, so
             // nothing is moved. The value must parse as a double, or double.Parse throws.
             if (string.IsNullOrEmpty(designHeightValue)) return;
-            List<ObjectId> axissIds = AxisTools.FindAllAxis();//找到所有标高视图的轴
-            List<BlockReference> axiss = GetAxis(trans, axissIds, style);
-            if (axiss == null || axiss.Count == 0) return;
+            List<ObjectId> axisIds = AxisTools.FindAllAxis();//找到所有标高视图的轴
+            List<BlockReference> axes = GetAxis(trans, axisIds, style);
+            if (axes == null || axes.Count == 0) return;
             BlockReference vframe = (BlockReference)trans.GetObject(frame, OpenMode.ForRead);
             List<BlockReference> objs = BlockTools.TransObject(trans, ids);
             if (objs == null || objs.Count == 0) return;
@@ -206,7 +206,7 @@ namespace ZenleVio.CAD.DrawingTools
 
             // Each elevation-view axis is handled on its own. dynamicItems is passed by ref, so
             // changes made for one axis are visible to the next.
-            foreach (BlockReference item in axiss)//响应修改设备列表获取对应轴，通过轴找图框，计算重新定位标高位置
+            foreach (BlockReference item in axes)//响应修改设备列表获取对应轴，通过轴找图框，计算重新定位标高位置
             {
                 PutAndMoveElevationDeviceByFloor(trans, style, objs, double.Parse(designHeightValue), vframe, item, ref dynamicItems, isOnlyMove);
             }
@@ -220,11 +220,11 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="style"></param>
         /// <param name="ids"></param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void MoveVirticalViewByElevationDevice(Transaction trans, ObjectId frame, emEntityStyle style, emEntityStyle targetStyle, List<ObjectId> ids)
+        public static void MoveVerticalViewByElevationDevice(Transaction trans, ObjectId frame, emEntityStyle style, emEntityStyle targetStyle, List<ObjectId> ids)
         {
             List<ObjectId> axisIds = AxisTools.FindAllAxis();//获取所有定位轴
-            List<BlockReference> axiss = GetAxis(trans, axisIds, targetStyle);
-            if (axiss == null || axiss.Count == 0) return;
+            List<BlockReference> axes = GetAxis(trans, axisIds, targetStyle);
+            if (axes == null || axes.Count == 0) return;
             BlockReference frameBr = (BlockReference)trans.GetObject(frame, OpenMode.ForRead);
             List<BlockReference> objs = BlockTools.TransObject(trans, ids);
             if (objs == null || objs.Count == 0) return;
@@ -257,7 +257,7 @@ namespace ZenleVio.CAD.DrawingTools
             ObjectId findFrameId = ObjectId.Null;
             BlockReference findFrame = null;
             double[] movedResult = null;
-            Point3d deviceNewPositon = Point3d.Origin;
+            Point3d deviceNewPosition = Point3d.Origin;
             double offset = 0;
             for (int i = 0; i < deviceList.Count; i++)//响应修改设备列表获取对应轴，通过轴找图框，计算增量，重定位标高位置
             {
@@ -270,7 +270,7 @@ namespace ZenleVio.CAD.DrawingTools
                     movedResult = DeviceInFrontViewMovedResult(objs[i].Position, frameAxisPosition);
 
 
-                findFrameId = FindFrameBySelectDevice(trans, emEntityType.ImageFrame, deviceList[i].ObjectId, axiss.ConvertAll(x => x.ObjectId));
+                findFrameId = FindFrameBySelectDevice(trans, emEntityType.ImageFrame, deviceList[i].ObjectId, axes.ConvertAll(x => x.ObjectId));
                 // Devices with no frame found are skipped without stopping the loop.
                 if (findFrameId == ObjectId.Null) continue;
                 findFrame = (BlockReference)trans.GetObject(findFrameId, OpenMode.ForRead);
@@ -289,19 +289,19 @@ namespace ZenleVio.CAD.DrawingTools
 
                 // A device without a design height is skipped; later devices are still moved.
                 if (string.IsNullOrEmpty(designHeightValue)) continue;
-                deviceNewPositon = GetDeviceNewPositionForElevationMoved(deviceList[i].Position, framePosition, movedResult, double.Parse(designHeightValue), out offset);
+                deviceNewPosition = GetDeviceNewPositionForElevationMoved(deviceList[i].Position, framePosition, movedResult, double.Parse(designHeightValue), out offset);
                 // The device is opened for write only when it is not already writable;
                 // DowngradeOpen then returns it to read so the transaction keeps going on
                 // read-opened objects.
                 if (!deviceList[i].IsWriteEnabled) deviceList[i].UpgradeOpen();
-                deviceList[i].Position = deviceNewPositon;
+                deviceList[i].Position = deviceNewPosition;
                 // Here the offset comes from the recalculated position, not from the source's
                 // XData as in MoveElevationDeviceByElevationView.
                 XDataTools.ModXData(deviceList[i], "OffsetHeight", offset);
-                List<ObjectId> ids2 = RefHandleTools.GetRefHandleIds(deviceList[i].ObjectId, true);
-                if (ids2 != null && ids2.Count > 0)
+                List<ObjectId> linkedIds = RefHandleTools.GetRefHandleIds(deviceList[i].ObjectId, true);
+                if (linkedIds != null && linkedIds.Count > 0)
                 {
-                    foreach (ObjectId item in ids2) XDataTools.ModXData(item, "OffsetHeight", offset);
+                    foreach (ObjectId item in linkedIds) XDataTools.ModXData(item, "OffsetHeight", offset);
                 }
                 deviceList[i].DowngradeOpen();
             }

@@ -22,8 +22,7 @@ namespace ZenleVio.CAD.DrawingTools
             y = DevicePoint.Y;
             z = DevicePoint.Z;
 
-            bool isMoveX = false;
-            isMoveX = MidResult[0] != 0;
+            bool isMoveX = MidResult[0] != 0;
 
             if (isMoveX)
             {
@@ -38,16 +37,15 @@ namespace ZenleVio.CAD.DrawingTools
             }
             // Example: a height result of 3500 on a floor at 3000 gives a height of 500.
             Height = MidResult[2] - FloorHeight;
-            var newDeviceBasePoint = new Point3d(x, y, z);
-            return newDeviceBasePoint;
+            return new Point3d(x, y, z);
         }
 
         /// <summary>
         /// 正视图设备基点相对于平面图整图基点移动的距离：dist（width,height）
-        /// 同时也是该构件在高程绘制前图上时，定位基点上对应的移动前的postion
+        /// 同时也是该构件在高程绘制前图上时，定位基点上对应的移动前的position
         /// </summary>
-        /// <param name="DevicePosition">设备基点的postion</param>
-        /// <param name="ElevationBasePoint">高程图基点的postion</param>
+        /// <param name="DevicePosition">设备基点的position</param>
+        /// <param name="ElevationBasePoint">高程图基点的position</param>
         public static double[] DeviceInFrontViewMovedResult(Point3d DevicePosition, Point3d ElevationBasePoint)
         {
             double[] dist = new double[3];
@@ -60,8 +58,8 @@ namespace ZenleVio.CAD.DrawingTools
         /// 左视图设备基点相对于平面图整图基点移动的距离：dist（width,height）
         /// 同时也是该构件在高程绘制前图上时，定位基点上对应的移动前的viewDistance
         /// </summary>
-        /// <param name="DevicePosition">设备基点的postion</param>
-        /// <param name="ElevationBasePoint">高程图基点的postion</param>
+        /// <param name="DevicePosition">设备基点的position</param>
+        /// <param name="ElevationBasePoint">高程图基点的position</param>
         public static double[] DeviceInLeftViewMovedResult(Point3d DevicePosition, Point3d ElevationBasePoint)
         {
             double[] dist = new double[3];

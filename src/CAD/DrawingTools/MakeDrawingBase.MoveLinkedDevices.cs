@@ -17,8 +17,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <returns></returns>
         public static ObjectId FindRootObjByRefHandle(ObjectId id)
         {
-            List<ObjectId> objs = null;
-            objs = RefHandleTools.GetRefHandleIds(id, true);
+            List<ObjectId> objs = RefHandleTools.GetRefHandleIds(id, true);
             if (objs == null)
             {
                 return ObjectId.Null;
@@ -27,15 +26,12 @@ namespace ZenleVio.CAD.DrawingTools
             {
                 return ObjectId.Null;
             }
-            IEnumerable<ObjectId> queryobjs = null;
-            ObjectId oid = ObjectId.Null;
-            queryobjs = objs.Where(x => !x.IsNull && !x.IsErased);
+            IEnumerable<ObjectId> queryobjs = objs.Where(x => !x.IsNull && !x.IsErased);
             if (queryobjs == null || queryobjs.Count() == 0)
             {
                 return ObjectId.Null;
             }
-            oid = queryobjs.First();
-            return oid;
+            return queryobjs.First();
         }
 
         /// <summary>
@@ -50,18 +46,18 @@ namespace ZenleVio.CAD.DrawingTools
             var otherlist = AxisTools.FindOtherAxis();
             // Floors sorted by the text of FloorNo, so order follows string comparison of the
             // floor codes rather than a parsed number.
-            var axis400 = alllist.Where(x => !x.IsNull && !x.IsErased).OrderBy(x => XDataTools.GetXDataValue(x, "FloorNo")).ToList();
+            var floorFrames = alllist.Where(x => !x.IsNull && !x.IsErased).OrderBy(x => XDataTools.GetXDataValue(x, "FloorNo")).ToList();
             // Same floor list without entries whose FloorNo is "00904-99"; SceneDIM copies count
-            // floor offsets against this list, DIM copies against axis400.
-            var axis400_nocellar = alllist.Where(x => !x.IsNull && !x.IsErased && !XDataTools.GetXDataValue(x, "FloorNo").Equals("00904-99")).OrderBy(x => XDataTools.GetXDataValue(x, "FloorNo")).ToList();
+            // floor offsets against this list, DIM copies against floorFrames.
+            var floorFramesNoRoof = alllist.Where(x => !x.IsNull && !x.IsErased && !XDataTools.GetXDataValue(x, "FloorNo").Equals("00904-99")).OrderBy(x => XDataTools.GetXDataValue(x, "FloorNo")).ToList();
             var floorExt = AxisDrawingTools.GetFloorElevations(trans);
             // When the last sorted floor is not "00904-99", its design height plus floor height is
             // added to floorExt as one more elevation above the top floor. double.Parse throws on
             // a missing or non-numeric value, and Last() throws when no floor frame exists.
-            if (!"00904-99".Equals(XDataTools.GetXDataValue(axis400.Last(), "FloorNo")))
+            if (!"00904-99".Equals(XDataTools.GetXDataValue(floorFrames.Last(), "FloorNo")))
             {
-                var designheightLast = double.Parse(XDataTools.GetXDataValue(axis400.Last(), "DesignHeight"));
-                var floorheightLast = double.Parse((XDataTools.GetXDataValue(axis400.Last(), "FloorHeight")));
+                var designheightLast = double.Parse(XDataTools.GetXDataValue(floorFrames.Last(), "DesignHeight"));
+                var floorheightLast = double.Parse((XDataTools.GetXDataValue(floorFrames.Last(), "FloorHeight")));
                 floorExt.Add(designheightLast + floorheightLast);
             }
             List<ObjectId> ids = null;
@@ -78,7 +74,7 @@ namespace ZenleVio.CAD.DrawingTools
 
             // Offset carried between copies of the same device; it is reset for each edited device
             // and set only after a copy that matched the isSameDevice test has been moved.
-            int diff1 = 0;   //判断同楼层楼变数
+            int sameDeviceFloorDiff = 0;   //判断同楼层楼变数
 
             bool isSameDevice = false;
             string  sameDeviceFloorNo = null;
@@ -132,7 +128,7 @@ namespace ZenleVio.CAD.DrawingTools
                     int floorDiff = 0;
                     // Per-device state is reset so values from the previous selected device do not
                     // leak into this one.
-                    diff1 = 0;
+                    sameDeviceFloorDiff = 0;
                     isSameDevice = false;
                     sameDeviceFloorNo = string.Empty;
 
@@ -144,12 +140,12 @@ namespace ZenleVio.CAD.DrawingTools
                     {
                         if (emEntityStyle.DIM.ToString().Equals(XDataTools.GetXDataValue(myObjectId, "DrawingStyle")))
                         {
-                            floorDiff = DeviceDrawingTools.CalcFloorDiff2(trans, axis400, existDeviceFloorNo, nodeFloorNo);
+                            floorDiff = DeviceDrawingTools.CalcFloorDiffInFrames(trans, floorFrames, existDeviceFloorNo, nodeFloorNo);
 
                         }
                         if (emEntityStyle.SceneDIM.ToString().Equals(XDataTools.GetXDataValue(myObjectId, "DrawingStyle")))
                         {
-                            floorDiff = DeviceDrawingTools.CalcFloorDiff2(trans, axis400_nocellar, existDeviceFloorNo, nodeFloorNo);
+                            floorDiff = DeviceDrawingTools.CalcFloorDiffInFrames(trans, floorFramesNoRoof, existDeviceFloorNo, nodeFloorNo);
 
                         }
                     }
@@ -182,14 +178,14 @@ namespace ZenleVio.CAD.DrawingTools
                         // such floor is skipped.
                         if (emEntityStyle.DIM.ToString().Equals(XDataTools.GetXDataValue(oid, "DrawingStyle")))
                         {
-                            nodeFrameoid = DeviceDrawingTools.CalcFloorFromDiff(trans, axis400, XDataTools.GetXDataValue(nodeFrameoid, "FloorNo"), floorDiff);
+                            nodeFrameoid = DeviceDrawingTools.CalcFloorFromDiff(trans, floorFrames, XDataTools.GetXDataValue(nodeFrameoid, "FloorNo"), floorDiff);
                             if (nodeFrameoid == ObjectId.Null) continue;
                         }
 
                         if (emEntityStyle.SceneDIM.ToString().Equals(XDataTools.GetXDataValue(oid, "DrawingStyle")))
                         {
 
-                            nodeFrameoid = DeviceDrawingTools.CalcFloorFromDiff(trans, axis400_nocellar, XDataTools.GetXDataValue(nodeFrameoid, "FloorNo"), floorDiff);
+                            nodeFrameoid = DeviceDrawingTools.CalcFloorFromDiff(trans, floorFramesNoRoof, XDataTools.GetXDataValue(nodeFrameoid, "FloorNo"), floorDiff);
                             if (nodeFrameoid == ObjectId.Null) continue;
                         }
 
@@ -208,16 +204,16 @@ namespace ZenleVio.CAD.DrawingTools
                             isSameDevice = true;
                             sameDeviceFloorNo = XDataTools.GetXDataValue(targetDeviceOid, "FloorNo");
                         }
-                        // MakeDevice2Axis2 may replace targetDeviceOid through ref, so the
+                        // CopyDeviceToFrame may replace targetDeviceOid through ref, so the
                         // dynamic-property and floor reads below use the device it returns.
-                        DYMDeviceIds = MakeDevice2Axis2(trans, existDeviceOid, existDeviceTargetFrameOid, myObjectId, targetFrameOid, ref targetDeviceOid, nodeFrameoid, isdym, floorExt, axis400, axis400_nocellar, diff1);
+                        DYMDeviceIds = CopyDeviceToFrame(trans, existDeviceOid, existDeviceTargetFrameOid, myObjectId, targetFrameOid, ref targetDeviceOid, nodeFrameoid, isdym, floorExt, floorFrames, floorFramesNoRoof, sameDeviceFloorDiff);
                         if(isModifyDynamic) ModifyDynamicProp(trans, myObjectId, targetDeviceOid);
                         BinDrawingTools.ModifyBinDynamicProp(trans, DYMDeviceIds);
                         if (isSameDevice)
                         {
                             // The reference device's floor change becomes the offset passed to the
                             // remaining copies of this edited device.
-                            diff1 = DeviceDrawingTools.CalcFloorDiff(sameDeviceFloorNo, XDataTools.GetXDataValue(targetDeviceOid, "FloorNo"));
+                            sameDeviceFloorDiff = DeviceDrawingTools.CalcFloorDiff(sameDeviceFloorNo, XDataTools.GetXDataValue(targetDeviceOid, "FloorNo"));
                             isSameDevice = false;
                         }
 

@@ -68,7 +68,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="trans"></param>
         /// <param name="target"></param>
         /// <param name="sourceProps"></param>
-        public static bool SetDynamicProp(Transaction trans, ObjectId target, DynamicBlockReferencePropertyCollection sourceProps, bool isIgnorOrigin = true)
+        public static bool SetDynamicProp(Transaction trans, ObjectId target, DynamicBlockReferencePropertyCollection sourceProps, bool isIgnoreOrigin = true)
         {
             // A block whose IsNotDynamic XData equals "TRUE", ignoring case, is left untouched and
             // reported as false. Any other value, or no value, lets the update run.
@@ -133,9 +133,9 @@ namespace ZenleVio.CAD.DrawingTools
                         // moves on. One bad property never stops the rest.
                         try
                         {
-                            // With isIgnorOrigin set, Origin entries on the source are never
+                            // With isIgnoreOrigin set, Origin entries on the source are never
                             // copied onto the target.
-                            if (isIgnorOrigin && ("Origin".Equals(target_p.PropertyName) || "Origin".Equals(source.PropertyName)))
+                            if (isIgnoreOrigin && ("Origin".Equals(target_p.PropertyName) || "Origin".Equals(source.PropertyName)))
                             {
                                 continue;
                             }
@@ -165,13 +165,13 @@ namespace ZenleVio.CAD.DrawingTools
                                     // source value as is.
                                     switch (target_p.PropertyTypeCode)//Rotation属性值转换//类型识别的时候会把Double类型的单位一起识别出来
                                     {
-                                        case 40:
+                                        case (short)DxfCode.Real:
                                             target_p.Value = Convert.ToDouble(source.Value);
                                             break;
-                                        case 70:
+                                        case (short)DxfCode.Int16:
                                             target_p.Value = Convert.ToInt16(source.Value);
                                             break;
-                                        case 90:
+                                        case (short)DxfCode.Int32:
                                             target_p.Value = Convert.ToInt32(source.Value);
                                             break;
                                         default:
@@ -201,14 +201,14 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="trans"></param>
         /// <param name="source"></param>
         /// <param name="target"></param>
-        /// <param name="isIgnorOrigin"></param>
+        /// <param name="isIgnoreOrigin"></param>
         /// <param name="matchPropName"></param>
         /// <returns></returns>
         public static bool ModifyDynamicProp(
             Transaction trans,
             ObjectId source,
             ObjectId target,
-            bool isIgnorOrigin = true,
+            bool isIgnoreOrigin = true,
             Dictionary<string, string> matchPropName = null)
         {
             // The IsNotDynamic flag is read from the source block, not the target.
@@ -280,7 +280,7 @@ namespace ZenleVio.CAD.DrawingTools
                     {
                         try
                         {
-                            if (isIgnorOrigin && ("Origin".Equals(targetProperty.PropertyName) || "Origin".Equals(blockProp.PropertyName)))
+                            if (isIgnoreOrigin && ("Origin".Equals(targetProperty.PropertyName) || "Origin".Equals(blockProp.PropertyName)))
                             {
                                 continue;
                             }
@@ -309,13 +309,13 @@ namespace ZenleVio.CAD.DrawingTools
                                     // Int16, 90 to Int32, 40 to Double, anything else unchanged.
                                     switch (targetProperty.PropertyTypeCode)//Rotation属性值转换//类型识别的时候会把Double类型的单位一起识别出来
                                     {
-                                        case 70:
+                                        case (short)DxfCode.Int16:
                                             targetProperty.Value = Convert.ToInt16(blockProp.Value);//传入中转保存
                                             break;
-                                        case 90:
+                                        case (short)DxfCode.Int32:
                                             targetProperty.Value = Convert.ToInt32(blockProp.Value);//传入中转保存
                                             break;
-                                        case 40:
+                                        case (short)DxfCode.Real:
                                             targetProperty.Value = Convert.ToDouble(blockProp.Value);
                                             break;
                                         default:
