@@ -114,7 +114,7 @@ namespace ZenleVio.Tests
 
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
-                HoleDrawingTools.MakeVirticalViewAndHoleView(tr, emEntityType.FrameBoard, "一层", emHoleDirection.Up, new List<ObjectId> { hole });
+                HoleDrawingTools.MakeVerticalViewAndHoleView(tr, emEntityType.FrameBoard, "一层", emHoleDirection.Up, new List<ObjectId> { hole });
                 Assert.Equal(new Point3d(1000, 21500, 0), ((BlockReference)tr.GetObject(copy, OpenMode.ForRead)).Position);
                 tr.Commit();
             }

@@ -150,8 +150,8 @@ namespace ZenleVio.Tests
                 Link(upInverted, upInvertedCounterpart);
                 Link(downInverted, Device(db, new Point3d(99000, 0, 0), "HoleHFrmae", "00904-06"));
 
-                HoleDrawingTools.MakeVirticalViewAndHoleView(tr, emEntityType.DrawingAxis, "一层", emHoleDirection.Up, new List<ObjectId> { upInverted, up, lone });
-                HoleDrawingTools.MakeVirticalViewAndHoleView(tr, emEntityType.DrawingAxis, "一层", emHoleDirection.Down, new List<ObjectId> { nameless, loneDown, downInverted, down });
+                HoleDrawingTools.MakeVerticalViewAndHoleView(tr, emEntityType.DrawingAxis, "一层", emHoleDirection.Up, new List<ObjectId> { upInverted, up, lone });
+                HoleDrawingTools.MakeVerticalViewAndHoleView(tr, emEntityType.DrawingAxis, "一层", emHoleDirection.Down, new List<ObjectId> { nameless, loneDown, downInverted, down });
 
                 Assert.Equal(new Point3d(21000, 1000, 0), Position(tr, upCounterpart));
                 Assert.Equal(new Point3d(1000, 2000, 0), Position(tr, downCounterpart));

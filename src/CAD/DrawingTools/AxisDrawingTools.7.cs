@@ -131,7 +131,7 @@ namespace ZenleVio.CAD.DrawingTools
                 if (tags != null && tags.Count > 0)
                     PutAxisTag(trans, tagName, axisRef.Position, emEntityStyle.LOCATE);
                 //构造柱与楼层轴线生成孔洞
-                holes = HoleDrawingTools.MakeVirticalViewAndHoleView(trans, handleType, holeAxis.Floor,
+                holes = HoleDrawingTools.MakeVerticalViewAndHoleView(trans, handleType, holeAxis.Floor,
                     emHoleDirection.Z, null, holes);
             }
             #endregion

@@ -20,7 +20,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <summary>
         /// 生成下层的孔洞和剖面
         /// </summary>
-        public static List<ObjectId> MakeVirticalViewAndHoleView(Transaction trans,emEntityType handleType, string floor, emHoleDirection holeDirection, List<ObjectId> selids = null, List<ObjectId> invertedList = null)
+        public static List<ObjectId> MakeVerticalViewAndHoleView(Transaction trans,emEntityType handleType, string floor, emHoleDirection holeDirection, List<ObjectId> selids = null, List<ObjectId> invertedList = null)
         {
             List<ObjectId> foidlist = null;
             if (handleType == emEntityType.DrawingAxis)
@@ -130,12 +130,12 @@ namespace ZenleVio.CAD.DrawingTools
             holeIds = null;
             if (deviceList == null || deviceList.Count == 0) return null;
 
-            List<ObjectId> virticalViewId = null;
+            List<ObjectId> verticalViewIds = null;
             List<ObjectId> otherids = null;
             // In the Up direction the moved ids are kept as the return value; in the Down
             // direction the move result is discarded.
             if (holeDirection == emHoleDirection.Up)
-                virticalViewId = MoveHoleFrameTarget(trans, handleType, deviceList, upFloorBr, downFloorBr, holeDirection, invertedList, ref otherids);
+                verticalViewIds = MoveHoleFrameTarget(trans, handleType, deviceList, upFloorBr, downFloorBr, holeDirection, invertedList, ref otherids);
             else if (holeDirection == emHoleDirection.Down)
                 MoveHoleFrameTarget(trans, handleType, deviceList, upFloorBr, downFloorBr, holeDirection, null, ref otherids);
             BlockReference prepBlkRef = null, curBlkRef = null;
@@ -242,7 +242,7 @@ namespace ZenleVio.CAD.DrawingTools
                     }
                 }
             }
-            return virticalViewId;
+            return verticalViewIds;
 
         }
 
