@@ -253,7 +253,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// 还原鹰嘴
         /// </summary>
         public static bool MakeBin(Dictionary<ObjectId, List<ObjectId>> allsrcFrame, ObjectId targetFrame,
-                List<ObjectId> ids, emBinType binType, emBinType hooperType)
+                List<ObjectId> ids, emBinType binType, emBinType hopperType)
         {
             #region 图元解析
 
@@ -308,7 +308,7 @@ namespace ZenleVio.CAD.DrawingTools
                             // after commit further down.
                             RestoreElevationDynamic(trans, dicOtherDrawing, style);
 
-                            string BinSearch = GetImageName(binType, hooperType);
+                            string BinSearch = GetImageName(binType, hopperType);
 
                             //遍历被修改过尺寸的图块
                             foreach (KeyValuePair<long, List<ObjectId>> kvp in dicOtherDrawing)
@@ -338,7 +338,7 @@ namespace ZenleVio.CAD.DrawingTools
                                     var hookBlk = (BlockReference)trans.GetObject(hookItem, OpenMode.ForRead, false);
 
                                     string sql = "SELECT DRAWING_ID, IMG_NAME || '_' || DRAWING_VERSION NAME, DY_LENGTH, DY_WIDTH, DY_HEIGHT, DY_OFFSET FROM BASE_DRAWING WHERE STATUS = '0' AND DRAW_STYLE = '{1}' AND GROUP_NAME = '{0}' AND ISCURVER = 'Y'";
-                                    sql = string.Format(sql, GetImageName(binType, hooperType), style.ToString());
+                                    sql = string.Format(sql, GetImageName(binType, hopperType), style.ToString());
                                     DataSet ds = FSCommon.AppInstance.localdb.Execute(sql);
                                     // A hopper with no catalogue row for this view is skipped and
                                     // isn't grouped.
@@ -372,7 +372,7 @@ namespace ZenleVio.CAD.DrawingTools
                                         continue;
                                     }
                                     //放置鹰嘴
-                                    ObjectId CircleId = PutTargetObject(trans, img, GetImageName(binType, hooperType), hookBlk, hookBlk.Position);
+                                    ObjectId CircleId = PutTargetObject(trans, img, GetImageName(binType, hopperType), hookBlk, hookBlk.Position);
                                     if (CircleId == ObjectId.Null)
                                     {
                                         continue;
@@ -384,7 +384,7 @@ namespace ZenleVio.CAD.DrawingTools
                                     // The handle is stored in the properties so that the hopper
                                     // can be found again later by handle.
                                     attr.Handle = CircleId.Handle.Value;
-                                    ((EntityAttr)attr).BinType = hooperType;
+                                    ((EntityAttr)attr).BinType = hopperType;
 
                                     //添加XDATA数据
                                     PropertyTools.AddUpdateProperty(CircleId, attr);
@@ -396,7 +396,7 @@ namespace ZenleVio.CAD.DrawingTools
                                     // The rectangular size names map to diameter, or the reverse,
                                     // depending on which horizontal size the view shows. Top shows
                                     // 长 and Left shows 宽.
-                                    if (binType == emBinType.BIG_SMALL && hooperType == emBinType.BIG_SMALL)
+                                    if (binType == emBinType.BIG_SMALL && hopperType == emBinType.BIG_SMALL)
                                     {
                                         if (style == emEntityStyle.Top)
                                         {
@@ -407,7 +407,7 @@ namespace ZenleVio.CAD.DrawingTools
                                             if (!convertMap.ContainsKey("宽")) convertMap.Add("宽", "直径");
                                         }
                                     }
-                                    else if (binType == emBinType.ROUND && hooperType == emBinType.BIG_SMALL)
+                                    else if (binType == emBinType.ROUND && hopperType == emBinType.BIG_SMALL)
                                     {
                                         if (style == emEntityStyle.Top)
                                         {
@@ -798,7 +798,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <summary>
         /// 通过类型获得图片名称
         /// </summary>
-        private static string GetImageName(emBinType bin, emBinType hooper)
+        private static string GetImageName(emBinType bin, emBinType hopper)
         {
             // The hopper symbol name depends on both shapes. Round-round gives cangdou, round bin
             // with other hopper gives YuanFcangdou, other bin with round hopper gives Fcangdou,
@@ -806,14 +806,14 @@ namespace ZenleVio.CAD.DrawingTools
             string BinSearch = "cangdou";
             if (bin == emBinType.ROUND)
             {
-                if (hooper != emBinType.ROUND)
+                if (hopper != emBinType.ROUND)
                 {
                     BinSearch = "YuanFcangdou";
                 }
             }
             else
             {
-                if (hooper == emBinType.ROUND)
+                if (hopper == emBinType.ROUND)
                 {
                     BinSearch = "Fcangdou";
                 }
