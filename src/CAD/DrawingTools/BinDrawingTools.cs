@@ -50,9 +50,9 @@ namespace ZenleVio.CAD.DrawingTools
             //动态属性的SQL
             string DynamicAttributeSQL = "SELECT DRAWING_ID, IMG_NAME || '_' || DRAWING_VERSION NAME, DY_LENGTH, DY_WIDTH, DY_HEIGHT, DY_OFFSET FROM BASE_DRAWING WHERE STATUS = '0' AND DRAW_STYLE = '{1}' AND GROUP_NAME = '{0}' AND ISCURVER = 'Y'";
 
-            // Argument {0} is the group prefix from type2NameString and {1} is the view name.
+            // Argument {0} is the group prefix from GetBinGroupName and {1} is the view name.
             // Neither comes from user text, so string.Format builds the whole query.
-            DynamicAttributeSQL = string.Format(DynamicAttributeSQL, type2NameString(binType), style.ToString());
+            DynamicAttributeSQL = string.Format(DynamicAttributeSQL, GetBinGroupName(binType), style.ToString());
 
             //取得图元动态属性信息
             DataSet DyDs = FSCommon.AppInstance.localdb.Execute(DynamicAttributeSQL);
@@ -278,7 +278,7 @@ namespace ZenleVio.CAD.DrawingTools
                     try
                     {
                         //找到鹰嘴的OBJECTID
-                        var binObjects = ids.Where(p => BlockTools.IsOwnerBlock(p) && type2NameString(binType).Equals(XDataTools.GetXDataValue(p, "GroupName")));
+                        var binObjects = ids.Where(p => BlockTools.IsOwnerBlock(p) && GetBinGroupName(binType).Equals(XDataTools.GetXDataValue(p, "GroupName")));
                         // Only owned blocks whose GroupName equals the bin prefix count. Returning
                         // here still runs finally, so the transaction is committed.
                         if (binObjects == null || binObjects.Count() == 0) return false;
@@ -354,17 +354,17 @@ namespace ZenleVio.CAD.DrawingTools
                                     bool isMirror = RefBlockRef.ScaleFactors.X < 0;
                                     double rotate = RefBlockRef.Rotation;
 
-                                    emEntityStyle RefStype = emEntityStyle.ALLDIRECT;
+                                    emEntityStyle refStyle = emEntityStyle.ALLDIRECT;
                                     if (style == emEntityStyle.Left)
                                     {
-                                        RefStype = GetLeftElevationFlag(isMirror, rotate);
+                                        refStyle = GetLeftElevationFlag(isMirror, rotate);
                                     }
                                     else if (style == emEntityStyle.Top)
                                     {
-                                        RefStype = GetFrontElevationFlag(isMirror, rotate);
+                                        refStyle = GetFrontElevationFlag(isMirror, rotate);
                                     }
 
-                                    string img = CADUtilities.GetImagePathForLocalFile(BinSearch, RefStype.ToString());
+                                    string img = CADUtilities.GetImagePathForLocalFile(BinSearch, refStyle.ToString());
                                     // If there is no local symbol file for this side, the hopper
                                     // for this block is skipped.
                                     if (string.IsNullOrEmpty(img))
@@ -372,22 +372,22 @@ namespace ZenleVio.CAD.DrawingTools
                                         continue;
                                     }
                                     //放置鹰嘴
-                                    ObjectId CircleId = PutTargetObject(trans, img, GetImageName(binType, hopperType), hookBlk, hookBlk.Position);
-                                    if (CircleId == ObjectId.Null)
+                                    ObjectId hopperId = PutTargetObject(trans, img, GetImageName(binType, hopperType), hookBlk, hookBlk.Position);
+                                    if (hopperId == ObjectId.Null)
                                     {
                                         continue;
                                     }
 
 
                                     attr = PropertyTools.NewAttr(drawingID);
-                                    attr.BlockName = BlockTools.BlockName(CircleId);
+                                    attr.BlockName = BlockTools.BlockName(hopperId);
                                     // The handle is stored in the properties so that the hopper
                                     // can be found again later by handle.
-                                    attr.Handle = CircleId.Handle.Value;
+                                    attr.Handle = hopperId.Handle.Value;
                                     ((EntityAttr)attr).BinType = hopperType;
 
                                     //添加XDATA数据
-                                    PropertyTools.AddUpdateProperty(CircleId, attr);
+                                    PropertyTools.AddUpdateProperty(hopperId, attr);
 
 
                                     #region "添加刑头与直径的对应关系"
@@ -420,7 +420,7 @@ namespace ZenleVio.CAD.DrawingTools
                                     }
 
                                     //调整动态属性
-                                    ModifyDynamicProp(trans, hook, CircleId, true, convertMap);
+                                    ModifyDynamicProp(trans, hook, hopperId, true, convertMap);
 
                                     // Each placed block starts its group with itself, and then
                                     // every hopper placed on it is added.
@@ -429,7 +429,7 @@ namespace ZenleVio.CAD.DrawingTools
                                         dicGroup.Add(hookItem, new List<ObjectId>());
                                         dicGroup[hookItem].Add(hookItem);
                                     }
-                                    dicGroup[hookItem].Add(CircleId);
+                                    dicGroup[hookItem].Add(hopperId);
                                     #endregion
 
                                 }
@@ -750,7 +750,7 @@ namespace ZenleVio.CAD.DrawingTools
                     }
 
                     //如果没有鹰嘴图块
-                    var binValue = item.Value.Where(p => BlockTools.IsOwnerBlock(p) && type2NameString(binType).Equals(XDataTools.GetXDataValue(p, "GroupName")));
+                    var binValue = item.Value.Where(p => BlockTools.IsOwnerBlock(p) && GetBinGroupName(binType).Equals(XDataTools.GetXDataValue(p, "GroupName")));
                     // Entries with no bin-group block are skipped entirely, including their
                     // non-bin blocks.
                     if (binValue == null || binValue.Count() == 0)
@@ -780,7 +780,7 @@ namespace ZenleVio.CAD.DrawingTools
             return true;
         }
 
-        static string type2NameString(emBinType binType)
+        static string GetBinGroupName(emBinType binType)
         {
             // ROUND maps to cang. Every other type, VALVE included, maps to Fcang.
             string preFix = "Fcang";
