@@ -17,7 +17,7 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 拖动当前图纸中名为blockName的块
         /// </summary>
-        public BlockJig(string blockName) : base(new BlockReference(Point3d.Origin, GetBlr(blockName)))
+        public BlockJig(string blockName) : base(new BlockReference(Point3d.Origin, GetBlockRecordId(blockName)))
         {
         }
 
@@ -26,7 +26,7 @@ namespace ZenleVio.CAD
         /// ObjectId.Null when the name is absent, so callers must check before inserting.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static ObjectId GetBlr(string blockname)
+        public static ObjectId GetBlockRecordId(string blockname)
         {
             Database db = null;
             string strBlockName = null;

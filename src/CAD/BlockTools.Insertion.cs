@@ -137,7 +137,7 @@ namespace ZenleVio.CAD
         /// <param name="blockname"></param>
         /// <returns></returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static ObjectId GetBlr(string blockname)
+        public static ObjectId GetBlockRecordId(string blockname)
         {
             Autodesk.AutoCAD.DatabaseServices.Database db = Application.DocumentManager.MdiActiveDocument.Database;
             string blefname = blockname;

@@ -236,13 +236,13 @@ namespace ZenleVio.CAD
                 scale = new Scale3d(item.scale_x, item.scale_y, item.scale_z);
                 rotate = item.rotate;
                 blockName = item.img_name;
-                blockID = BlockTools.GetBlr(blockName);
+                blockID = BlockTools.GetBlockRecordId(blockName);
                 // If the plain name is not found, this falls back to the name with the drawing
                 // version appended, mirroring the suffix stripping done in ParseCompose.
                 if (blockID == ObjectId.Null)
                 {
                     blockName = item.img_name + "_" + row["DRAWING_VERSION"].ToString();
-                    blockID = BlockTools.GetBlr(blockName);
+                    blockID = BlockTools.GetBlockRecordId(blockName);
                 }
                 // Items whose block cannot be resolved under either name are left out silently
                 // instead of failing the drag.
