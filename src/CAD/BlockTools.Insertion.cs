@@ -281,7 +281,7 @@ namespace ZenleVio.CAD
         /// <param name="blockName"></param>
         /// <returns></returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static bool IsHaveBlock(string blockName)
+        public static bool HasBlock(string blockName)
         {
             // Uses the database of the current space rather than the active document, so this
             // answers for the working database.

@@ -124,9 +124,9 @@ namespace ZenleVio.Tests
 
             Database db = TestHost.NewDrawing().Database;
             db.ImportBlocksFromDwg(file);
-            Assert.True(BlockTools.IsHaveBlock("PUMP_A"));
+            Assert.True(BlockTools.HasBlock("PUMP_A"));
             Assert.Equal("PLAN", db.ImportFileFromDwg(file, "PLAN"));
-            Assert.True(BlockTools.IsHaveBlock("PLAN"));
+            Assert.True(BlockTools.HasBlock("PLAN"));
 
             TestHost.Answer("500,0");
             Assert.True(db.ImportFileForPaste(file));

@@ -178,7 +178,7 @@ namespace ZenleVio.Tests
                 Assert.Null(PropertyTools.NewAttr("NoSuchDrawing"));
                 EntityAttr device = (EntityAttr)PropertyTools.NewAttr("D0001");
                 Assert.Equal("SB001_1", device.BlockName);
-                Assert.True(BlockTools.IsHaveBlock("SB001_1"));
+                Assert.True(BlockTools.HasBlock("SB001_1"));
                 Assert.Equal(emEntityType.DEVICE, device.DrawingType);
                 Assert.Equal(emEntityStyle.VirticalView, device.DrawingStyle);
                 Assert.Equal(emCodePos.Top, device.CodePos);
