@@ -12,7 +12,7 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 拖动到的插入点
         /// </summary>
-        public Point3d baseposition;
+        public Point3d basePosition;
 
         /// <summary>
         /// 拖动当前图纸中名为blockName的块
@@ -79,13 +79,13 @@ namespace ZenleVio.CAD
             }
             // Returning NoChange for an unchanged point keeps the host from redrawing on every
             // identical sample.
-            bool hasToUpdate = (baseposition != cursorInfoPosition);
+            bool hasToUpdate = (basePosition != cursorInfoPosition);
             if (hasToUpdate)
             {
                 try
                 {
-                    baseposition = cursorInfoPosition;
-                    ((BlockReference)this.Entity).Position = baseposition;
+                    basePosition = cursorInfoPosition;
+                    ((BlockReference)this.Entity).Position = basePosition;
                 }
                 catch (Exception ex)
                 {

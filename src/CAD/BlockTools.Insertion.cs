@@ -237,7 +237,7 @@ namespace ZenleVio.CAD
                 bool flag2 = promptResult.Status == PromptStatus.OK;
                 if (flag2)
                 {
-                    blkRefId = InsertBlock(attr, jig.baseposition, new Scale3d(0.0, 0.0, 0.0), 0.0);
+                    blkRefId = InsertBlock(attr, jig.basePosition, new Scale3d(0.0, 0.0, 0.0), 0.0);
                     return blkRefId;
                 }
             }
