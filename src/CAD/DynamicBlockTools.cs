@@ -47,10 +47,10 @@ namespace ZenleVio.CAD
         /// 2.设置块为动态块
         /// </summary>
         /// <param name="obj">块参照ID</param>
-        /// <param name="name">动态属性列表的JSON（GetDynPropertiesJson的格式），逐项写入块参照</param>
-        public static void SetDynamic(this ObjectId obj, string name)
+        /// <param name="json">动态属性列表的JSON（GetDynPropertiesJson的格式），逐项写入块参照</param>
+        public static void SetDynamic(this ObjectId obj, string json)
         {
-            List<DynamicPropItem> items = GetDynPropertiesForJson(name);
+            List<DynamicPropItem> items = GetDynPropertiesForJson(json);
             if (items == null) return;
             foreach (DynamicPropItem item in items)
             {
@@ -100,7 +100,7 @@ namespace ZenleVio.CAD
         /// <param name="id"></param>
         /// <param name="name"></param>
         /// <returns></returns>
-        public static object GetAllDynamicValue(this ObjectId id, string name)
+        public static object GetDynPropItemValue(this ObjectId id, string name)
         {
             List<DynamicPropItem> list = id.GetDynPropItems();
             if (list == null || list.Count == 0) return null;
@@ -217,10 +217,10 @@ namespace ZenleVio.CAD
         /// 设置一对象的属性值
         /// </summary>
         /// <param name="blockId"></param>
-        /// <param name="PropName"></param>
+        /// <param name="propName"></param>
         /// <param name="value"></param>
         public static void SetDynBlockValue(this ObjectId blockId,
-                                           string PropName, Object value)
+                                           string propName, Object value)
         {
             DynamicBlockReferencePropertyCollection dync = blockId.GetDynProperties();
             // Null covers both a non-dynamic reference and an id that is not a BlockReference.
@@ -231,22 +231,22 @@ namespace ZenleVio.CAD
             {
                 // Read-only parameters are skipped, so a name that matches only a read-only
                 // parameter leaves the block unchanged. No error is raised.
-                if (dbp.ReadOnly || dbp.PropertyName != PropName) continue;
+                if (dbp.ReadOnly || dbp.PropertyName != propName) continue;
 
                 propTypeCode = dbp.PropertyTypeCode;
                 // The codes match Real, Short and Long in DynBlockPropTypeCode, and the value is
                 // converted to that exact CLR type (double, short, long) before assignment. A
                 // boxed value of another numeric type, such as an int for a Real parameter, is not
                 // converted for those codes.
-                if (propTypeCode == 40)
+                if (propTypeCode == (int)DynBlockPropTypeCode.Real)
                 {
                     dbp.Value = Convert.ToDouble(value);
                 }
-                else if (propTypeCode == 70)
+                else if (propTypeCode == (int)DynBlockPropTypeCode.Short)
                 {
                     dbp.Value = Convert.ToInt16(value);
                 }
-                else if (propTypeCode == 90)
+                else if (propTypeCode == (int)DynBlockPropTypeCode.Long)
                 {
                     dbp.Value = Convert.ToInt64(value);
                 }

@@ -209,7 +209,7 @@ namespace ZenleVio.Tests
                     Assert.True(bin.IsDynamic());
                     Assert.Equal("3000", bin.GetDynBlockValue("高"));
                     bin.SetDynBlockValue("直径", 1500);
-                    Assert.Equal(1500.0, bin.GetAllDynamicValue("直径"));
+                    Assert.Equal(1500.0, bin.GetDynPropItemValue("直径"));
 
                     string json = bin.GetDynPropertiesJson();
                     Assert.Equal(new[] { "高", "直径", "Origin" }, DynamicBlockTools.GetDynPropertiesForJson(json).Select(p => p.Name));
