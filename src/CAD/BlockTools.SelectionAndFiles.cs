@@ -99,7 +99,7 @@ namespace ZenleVio.CAD
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<BlockReference> TransObject(Transaction trans,
+        public static List<BlockReference> OpenBlockReferences(Transaction trans,
             List<ObjectId> ids)
         {
             // Returns null, not an empty list, for a null or empty id list.

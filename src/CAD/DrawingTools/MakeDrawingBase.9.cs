@@ -33,7 +33,7 @@ namespace ZenleVio.CAD.DrawingTools
         public static void MoveElevationDeviceByElevationView(Transaction trans, ObjectId frame, emEntityStyle style, emEntityStyle targetStyle, List<ObjectId> ids)
         {
             #region 检查参数
-            List<BlockReference> objs = BlockTools.TransObject(trans, ids);//获取传入的定位轴、设备、图框对象列表
+            List<BlockReference> objs = BlockTools.OpenBlockReferences(trans, ids);//获取传入的定位轴、设备、图框对象列表
             if (objs == null || objs.Count == 0) return;
             BlockReference frameBr = (BlockReference)trans.GetObject(frame, OpenMode.ForRead);
             List<ObjectId> axisIds = AxisTools.FindAllAxis();//获取所有定位轴
@@ -199,7 +199,7 @@ namespace ZenleVio.CAD.DrawingTools
             List<BlockReference> axiss = GetAxis(trans, axissIds, style);
             if (axiss == null || axiss.Count == 0) return;
             BlockReference vframe = (BlockReference)trans.GetObject(frame, OpenMode.ForRead);
-            List<BlockReference> objs = BlockTools.TransObject(trans, ids);
+            List<BlockReference> objs = BlockTools.OpenBlockReferences(trans, ids);
             if (objs == null || objs.Count == 0) return;
             #endregion
 
@@ -226,7 +226,7 @@ namespace ZenleVio.CAD.DrawingTools
             List<BlockReference> axiss = GetAxis(trans, axisIds, targetStyle);
             if (axiss == null || axiss.Count == 0) return;
             BlockReference frameBr = (BlockReference)trans.GetObject(frame, OpenMode.ForRead);
-            List<BlockReference> objs = BlockTools.TransObject(trans, ids);
+            List<BlockReference> objs = BlockTools.OpenBlockReferences(trans, ids);
             if (objs == null || objs.Count == 0) return;
 
             List<BlockReference> deviceList = new List<BlockReference>();
