@@ -74,7 +74,7 @@ namespace ZenleVio.CAD
         /// </summary>
         /// <param name="dwgPath"></param>
         /// <param name="blockName"></param>
-        public static bool CheckBlockdef(string dwgPath, string blockName)
+        public static bool CheckBlockDef(string dwgPath, string blockName)
         {
             if (File.Exists(dwgPath) == false)
             {
@@ -148,7 +148,7 @@ namespace ZenleVio.CAD
         /// 读取字典、XData数据  设置块属性数据赋值
         /// </summary>
         /// <param name="id"></param>
-        public static void UpdateBlockattrValue(ObjectId id)
+        public static void UpdateBlockAttrValue(ObjectId id)
         {
             BlockReference blockReference = (BlockReference)id.GetObject(OpenMode.ForRead);
             if (blockReference == null)
@@ -549,8 +549,8 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 重新给块定义命名
         /// </summary>
-        /// <param name="text"></param>
-        public static void ChangeBlockNameAsFloor(string text)
+        /// <param name="title"></param>
+        public static void ChangeBlockNameAsFloor(string title)
         {
             // Does nothing while the trigger service is running.
             if (!TrrigerService.isRunning)
@@ -588,7 +588,7 @@ namespace ZenleVio.CAD
                     {
                         ids.Add(id);
                     }
-                    ReplaceFloorTable(ids, hr, text);
+                    ReplaceFloorTable(ids, hr, title);
                 }
                 else
                 {
@@ -620,12 +620,12 @@ namespace ZenleVio.CAD
 
                         slabnum++;
 
-                        string heitag = attriref.TextString.ToUpper();
-                        if (heitag.Contains("T"))
+                        string floorText = attriref.TextString.ToUpper();
+                        if (floorText.Contains("T"))
                         {
                             // The floor number is the text after the first "T", so "3T12" gives
                             // 12; text with a second "T" fails the parse.
-                            string[] spl = heitag.Split('T');
+                            string[] spl = floorText.Split('T');
                             int v = default;
                             if (int.TryParse(spl[1], out v))
                             {
@@ -674,7 +674,7 @@ namespace ZenleVio.CAD
                 }
 
                 // The summary is reported for each block, not once for the whole selection.
-                OutPut(innum, slabnum);
+                ShowReplaceResult(innum, slabnum);
 
                 if (innum > 0)
                 {
@@ -685,7 +685,7 @@ namespace ZenleVio.CAD
             CADUtilities.CADMsgBox("替换结果：有" + outnum + "个顶标高实体块文字被成功替换");
         }
 
-        private static void OutPut(int innum, int slabnum)
+        private static void ShowReplaceResult(int innum, int slabnum)
         {
 
             // With one slab, a message appears only when nothing was replaced; a full replacement
