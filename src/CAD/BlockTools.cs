@@ -99,26 +99,26 @@ namespace ZenleVio.CAD
         {
             // The running bounds start empty (min at the largest value, max at the smallest), so
             // the box holds the children's extents only and not the block's origin.
-            double x_1 = double.MaxValue, y_1 = double.MaxValue, x_2 = double.MinValue, y_2 = double.MinValue;
+            double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
             Extents3d extents;
             BlockReference block = (BlockReference)trans.GetObject(id, OpenMode.ForRead);
-            BlockTableRecord record_1 = (BlockTableRecord)block.BlockTableRecord.GetObject(OpenMode.ForRead);
+            BlockTableRecord record = (BlockTableRecord)block.BlockTableRecord.GetObject(OpenMode.ForRead);
 
             //枚举图块内的图元
-            BlockTableRecordEnumerator enumer = record_1.GetEnumerator();
+            BlockTableRecordEnumerator enumer = record.GetEnumerator();
             try
             {
                 while (enumer.MoveNext())
                 {
-                    ObjectId id1 = enumer.Current;
-                    DBObject dBObject = (DBObject)trans.GetObject(id1, OpenMode.ForRead);
+                    ObjectId childId = enumer.Current;
+                    DBObject dBObject = (DBObject)trans.GetObject(childId, OpenMode.ForRead);
                     Point3d pt;
                     Extents3d ext;
                     bool isCurve = dBObject is Curve;
                     if (isCurve)
                     {
                         //线
-                        Curve curve = (Curve)trans.GetObject(id1, OpenMode.ForRead);
+                        Curve curve = (Curve)trans.GetObject(childId, OpenMode.ForRead);
                         // Hidden parts are skipped so they do not widen the computed box.
                         if (!curve.Visible)
                             continue;
@@ -127,7 +127,7 @@ namespace ZenleVio.CAD
                     else if (dBObject is DBText)
                     {
                         //还是文字
-                        DBText text = (DBText)trans.GetObject(id1, OpenMode.ForRead);
+                        DBText text = (DBText)trans.GetObject(childId, OpenMode.ForRead);
                         if (!text.Visible)
                             continue;
                         ext = text.GeometricExtents;
@@ -135,14 +135,14 @@ namespace ZenleVio.CAD
                     else if (dBObject is MText)
                     {
                         //还是文字
-                        MText text = (MText)trans.GetObject(id1, OpenMode.ForRead);
+                        MText text = (MText)trans.GetObject(childId, OpenMode.ForRead);
                         if (!text.Visible)
                             continue;
                         ext = text.GeometricExtents;
                     }
                     else if (dBObject is BlockReference)
                     {
-                        BlockReference blockReference = (BlockReference)trans.GetObject(id1, OpenMode.ForRead);
+                        BlockReference blockReference = (BlockReference)trans.GetObject(childId, OpenMode.ForRead);
                         if (!blockReference.Visible)
                             continue;
                         ext = blockReference.GeometricExtents;
@@ -155,16 +155,16 @@ namespace ZenleVio.CAD
                     }
 
                     pt = ext.MinPoint;
-                    if (pt.X < x_1)
-                        x_1 = pt.X;
-                    if (pt.Y < y_1)
-                        y_1 = pt.Y;
+                    if (pt.X < minX)
+                        minX = pt.X;
+                    if (pt.Y < minY)
+                        minY = pt.Y;
 
                     pt = ext.MaxPoint;
-                    if (pt.X > x_2)
-                        x_2 = pt.X;
-                    if (pt.Y > y_2)
-                        y_2 = pt.Y;
+                    if (pt.X > maxX)
+                        maxX = pt.X;
+                    if (pt.Y > maxY)
+                        maxY = pt.Y;
                 }
             }
             finally
@@ -175,11 +175,11 @@ namespace ZenleVio.CAD
                     ((IDisposable)enumer).Dispose();
             }
             // A block with nothing measured in it keeps a box at its local origin.
-            if (x_1 > x_2)
-                x_1 = y_1 = x_2 = y_2 = 0.0;
+            if (minX > maxX)
+                minX = minY = maxX = maxY = 0.0;
             // The corners of the block-local bounds are carried through the reference's transform
             // (base point, insertion point, rotation and scale); Z is always set to 0.
-            Point3d[] corners = new[] { new Point3d(x_1, y_1, 0), new Point3d(x_2, y_1, 0), new Point3d(x_1, y_2, 0), new Point3d(x_2, y_2, 0) }
+            Point3d[] corners = new[] { new Point3d(minX, minY, 0), new Point3d(maxX, minY, 0), new Point3d(minX, maxY, 0), new Point3d(maxX, maxY, 0) }
                 .Select(p => p.TransformBy(block.BlockTransform)).ToArray();
             extents = new Extents3d(new Point3d(corners.Min(p => p.X), corners.Min(p => p.Y), 0), new Point3d(corners.Max(p => p.X), corners.Max(p => p.Y), 0));
             return extents;
@@ -295,10 +295,10 @@ namespace ZenleVio.CAD
             bool isPreview = obj.IsOwnerPreview();
             if (!isPreview)
             {
-                string BlockName = obj.GetXDataValue("BlockName", false);
+                string blockName = obj.GetXDataValue("BlockName", false);
                 // The object counts as an owned block only when its "BlockName" xdata value is
                 // present and non-empty.
-                if (!string.IsNullOrEmpty(BlockName))
+                if (!string.IsNullOrEmpty(blockName))
                 {
                     return true;
                 }
