@@ -140,13 +140,11 @@ namespace ZenleVio.CAD
         public static ObjectId GetBlockRecordId(string blockname)
         {
             Autodesk.AutoCAD.DatabaseServices.Database db = Application.DocumentManager.MdiActiveDocument.Database;
-            string blefname = blockname;
-            Autodesk.AutoCAD.DatabaseServices.ObjectId tblrid = db.BlockTableId;
-            Autodesk.AutoCAD.DatabaseServices.BlockTable bltb = (Autodesk.AutoCAD.DatabaseServices.BlockTable)tblrid.GetObject(OpenMode.ForRead);
-            if (!bltb.Has(blefname))
+            Autodesk.AutoCAD.DatabaseServices.BlockTable bltb = (Autodesk.AutoCAD.DatabaseServices.BlockTable)db.BlockTableId.GetObject(OpenMode.ForRead);
+            if (!bltb.Has(blockname))
                 return ObjectId.Null;
 
-            return bltb[blefname];
+            return bltb[blockname];
         }
 
         /// <summary>
@@ -185,17 +183,15 @@ namespace ZenleVio.CAD
             //创建一个JIG类的实例来选择插入块的位置  
             EntsMoveJig entsJig = new EntsMoveJig(entities);
             PromptResult promptResult = editor.Drag(entsJig);
-            bool flag1 = promptResult.Status == PromptStatus.OK;
-            if (!flag1)
+            if (promptResult.Status != PromptStatus.OK)
                 return objectId;
 
             // The rotation jig pivots about the point chosen in the first drag.
             Point3d point3d = entsJig.OldPosition;
-            EntsRotateJig entsRectJig = new EntsRotateJig(entities, point3d);
-            PromptResult promptResult2 = editor.Drag(entsRectJig);
-            bool flag2 = promptResult2.Status == PromptStatus.OK;
-            if (flag2)
-                rotate = entsRectJig.OldAngle;
+            EntsRotateJig entsRotateJig = new EntsRotateJig(entities, point3d);
+            PromptResult promptResult2 = editor.Drag(entsRotateJig);
+            if (promptResult2.Status == PromptStatus.OK)
+                rotate = entsRotateJig.OldAngle;
 
             // The interactive paths always pass a zero scale rather than the caller's scale.
             objectId = InsertBlock(attr, point3d, new Scale3d(0.0, 0.0, 0.0), rotate);
@@ -230,12 +226,10 @@ namespace ZenleVio.CAD
             while (true)
             {
                 PromptResult promptResult = editor.Drag(jig);
-                bool flag = promptResult.Status == PromptStatus.Cancel;
-                if (flag)
+                if (promptResult.Status == PromptStatus.Cancel)
                     return blkRefId;
 
-                bool flag2 = promptResult.Status == PromptStatus.OK;
-                if (flag2)
+                if (promptResult.Status == PromptStatus.OK)
                 {
                     blkRefId = InsertBlock(attr, jig.basePosition, new Scale3d(0.0, 0.0, 0.0), 0.0);
                     return blkRefId;
@@ -289,8 +283,7 @@ namespace ZenleVio.CAD
             Autodesk.AutoCAD.DatabaseServices.Database database = objectId.Database;
             ObjectId blockTableId = database.BlockTableId;
             Autodesk.AutoCAD.DatabaseServices.BlockTable blockTable = (Autodesk.AutoCAD.DatabaseServices.BlockTable)blockTableId.GetObject(OpenMode.ForRead);
-            bool flag = blockTable.Has(blockName);
-            return flag;
+            return blockTable.Has(blockName);
         }
 
         /// <summary>
