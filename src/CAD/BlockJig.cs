@@ -28,18 +28,13 @@ namespace ZenleVio.CAD
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static ObjectId GetBlockRecordId(string blockname)
         {
-            Database db = null;
-            string strBlockName = null;
             ObjectId btrId = ObjectId.Null;
-            bool isHas = false;
-            db = HostApplicationServices.WorkingDatabase as Database;
-            strBlockName = blockname;
+            Database db = HostApplicationServices.WorkingDatabase;
             // The block table is opened for read only; this method never adds a definition.
             BlockTable blockTable = db.BlockTableId.GetObject(OpenMode.ForRead) as BlockTable;//获取块表
-            isHas = blockTable.Has(strBlockName);
-            if (isHas)
+            if (blockTable.Has(blockname))
             {
-                btrId = blockTable[strBlockName];
+                btrId = blockTable[blockname];
             }
             return btrId;
         }
@@ -65,8 +60,7 @@ namespace ZenleVio.CAD
             Point3d cursorInfoPosition = ppr.Value;
             // A value exactly at the world origin is treated as no usable sample, so a block can
             // never be dragged onto 0,0,0.
-            bool flag5 = (cursorInfoPosition == Point3d.Origin);
-            if (flag5)
+            if (cursorInfoPosition == Point3d.Origin)
             {
                 return SamplerStatus.NoChange;
             }

@@ -82,8 +82,7 @@ namespace ZenleVio.CAD
         {
             // When the layer is missing, only the names in LayerTools.LayerNames are created. A
             // name outside that list stays missing, and setting Layer on it fails.
-            bool flag = !layerName.LayerExists();
-            if (flag)
+            if (!layerName.LayerExists())
             {
                 LayerTools.CreateLayers(LayerTools.LayerNames);
             }
@@ -95,9 +94,8 @@ namespace ZenleVio.CAD
         {
             // The attribute supplies the layer name, so an entity's layer follows its stored
             // attributes rather than any value chosen by the caller.
-            string layerName = (string)attr.GetLayerName();
-            bool flag = !layerName.LayerExists();
-            if (flag)
+            string layerName = attr.GetLayerName();
+            if (!layerName.LayerExists())
             {
                 LayerTools.CreateLayers(LayerTools.LayerNames);
             }
@@ -115,8 +113,7 @@ namespace ZenleVio.CAD
             BlockTable blockTable = (BlockTable)database.BlockTableId.GetObject(OpenMode.ForRead);
             // A missing name returns null here, unlike the id lookup GetBlockTableRecordId, which
             // returns ObjectId.Null.
-            bool flag = !blockTable.Has(blockName);
-            if (flag)
+            if (!blockTable.Has(blockName))
             {
                 result = null;
             }
@@ -224,8 +221,7 @@ namespace ZenleVio.CAD
                 // found is reported as ObjectId.Null or as an exception, and both cases end in
                 // ObjectId.Null.
                 ObjectId id2 = HostApplicationServices.WorkingDatabase.GetObjectId(false, handle2, 0);
-                bool flag = id2 == ObjectId.Null || id2.IsErased;
-                if (flag)
+                if (id2 == ObjectId.Null || id2.IsErased)
                 {
                     id = ObjectId.Null;
                 }
@@ -251,10 +247,8 @@ namespace ZenleVio.CAD
             Entity ent;
             try
             {
-                Handle handle2 = new Handle(handle);
                 ObjectId id2 = GetObjectId(handle);
-                bool flag = id2 == ObjectId.Null || id2.IsErased;
-                if (flag)
+                if (id2 == ObjectId.Null || id2.IsErased)
                 {
                     ent = null;
                 }
@@ -263,8 +257,7 @@ namespace ZenleVio.CAD
                     DBObject entity = trans.GetObject(id2, openMode);
                     // Any object that is not an Entity comes back as null from the as cast below,
                     // the same as a missing handle.
-                    bool flag2 = entity == null || entity.IsErased;
-                    if (flag2)
+                    if (entity == null || entity.IsErased)
                     {
                         ent = null;
                     }
