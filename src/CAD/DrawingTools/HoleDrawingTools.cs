@@ -22,23 +22,23 @@ namespace ZenleVio.CAD.DrawingTools
         /// </summary>
         public static List<ObjectId> MakeVerticalViewAndHoleView(Transaction trans,emEntityType handleType, string floor, emHoleDirection holeDirection, List<ObjectId> selids = null, List<ObjectId> invertedList = null)
         {
-            List<ObjectId> foidlist = null;
+            List<ObjectId> frameIds = null;
             if (handleType == emEntityType.DrawingAxis)
-                foidlist = AxisTools.FindAllAxis();
+                frameIds = AxisTools.FindAllAxis();
             else
-                foidlist = FrameBoardTools.FindAllFrameBoard();
-            if (foidlist.Count == 0)
+                frameIds = FrameBoardTools.FindAllFrameBoard();
+            if (frameIds.Count == 0)
                 throw new Exception(Internationalize.GetResourceString("ERR_NOTFRAME"));
 
 
             // Both the upper and lower frame must exist for the floor, because every offset is the
             // difference between their positions.
             BlockReference upFloorBr = null, downFloorBr = null;
-            upFloorBr = handleType == emEntityType.DrawingAxis ? GetAxis(trans, foidlist, emEntityStyle.Upper, floor) : GetFrameBoard(trans, foidlist, emEntityStyle.Upper, floor);
+            upFloorBr = handleType == emEntityType.DrawingAxis ? GetAxis(trans, frameIds, emEntityStyle.Upper, floor) : GetFrameBoard(trans, frameIds, emEntityStyle.Upper, floor);
             if (upFloorBr == null)
                 throw new Exception(Internationalize.GetResourceString("ERR_NOTFRAME"));
 
-            downFloorBr = handleType == emEntityType.DrawingAxis ? GetAxis(trans, foidlist, emEntityStyle.Under, floor) : GetFrameBoard(trans, foidlist, emEntityStyle.Under, floor);
+            downFloorBr = handleType == emEntityType.DrawingAxis ? GetAxis(trans, frameIds, emEntityStyle.Under, floor) : GetFrameBoard(trans, frameIds, emEntityStyle.Under, floor);
             if (downFloorBr == null)
                 throw new Exception(Internationalize.GetResourceString("ERR_NOTFRAME"));
 
@@ -156,11 +156,11 @@ namespace ZenleVio.CAD.DrawingTools
                         {
                             // Linked copies are limited to those with the same style as the
                             // source, so an upper hole only updates upper copies on other floors.
-                            List<ObjectId> vv_refhandlelist = RefHandleTools.GetRefHandleIds(oid, true);
-                            if (vv_refhandlelist != null && vv_refhandlelist.Count > 0)
+                            List<ObjectId> linkedIds = RefHandleTools.GetRefHandleIds(oid, true);
+                            if (linkedIds != null && linkedIds.Count > 0)
                             {
-                                vv_refhandlelist = vv_refhandlelist.Where(w => emEntityStyle.Upper.ToString().Equals(XDataTools.GetXDataValue(w, "DrawingStyle"))).ToList();
-                                foreach (ObjectId floorCutId in vv_refhandlelist)
+                                linkedIds = linkedIds.Where(w => emEntityStyle.Upper.ToString().Equals(XDataTools.GetXDataValue(w, "DrawingStyle"))).ToList();
+                                foreach (ObjectId floorCutId in linkedIds)
                                 {
                                     // Skipping the same floor number stops a hole from being
                                     // linked to, or moved onto, itself.
@@ -168,11 +168,11 @@ namespace ZenleVio.CAD.DrawingTools
                                     // Each linked copy needs both an upper and a lower frame on
                                     // its own floor; if either is missing that copy is skipped
                                     // without error.
-                                    var underFloorIds = foidlist.Where(w => emEntityStyle.Under.ToString().Equals(XDataTools.GetXDataValue(w, "DrawingStyle")) && XDataTools.GetXDataValue(w, "FloorNo") == XDataTools.GetXDataValue(floorCutId, "FloorNo"));
+                                    var underFloorIds = frameIds.Where(w => emEntityStyle.Under.ToString().Equals(XDataTools.GetXDataValue(w, "DrawingStyle")) && XDataTools.GetXDataValue(w, "FloorNo") == XDataTools.GetXDataValue(floorCutId, "FloorNo"));
                                     if (underFloorIds == null || underFloorIds.Count() == 0)
                                         continue;
                                     prepBlkRef = trans.GetObject(underFloorIds.First(), OpenMode.ForRead) as BlockReference;
-                                    var upperFloorIds = foidlist.Where(w => emEntityStyle.Upper.ToString().Equals(XDataTools.GetXDataValue(w, "DrawingStyle")) && XDataTools.GetXDataValue(w, "FloorNo") == XDataTools.GetXDataValue(floorCutId, "FloorNo"));
+                                    var upperFloorIds = frameIds.Where(w => emEntityStyle.Upper.ToString().Equals(XDataTools.GetXDataValue(w, "DrawingStyle")) && XDataTools.GetXDataValue(w, "FloorNo") == XDataTools.GetXDataValue(floorCutId, "FloorNo"));
                                     if (upperFloorIds == null || upperFloorIds.Count() == 0)
                                         continue;
 
@@ -213,21 +213,21 @@ namespace ZenleVio.CAD.DrawingTools
                         {
                             // Unlike the Up branch, links here are found through the device
                             // lookup, not the raw handle list.
-                            List<ObjectId> vv_refhandlelist = MakeDrawingBase.FindAllDeviceByRefHandle(trans, oid, true);
-                            if (vv_refhandlelist != null && vv_refhandlelist.Count > 0)
+                            List<ObjectId> linkedIds = MakeDrawingBase.FindAllDeviceByRefHandle(trans, oid, true);
+                            if (linkedIds != null && linkedIds.Count > 0)
                             {
-                                vv_refhandlelist = vv_refhandlelist.Where(w => emEntityStyle.Under.ToString().Equals(XDataTools.GetXDataValue(w, "DrawingStyle"))).ToList();
-                                foreach (ObjectId floorHoleId in vv_refhandlelist)
+                                linkedIds = linkedIds.Where(w => emEntityStyle.Under.ToString().Equals(XDataTools.GetXDataValue(w, "DrawingStyle"))).ToList();
+                                foreach (ObjectId floorHoleId in linkedIds)
                                 {
                                     if (XDataTools.GetXDataValue(oid, "FloorNo") == XDataTools.GetXDataValue(floorHoleId, "FloorNo"))
                                         continue;
 
-                                    var upperFloorIds = foidlist.Where(w => emEntityStyle.Upper.ToString().Equals(XDataTools.GetXDataValue(w, "DrawingStyle")) && XDataTools.GetXDataValue(w, "FloorNo") == XDataTools.GetXDataValue(floorHoleId, "FloorNo"));
+                                    var upperFloorIds = frameIds.Where(w => emEntityStyle.Upper.ToString().Equals(XDataTools.GetXDataValue(w, "DrawingStyle")) && XDataTools.GetXDataValue(w, "FloorNo") == XDataTools.GetXDataValue(floorHoleId, "FloorNo"));
                                     if (upperFloorIds == null || upperFloorIds.Count() == 0)
                                         continue;
                                     prepBlkRef = trans.GetObject(upperFloorIds.First(), OpenMode.ForRead) as BlockReference;
 
-                                    var underFloorIds = foidlist.Where(w => emEntityStyle.Under.ToString().Equals(XDataTools.GetXDataValue(w, "DrawingStyle")) && XDataTools.GetXDataValue(w, "FloorNo") == XDataTools.GetXDataValue(floorHoleId, "FloorNo"));
+                                    var underFloorIds = frameIds.Where(w => emEntityStyle.Under.ToString().Equals(XDataTools.GetXDataValue(w, "DrawingStyle")) && XDataTools.GetXDataValue(w, "FloorNo") == XDataTools.GetXDataValue(floorHoleId, "FloorNo"));
                                     if (underFloorIds == null || underFloorIds.Count() == 0)
                                         continue;
                                     curBlkRef = trans.GetObject(underFloorIds.First(), OpenMode.ForRead) as BlockReference;
@@ -256,8 +256,6 @@ namespace ZenleVio.CAD.DrawingTools
         private static void MakeCutting(Transaction trans, BlockReference upper, BlockReference under, List<ObjectId> foids)
         {
             if (foids == null || foids.Count == 0) return;
-            Point3d basePoint_Refer = upper.Position;//参考点
-            Point3d basePoint_Curr = under.Position;//当前点
             Vector3d deltaPoint = upper.Position - under.Position;
             Dictionary<ObjectId, Point3d[]> allBlockDictionary = new Dictionary<ObjectId, Point3d[]>();
             Point3d p1 = Point3d.Origin, p2 = Point3d.Origin;
@@ -341,10 +339,10 @@ namespace ZenleVio.CAD.DrawingTools
                     string model = bh.Substring(4).Replace('_', '-');
 
                     string load = (string)pma[3].Value;
-                    string Vibrati = (string)pma[4].Value;
+                    string vibration = (string)pma[4].Value;
 
                     //判断是否已经存在同规格的预埋构件
-                    var item = new EmbeddedTypeModel { EmbeddedType = type, EmbeddedModel = model, Load = load, Vibration = Vibrati };
+                    var item = new EmbeddedTypeModel { EmbeddedType = type, EmbeddedModel = model, Load = load, Vibration = vibration };
                     if (!EmbeddedTypeAndModelCollection.ContainsKey(item))
                         EmbeddedTypeAndModelCollection.Add(item, 0);
                     // A new specification starts at zero so that this single increment counts the
