@@ -107,7 +107,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// </summary>
         public static List<ObjectId> TransPolyLine2Bin(Transaction trans, List<ObjectId> ids, ref emBinType binType)
         {
-            List<DBObject> PolyLines = new List<DBObject>();
+            List<DBObject> shapes = new List<DBObject>();
             DBObject obj = null;
 
             // VALVE is the starting value and means no shape has been seen yet. After the loop it
@@ -129,7 +129,7 @@ namespace ZenleVio.CAD.DrawingTools
                         throw new Exception(Internationalize.GetResourceString("ERR_BINTYPENOTMATCH"));
 
                     binType = emBinType.BIG_SMALL;
-                    PolyLines.Add(obj);
+                    shapes.Add(obj);
                 }
                 else if (obj is Circle)
                 {
@@ -137,7 +137,7 @@ namespace ZenleVio.CAD.DrawingTools
                         throw new Exception(Internationalize.GetResourceString("ERR_BINTYPENOTMATCH"));
 
                     binType = emBinType.ROUND;
-                    PolyLines.Add(obj);
+                    shapes.Add(obj);
                 }
             }
 
@@ -145,7 +145,7 @@ namespace ZenleVio.CAD.DrawingTools
 
             // Selections with no polyline or circle, for example only blocks or text, return null
             // and not an empty list.
-            if (PolyLines == null || PolyLines.Count == 0) return null;
+            if (shapes == null || shapes.Count == 0) return null;
 
             //风口绘制编码
             string drawingID = string.Empty;
@@ -165,7 +165,7 @@ namespace ZenleVio.CAD.DrawingTools
             double Height = 1500;
             List<DynamicItem> dyItem = null;
 
-            foreach (DBObject cur in PolyLines)
+            foreach (DBObject cur in shapes)
             {
                 curve = cur as Curve;
                 // The lower-left corner of the outline's extents becomes the insertion point, so
@@ -626,7 +626,7 @@ namespace ZenleVio.CAD.DrawingTools
                         //取得风口高度
                         var Height = DynamicBlockTools.GetDynBlockValue(id, "高");
                         if (Height != null && !"0".Equals(Height))
-                            PropertyTools.AddUpdateProperty(hookerRoot, "DeviceHeight", Height.ToString());
+                            PropertyTools.AddUpdateProperty(hookerRoot, "DeviceHeight", Height);
                     }
 
                     // This continues only when the root has a DeviceHeight. A value that is not
