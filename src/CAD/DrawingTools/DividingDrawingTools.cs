@@ -30,8 +30,8 @@ namespace ZenleVio.CAD.DrawingTools
             var ids = AxisTools.FindAllAxis();
             if (ids == null || ids.Count == 0)
                 return null;
-            var axises = GetAxis(trans, ids, emEntityStyle.LEVEL);
-            if (axises == null || axises.Count == 0)
+            var axes = GetAxis(trans, ids, emEntityStyle.LEVEL);
+            if (axes == null || axes.Count == 0)
                 return null;
             if (designHeights == null)
                 designHeights = new Dictionary<BlockReference, double>();
@@ -39,7 +39,7 @@ namespace ZenleVio.CAD.DrawingTools
             #region Construct Query
             var floor = string.Empty;
             var designHeight = string.Empty;
-            foreach (var item in axises)
+            foreach (var item in axes)
             {
                 floor = XDataTools.GetXDataValue(item.ObjectId, "Floor");
                 designHeight = XDataTools.GetXDataValue(item.ObjectId, "DesignHeight");
@@ -84,7 +84,7 @@ namespace ZenleVio.CAD.DrawingTools
             var currentSpaceId = CADDB.CurrentSpaceId;
             //先求两两轴网偏移量
             var srcAxis = axis;
-            foreach (var item in axises)
+            foreach (var item in axes)
             {
                 // The source frame keeps the original lines in the result, so it is skipped here
                 // to avoid adding its key twice, which Add would reject.
