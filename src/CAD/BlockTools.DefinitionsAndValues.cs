@@ -46,28 +46,28 @@ namespace ZenleVio.CAD
                 return null;
             }
 
-            string orSetXData = null;
+            string value = null;
             // checkXData only picks which store is read first; either way the other store is read
             // when the first gives null.
             if (checkXData)
             {
-                orSetXData = XDataTools.GetXDataValue(id, key);
+                value = XDataTools.GetXDataValue(id, key);
 
-                if (string.IsNullOrEmpty(orSetXData))
+                if (string.IsNullOrEmpty(value))
                 {
-                    orSetXData = DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
+                    value = DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
                 }
             }
             else
             {
-                orSetXData = DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
-                if (orSetXData == null)
+                value = DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
+                if (value == null)
                 {
-                    orSetXData = XDataTools.GetXDataValue(id, key);
+                    value = XDataTools.GetXDataValue(id, key);
                 }
             }
 
-            return orSetXData;
+            return value;
         }
         /// <summary>
         /// 判断图纸里是否含已导入匹配的块定义
@@ -193,7 +193,7 @@ namespace ZenleVio.CAD
         /// <param name="keyStr"></param>
         /// <param name="checkXData"></param>
         /// <returns></returns>
-        public static string GetBlockattrValue_dictORXdata(ObjectId id, string keyStr, bool checkXData = false)
+        public static string GetBlockAttrValue_dictORXdata(ObjectId id, string keyStr, bool checkXData = false)
         {
             // Here checkXData selects a single store with no fallback, unlike
             // GetAttrValue_dictORxdata.
@@ -220,7 +220,7 @@ namespace ZenleVio.CAD
         /// <param name="id"></param>
         /// <param name="keyStr"></param>
         /// <returns></returns>
-        public static string GetBlockattrValue_dictORXdata(string ecdb, ObjectId id, string keyStr)
+        public static string GetBlockAttrValue_dictORXdata(string ecdb, ObjectId id, string keyStr)
         {
             // Codes "01" and "05" keep their values in XData; every other code uses the extension
             // dictionary. A null ecdb throws.
@@ -370,13 +370,13 @@ namespace ZenleVio.CAD
 
             ObjectId objectId = ObjectId.Null;
 
-            Database WorkingDatabase = BaseTools.CADDB;
+            Database database = BaseTools.CADDB;
 
             // ObjectId is a struct, so this check always passes; an ObjectId.Null space fails at
             // GetObject instead.
             if (spaceId != null)
             {
-                using (Transaction tr = WorkingDatabase.TransactionManager.StartTransaction())
+                using (Transaction tr = database.TransactionManager.StartTransaction())
                 {
                     BlockTableRecord modelSpace = spaceId.GetObject(OpenMode.ForWrite) as BlockTableRecord;
 
@@ -434,7 +434,7 @@ namespace ZenleVio.CAD
                                             attributeReference.Visible = true;
                                             // Realigns text that is not left-aligned after its
                                             // position is moved by the block transform.
-                                            attributeReference.AdjustAlignment(WorkingDatabase);
+                                            attributeReference.AdjustAlignment(database);
                                             blockRef.AttributeCollection.AppendAttribute(attributeReference);
 
                                         }
@@ -561,11 +561,11 @@ namespace ZenleVio.CAD
                     CalcFloorHeight.GetBlockrefsHeight(hr);
                     // Pads the floor height range by 100 drawing units on each side so blocks
                     // lying on its edge are still picked up by the crossing window.
-                    Point3d BottomLeft = new Point3d(hr.MinX - 100, hr.MinY - 100, 0);
-                    Point3d TopRight = new Point3d(hr.MaxX + 100, hr.MaxY + 100, 0);
+                    Point3d bottomLeft = new Point3d(hr.MinX - 100, hr.MinY - 100, 0);
+                    Point3d topRight = new Point3d(hr.MaxX + 100, hr.MaxY + 100, 0);
                     // The filter accepts only block references (INSERT); the window is taken from
                     // the range and the user is not asked to pick.
-                    PromptSelectionResult promptSelectionResult = BaseTools.ActiveEditor.SelectCrossingWindow(BottomLeft, TopRight,
+                    PromptSelectionResult promptSelectionResult = BaseTools.ActiveEditor.SelectCrossingWindow(bottomLeft, topRight,
                           new SelectionFilter(
                              new TypedValue[] {
                                 new TypedValue((int)DxfCode.Operator,"<AND"),
