@@ -109,7 +109,7 @@ namespace ZenleVio.CAD
 					// Tag match ignores case by upper-casing both sides; the first match wins.
 					if (attRef.Tag.ToUpper() == attributeName.ToUpper())
 					{
-						attValue = attRef.TextString.ToString();
+						attValue = attRef.TextString;
 						break;
 					}
 				}

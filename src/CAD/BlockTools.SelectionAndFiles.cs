@@ -75,7 +75,7 @@ namespace ZenleVio.CAD
             foreach (Entity ent in ents)
             {
                 // Assumes every entity is database-resident, since its Id is used to reopen it.
-                ids.Add((ent).Id);
+                ids.Add(ent.Id);
             }
 
             // An empty entity list returns early, because ids[0] is needed to reach the
@@ -213,7 +213,7 @@ namespace ZenleVio.CAD
                 foreach (ObjectId id in mspace)
                 {
                     DBObject dbobj =
-                        trans.GetObject(id, OpenMode.ForRead) as DBObject;
+                        trans.GetObject(id, OpenMode.ForRead);
                     // Only entities are collected; other objects owned by model space are skipped.
                     if (!(dbobj is Entity))
                     {
@@ -244,7 +244,7 @@ namespace ZenleVio.CAD
         public static List<BlockDict> GetEntsAndDictInModelSpace(this Database caddb, OpenMode mode, bool openErased)
         {
             List<BlockDict> dictlst = new List<BlockDict>();
-            var doc = BaseTools.ActiveEditor;
+            var ed = BaseTools.ActiveEditor;
             string dxfName =
                 RXObject
                     .GetClass(typeof(BlockReference))
@@ -258,7 +258,7 @@ namespace ZenleVio.CAD
             var sf = new SelectionFilter(tvs);
 
             PromptSelectionResult psr =
-                doc.SelectAll(sf);
+                ed.SelectAll(sf);
 
             // A selection that is not OK, including an empty one, gives an empty list rather than
             // null.
@@ -386,8 +386,7 @@ namespace ZenleVio.CAD
                     using (Database sourceDb =
                         new Database(false, false))
                     {
-                        string str = sourceFileName;
-                        sourceDb.ReadDwgFile(str, FileShare.Read, true, "");
+                        sourceDb.ReadDwgFile(sourceFileName, FileShare.Read, true, "");
                         ObjectIdCollection ids = sourceDb.GetDbModelSpaceEntities();
                         // An empty source model space is reported through the message text and
                         // treated as a failed paste.
@@ -425,7 +424,7 @@ namespace ZenleVio.CAD
                             continue;
                         }
 
-                        var re = CopyCore(trans, ents, str);
+                        var re = CopyCore(trans, ents, sourceFileName);
                         // A result of -5 from CopyCore ends the paste before the commit, so the
                         // clone is not committed.
                         if (re == -5)

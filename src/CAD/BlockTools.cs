@@ -111,7 +111,7 @@ namespace ZenleVio.CAD
                 while (enumer.MoveNext())
                 {
                     ObjectId childId = enumer.Current;
-                    DBObject dBObject = (DBObject)trans.GetObject(childId, OpenMode.ForRead);
+                    DBObject dBObject = trans.GetObject(childId, OpenMode.ForRead);
                     Point3d pt;
                     Extents3d ext;
                     bool isCurve = dBObject is Curve;
@@ -311,7 +311,7 @@ namespace ZenleVio.CAD
         { 
             //判断选取的对象是否具有 图块功能的对象类型
             bool isTrue = false;
-            var entity = (DBObject)trans.GetObject(obj, OpenMode.ForRead, false);
+            var entity = trans.GetObject(obj, OpenMode.ForRead, false);
             // The type of the opened object decides, so only block references pass.
             string typeName = entity.GetType().Name;
             if (typeName == "BlockReference" || typeName == "ObjectId")
