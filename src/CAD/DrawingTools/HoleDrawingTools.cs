@@ -186,12 +186,12 @@ namespace ZenleVio.CAD.DrawingTools
                                     List<ObjectId> holeoids = MakeDrawingBase.FindAllDeviceByRefHandle(trans, floorCutId, true);
                                     if (holeoids != null && holeoids.Count > 0)
                                     {
-                                        foreach (ObjectId oid1 in holeoids)
+                                        foreach (ObjectId deviceId in holeoids)
                                         {
-                                            if (oid.Handle != oid1.Handle)
-                                                RefHandleTools.AddRefHandle(oid, oid1);
-                                            if (floorCutId.Handle != oid1.Handle)
-                                                RefHandleTools.AddRefHandle(floorCutId, oid1);
+                                            if (oid.Handle != deviceId.Handle)
+                                                RefHandleTools.AddRefHandle(oid, deviceId);
+                                            if (floorCutId.Handle != deviceId.Handle)
+                                                RefHandleTools.AddRefHandle(floorCutId, deviceId);
                                         }
                                     }
 
@@ -253,14 +253,14 @@ namespace ZenleVio.CAD.DrawingTools
         /// <summary>
         /// 复制孔洞中的Polyline、Hatch及块参照对象
         /// </summary>
-        private static void MakeCutting(Transaction trans, BlockReference upper, BlockReference under, List<ObjectId> foids)
+        private static void MakeCutting(Transaction trans, BlockReference upper, BlockReference under, List<ObjectId> cutIds)
         {
-            if (foids == null || foids.Count == 0) return;
+            if (cutIds == null || cutIds.Count == 0) return;
             Vector3d deltaPoint = upper.Position - under.Position;
             Dictionary<ObjectId, Point3d[]> allBlockDictionary = new Dictionary<ObjectId, Point3d[]>();
             Point3d p1 = Point3d.Origin, p2 = Point3d.Origin;
 
-            foreach (ObjectId entId in foids)
+            foreach (ObjectId entId in cutIds)
             {
                 DBObject dbo = trans.GetObject(entId, OpenMode.ForRead, false);
                 if (dbo is Polyline)
