@@ -196,17 +196,17 @@ namespace ZenleVio.CAD
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void Erase(List<Entity> delarr)
+        public static void Erase(List<Entity> ents)
         {
             // Null entries and erased entities are skipped, so a list with duplicate entries
             // erases each entity only once.
-            if (delarr.Count == 0)
+            if (ents.Count == 0)
                 return;
-            for (int i = 0; i < delarr.Count; i++)
+            for (int i = 0; i < ents.Count; i++)
             {
-                if (delarr[i] == null || delarr[i].IsErased)
+                if (ents[i] == null || ents[i].IsErased)
                     continue;
-                Erase(delarr[i].Id);
+                Erase(ents[i].Id);
             }
         }
 
@@ -216,18 +216,18 @@ namespace ZenleVio.CAD
             ObjectId id;
             try
             {
-                Handle handle2 = new Handle(handle);
+                Handle dbHandle = new Handle(handle);
                 // The false argument means the lookup does not create an id. A handle that is not
                 // found is reported as ObjectId.Null or as an exception, and both cases end in
                 // ObjectId.Null.
-                ObjectId id2 = HostApplicationServices.WorkingDatabase.GetObjectId(false, handle2, 0);
-                if (id2 == ObjectId.Null || id2.IsErased)
+                ObjectId foundId = HostApplicationServices.WorkingDatabase.GetObjectId(false, dbHandle, 0);
+                if (foundId == ObjectId.Null || foundId.IsErased)
                 {
                     id = ObjectId.Null;
                 }
                 else
                 {
-                    id = id2;
+                    id = foundId;
                 }
             }
             catch (System.Exception e)
@@ -247,14 +247,14 @@ namespace ZenleVio.CAD
             Entity ent;
             try
             {
-                ObjectId id2 = GetObjectId(handle);
-                if (id2 == ObjectId.Null || id2.IsErased)
+                ObjectId id = GetObjectId(handle);
+                if (id == ObjectId.Null || id.IsErased)
                 {
                     ent = null;
                 }
                 else
                 {
-                    DBObject entity = trans.GetObject(id2, openMode);
+                    DBObject entity = trans.GetObject(id, openMode);
                     // Any object that is not an Entity comes back as null from the as cast below,
                     // the same as a missing handle.
                     if (entity == null || entity.IsErased)
@@ -278,12 +278,12 @@ namespace ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void HighlightEntities(this Autodesk.AutoCAD.EditorInput.SelectionSet selectionSet)
         {
-            ObjectIdCollection IDs;
+            ObjectIdCollection ids;
             // A null set is ignored. Otherwise every selected id is highlighted.
             if (selectionSet == null)
                 return;
-            IDs = new ObjectIdCollection(selectionSet.GetObjectIds());
-            IDs.HighlightEntities();
+            ids = new ObjectIdCollection(selectionSet.GetObjectIds());
+            ids.HighlightEntities();
         }
     }
 }
