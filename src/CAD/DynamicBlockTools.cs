@@ -161,8 +161,8 @@ namespace ZenleVio.CAD
         /// <returns></returns>
         public static string GetDynPropertiesJson(this ObjectId blockId)
         {
-            List<DynamicPropItem> dpcJson = GetDynPropItems(blockId);
-            return JsonHelper.SerializeNotNull(dpcJson);
+            List<DynamicPropItem> items = GetDynPropItems(blockId);
+            return JsonHelper.SerializeNotNull(items);
         }
 
         /// <summary>
@@ -177,21 +177,21 @@ namespace ZenleVio.CAD
             {
                 DynamicBlockReferencePropertyCollection dpc = br.DynamicBlockReferencePropertyCollection;
                 List<DynamicPropItem> itemList = new List<DynamicPropItem>();
-                DynamicPropItem djp = null;
-                foreach (DynamicBlockReferenceProperty dpc_Item in dpc)
+                DynamicPropItem item = null;
+                foreach (DynamicBlockReferenceProperty prop in dpc)
                 {
-                    djp = new DynamicPropItem();
-                    djp.Name = dpc_Item.PropertyName;
+                    item = new DynamicPropItem();
+                    item.Name = prop.PropertyName;
                     // The "Origin" parameter holds a Point3d, so it is stored as its own JSON
                     // string. That string is then nested inside the item list's JSON. The direct
                     // cast assumes this name always carries a Point3d.
-                    if ("Origin".Equals(djp.Name)) djp.Value = JsonHelper.SerializeNotNull((Autodesk.AutoCAD.Geometry.Point3d)dpc_Item.Value);
-                    else djp.Value = dpc_Item.Value;
+                    if ("Origin".Equals(item.Name)) item.Value = JsonHelper.SerializeNotNull((Autodesk.AutoCAD.Geometry.Point3d)prop.Value);
+                    else item.Value = prop.Value;
                     // The raw type code is kept so the caller can tell how to convert the value
                     // back when setting it.
-                    djp.Type = dpc_Item.PropertyTypeCode;
-                    djp.ReadOnly = dpc_Item.ReadOnly;
-                    itemList.Add(djp);
+                    item.Type = prop.PropertyTypeCode;
+                    item.ReadOnly = prop.ReadOnly;
+                    itemList.Add(item);
                 }
                 return itemList;
             }
