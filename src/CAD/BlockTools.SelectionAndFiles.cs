@@ -398,8 +398,7 @@ namespace ZenleVio.CAD
 
                         // Snapshots the model space before cloning so that only the newly cloned
                         // entities are picked out afterwards.
-                        List<Entity> ents2 = new List<Entity>();
-                        ents2 = curdb.GetEntsInModelSpace<Entity>();
+                        List<Entity> entsBefore = curdb.GetEntsInModelSpace<Entity>();
                         if (ids.Count > 0)
                         {
                             IdMapping idMapping = new IdMapping();
@@ -410,13 +409,12 @@ namespace ZenleVio.CAD
                                 idMapping, DuplicateRecordCloning.Ignore, false);
                         }
 
-                        List<Entity> ents3 = new List<Entity>();
-                        ents3 = curdb.GetEntsInModelSpace<Entity>();
-                        foreach (var ent in ents3)
+                        List<Entity> entsAfter = curdb.GetEntsInModelSpace<Entity>();
+                        foreach (var ent in entsAfter)
                         {
                             // An entity already present before the clone is skipped, leaving ents
                             // with only the pasted items.
-                            if (ents2.Contains(ent))
+                            if (entsBefore.Contains(ent))
                             {
                                 continue;
                             }
