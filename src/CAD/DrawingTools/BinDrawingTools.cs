@@ -624,9 +624,9 @@ namespace ZenleVio.CAD.DrawingTools
                     if (id != hookerRoot)
                     {
                         //取得风口高度
-                        var Height = DynamicBlockTools.GetDynBlockValue(id, "高");
-                        if (Height != null && !"0".Equals(Height))
-                            PropertyTools.AddUpdateProperty(hookerRoot, "DeviceHeight", Height);
+                        var binHeight = DynamicBlockTools.GetDynBlockValue(id, "高");
+                        if (binHeight != null && !"0".Equals(binHeight))
+                            PropertyTools.AddUpdateProperty(hookerRoot, "DeviceHeight", binHeight);
                     }
 
                     // This continues only when the root has a DeviceHeight. A value that is not
