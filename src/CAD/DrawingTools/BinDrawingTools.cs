@@ -23,8 +23,8 @@ namespace ZenleVio.CAD.DrawingTools
                 return false;
             }
 
-            var BinType = DictTools.GetXrecord_value(id, "BinType");
-            if (!string.IsNullOrEmpty(BinType) && BinType != emBinType.VALVE.ToString())
+            var binValue = DictTools.GetXrecord_value(id, "BinType");
+            if (!string.IsNullOrEmpty(binValue) && binValue != emBinType.VALVE.ToString())
             {
                 return true;
             }
@@ -586,7 +586,7 @@ namespace ZenleVio.CAD.DrawingTools
             #region 参数初始化
 
             List<ObjectId> ret = null;
-            string BinType = null;
+            string binValue = null;
             ObjectId hookerRoot = ObjectId.Null;
             Dictionary<long, List<ObjectId>> vEntityList = null;
             Dictionary<long, List<ObjectId>> hEntityList = null;
@@ -606,9 +606,9 @@ namespace ZenleVio.CAD.DrawingTools
                     if (!BlockTools.IsOwnerBlock(id))  continue;
 
                     //如果不是刑头图块，则跳过
-                    BinType = XDataTools.GetXDataValue(id, "BinType");
-                    if (string.IsNullOrEmpty(BinType)) continue;
-                    emBinType binType = (emBinType)Enum.Parse(typeof(emBinType), BinType);
+                    binValue = XDataTools.GetXDataValue(id, "BinType");
+                    if (string.IsNullOrEmpty(binValue)) continue;
+                    emBinType binType = (emBinType)Enum.Parse(typeof(emBinType), binValue);
                     if (binType == emBinType.VALVE) continue;
 
                     vEntityList = new Dictionary<long, List<ObjectId>>();
