@@ -38,7 +38,7 @@ namespace ZenleVio.CAD
         /// <param name="key"></param>
         /// <param name="checkXData"></param>
         /// <returns></returns>
-        public static string GetAttrValue_dictORxdata(ObjectId id, string key, bool checkXData)
+        public static string GetAttrValue_dictORXdata(ObjectId id, string key, bool checkXData)
         {
             BlockReference blockReference = (BlockReference)id.GetObject(OpenMode.ForRead);
             if (blockReference == null)
@@ -196,7 +196,7 @@ namespace ZenleVio.CAD
         public static string GetBlockAttrValue_dictORXdata(ObjectId id, string keyStr, bool checkXData = false)
         {
             // Here checkXData selects a single store with no fallback, unlike
-            // GetAttrValue_dictORxdata.
+            // GetAttrValue_dictORXdata.
             if (checkXData)
             {
                 return XDataTools.GetXDataValue(id, keyStr);
@@ -277,7 +277,7 @@ namespace ZenleVio.CAD
 
         }
 
-        public static string GetAttrValue_dictORxdata(ObjectId id, string key, string ecdb)
+        public static string GetAttrValue_dictORXdata(ObjectId id, string key, string ecdb)
         {
             BlockReference blockReference = (BlockReference)id.GetObject(OpenMode.ForRead);
             if (blockReference == null)

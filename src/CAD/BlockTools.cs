@@ -325,7 +325,7 @@ namespace ZenleVio.CAD
             return isTrue;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static ObjectId SetBasePos(this Database db, Transaction trans, string name)
+        public static ObjectId GetOrCreateBasePos(this Database db, Transaction trans, string name)
         {
             ObjectId pos;
             DBDictionary dict = (DBDictionary)trans.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead);
