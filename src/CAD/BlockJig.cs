@@ -12,12 +12,12 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 拖动到的插入点
         /// </summary>
-        public Point3d baseposition;
+        public Point3d basePosition;
 
         /// <summary>
         /// 拖动当前图纸中名为blockName的块
         /// </summary>
-        public BlockJig(string blockName) : base(new BlockReference(Point3d.Origin, GetBlr(blockName)))
+        public BlockJig(string blockName) : base(new BlockReference(Point3d.Origin, GetBlockRecordId(blockName)))
         {
         }
 
@@ -26,20 +26,15 @@ namespace ZenleVio.CAD
         /// ObjectId.Null when the name is absent, so callers must check before inserting.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static ObjectId GetBlr(string blockname)
+        public static ObjectId GetBlockRecordId(string blockname)
         {
-            Database db = null;
-            string strBlockName = null;
             ObjectId btrId = ObjectId.Null;
-            bool isHas = false;
-            db = HostApplicationServices.WorkingDatabase as Database;
-            strBlockName = blockname;
+            Database db = HostApplicationServices.WorkingDatabase;
             // The block table is opened for read only; this method never adds a definition.
             BlockTable blockTable = db.BlockTableId.GetObject(OpenMode.ForRead) as BlockTable;//获取块表
-            isHas = blockTable.Has(strBlockName);
-            if (isHas)
+            if (blockTable.Has(blockname))
             {
-                btrId = blockTable[strBlockName];
+                btrId = blockTable[blockname];
             }
             return btrId;
         }
@@ -65,8 +60,7 @@ namespace ZenleVio.CAD
             Point3d cursorInfoPosition = ppr.Value;
             // A value exactly at the world origin is treated as no usable sample, so a block can
             // never be dragged onto 0,0,0.
-            bool flag5 = (cursorInfoPosition == Point3d.Origin);
-            if (flag5)
+            if (cursorInfoPosition == Point3d.Origin)
             {
                 return SamplerStatus.NoChange;
             }
@@ -79,13 +73,13 @@ namespace ZenleVio.CAD
             }
             // Returning NoChange for an unchanged point keeps the host from redrawing on every
             // identical sample.
-            bool hasToUpdate = (baseposition != cursorInfoPosition);
+            bool hasToUpdate = (basePosition != cursorInfoPosition);
             if (hasToUpdate)
             {
                 try
                 {
-                    baseposition = cursorInfoPosition;
-                    ((BlockReference)this.Entity).Position = baseposition;
+                    basePosition = cursorInfoPosition;
+                    ((BlockReference)this.Entity).Position = basePosition;
                 }
                 catch (Exception ex)
                 {

@@ -47,10 +47,10 @@ namespace ZenleVio.CAD
         /// 2.设置块为动态块
         /// </summary>
         /// <param name="obj">块参照ID</param>
-        /// <param name="name">动态属性列表的JSON（GetDynPropertiesJson的格式），逐项写入块参照</param>
-        public static void SetDynamic(this ObjectId obj, string name)
+        /// <param name="json">动态属性列表的JSON（GetDynPropertiesJson的格式），逐项写入块参照</param>
+        public static void SetDynamic(this ObjectId obj, string json)
         {
-            List<DynamicPropItem> items = GetDynPropertiesForJson(name);
+            List<DynamicPropItem> items = GetDynPropertiesForJson(json);
             if (items == null) return;
             foreach (DynamicPropItem item in items)
             {
@@ -100,7 +100,7 @@ namespace ZenleVio.CAD
         /// <param name="id"></param>
         /// <param name="name"></param>
         /// <returns></returns>
-        public static object GetAllDynamicValue(this ObjectId id, string name)
+        public static object GetDynPropItemValue(this ObjectId id, string name)
         {
             List<DynamicPropItem> list = id.GetDynPropItems();
             if (list == null || list.Count == 0) return null;
@@ -161,8 +161,8 @@ namespace ZenleVio.CAD
         /// <returns></returns>
         public static string GetDynPropertiesJson(this ObjectId blockId)
         {
-            List<DynamicPropItem> dpcJson = GetDynPropItems(blockId);
-            return JsonHelper.SerializeNotNull(dpcJson);
+            List<DynamicPropItem> items = GetDynPropItems(blockId);
+            return JsonHelper.SerializeNotNull(items);
         }
 
         /// <summary>
@@ -177,21 +177,21 @@ namespace ZenleVio.CAD
             {
                 DynamicBlockReferencePropertyCollection dpc = br.DynamicBlockReferencePropertyCollection;
                 List<DynamicPropItem> itemList = new List<DynamicPropItem>();
-                DynamicPropItem djp = null;
-                foreach (DynamicBlockReferenceProperty dpc_Item in dpc)
+                DynamicPropItem item = null;
+                foreach (DynamicBlockReferenceProperty prop in dpc)
                 {
-                    djp = new DynamicPropItem();
-                    djp.Name = dpc_Item.PropertyName;
+                    item = new DynamicPropItem();
+                    item.Name = prop.PropertyName;
                     // The "Origin" parameter holds a Point3d, so it is stored as its own JSON
                     // string. That string is then nested inside the item list's JSON. The direct
                     // cast assumes this name always carries a Point3d.
-                    if ("Origin".Equals(djp.Name)) djp.Value = JsonHelper.SerializeNotNull((Autodesk.AutoCAD.Geometry.Point3d)dpc_Item.Value);
-                    else djp.Value = dpc_Item.Value;
+                    if ("Origin".Equals(item.Name)) item.Value = JsonHelper.SerializeNotNull((Autodesk.AutoCAD.Geometry.Point3d)prop.Value);
+                    else item.Value = prop.Value;
                     // The raw type code is kept so the caller can tell how to convert the value
                     // back when setting it.
-                    djp.Type = dpc_Item.PropertyTypeCode;
-                    djp.ReadOnly = dpc_Item.ReadOnly;
-                    itemList.Add(djp);
+                    item.Type = prop.PropertyTypeCode;
+                    item.ReadOnly = prop.ReadOnly;
+                    itemList.Add(item);
                 }
                 return itemList;
             }
@@ -217,10 +217,10 @@ namespace ZenleVio.CAD
         /// 设置一对象的属性值
         /// </summary>
         /// <param name="blockId"></param>
-        /// <param name="PropName"></param>
+        /// <param name="propName"></param>
         /// <param name="value"></param>
         public static void SetDynBlockValue(this ObjectId blockId,
-                                           string PropName, Object value)
+                                           string propName, Object value)
         {
             DynamicBlockReferencePropertyCollection dync = blockId.GetDynProperties();
             // Null covers both a non-dynamic reference and an id that is not a BlockReference.
@@ -231,22 +231,22 @@ namespace ZenleVio.CAD
             {
                 // Read-only parameters are skipped, so a name that matches only a read-only
                 // parameter leaves the block unchanged. No error is raised.
-                if (dbp.ReadOnly || dbp.PropertyName != PropName) continue;
+                if (dbp.ReadOnly || dbp.PropertyName != propName) continue;
 
                 propTypeCode = dbp.PropertyTypeCode;
                 // The codes match Real, Short and Long in DynBlockPropTypeCode, and the value is
                 // converted to that exact CLR type (double, short, long) before assignment. A
                 // boxed value of another numeric type, such as an int for a Real parameter, is not
                 // converted for those codes.
-                if (propTypeCode == 40)
+                if (propTypeCode == (int)DynBlockPropTypeCode.Real)
                 {
                     dbp.Value = Convert.ToDouble(value);
                 }
-                else if (propTypeCode == 70)
+                else if (propTypeCode == (int)DynBlockPropTypeCode.Short)
                 {
                     dbp.Value = Convert.ToInt16(value);
                 }
-                else if (propTypeCode == 90)
+                else if (propTypeCode == (int)DynBlockPropTypeCode.Long)
                 {
                     dbp.Value = Convert.ToInt64(value);
                 }

@@ -124,9 +124,9 @@ namespace ZenleVio.Tests
 
             Database db = TestHost.NewDrawing().Database;
             db.ImportBlocksFromDwg(file);
-            Assert.True(BlockTools.IsHaveBlock("PUMP_A"));
+            Assert.True(BlockTools.HasBlock("PUMP_A"));
             Assert.Equal("PLAN", db.ImportFileFromDwg(file, "PLAN"));
-            Assert.True(BlockTools.IsHaveBlock("PLAN"));
+            Assert.True(BlockTools.HasBlock("PLAN"));
 
             TestHost.Answer("500,0");
             Assert.True(db.ImportFileForPaste(file));
@@ -209,7 +209,7 @@ namespace ZenleVio.Tests
                     Assert.True(bin.IsDynamic());
                     Assert.Equal("3000", bin.GetDynBlockValue("高"));
                     bin.SetDynBlockValue("直径", 1500);
-                    Assert.Equal(1500.0, bin.GetAllDynamicValue("直径"));
+                    Assert.Equal(1500.0, bin.GetDynPropItemValue("直径"));
 
                     string json = bin.GetDynPropertiesJson();
                     Assert.Equal(new[] { "高", "直径", "Origin" }, DynamicBlockTools.GetDynPropertiesForJson(json).Select(p => p.Name));

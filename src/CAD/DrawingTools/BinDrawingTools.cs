@@ -23,8 +23,8 @@ namespace ZenleVio.CAD.DrawingTools
                 return false;
             }
 
-            var BinType = DictTools.GetXrecord_value(id, "BinType");
-            if (!string.IsNullOrEmpty(BinType) && BinType != emBinType.VALVE.ToString())
+            var binValue = DictTools.GetXrecord_value(id, "BinType");
+            if (!string.IsNullOrEmpty(binValue) && binValue != emBinType.VALVE.ToString())
             {
                 return true;
             }
@@ -50,9 +50,9 @@ namespace ZenleVio.CAD.DrawingTools
             //动态属性的SQL
             string DynamicAttributeSQL = "SELECT DRAWING_ID, IMG_NAME || '_' || DRAWING_VERSION NAME, DY_LENGTH, DY_WIDTH, DY_HEIGHT, DY_OFFSET FROM BASE_DRAWING WHERE STATUS = '0' AND DRAW_STYLE = '{1}' AND GROUP_NAME = '{0}' AND ISCURVER = 'Y'";
 
-            // Argument {0} is the group prefix from type2NameString and {1} is the view name.
+            // Argument {0} is the group prefix from GetBinGroupName and {1} is the view name.
             // Neither comes from user text, so string.Format builds the whole query.
-            DynamicAttributeSQL = string.Format(DynamicAttributeSQL, type2NameString(binType), style.ToString());
+            DynamicAttributeSQL = string.Format(DynamicAttributeSQL, GetBinGroupName(binType), style.ToString());
 
             //取得图元动态属性信息
             DataSet DyDs = FSCommon.AppInstance.localdb.Execute(DynamicAttributeSQL);
@@ -107,7 +107,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// </summary>
         public static List<ObjectId> TransPolyLine2Bin(Transaction trans, List<ObjectId> ids, ref emBinType binType)
         {
-            List<DBObject> PolyLines = new List<DBObject>();
+            List<DBObject> shapes = new List<DBObject>();
             DBObject obj = null;
 
             // VALVE is the starting value and means no shape has been seen yet. After the loop it
@@ -129,7 +129,7 @@ namespace ZenleVio.CAD.DrawingTools
                         throw new Exception(Internationalize.GetResourceString("ERR_BINTYPENOTMATCH"));
 
                     binType = emBinType.BIG_SMALL;
-                    PolyLines.Add(obj);
+                    shapes.Add(obj);
                 }
                 else if (obj is Circle)
                 {
@@ -137,7 +137,7 @@ namespace ZenleVio.CAD.DrawingTools
                         throw new Exception(Internationalize.GetResourceString("ERR_BINTYPENOTMATCH"));
 
                     binType = emBinType.ROUND;
-                    PolyLines.Add(obj);
+                    shapes.Add(obj);
                 }
             }
 
@@ -145,7 +145,7 @@ namespace ZenleVio.CAD.DrawingTools
 
             // Selections with no polyline or circle, for example only blocks or text, return null
             // and not an empty list.
-            if (PolyLines == null || PolyLines.Count == 0) return null;
+            if (shapes == null || shapes.Count == 0) return null;
 
             //风口绘制编码
             string drawingID = string.Empty;
@@ -165,7 +165,7 @@ namespace ZenleVio.CAD.DrawingTools
             double Height = 1500;
             List<DynamicItem> dyItem = null;
 
-            foreach (DBObject cur in PolyLines)
+            foreach (DBObject cur in shapes)
             {
                 curve = cur as Curve;
                 // The lower-left corner of the outline's extents becomes the insertion point, so
@@ -253,7 +253,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// 还原鹰嘴
         /// </summary>
         public static bool MakeBin(Dictionary<ObjectId, List<ObjectId>> allsrcFrame, ObjectId targetFrame,
-                List<ObjectId> ids, emBinType binType, emBinType hooperType)
+                List<ObjectId> ids, emBinType binType, emBinType hopperType)
         {
             #region 图元解析
 
@@ -278,7 +278,7 @@ namespace ZenleVio.CAD.DrawingTools
                     try
                     {
                         //找到鹰嘴的OBJECTID
-                        var binObjects = ids.Where(p => BlockTools.IsOwnerBlock(p) && type2NameString(binType).Equals(XDataTools.GetXDataValue(p, "GroupName")));
+                        var binObjects = ids.Where(p => BlockTools.IsOwnerBlock(p) && GetBinGroupName(binType).Equals(XDataTools.GetXDataValue(p, "GroupName")));
                         // Only owned blocks whose GroupName equals the bin prefix count. Returning
                         // here still runs finally, so the transaction is committed.
                         if (binObjects == null || binObjects.Count() == 0) return false;
@@ -308,7 +308,7 @@ namespace ZenleVio.CAD.DrawingTools
                             // after commit further down.
                             RestoreElevationDynamic(trans, dicOtherDrawing, style);
 
-                            string BinSearch = GetImageName(binType, hooperType);
+                            string BinSearch = GetImageName(binType, hopperType);
 
                             //遍历被修改过尺寸的图块
                             foreach (KeyValuePair<long, List<ObjectId>> kvp in dicOtherDrawing)
@@ -338,7 +338,7 @@ namespace ZenleVio.CAD.DrawingTools
                                     var hookBlk = (BlockReference)trans.GetObject(hookItem, OpenMode.ForRead, false);
 
                                     string sql = "SELECT DRAWING_ID, IMG_NAME || '_' || DRAWING_VERSION NAME, DY_LENGTH, DY_WIDTH, DY_HEIGHT, DY_OFFSET FROM BASE_DRAWING WHERE STATUS = '0' AND DRAW_STYLE = '{1}' AND GROUP_NAME = '{0}' AND ISCURVER = 'Y'";
-                                    sql = string.Format(sql, GetImageName(binType, hooperType), style.ToString());
+                                    sql = string.Format(sql, GetImageName(binType, hopperType), style.ToString());
                                     DataSet ds = FSCommon.AppInstance.localdb.Execute(sql);
                                     // A hopper with no catalogue row for this view is skipped and
                                     // isn't grouped.
@@ -354,17 +354,17 @@ namespace ZenleVio.CAD.DrawingTools
                                     bool isMirror = RefBlockRef.ScaleFactors.X < 0;
                                     double rotate = RefBlockRef.Rotation;
 
-                                    emEntityStyle RefStype = emEntityStyle.ALLDIRECT;
+                                    emEntityStyle refStyle = emEntityStyle.ALLDIRECT;
                                     if (style == emEntityStyle.Left)
                                     {
-                                        RefStype = GetLeftElevationFlag(isMirror, rotate);
+                                        refStyle = GetLeftElevationFlag(isMirror, rotate);
                                     }
                                     else if (style == emEntityStyle.Top)
                                     {
-                                        RefStype = GetFrontElevationFlag(isMirror, rotate);
+                                        refStyle = GetFrontElevationFlag(isMirror, rotate);
                                     }
 
-                                    string img = CADUtilities.GetImagePathForLocalFile(BinSearch, RefStype.ToString());
+                                    string img = CADUtilities.GetImagePathForLocalFile(BinSearch, refStyle.ToString());
                                     // If there is no local symbol file for this side, the hopper
                                     // for this block is skipped.
                                     if (string.IsNullOrEmpty(img))
@@ -372,22 +372,22 @@ namespace ZenleVio.CAD.DrawingTools
                                         continue;
                                     }
                                     //放置鹰嘴
-                                    ObjectId CircleId = PutTargetObject(trans, img, GetImageName(binType, hooperType), hookBlk, hookBlk.Position);
-                                    if (CircleId == ObjectId.Null)
+                                    ObjectId hopperId = PutTargetObject(trans, img, GetImageName(binType, hopperType), hookBlk, hookBlk.Position);
+                                    if (hopperId == ObjectId.Null)
                                     {
                                         continue;
                                     }
 
 
                                     attr = PropertyTools.NewAttr(drawingID);
-                                    attr.BlockName = BlockTools.BlockName(CircleId);
+                                    attr.BlockName = BlockTools.BlockName(hopperId);
                                     // The handle is stored in the properties so that the hopper
                                     // can be found again later by handle.
-                                    attr.Handle = CircleId.Handle.Value;
-                                    ((EntityAttr)attr).BinType = hooperType;
+                                    attr.Handle = hopperId.Handle.Value;
+                                    ((EntityAttr)attr).BinType = hopperType;
 
                                     //添加XDATA数据
-                                    PropertyTools.AddUpdateProperty(CircleId, attr);
+                                    PropertyTools.AddUpdateProperty(hopperId, attr);
 
 
                                     #region "添加刑头与直径的对应关系"
@@ -396,7 +396,7 @@ namespace ZenleVio.CAD.DrawingTools
                                     // The rectangular size names map to diameter, or the reverse,
                                     // depending on which horizontal size the view shows. Top shows
                                     // 长 and Left shows 宽.
-                                    if (binType == emBinType.BIG_SMALL && hooperType == emBinType.BIG_SMALL)
+                                    if (binType == emBinType.BIG_SMALL && hopperType == emBinType.BIG_SMALL)
                                     {
                                         if (style == emEntityStyle.Top)
                                         {
@@ -407,7 +407,7 @@ namespace ZenleVio.CAD.DrawingTools
                                             if (!convertMap.ContainsKey("宽")) convertMap.Add("宽", "直径");
                                         }
                                     }
-                                    else if (binType == emBinType.ROUND && hooperType == emBinType.BIG_SMALL)
+                                    else if (binType == emBinType.ROUND && hopperType == emBinType.BIG_SMALL)
                                     {
                                         if (style == emEntityStyle.Top)
                                         {
@@ -420,7 +420,7 @@ namespace ZenleVio.CAD.DrawingTools
                                     }
 
                                     //调整动态属性
-                                    ModifyDynamicProp(trans, hook, CircleId, true, convertMap);
+                                    ModifyDynamicProp(trans, hook, hopperId, true, convertMap);
 
                                     // Each placed block starts its group with itself, and then
                                     // every hopper placed on it is added.
@@ -429,7 +429,7 @@ namespace ZenleVio.CAD.DrawingTools
                                         dicGroup.Add(hookItem, new List<ObjectId>());
                                         dicGroup[hookItem].Add(hookItem);
                                     }
-                                    dicGroup[hookItem].Add(CircleId);
+                                    dicGroup[hookItem].Add(hopperId);
                                     #endregion
 
                                 }
@@ -586,7 +586,7 @@ namespace ZenleVio.CAD.DrawingTools
             #region 参数初始化
 
             List<ObjectId> ret = null;
-            string BinType = null;
+            string binValue = null;
             ObjectId hookerRoot = ObjectId.Null;
             Dictionary<long, List<ObjectId>> vEntityList = null;
             Dictionary<long, List<ObjectId>> hEntityList = null;
@@ -606,9 +606,9 @@ namespace ZenleVio.CAD.DrawingTools
                     if (!BlockTools.IsOwnerBlock(id))  continue;
 
                     //如果不是刑头图块，则跳过
-                    BinType = XDataTools.GetXDataValue(id, "BinType");
-                    if (string.IsNullOrEmpty(BinType)) continue;
-                    emBinType binType = (emBinType)Enum.Parse(typeof(emBinType), BinType);
+                    binValue = XDataTools.GetXDataValue(id, "BinType");
+                    if (string.IsNullOrEmpty(binValue)) continue;
+                    emBinType binType = (emBinType)Enum.Parse(typeof(emBinType), binValue);
                     if (binType == emBinType.VALVE) continue;
 
                     vEntityList = new Dictionary<long, List<ObjectId>>();
@@ -624,9 +624,9 @@ namespace ZenleVio.CAD.DrawingTools
                     if (id != hookerRoot)
                     {
                         //取得风口高度
-                        var Height = DynamicBlockTools.GetDynBlockValue(id, "高");
-                        if (Height != null && !"0".Equals(Height))
-                            PropertyTools.AddUpdateProperty(hookerRoot, "DeviceHeight", Height.ToString());
+                        var binHeight = DynamicBlockTools.GetDynBlockValue(id, "高");
+                        if (binHeight != null && !"0".Equals(binHeight))
+                            PropertyTools.AddUpdateProperty(hookerRoot, "DeviceHeight", binHeight);
                     }
 
                     // This continues only when the root has a DeviceHeight. A value that is not
@@ -750,7 +750,7 @@ namespace ZenleVio.CAD.DrawingTools
                     }
 
                     //如果没有鹰嘴图块
-                    var binValue = item.Value.Where(p => BlockTools.IsOwnerBlock(p) && type2NameString(binType).Equals(XDataTools.GetXDataValue(p, "GroupName")));
+                    var binValue = item.Value.Where(p => BlockTools.IsOwnerBlock(p) && GetBinGroupName(binType).Equals(XDataTools.GetXDataValue(p, "GroupName")));
                     // Entries with no bin-group block are skipped entirely, including their
                     // non-bin blocks.
                     if (binValue == null || binValue.Count() == 0)
@@ -780,7 +780,7 @@ namespace ZenleVio.CAD.DrawingTools
             return true;
         }
 
-        static string type2NameString(emBinType binType)
+        static string GetBinGroupName(emBinType binType)
         {
             // ROUND maps to cang. Every other type, VALVE included, maps to Fcang.
             string preFix = "Fcang";
@@ -798,7 +798,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <summary>
         /// 通过类型获得图片名称
         /// </summary>
-        private static string GetImageName(emBinType bin, emBinType hooper)
+        private static string GetImageName(emBinType bin, emBinType hopper)
         {
             // The hopper symbol name depends on both shapes. Round-round gives cangdou, round bin
             // with other hopper gives YuanFcangdou, other bin with round hopper gives Fcangdou,
@@ -806,14 +806,14 @@ namespace ZenleVio.CAD.DrawingTools
             string BinSearch = "cangdou";
             if (bin == emBinType.ROUND)
             {
-                if (hooper != emBinType.ROUND)
+                if (hopper != emBinType.ROUND)
                 {
                     BinSearch = "YuanFcangdou";
                 }
             }
             else
             {
-                if (hooper == emBinType.ROUND)
+                if (hopper == emBinType.ROUND)
                 {
                     BinSearch = "Fcangdou";
                 }

@@ -38,7 +38,7 @@ namespace ZenleVio.CAD
         /// <param name="key"></param>
         /// <param name="checkXData"></param>
         /// <returns></returns>
-        public static string GetAttrValue_dictORxdata(ObjectId id, string key, bool checkXData)
+        public static string GetAttrValue_dictORXdata(ObjectId id, string key, bool checkXData)
         {
             BlockReference blockReference = (BlockReference)id.GetObject(OpenMode.ForRead);
             if (blockReference == null)
@@ -46,35 +46,35 @@ namespace ZenleVio.CAD
                 return null;
             }
 
-            string orSetXData = null;
+            string value = null;
             // checkXData only picks which store is read first; either way the other store is read
             // when the first gives null.
             if (checkXData)
             {
-                orSetXData = XDataTools.GetXDataValue(id, key);
+                value = XDataTools.GetXDataValue(id, key);
 
-                if (string.IsNullOrEmpty(orSetXData))
+                if (string.IsNullOrEmpty(value))
                 {
-                    orSetXData = DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
+                    value = DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
                 }
             }
             else
             {
-                orSetXData = DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
-                if (orSetXData == null)
+                value = DictTools.GetYCXrecordFromDict(blockReference.ExtensionDictionary, key);
+                if (value == null)
                 {
-                    orSetXData = XDataTools.GetXDataValue(id, key);
+                    value = XDataTools.GetXDataValue(id, key);
                 }
             }
 
-            return orSetXData;
+            return value;
         }
         /// <summary>
         /// 判断图纸里是否含已导入匹配的块定义
         /// </summary>
         /// <param name="dwgPath"></param>
         /// <param name="blockName"></param>
-        public static bool CheckBlockdef(string dwgPath, string blockName)
+        public static bool CheckBlockDef(string dwgPath, string blockName)
         {
             if (File.Exists(dwgPath) == false)
             {
@@ -148,7 +148,7 @@ namespace ZenleVio.CAD
         /// 读取字典、XData数据  设置块属性数据赋值
         /// </summary>
         /// <param name="id"></param>
-        public static void UpdateBlockattrValue(ObjectId id)
+        public static void UpdateBlockAttrValue(ObjectId id)
         {
             BlockReference blockReference = (BlockReference)id.GetObject(OpenMode.ForRead);
             if (blockReference == null)
@@ -193,10 +193,10 @@ namespace ZenleVio.CAD
         /// <param name="keyStr"></param>
         /// <param name="checkXData"></param>
         /// <returns></returns>
-        public static string GetBlockattrValue_dictORXdata(ObjectId id, string keyStr, bool checkXData = false)
+        public static string GetBlockAttrValue_dictORXdata(ObjectId id, string keyStr, bool checkXData = false)
         {
             // Here checkXData selects a single store with no fallback, unlike
-            // GetAttrValue_dictORxdata.
+            // GetAttrValue_dictORXdata.
             if (checkXData)
             {
                 return XDataTools.GetXDataValue(id, keyStr);
@@ -220,7 +220,7 @@ namespace ZenleVio.CAD
         /// <param name="id"></param>
         /// <param name="keyStr"></param>
         /// <returns></returns>
-        public static string GetBlockattrValue_dictORXdata(string ecdb, ObjectId id, string keyStr)
+        public static string GetBlockAttrValue_dictORXdata(string ecdb, ObjectId id, string keyStr)
         {
             // Codes "01" and "05" keep their values in XData; every other code uses the extension
             // dictionary. A null ecdb throws.
@@ -277,7 +277,7 @@ namespace ZenleVio.CAD
 
         }
 
-        public static string GetAttrValue_dictORxdata(ObjectId id, string key, string ecdb)
+        public static string GetAttrValue_dictORXdata(ObjectId id, string key, string ecdb)
         {
             BlockReference blockReference = (BlockReference)id.GetObject(OpenMode.ForRead);
             if (blockReference == null)
@@ -370,13 +370,13 @@ namespace ZenleVio.CAD
 
             ObjectId objectId = ObjectId.Null;
 
-            Database WorkingDatabase = BaseTools.CADDB;
+            Database database = BaseTools.CADDB;
 
             // ObjectId is a struct, so this check always passes; an ObjectId.Null space fails at
             // GetObject instead.
             if (spaceId != null)
             {
-                using (Transaction tr = WorkingDatabase.TransactionManager.StartTransaction())
+                using (Transaction tr = database.TransactionManager.StartTransaction())
                 {
                     BlockTableRecord modelSpace = spaceId.GetObject(OpenMode.ForWrite) as BlockTableRecord;
 
@@ -434,7 +434,7 @@ namespace ZenleVio.CAD
                                             attributeReference.Visible = true;
                                             // Realigns text that is not left-aligned after its
                                             // position is moved by the block transform.
-                                            attributeReference.AdjustAlignment(WorkingDatabase);
+                                            attributeReference.AdjustAlignment(database);
                                             blockRef.AttributeCollection.AppendAttribute(attributeReference);
 
                                         }
@@ -549,8 +549,8 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 重新给块定义命名
         /// </summary>
-        /// <param name="text"></param>
-        public static void ChangeBlockNameAsFloor(string text)
+        /// <param name="title"></param>
+        public static void ChangeBlockNameAsFloor(string title)
         {
             // Does nothing while the trigger service is running.
             if (!TrrigerService.isRunning)
@@ -561,11 +561,11 @@ namespace ZenleVio.CAD
                     CalcFloorHeight.GetBlockrefsHeight(hr);
                     // Pads the floor height range by 100 drawing units on each side so blocks
                     // lying on its edge are still picked up by the crossing window.
-                    Point3d BottomLeft = new Point3d(hr.MinX - 100, hr.MinY - 100, 0);
-                    Point3d TopRight = new Point3d(hr.MaxX + 100, hr.MaxY + 100, 0);
+                    Point3d bottomLeft = new Point3d(hr.MinX - 100, hr.MinY - 100, 0);
+                    Point3d topRight = new Point3d(hr.MaxX + 100, hr.MaxY + 100, 0);
                     // The filter accepts only block references (INSERT); the window is taken from
                     // the range and the user is not asked to pick.
-                    PromptSelectionResult promptSelectionResult = BaseTools.ActiveEditor.SelectCrossingWindow(BottomLeft, TopRight,
+                    PromptSelectionResult promptSelectionResult = BaseTools.ActiveEditor.SelectCrossingWindow(bottomLeft, topRight,
                           new SelectionFilter(
                              new TypedValue[] {
                                 new TypedValue((int)DxfCode.Operator,"<AND"),
@@ -588,7 +588,7 @@ namespace ZenleVio.CAD
                     {
                         ids.Add(id);
                     }
-                    ReplaceFloorTable(ids, hr, text);
+                    ReplaceFloorTable(ids, hr, title);
                 }
                 else
                 {
@@ -620,12 +620,12 @@ namespace ZenleVio.CAD
 
                         slabnum++;
 
-                        string heitag = attriref.TextString.ToUpper();
-                        if (heitag.Contains("T"))
+                        string floorText = attriref.TextString.ToUpper();
+                        if (floorText.Contains("T"))
                         {
                             // The floor number is the text after the first "T", so "3T12" gives
                             // 12; text with a second "T" fails the parse.
-                            string[] spl = heitag.Split('T');
+                            string[] spl = floorText.Split('T');
                             int v = default;
                             if (int.TryParse(spl[1], out v))
                             {
@@ -674,7 +674,7 @@ namespace ZenleVio.CAD
                 }
 
                 // The summary is reported for each block, not once for the whole selection.
-                OutPut(innum, slabnum);
+                ShowReplaceResult(innum, slabnum);
 
                 if (innum > 0)
                 {
@@ -685,7 +685,7 @@ namespace ZenleVio.CAD
             CADUtilities.CADMsgBox("替换结果：有" + outnum + "个顶标高实体块文字被成功替换");
         }
 
-        private static void OutPut(int innum, int slabnum)
+        private static void ShowReplaceResult(int innum, int slabnum)
         {
 
             // With one slab, a message appears only when nothing was replaced; a full replacement

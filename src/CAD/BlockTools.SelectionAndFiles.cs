@@ -75,7 +75,7 @@ namespace ZenleVio.CAD
             foreach (Entity ent in ents)
             {
                 // Assumes every entity is database-resident, since its Id is used to reopen it.
-                ids.Add((ent).Id);
+                ids.Add(ent.Id);
             }
 
             // An empty entity list returns early, because ids[0] is needed to reach the
@@ -99,7 +99,7 @@ namespace ZenleVio.CAD
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<BlockReference> TransObject(Transaction trans,
+        public static List<BlockReference> OpenBlockReferences(Transaction trans,
             List<ObjectId> ids)
         {
             // Returns null, not an empty list, for a null or empty id list.
@@ -213,7 +213,7 @@ namespace ZenleVio.CAD
                 foreach (ObjectId id in mspace)
                 {
                     DBObject dbobj =
-                        trans.GetObject(id, OpenMode.ForRead) as DBObject;
+                        trans.GetObject(id, OpenMode.ForRead);
                     // Only entities are collected; other objects owned by model space are skipped.
                     if (!(dbobj is Entity))
                     {
@@ -244,7 +244,7 @@ namespace ZenleVio.CAD
         public static List<BlockDict> GetEntsAndDictInModelSpace(this Database caddb, OpenMode mode, bool openErased)
         {
             List<BlockDict> dictlst = new List<BlockDict>();
-            var doc = BaseTools.ActiveEditor;
+            var ed = BaseTools.ActiveEditor;
             string dxfName =
                 RXObject
                     .GetClass(typeof(BlockReference))
@@ -258,7 +258,7 @@ namespace ZenleVio.CAD
             var sf = new SelectionFilter(tvs);
 
             PromptSelectionResult psr =
-                doc.SelectAll(sf);
+                ed.SelectAll(sf);
 
             // A selection that is not OK, including an empty one, gives an empty list rather than
             // null.
@@ -386,8 +386,7 @@ namespace ZenleVio.CAD
                     using (Database sourceDb =
                         new Database(false, false))
                     {
-                        string str = sourceFileName;
-                        sourceDb.ReadDwgFile(str, FileShare.Read, true, "");
+                        sourceDb.ReadDwgFile(sourceFileName, FileShare.Read, true, "");
                         ObjectIdCollection ids = sourceDb.GetDbModelSpaceEntities();
                         // An empty source model space is reported through the message text and
                         // treated as a failed paste.
@@ -399,8 +398,7 @@ namespace ZenleVio.CAD
 
                         // Snapshots the model space before cloning so that only the newly cloned
                         // entities are picked out afterwards.
-                        List<Entity> ents2 = new List<Entity>();
-                        ents2 = curdb.GetEntsInModelSpace<Entity>();
+                        List<Entity> entsBefore = curdb.GetEntsInModelSpace<Entity>();
                         if (ids.Count > 0)
                         {
                             IdMapping idMapping = new IdMapping();
@@ -411,13 +409,12 @@ namespace ZenleVio.CAD
                                 idMapping, DuplicateRecordCloning.Ignore, false);
                         }
 
-                        List<Entity> ents3 = new List<Entity>();
-                        ents3 = curdb.GetEntsInModelSpace<Entity>();
-                        foreach (var ent in ents3)
+                        List<Entity> entsAfter = curdb.GetEntsInModelSpace<Entity>();
+                        foreach (var ent in entsAfter)
                         {
                             // An entity already present before the clone is skipped, leaving ents
                             // with only the pasted items.
-                            if (ents2.Contains(ent))
+                            if (entsBefore.Contains(ent))
                             {
                                 continue;
                             }
@@ -425,7 +422,7 @@ namespace ZenleVio.CAD
                             continue;
                         }
 
-                        var re = CopyCore(trans, ents, str);
+                        var re = CopyCore(trans, ents, sourceFileName);
                         // A result of -5 from CopyCore ends the paste before the commit, so the
                         // clone is not committed.
                         if (re == -5)
