@@ -145,9 +145,9 @@ namespace ZenleVio.CAD
 
             // The flag is true when no palette with this name is in the set yet, so a repeat Show
             // adds no duplicate tab and does not call Init twice.
-            bool existTag = !ExistPallete(paletteName);
+            bool isNew = !PaletteExists(paletteName);
 
-            if (existTag)
+            if (isNew)
             {
                 _palette = this.ps.Add(paletteName, this._paletteObj);
 
@@ -157,9 +157,9 @@ namespace ZenleVio.CAD
 
             // Visibility is only set when the set is hidden, so a repeat Show on a visible set
             // changes nothing.
-            bool bInit = !ps.Visible;
+            bool isHidden = !ps.Visible;
 
-            if (bInit)
+            if (isHidden)
             {
                 this.ps.Visible = true;
             }
@@ -170,15 +170,13 @@ namespace ZenleVio.CAD
         /// </summary>
         /// <param name="name"></param>
         /// <returns></returns>
-        private bool ExistPallete(string name)
+        private bool PaletteExists(string name)
         {
             bool result = false;
 
             bool isEmpty = ps.Count == 0;
 
-            bool bInit = isEmpty;
-
-            if (!bInit)
+            if (!isEmpty)
             {
                 foreach (var obj in this.ps)
                 {
