@@ -260,38 +260,38 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 获取电气归属类别
         /// </summary>
-        public TreeNode GetCatoryNode(emElementCategory eleType)
+        public TreeNode GetCategoryNode(emElementCategory eleType)
         {
             // Starts at the low-pressure air node, so any category without a case below, including
             // the default branch, falls back to that node rather than null.
-            var nodeCatory = m_nodeLowAirPressureSys;
+            var categoryNode = m_nodeLowAirPressureSys;
             switch (eleType)
             {
                 case emElementCategory.LowAirPressureSys:
-                    nodeCatory = m_nodeLowAirPressureSys;
+                    categoryNode = m_nodeLowAirPressureSys;
                     break;
                 case emElementCategory.AirPressureSys:
-                    nodeCatory = m_nodeAirPressureSys;
+                    categoryNode = m_nodeAirPressureSys;
                     break;
                 case emElementCategory.HiAirPressureSys:
-                    nodeCatory = m_nodeHiAirPressureSys;
+                    categoryNode = m_nodeHiAirPressureSys;
                     break;
                 case emElementCategory.Contrl:
-                    nodeCatory = m_nodeContrl;
+                    categoryNode = m_nodeContrl;
                     break;
                 case emElementCategory.Instrum:
-                    nodeCatory = m_nodeInstrum;
+                    categoryNode = m_nodeInstrum;
                     break;
                 case emElementCategory.CommSys:
-                    nodeCatory = m_nodeCommSys;
+                    categoryNode = m_nodeCommSys;
                     break;
                 case emElementCategory.CommSys2:
-                    nodeCatory = m_nodeCommSys2;
+                    categoryNode = m_nodeCommSys2;
                     break;
                 default:
                     break;
             }
-            return nodeCatory;
+            return categoryNode;
         }
         #endregion
 

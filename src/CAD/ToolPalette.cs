@@ -101,7 +101,7 @@ namespace ZenleVio.CAD
             // 切换样式清空了目录树，树形样式时重新载入
             RefreshView();
 
-            // The category tree is built first, so GetCatoryNode has nodes to return even if
+            // The category tree is built first, so GetCategoryNode has nodes to return even if
             // InitFunction exits early.
             BuildGroupElec();
 
