@@ -413,7 +413,7 @@ namespace ZenleVio.CAD
             this.tbKey.Name = "tbKey";
             this.tbKey.Size = new System.Drawing.Size(148, 36);
             this.tbKey.KeyDown += new System.Windows.Forms.KeyEventHandler(this.tbKey_KeyDown);
-            this.tbKey.TextChanged += new System.EventHandler(this.SearchTypeComboBox_SelectedIndexChanged);
+            this.tbKey.TextChanged += new System.EventHandler(this.tbKey_TextChanged);
             // 
             // tsMenuCatalog
             // 

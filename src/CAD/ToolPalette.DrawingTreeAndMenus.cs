@@ -313,11 +313,11 @@ namespace ZenleVio.CAD
         #endregion
 
         /// <summary>
-        /// 当搜索类型发生变化触发
+        /// 搜索框文字发生变化时触发
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void SearchTypeComboBox_SelectedIndexChanged(object sender, EventArgs e)
+        private void tbKey_TextChanged(object sender, EventArgs e)
         {
             //搜索框未输入文字且目录树未显示时，显示目录树
             if (0 == tbKey.Text.Length
