@@ -16,14 +16,14 @@ namespace ZenleVio.CAD
 		/// <summary>
 		/// Fills the list with recently used drawings, each tagged with its DRAWING_ID.
 		/// </summary>
-		private void InitData()
+		private void LoadRecentDrawings()
 		{
 			lvImage.Items.Clear();
 
 			ListViewItem item = null;
-			string drawType = string.Empty;
+			string styleName = string.Empty;
 			string name = string.Empty;
-			emEntityStyle items = emEntityStyle.Block;
+			emEntityStyle entityStyle = emEntityStyle.Block;
 			string sql = SqlHelper.con_getdrawing_his;
 			sql = string.Format(sql, new object[0]);
 
@@ -38,26 +38,26 @@ namespace ZenleVio.CAD
 			{
 				if (dr["DRAW_STYLE"] != DBNull.Value)
 				{
-					drawType = dr["DRAW_STYLE"].ToString();
+					styleName = dr["DRAW_STYLE"].ToString();
 				}
 				else
 				{
-					drawType = "无";
+					styleName = "无";
 				}
 				// Parse throws if DRAW_STYLE is not an emEntityStyle name or number; the parsed
 				// value also picks the icon index.
-				items = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), drawType);
-				drawType = Enum.GetName(typeof(emEntityStyle), items);
+				entityStyle = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), styleName);
+				styleName = Enum.GetName(typeof(emEntityStyle), entityStyle);
 				if (dr["IMG_NAME"] != DBNull.Value)
 				{
-					name = dr["IMG_NAME"].ToString() + "_" + drawType;
+					name = dr["IMG_NAME"].ToString() + "_" + styleName;
 				}
 				else
 				{
 					name = "无";
 				}
 
-				item = new ListViewItem(name, (int)items);
+				item = new ListViewItem(name, (int)entityStyle);
 				lvImage.Items.Add(item);
 				item.Tag = dr["DRAWING_ID"].ToString();
 
@@ -136,7 +136,7 @@ namespace ZenleVio.CAD
 			ListViewItem item = null;
 			string style = string.Empty;
 			string name = string.Empty;
-			emEntityStyle items = default(emEntityStyle);
+			emEntityStyle entityStyle = default(emEntityStyle);
 			string[] parts = null;
 
 			// BeginUpdate and EndUpdate stop the list from redrawing on every item; a parse
@@ -152,8 +152,8 @@ namespace ZenleVio.CAD
 				{
 					style = "无";
 				}
-				items = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), style);
-				style = Enum.GetName(typeof(emEntityStyle), items);
+				entityStyle = (emEntityStyle)Enum.Parse(typeof(emEntityStyle), style);
+				style = Enum.GetName(typeof(emEntityStyle), entityStyle);
 
 				if (dr["TITLE"] != DBNull.Value && dr["TITLE"].ToString().Length > 0)
 				{
@@ -187,7 +187,7 @@ namespace ZenleVio.CAD
 				}
 				name = name + "_" + style;
 
-				item = new ListViewItem(name, (int)items);
+				item = new ListViewItem(name, (int)entityStyle);
 				item.Tag = dr["DRAWING_ID"].ToString();
 				lvImage.Items.Add(item);
 			}

@@ -215,7 +215,7 @@ namespace ZenleVio.CAD
             }
             else
             {
-                InitData();
+                LoadRecentDrawings();
             }
         }
 
@@ -275,7 +275,7 @@ namespace ZenleVio.CAD
             }
             else if (0 == cbMode.SelectedIndex)
             {
-                InitData();
+                LoadRecentDrawings();
             }
         }
 
@@ -307,7 +307,7 @@ namespace ZenleVio.CAD
             }
             else if (0 == cbMode.SelectedIndex)
             {
-                InitData();
+                LoadRecentDrawings();
             }
         }
         #endregion

@@ -284,7 +284,7 @@ namespace ZenleVio.CAD
                 // Click handlers for the list-mode items are bound only when the list view is
                 // active.
                 ToolStripHelper.BindClick(tsMenuCatalog.DropDownItems, ToolMenuItem_Click);
-                InitData();
+                LoadRecentDrawings();
             }
             else
             {
