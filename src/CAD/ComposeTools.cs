@@ -75,7 +75,7 @@ namespace ZenleVio.CAD
                         item.scale_z = img.ScaleFactors.Z;
                         sql = SqlHelper.con_getdrawingforimgname;
                         sql = string.Format(sql, SqlText(item.img_name));
-                        ds = ((DBHandler)AppInstance.localdb).Execute(sql);
+                        ds = AppInstance.localdb.Execute(sql);
                         //如果查询结果为空，则查看以"_"分割的两段字符串是否是一个是int类型，中间是"_"的4和5种情况
                         if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
                         {
@@ -92,7 +92,7 @@ namespace ZenleVio.CAD
                             }
                             sql = SqlHelper.con_getdrawingforimgname;
                             sql = string.Format(sql, SqlText(item.img_name));
-                            ds = ((DBHandler)AppInstance.localdb).Execute(sql);
+                            ds = AppInstance.localdb.Execute(sql);
                         }
                         // Any block whose drawing cannot be found aborts the whole compose. The
                         // catch below shows the message and returns null, so callers must handle

@@ -132,7 +132,7 @@ namespace ZenleVio.CAD
                     BaseAttr bc = null;
                     foreach (ObjectId id in ids)
                     {
-                        bc = (BaseAttr)PropertyTools.GetProperty(id, trans);
+                        bc = PropertyTools.GetProperty(id, trans);
                         if (bc == null || bc.DrawingType != emEntityType.Device || !(bc is EntityAttr)) continue;
                         EntityAttr attr = (EntityAttr)bc;
                         if (attr.ProductID != entity.ProductID) continue;
@@ -187,7 +187,7 @@ namespace ZenleVio.CAD
             foreach (ObjectId id in this.ids)
             {
                 doUpdate = false;
-                bc = (BaseAttr)PropertyTools.GetProperty(id, trans);
+                bc = PropertyTools.GetProperty(id, trans);
                 if (bc == null || bc.DrawingType != emEntityType.Device || !(bc is EntityAttr)) continue;
                 EntityAttr attr = (EntityAttr)bc;
                 // The edited device itself is already saved by the caller, so only its referenced
@@ -335,7 +335,7 @@ namespace ZenleVio.CAD
             {
                 if (lid == ObjectId.Null || lid.IsErased) continue;
                 doUpdate = false;
-                ba = (BaseAttr)PropertyTools.GetProperty(lid, trans);
+                ba = PropertyTools.GetProperty(lid, trans);
                 // Each linked object is cast straight to EntityAttr, so every link must carry
                 // device properties.
                 EntityAttr attr = (EntityAttr)ba;
@@ -387,7 +387,7 @@ namespace ZenleVio.CAD
             {
                 try
                 {
-                    BaseAttr attr = (BaseAttr)PropertyTools.GetProperty(id, trans);
+                    BaseAttr attr = PropertyTools.GetProperty(id, trans);
                     // For dynamic blocks, the available state names go into the shared list of the
                     // dynamic combo editor, and the current state becomes DynamicName so the grid
                     // shows it.
@@ -475,7 +475,7 @@ namespace ZenleVio.CAD
                     ObjectId id = ids[cbIDs.SelectedIndex];
                     BlockReference block = (BlockReference)trans.GetObject(id, OpenMode.ForRead);
                     Autodesk.AutoCAD.Geometry.Point3d position = block.Position;
-                    BaseAttr oldAttr = (BaseAttr)PropertyTools.GetProperty(id, trans);
+                    BaseAttr oldAttr = PropertyTools.GetProperty(id, trans);
                     PropertyHandler.FixedFloor(id);
                     string key = e.ChangedItem.PropertyDescriptor.Name;
 
@@ -660,7 +660,7 @@ namespace ZenleVio.CAD
                         BaseAttr ba = null;
                         foreach (ObjectId lid1 in ids)
                         {
-                            ba = (BaseAttr)PropertyTools.GetProperty(lid1, trans);
+                            ba = PropertyTools.GetProperty(lid1, trans);
                             DeviceDrawingTools.CopyDeviceForFloor(trans, ba, ref definedlist);
                             BinDrawingTools.UpdateElevationBinStyle(trans, new List<ObjectId>() { lid1 });
                         }

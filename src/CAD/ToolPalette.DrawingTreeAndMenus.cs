@@ -98,7 +98,7 @@ namespace ZenleVio.CAD
                 //查询SQL
                 sqlFrom = @"SELECT DRAWING_ID, DRAWING_VERSION, IMG_NAME, DRAW_STYLE, DRAW_TYPE, CODE_PREFIX, D_SEARCHPOLICY_NO, D_SEARCHPOLICY_NAME, ISINVERTEDEMBED, ISFLOORHEIGTH, DISTANCE_DYNAMIC, ISCOPYVIRTICAL, ISNOTDYNAMIC, TITLE from BASE_DRAWING a, BASE_CATALOG b WHERE a.CATALOG_ID = b.CATALOG_ID {0} AND ISCURVER = 'Y' AND a.STATUS = '0' ORDER BY TITLE ASC, IMG_NAME ASC";
                 sqlFrom = String.Format(sqlFrom, sqlWhere);
-                ds = (DataSet)FSCommon.AppInstance.localdb.ExecuteSqlQuery(sqlFrom);
+                ds = FSCommon.AppInstance.localdb.ExecuteSqlQuery(sqlFrom);
                 if (null == ds || 0 == ds.Tables.Count || 0 == ds.Tables[0].Rows.Count)
                 {
                     // An empty result is returned before caching, so the next call for this

@@ -122,7 +122,7 @@ namespace ZenleVio.CAD
             // literal.
             text2 = string.Format(text2, text.Replace("'", "''"));
             int num = 0;
-            bool failed = !((DBHandler)FSCommon.AppInstance.localdb).Execute(text2, ref num);
+            bool failed = !FSCommon.AppInstance.localdb.Execute(text2, ref num);
             if (failed)
             {
                 FSCommon.Utilities.MsgBox(FSCommon.AppInstance.localdb.dbobj.LastDBErrorInfo);

@@ -216,7 +216,7 @@ namespace ZenleVio.CAD
             PalettePanel panel = PaletteTools.GetPalette(emPaletteType.Compose);
             if (panel == null)
                 return;
-            ((ComposePalette)panel.PaletteObj).RefreshFont();
+            panel.PaletteObj.RefreshFont();
         }
         #endregion
 
@@ -302,7 +302,7 @@ namespace ZenleVio.CAD
         #region 刷新工具菜单
         private void LoadToolMenu()
         {
-            ConfigItem usercfg = (ConfigItem)ConfigHelper.Config;
+            ConfigItem usercfg = ConfigHelper.Config;
             // Settings with no command groups produce no tool menu.
             if (usercfg == null || usercfg.CmdGroups == null || usercfg.CmdGroups.Count == 0)
                 return;
