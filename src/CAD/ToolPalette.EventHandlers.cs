@@ -116,13 +116,13 @@ namespace ZenleVio.CAD
             {
                 return;
             }
-            string text = lvImage.SelectedItems[0].Tag.ToString();
-            string text2 = "DELETE FROM BASE_DRAWING WHERE DRAWING_ID = '{0}'";
+            string drawingId = lvImage.SelectedItems[0].Tag.ToString();
+            string sql = "DELETE FROM BASE_DRAWING WHERE DRAWING_ID = '{0}'";
             // Doubling single quotes keeps an id that contains a quote inside the SQL string
             // literal.
-            text2 = string.Format(text2, text.Replace("'", "''"));
-            int num = 0;
-            bool failed = !FSCommon.AppInstance.localdb.Execute(text2, ref num);
+            sql = string.Format(sql, drawingId.Replace("'", "''"));
+            int affected = 0;
+            bool failed = !FSCommon.AppInstance.localdb.Execute(sql, ref affected);
             if (failed)
             {
                 FSCommon.Utilities.MsgBox(FSCommon.AppInstance.localdb.dbobj.LastDBErrorInfo);
