@@ -142,8 +142,8 @@ namespace ZenleVio.CAD
             root.Text = rootPath.Name;
             // Index 10 in imageListTree is 创建目录.png, the folder icon; it matches
             // LegendClaassification = 10 in ETreeImageID.
-            root.ImageIndex = 10;
-            root.SelectedImageIndex = 10;
+            root.ImageIndex = ResStr.nImgIndex_NavE;
+            root.SelectedImageIndex = ResStr.nImgIndex_NavE;
 
             this.treeData.Nodes.Add(root);
 
@@ -180,8 +180,8 @@ namespace ZenleVio.CAD
                 node.Name = file.Name;
                 node.Text = file.Name;
                 // Index 3 in imageListTree is cad.png, so file nodes show the CAD entity icon.
-                node.ImageIndex = 3;
-                node.SelectedImageIndex = 3;
+                node.ImageIndex = ResStr.nImgIndex_Node;
+                node.SelectedImageIndex = ResStr.nImgIndex_Node;
                 // The handler reads the node from the sender rather than capturing node, so it
                 // acts on whichever AyTreeNode raised the click.
                 node.OnClick += (o, e) =>

@@ -50,7 +50,7 @@ namespace ZenleVio.CAD
             TreeNode treeNode = treeViewHitTestInfo.Node;
             // Nodes with image index 10 are group nodes, not drawings, so clicking them never
             // starts an insert.
-            if (treeNode.ImageIndex == 10)
+            if (treeNode.ImageIndex == ResStr.nImgIndex_NavE)
             {
                 return;
             }
@@ -163,14 +163,14 @@ namespace ZenleVio.CAD
             }
             // A first child with image index 10 means this node already holds group children, so
             // nothing is loaded.
-            bool childrenLoaded = e.Node.Nodes != null && e.Node.Nodes.Count > 0 && e.Node.Nodes[0].ImageIndex == 10;
+            bool childrenLoaded = e.Node.Nodes != null && e.Node.Nodes.Count > 0 && e.Node.Nodes[0].ImageIndex == ResStr.nImgIndex_NavE;
             if (childrenLoaded)
             {
                 return;
             }
             // Drawings are loaded lazily, only for an empty group node and only when category
             // index 1 is selected.
-            if (e.Node.Nodes.Count == 0 && cbMode.SelectedIndex == 1 && e.Node.ImageIndex == 10)
+            if (e.Node.Nodes.Count == 0 && cbMode.SelectedIndex == 1 && e.Node.ImageIndex == ResStr.nImgIndex_NavE)
             {
                 LoadDrawingNodes(e.Node);
             }

@@ -246,13 +246,13 @@ namespace ZenleVio.CAD
                 {
                     // Descends a further level only when the first child carries image index 10;
                     // otherwise the child's own branch is cleared, keeping the top two levels.
-                    if (child.Nodes.Count > 0 && child.Nodes[0].ImageIndex == 10)
+                    if (child.Nodes.Count > 0 && child.Nodes[0].ImageIndex == ResStr.nImgIndex_NavE)
                     {
                         foreach (TreeNode grandChild in child.Nodes)
                         {
                             // Same test one level deeper, so at most four levels are kept and only
                             // the fifth level is removed.
-                            if (grandChild.Nodes.Count > 0 && grandChild.Nodes[0].ImageIndex == 10)
+                            if (grandChild.Nodes.Count > 0 && grandChild.Nodes[0].ImageIndex == ResStr.nImgIndex_NavE)
                             {
                                 foreach (TreeNode leaf in grandChild.Nodes)
                                     leaf.Nodes.Clear();
