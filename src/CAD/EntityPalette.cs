@@ -71,7 +71,7 @@ namespace ZenleVio.CAD
                 this.ids = ids;
                 // Filling the combo box ends with selecting index 0, which raises
                 // cbIDs_SelectedIndexChanged and loads the first object into the grid.
-                DisplayDxfIDChange();
+                ListObjectNames();
             }
         }
 
@@ -79,7 +79,7 @@ namespace ZenleVio.CAD
         /// Each id is listed by its "BlockName" xdata. Ids without one show as "undefined", so ids
         /// and items never go out of step.
         /// </summary>
-        private void DisplayDxfIDChange()
+        private void ListObjectNames()
         {
             foreach (ObjectId id in this.ids)
             {
@@ -119,7 +119,7 @@ namespace ZenleVio.CAD
         /// that has the same ProductID. With one or no selected ids nothing happens. Objects that
         /// are not EntityAttr devices are skipped.
         /// </summary>
-        private void SetProperty(EntityAttr entity)
+        private void CopyConfigToSameProduct(EntityAttr entity)
         {
             List<ObjectId> ids;
             ids = CADInstance.LastSelIds;
@@ -165,22 +165,22 @@ namespace ZenleVio.CAD
 
         /// <summary>
         /// Pushes one changed grid property from obj to the other devices listed in the panel. Keys
-        /// in neither list are ignored. Keys in elelist go to every device. Keys in definedlist1 go
+        /// in neither list are ignored. Keys in deviceKeys go to every device. Keys in catalogKeys go
         /// only to devices with the same CatalogNo as obj.
         /// </summary>
-        private void RefreshDXFCfg(Transaction trans, String key, EntityAttr obj)
+        private void PushChangeToDevices(Transaction trans, String key, EntityAttr obj)
         {
             if (obj == null || obj.DrawingType != emEntityType.Device) return;
             if (this.ids == null || this.ids.Count <= 0) return;
-            string[] elelist = new string[] {
+            string[] deviceKeys = new string[] {
                 "CodePos", "Floor", "IsOnlyOffer", "IsMakeHole", "DeviceFloor",
                 "IsReserve", "IsSelf", "IsOption", "IsTemp", "IsNotDynamic", "OffsetHeight","DeviceHeight",
                 "IsInvertedEmbed","CalcFloorPosition"
             };
-            string[] definedlist1 = new string[] {
+            string[] catalogKeys = new string[] {
                 "DeviceName", "SalePrice", "Power","Capacity","Volume","SubjectsNo","SubjectsName","Remark"
             };
-            if (!elelist.Contains(key) && !definedlist1.Contains(key)) return;
+            if (!deviceKeys.Contains(key) && !catalogKeys.Contains(key)) return;
 
             BaseAttr bc = null;
             bool doUpdate = false;
@@ -198,7 +198,7 @@ namespace ZenleVio.CAD
                     continue;
                 }
 
-                if (elelist.Contains(key))
+                if (deviceKeys.Contains(key))
                 {
                     switch (key)
                     {
@@ -273,7 +273,7 @@ namespace ZenleVio.CAD
                             break;
                     }
                 }
-                else if (definedlist1.Contains(key))
+                else if (catalogKeys.Contains(key))
                 {
                     if (attr.CatalogNo != obj.CatalogNo) continue;
                     switch (key)
@@ -493,7 +493,7 @@ namespace ZenleVio.CAD
                     BlockTools.SetLayer(id, attr);
                     if (attr is EntityAttr)
                     {
-                        RefreshDXFCfg(trans, key, (EntityAttr)attr);
+                        PushChangeToDevices(trans, key, (EntityAttr)attr);
                         if ("CalcFloorPosition".Equals(key))
                         {
                             // Recalculates floor positions for every id in the panel, not just the
@@ -599,23 +599,23 @@ namespace ZenleVio.CAD
                             AxisDrawingTools.ChangeAllDesignHeight(trans, attr.DrawingStyle, axis.FloorHeight, axis.PickHigh);
                             if (axis.DrawingStyle == emEntityStyle.PlaneView)
                             {
-                                ObjectId axisId1 = BlockTools.GetObjectId(attr.Handle);
-                                if (axisId1 != ObjectId.Null)
+                                ObjectId planeAxisId = BlockTools.GetObjectId(attr.Handle);
+                                if (planeAxisId != ObjectId.Null)
                                 {
                                     List<ObjectId> objIds = AxisTools.FindAllAxis();
                                     // The elevation axis is found by the old floor. It is given
                                     // the plane axis's new Floor, FloorNo and DeviceFloor from
                                     // xdata, and both axes are then rebuilt together.
                                     BlockReference br = MakeDrawingBase.GetAxis(trans, objIds, emEntityStyle.ElevationView, oldAttr.Floor);
-                                    List<ObjectId> lids1 = new List<ObjectId>() { axisId1 };
+                                    List<ObjectId> axisIds = new List<ObjectId>() { planeAxisId };
                                     if (br != null)
                                     {
-                                        PropertyTools.AddUpdateProperty(br.ObjectId, "Floor", XDataTools.GetXDataValue(axisId1, "Floor", false));
-                                        PropertyTools.AddUpdateProperty(br.ObjectId, "FloorNo", XDataTools.GetXDataValue(axisId1, "FloorNo", false));
-                                        PropertyTools.AddUpdateProperty(br.ObjectId, "DeviceFloor", XDataTools.GetXDataValue(axisId1, "DeviceFloor", false));
-                                        lids1.Add(br.ObjectId);
+                                        PropertyTools.AddUpdateProperty(br.ObjectId, "Floor", XDataTools.GetXDataValue(planeAxisId, "Floor", false));
+                                        PropertyTools.AddUpdateProperty(br.ObjectId, "FloorNo", XDataTools.GetXDataValue(planeAxisId, "FloorNo", false));
+                                        PropertyTools.AddUpdateProperty(br.ObjectId, "DeviceFloor", XDataTools.GetXDataValue(planeAxisId, "DeviceFloor", false));
+                                        axisIds.Add(br.ObjectId);
                                     }
-                                    List<ObjectId> axislist = AxisDrawingTools.EditAndPutAxisNew(trans, lids1, false, false);
+                                    List<ObjectId> axislist = AxisDrawingTools.EditAndPutAxisNew(trans, axisIds, false, false);
                                     if (axislist != null && axislist.Count > 0)
                                     {
                                         ObjectId newAxisId = AxisDrawingTools.GetAxisFromBasePoint(trans, position);
@@ -646,10 +646,10 @@ namespace ZenleVio.CAD
                     {
                         // The old offset comes from oldAttr, read before the grid value was
                         // written. The new value is the raw changed grid value.
-                        foreach (ObjectId lid2 in ids)
+                        foreach (ObjectId panelId in ids)
                         {
-                            if (!emEntityType.Device.ToString().Equals(XDataTools.GetXDataValue(lid2, "DrawingType", false))) continue;
-                            MakeDrawingBase.ModifyOffsetHeight(trans, lid2, ((EntityAttr)oldAttr).OffsetHeight, e.ChangedItem.Value);
+                            if (!emEntityType.Device.ToString().Equals(XDataTools.GetXDataValue(panelId, "DrawingType", false))) continue;
+                            MakeDrawingBase.ModifyOffsetHeight(trans, panelId, ((EntityAttr)oldAttr).OffsetHeight, e.ChangedItem.Value);
                         }
                     }
 
@@ -658,11 +658,11 @@ namespace ZenleVio.CAD
                     if ("DeviceHeight".Equals(key) && ((EntityAttr)attr).IsCopyVirtical && !string.IsNullOrEmpty(attr.FloorNo))
                     {
                         BaseAttr ba = null;
-                        foreach (ObjectId lid1 in ids)
+                        foreach (ObjectId panelId in ids)
                         {
-                            ba = PropertyTools.GetProperty(lid1, trans);
+                            ba = PropertyTools.GetProperty(panelId, trans);
                             DeviceDrawingTools.CopyDeviceForFloor(trans, ba, ref definedlist);
-                            BinDrawingTools.UpdateElevationBinStyle(trans, new List<ObjectId>() { lid1 });
+                            BinDrawingTools.UpdateElevationBinStyle(trans, new List<ObjectId>() { panelId });
                         }
                     }
 
@@ -706,7 +706,7 @@ namespace ZenleVio.CAD
         {
             EntityAttr entity = (EntityAttr)propertyGrid1.SelectedObject;
             PropertyHandler.SaveConfig(config, entity);
-            SetProperty(entity);
+            CopyConfigToSameProduct(entity);
             propertyGrid1.SelectedObject = entity;
         }
 
