@@ -95,18 +95,18 @@ namespace ZenleVio.CAD
             if (node != null && node.Tag != null)
             {
                 string groupID = node.Tag.ToString();
-                string isNone = string.Empty;
+                string styleCondition = string.Empty;
                 emEntityStyle style = emEntityStyle.None;
                 // The style filter is skipped only when the type equals "None". Any other value
                 // adds a DRAW_STYLE condition with that text.
                 if (!style.ToString().Equals(m_ImageType))
                 {
                     // Single quotes are doubled so the value stays inside the SQL string literal.
-                    isNone = " AND DRAW_STYLE = '" + (m_ImageType ?? string.Empty).Replace("'", "''") + "' ";
+                    styleCondition = " AND DRAW_STYLE = '" + (m_ImageType ?? string.Empty).Replace("'", "''") + "' ";
                 }
 
                 string sql = "SELECT * FROM DSBASE_COMPOSE WHERE COMPOSE_GROUP_ID = '{0}' {1} AND STATUS = '0'";
-                sql = string.Format(sql, groupID.Replace("'", "''"), isNone);
+                sql = string.Format(sql, groupID.Replace("'", "''"), styleCondition);
 
                 DataSet ds = FSCommon.AppInstance.localdb.Execute(sql);
                 // This assumes the result set has at least one table whenever it is not null.
@@ -120,8 +120,8 @@ namespace ZenleVio.CAD
                     }
 
                     // Expand only if collapsed, so an already open group is not toggled.
-                    bool refresh =  !node.IsExpanded;
-                    if (refresh)
+                    bool isCollapsed =  !node.IsExpanded;
+                    if (isCollapsed)
                     {
                         node.Expand();
                     }
@@ -175,27 +175,27 @@ namespace ZenleVio.CAD
                 // Clicks within one second of the last accepted click are ignored. The timestamp
                 // only moves on an accepted click, and it starts at construction, so clicks in the
                 // first second after creation are dropped too.
-                TimeSpan m_diffTime = DateTime.Now - m_beforeClickTime;
-                bool isRepeat = m_diffTime.TotalSeconds < 1;
+                TimeSpan sinceLastClick = DateTime.Now - m_beforeClickTime;
+                bool isRepeat = sinceLastClick.TotalSeconds < 1;
                 if (isRepeat)
                 {
                     return;
                 }
-                TreeViewHitTestInfo item = this.treeData.HitTest(e.X, e.Y);
-                if (item == null || item.Node == null)
+                TreeViewHitTestInfo hit = this.treeData.HitTest(e.X, e.Y);
+                if (hit == null || hit.Node == null)
                 {
                     return;
                 }
 
                 // Only level-1 nodes are drawings that can be placed. Level-0 group nodes and
                 // anything deeper are ignored here.
-                bool isRoot = item.Node.Level != 1;
-                if (isRoot)
+                bool isNotDrawing = hit.Node.Level != 1;
+                if (isNotDrawing)
                 {
                     return;
                 }
 
-                if (item.Node.Tag == null)
+                if (hit.Node.Tag == null)
                 {
                     return;
                 }
@@ -204,7 +204,7 @@ namespace ZenleVio.CAD
                 // The drawing id is handed over through a static before the command is sent. The
                 // trailing newline submits "zpc" at the command line, and the command then reads
                 // this id.
-                CADInstance.LastCompleteID = item.Node.Tag.ToString();
+                CADInstance.LastCompleteID = hit.Node.Tag.ToString();
                 CommandTools.SendCommand(BaseTools.ActiveDocment, "zpc\n");
                 #endregion
             }

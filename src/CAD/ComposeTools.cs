@@ -161,8 +161,8 @@ namespace ZenleVio.CAD
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public static bool SaveCompose(dsbase_compose compose)
         {
-            bool result1 = false;
-            bool result2 = false;
+            bool localSaved = false;
+            bool cloudSaved = false;
             Dictionary<base_dbtable, List<base_dbtable>> coll_local = new Dictionary<base_dbtable, List<base_dbtable>>();
             List<base_dbtable> coll_cloud = new List<base_dbtable>();
             coll_cloud.Add(compose);
@@ -179,14 +179,14 @@ namespace ZenleVio.CAD
             // The shared database is written first, and the local copy is written only if that
             // succeeds. A failed shared save leaves both untouched, but a failed local save after
             // a successful shared save leaves the two out of step.
-            result2 = compose.SaveDatabase(coll_cloud);
-            if (result2)
+            cloudSaved = compose.SaveDatabase(coll_cloud);
+            if (cloudSaved)
             {
-                result1 = compose.SaveLocalDatabase(coll_local);
+                localSaved = compose.SaveLocalDatabase(coll_local);
             }
             // Returns only the local result, so false covers both a shared-database failure and a
             // local failure.
-            return result1;
+            return localSaved;
         }
 
         /// <summary>
