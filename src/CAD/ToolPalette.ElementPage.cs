@@ -38,7 +38,7 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 元件分类树
         /// </summary>
-        TreeView treeTs;
+        TreeView treeCategory;
 
         /// <summary>
         /// 功能列表（下拉菜单为MnuUI）
@@ -75,10 +75,10 @@ namespace ZenleVio.CAD
         /// </summary>
         void InitElementPage()
         {
-            treeTs = new TreeView();
-            treeTs.Dock = DockStyle.Top;
-            treeTs.Height = 180;
-            treeTs.ImageList = imageListTree;
+            treeCategory = new TreeView();
+            treeCategory.Dock = DockStyle.Top;
+            treeCategory.Height = 180;
+            treeCategory.ImageList = imageListTree;
             CmbDash = new DashComboBox();
             CmbDash.DropDownStyle = ComboBoxStyle.DropDownList;
             MnuUI = CmbDash.Menu;
@@ -96,7 +96,7 @@ namespace ZenleVio.CAD
             TabPage page = new TabPage("元件");
             page.Controls.Add(treeCatalog);
             page.Controls.Add(History);
-            page.Controls.Add(treeTs);
+            page.Controls.Add(treeCategory);
             page.Controls.Add(strip);
             tabControl1.TabPages.Add(page);
         }
@@ -118,12 +118,12 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 目录编号的前缀（按它查界面目录）
         /// </summary>
-        string _strFlag = string.Empty;
+        string _catalogPrefix = string.Empty;
 
         /// <summary>
         /// 最近选中功能时功能列表的下标
         /// </summary>
-        int DataTabPaletteIndex = 0;
+        int lastFunctionIndex = 0;
 
         /// <summary>
         /// 选中的功能（功能菜单项的Tag）
@@ -162,7 +162,7 @@ namespace ZenleVio.CAD
             node.ImageIndex = ResStr.nImgIndex_NavE;
             // Top-level group nodes use the navigation image and leaf nodes use the node image.
             // Only leaves carry a category Tag.
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
             m_nodeLowAirPressureSys = new TreeNode(ResStr.strNode_Low_Subs);
             m_nodeLowAirPressureSys.SelectedImageIndex = ResStr.nImgIndex_Node;
@@ -174,7 +174,7 @@ namespace ZenleVio.CAD
             node = new TreeNode(ResStr.strNode_Air);
             node.SelectedImageIndex = ResStr.nImgIndex_NavE;
             node.ImageIndex = ResStr.nImgIndex_NavE;
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
             m_nodeAirPressureSys = new TreeNode(ResStr.strNode_Sub);
             m_nodeAirPressureSys.SelectedImageIndex = ResStr.nImgIndex_Node;
@@ -186,7 +186,7 @@ namespace ZenleVio.CAD
             node = new TreeNode(ResStr.strNode_High_Air);
             node.SelectedImageIndex = ResStr.nImgIndex_NavE;
             node.ImageIndex = ResStr.nImgIndex_NavE;
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
             m_nodeHiAirPressureSys = new TreeNode(ResStr.strNode_High_Air_Subs);
             m_nodeHiAirPressureSys.SelectedImageIndex = ResStr.nImgIndex_Node;
@@ -197,7 +197,7 @@ namespace ZenleVio.CAD
             node = new TreeNode(ResStr.strNode_Comm);
             node.SelectedImageIndex = ResStr.nImgIndex_NavE;
             node.ImageIndex = ResStr.nImgIndex_NavE;
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
             m_nodeCommSys = new TreeNode(ResStr.strNode_CommSys);
             m_nodeCommSys.SelectedImageIndex = ResStr.nImgIndex_Node;
@@ -215,7 +215,7 @@ namespace ZenleVio.CAD
             node = new TreeNode(ResStr.strNode_CtrlElec);
             node.SelectedImageIndex = ResStr.nImgIndex_NavE;
             node.ImageIndex = ResStr.nImgIndex_NavE;
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
             m_nodeContrl = new TreeNode(ResStr.strNode_SubCtrl);
             m_nodeContrl.SelectedImageIndex = ResStr.nImgIndex_Node;
@@ -227,7 +227,7 @@ namespace ZenleVio.CAD
             node = new TreeNode(ResStr.strNode_InstruEle );
             node.SelectedImageIndex = ResStr.nImgIndex_NavE;
             node.ImageIndex = ResStr.nImgIndex_NavE;
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
 
             m_nodeInstrum = new TreeNode(ResStr.strNode_InstruArmys);
@@ -241,7 +241,7 @@ namespace ZenleVio.CAD
             node = new TreeNode(ResStr.strNode_DwEle);
             node.SelectedImageIndex = ResStr.nImgIndex_NavE;
             node.ImageIndex = ResStr.nImgIndex_NavE;
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
             //管道绘制系统
             TreeNode subnode;
@@ -373,13 +373,13 @@ namespace ZenleVio.CAD
 
             string strCatalog = Convert.ToString(item.Tag);
 
-            var btnCui = UICatalog.GetNavItem(_strFlag + strCatalog);
+            var btnCui = UICatalog.GetNavItem(_catalogPrefix + strCatalog);
 
             // An unknown catalog number leaves every piece of state untouched, including the
             // palette index and the checked menu item.
             if (null == btnCui) return;
 
-            DataTabPaletteIndex = CmbDash.SelectedIndex;
+            lastFunctionIndex = CmbDash.SelectedIndex;
 
             if (item is ToolStripMenuItem)
             {
@@ -412,9 +412,9 @@ namespace ZenleVio.CAD
         {
             get
             {
-                // The getter adds the _strFlag prefix, but the setter stores the value without it.
+                // The getter adds _catalogPrefix, but the setter stores the value without it.
                 // Assigning the getter's result back would add the prefix twice.
-                return _strFlag + _strCatalog;
+                return _catalogPrefix + _strCatalog;
             }
             set
             {
@@ -459,9 +459,9 @@ namespace ZenleVio.CAD
         /// </summary>
         void InitSearch()
         {
-            if (DataTabPaletteIndex < CmbDash.DropDownItems.Count)
+            if (lastFunctionIndex < CmbDash.DropDownItems.Count)
             {
-                CmbDash.SelectedIndex = DataTabPaletteIndex;
+                CmbDash.SelectedIndex = lastFunctionIndex;
             }
         }
 
@@ -484,7 +484,7 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 初始列表框
         /// </summary>
-        void InitCmb2(DashComboBox cmb, int mode)
+        void InitFunctionList(DashComboBox cmb, int mode)
         {
             cmb.DropDownItems.Clear();
             InitUsually(CmbDash, OnClickDashItem);
@@ -498,14 +498,14 @@ namespace ZenleVio.CAD
         {
             treeCatalog.Nodes.Clear();
             //树不要这个高度就有bug
-            treeCatalog.ItemHeight = Convert.ToInt16(AdjustFont(treeCatalog, treeCatalog.Width, ResStr.strAir));
+            treeCatalog.ItemHeight = Convert.ToInt16(MeasureTextHeight(treeCatalog, treeCatalog.Width, ResStr.strAir));
             FSCommon.UIUtilities.InitCatalogTree(treeCatalog);
         }
 
         /// <summary>
         /// 按控件字体计算文字高度
         /// </summary>
-        double AdjustFont(Control ctl, int width, string text)
+        double MeasureTextHeight(Control ctl, int width, string text)
         {
             return CADUtilities.MeasureTextHeight(ctl.Font, width, text);
         }
@@ -608,8 +608,8 @@ namespace ZenleVio.CAD
             {
                 if (ctUsually.DropDownItems[i] is ToolStripSeparator) break;
                 // Captions are looked up again by the prefixed catalog number, so a change of
-                // language or flag shows up here.
-                ctUsually.DropDownItems[i].Text = UICatalog.GetCatalogName(_strFlag + ctUsually.DropDownItems[i].Tag.ToString());
+                // language or prefix shows up here.
+                ctUsually.DropDownItems[i].Text = UICatalog.GetCatalogName(_catalogPrefix + ctUsually.DropDownItems[i].Tag.ToString());
             }
 
             foreach (ToolStripItem dashItem in CmbDash.DropDownItems)
@@ -628,7 +628,7 @@ namespace ZenleVio.CAD
             // the same way.
             for (int i = 0; i < History.Items.Count; i++)
             {
-                History.Items[i].Text = UICatalog.GetCatalogName(_strFlag + History.Items[i].Tag.ToString());
+                History.Items[i].Text = UICatalog.GetCatalogName(_catalogPrefix + History.Items[i].Tag.ToString());
             }
         }
 
@@ -649,7 +649,7 @@ namespace ZenleVio.CAD
                     if (String.IsNullOrEmpty(Convert.ToString(item.Tag) ))
                       RecurseMenuItemFont(item);
                     else
-                        item.Text = UICatalog.GetCatalogName(_strFlag + item.Tag.ToString());
+                        item.Text = UICatalog.GetCatalogName(_catalogPrefix + item.Tag.ToString());
                 }
             }
 
@@ -659,7 +659,7 @@ namespace ZenleVio.CAD
                 return;
             }
 
-            menu.Text = UICatalog.GetCatalogName(_strFlag + menu.Tag.ToString());
+            menu.Text = UICatalog.GetCatalogName(_catalogPrefix + menu.Tag.ToString());
         }
 
         #endregion

@@ -230,7 +230,7 @@ namespace ZenleVio.CAD
             // The category fields still point at the removed nodes until BuildGroupElec runs
             // again.
             History.Items.Clear();
-            treeTs.Nodes.Clear();
+            treeCategory.Nodes.Clear();
         }
 
         #region 配置树
