@@ -68,7 +68,7 @@ namespace ZenleVio.CAD
 		{
 			lvImage.Items.Clear();
 
-			if (selectedFilterItem == null || selectedFilterItem.Tag == null || selectedSortItem == null || selectedSortItem.Tag == null)
+			if (selectedDrawTypeItem == null || selectedDrawTypeItem.Tag == null || selectedDrawStyleItem == null || selectedDrawStyleItem.Tag == null)
 			{
 				return;
 			}
@@ -92,8 +92,8 @@ namespace ZenleVio.CAD
 				}
 			}
 
-			string drawType = selectedFilterItem.Tag.ToString();
-			string drawStyle = selectedSortItem.Tag.ToString();
+			string drawType = selectedDrawTypeItem.Tag.ToString();
+			string drawStyle = selectedDrawStyleItem.Tag.ToString();
 
 			// With drawing type "None", no keyword and no catalog there is no filter at all, so
 			// nothing is listed rather than the whole database.

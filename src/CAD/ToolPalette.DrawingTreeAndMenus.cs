@@ -24,8 +24,8 @@ namespace ZenleVio.CAD
                 // the text of a null.
                 parentCatalogNo = string.Empty;
             }
-            string drawType = selectedFilterItem.Tag.ToString();   //图样类型
-            string drawStyle = selectedSortItem.Tag.ToString();  //图样风格
+            string drawType = selectedDrawTypeItem.Tag.ToString();   //图样类型
+            string drawStyle = selectedDrawStyleItem.Tag.ToString();  //图样风格
             string sqlWhere = string.Empty;                //数据库查询条件
             string filter = string.Empty;                  //缓存表筛选条件
             string sqlFrom = string.Empty;
@@ -254,11 +254,11 @@ namespace ZenleVio.CAD
         private void miStyle_Click(Object sender, EventArgs e)
         {
             // 取消之前选项的选中状态
-            if (null != selectedFilterItem)
-                selectedFilterItem.Checked = false;
+            if (null != selectedDrawTypeItem)
+                selectedDrawTypeItem.Checked = false;
 
             ToolStripMenuItem mSender = ((ToolStripMenuItem)sender);
-            selectedFilterItem = mSender;
+            selectedDrawTypeItem = mSender;
             mSender.Checked = true;
 
             if (mSender.Checked)
@@ -287,11 +287,11 @@ namespace ZenleVio.CAD
         private void miType_Click(object sender, EventArgs e)
         {
             // 取消之前选项的选中状态
-            if (null != selectedSortItem)
-                selectedSortItem.Checked = false;
+            if (null != selectedDrawStyleItem)
+                selectedDrawStyleItem.Checked = false;
 
             ToolStripMenuItem mSender = ((ToolStripMenuItem)sender);
-            selectedSortItem = mSender;
+            selectedDrawStyleItem = mSender;
             mSender.Checked = true;
 
             if (mSender.Checked)

@@ -15,8 +15,8 @@ namespace ZenleVio.CAD
     public partial class ToolPalette : PaletteBase
     {
         private ToolStripMenuItem selectedItem;
-        private ToolStripMenuItem selectedFilterItem;
-        private ToolStripMenuItem selectedSortItem;
+        private ToolStripMenuItem selectedDrawTypeItem;
+        private ToolStripMenuItem selectedDrawStyleItem;
         private ToolStripMenuItem selectedFontSizeItem;
         private DateTime timestamp;
         private IContainer components;
@@ -295,7 +295,7 @@ namespace ZenleVio.CAD
                 tsMenuCatalog.Visible = false;
                 treeData.Refresh();
             }
-            // Each view switch resets the filter to its first item and the sort to its second.
+            // Each view switch resets the drawing type to its first item and the style to its second.
             ResetMenuSelection();
         }
 
@@ -349,16 +349,16 @@ namespace ZenleVio.CAD
 
         private void ResetMenuSelection()
         {
-            // Unchecks the previous choice first, so only one filter and one sort item stay
+            // Unchecks the previous choice first, so only one type and one style item stay
             // checked.
-            if (selectedFilterItem != null)
-                selectedFilterItem.Checked = false;
-            selectedFilterItem = miNone;
+            if (selectedDrawTypeItem != null)
+                selectedDrawTypeItem.Checked = false;
+            selectedDrawTypeItem = miNone;
             miNone.Checked = true;
 
-            if (selectedSortItem != null)
-                selectedSortItem.Checked = false;
-            selectedSortItem = miTypeV;
+            if (selectedDrawStyleItem != null)
+                selectedDrawStyleItem.Checked = false;
+            selectedDrawStyleItem = miTypeV;
             miTypeV.Checked = true;
         }
     }
