@@ -82,9 +82,9 @@ namespace ZenleVio.CAD
 
 			// A keyword search ignores the catalog selection so that matches come from every
 			// catalog.
-			if (!hasSearchText && selectedItem != null && selectedItem.Checked)
+			if (!hasSearchText && selectedCatalogItem != null && selectedCatalogItem.Checked)
 			{
-				catalogId = selectedItem.Tag.ToString();
+				catalogId = selectedCatalogItem.Tag.ToString();
 				parentCatalogNo = DataBufferUtilities.GetCatalogNo(catalogId);
 				if (parentCatalogNo == null)
 				{

@@ -30,7 +30,7 @@ namespace ZenleVio.CAD
             string filter = string.Empty;                  //缓存表筛选条件
             string sqlFrom = string.Empty;
             DataTable dt = null;
-            DataRow[] finded = null;
+            DataRow[] matches = null;
             DataSet ds = null;
             #endregion
 
@@ -84,12 +84,12 @@ namespace ZenleVio.CAD
                     // The filter text starts with " AND", so "1 = 1" is put in front to make it a
                     // valid Select expression. For example, "1 = 1 AND (DRAW_TYPE = 'X' OR
                     // DRAW_TYPE = 'FrameBoard')".
-                    finded = dt.Select("1 = 1" + filter);
-                    if (null != finded && 0 != finded.Length)
+                    matches = dt.Select("1 = 1" + filter);
+                    if (null != matches && 0 != matches.Length)
                     {
                         // CopyToDataTable gives a new table, so the cached table keeps all rows.
                         // When nothing matches, dt stays the whole cached table.
-                        dt = finded.CopyToDataTable();
+                        dt = matches.CopyToDataTable();
                     }
                 }
             }
@@ -194,16 +194,16 @@ namespace ZenleVio.CAD
             ToolStripMenuItem mSender = ((ToolStripMenuItem)sender);
 
             //取消之前经过按钮的选中状态
-            if (null != selectedItem
-                && selectedItem != mSender)
+            if (null != selectedCatalogItem
+                && selectedCatalogItem != mSender)
             {
                 // Only one tool item stays checked. The previous one is unchecked unless it is the
                 // item being clicked.
-                selectedItem.Checked = false;
+                selectedCatalogItem.Checked = false;
             }
 
             //添加为当前经过按钮
-            selectedItem = mSender;
+            selectedCatalogItem = mSender;
 
             //自身标志取反
             mSender.Checked = !mSender.Checked;

@@ -14,7 +14,7 @@ namespace ZenleVio.CAD
 {
     public partial class ToolPalette : PaletteBase
     {
-        private ToolStripMenuItem selectedItem;
+        private ToolStripMenuItem selectedCatalogItem;
         private ToolStripMenuItem selectedDrawTypeItem;
         private ToolStripMenuItem selectedDrawStyleItem;
         private ToolStripMenuItem selectedFontSizeItem;
@@ -125,7 +125,7 @@ namespace ZenleVio.CAD
         private void ResetContent()
         {
             drawingCache = null;
-            selectedItem = null;
+            selectedCatalogItem = null;
             tsMenuCatalog.DropDownItems.Clear();
             UIUtilities.InitCatalogMenu(tsMenuCatalog.DropDownItems, ToolMenuItem_Click);
             RefreshView();
