@@ -29,7 +29,7 @@ namespace ZenleVio.CAD
         TreeNode m_nodeAirPressureSys;
         TreeNode m_nodeLowAirPressureSys;
         TreeNode m_nodeCommSys;
-        TreeNode m_nodeCommSys2;
+        TreeNode m_nodeNetSys;
         TreeNode m_nodeContrl;
         TreeNode m_nodeInstrum;
 
@@ -205,11 +205,11 @@ namespace ZenleVio.CAD
             m_nodeCommSys.Tag = CtrlCatories.CommSys;
             node.Nodes.Add(m_nodeCommSys);
 
-            m_nodeCommSys2 = new TreeNode(ResStr.strNode_NetSys);
-            m_nodeCommSys2.SelectedImageIndex = ResStr.nImgIndex_Node;
-            m_nodeCommSys2.ImageIndex = ResStr.nImgIndex_Node;
-            m_nodeCommSys2.Tag = CtrlCatories.CommSys2;
-            node.Nodes.Add(m_nodeCommSys2);
+            m_nodeNetSys = new TreeNode(ResStr.strNode_NetSys);
+            m_nodeNetSys.SelectedImageIndex = ResStr.nImgIndex_Node;
+            m_nodeNetSys.ImageIndex = ResStr.nImgIndex_Node;
+            m_nodeNetSys.Tag = CtrlCatories.CommSys2;
+            node.Nodes.Add(m_nodeNetSys);
 
             //控制元件
             node = new TreeNode(ResStr.strNode_CtrlElec);
@@ -286,7 +286,7 @@ namespace ZenleVio.CAD
                     categoryNode = m_nodeCommSys;
                     break;
                 case emElementCategory.CommSys2:
-                    categoryNode = m_nodeCommSys2;
+                    categoryNode = m_nodeNetSys;
                     break;
                 default:
                     break;
@@ -314,7 +314,7 @@ namespace ZenleVio.CAD
             InitMenu();
         }
 
-        public int GetSelIndex()
+        public int GetSelectedMode()
         {
             // If the selected combo text is itself a command-table key, the combo is reset to its
             // first entry before the mode is read.
@@ -346,7 +346,7 @@ namespace ZenleVio.CAD
         public void UpdateFunction()
         {
             //Get Mode;
-            int mode = GetSelIndex();
+            int mode = GetSelectedMode();
             // Remember the selection so it can be restored after the rebuild. It is only restored
             // if the new list still has that many entries. For example, index 5 is dropped if only
             // 4 items come back.
@@ -373,18 +373,18 @@ namespace ZenleVio.CAD
 
             string strCatalog = Convert.ToString(item.Tag);
 
-            var btnCui = UICatalog.GetNavItem(_catalogPrefix + strCatalog);
+            var command = UICatalog.GetNavItem(_catalogPrefix + strCatalog);
 
             // An unknown catalog number leaves every piece of state untouched, including the
             // palette index and the checked menu item.
-            if (null == btnCui) return;
+            if (null == command) return;
 
             lastFunctionIndex = CmbDash.SelectedIndex;
 
             if (item is ToolStripMenuItem)
             {
                 var mnuItem = (ToolStripMenuItem)item;
-                // The menu item's Tag is the image/display mode. It is also what GetSelIndex reads
+                // The menu item's Tag is the image/display mode. It is also what GetSelectedMode reads
                 // back later.
                 m_nImgMode = Convert.ToInt32(mnuItem.Tag);
                 mnuItem.Checked = true;
