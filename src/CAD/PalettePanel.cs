@@ -121,9 +121,7 @@ namespace ZenleVio.CAD
             // showing, Show is skipped.
             PalettePanel prePalette = PaletteTools.GetPalette(emPaletteType.CAD) ?? this;
 
-            bool bShowed = prePalette.IsShow;
-
-            if (!bShowed)
+            if (!prePalette.IsShow)
             {
                 prePalette.Show();
             }

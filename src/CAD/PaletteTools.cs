@@ -68,12 +68,10 @@ namespace ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static PalettePanel GetPalette(emPaletteType paletteType)
         {
-            bool flag;
             PalettePanel palettePanel;
             // A type that has never been shown yields null here rather than a
             // KeyNotFoundException.
-            flag = palettes != null && palettes.ContainsKey(paletteType);
-            if (flag)
+            if (palettes != null && palettes.ContainsKey(paletteType))
             {
                 palettePanel = palettes[paletteType];
             }
@@ -123,8 +121,7 @@ namespace ZenleVio.CAD
         {
             // Setup runs only while the set holds no palettes; once a panel is added, later calls
             // return here and the handlers are never attached twice.
-            bool flag = (GetPaletteSetCount(ps) == 0);
-            if (!flag)
+            if (GetPaletteSetCount(ps) != 0)
             {
                 return;
             }

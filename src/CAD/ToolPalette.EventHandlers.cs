@@ -11,8 +11,7 @@ namespace ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void InsertDroppedDrawing(string path, MouseEventArgs e)
         {
-            bool notReady = !UIUtilities.CheckValid;
-            if (notReady)
+            if (!UIUtilities.CheckValid)
             {
                 return;
             }
@@ -23,14 +22,12 @@ namespace ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void treeData_MouseDown(object sender, MouseEventArgs e)
         {
-            bool isLeft = e.Button == MouseButtons.Left;
-            if (!isLeft)
+            if (e.Button != MouseButtons.Left)
             {
                 BaseTools.SetFocus();
                 return;
             }
-            bool notReady = !UIUtilities.CheckValid;
-            if (notReady)
+            if (!UIUtilities.CheckValid)
             {
                 return;
             }
@@ -73,14 +70,12 @@ namespace ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void lvImage_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            bool isLeft = e.Button == MouseButtons.Left;
-            if (!isLeft)
+            if (e.Button != MouseButtons.Left)
             {
                 BaseTools.SetFocus();
                 return;
             }
-            bool notReady = !UIUtilities.CheckValid;
-            if (notReady)
+            if (!UIUtilities.CheckValid)
             {
                 return;
             }
