@@ -183,11 +183,11 @@ namespace ZenleVio.CAD
         }
 
         /// <summary>
-        /// 工具按钮菜单项：清空搜索内容，切换自身选中状态
+        /// 图例分类菜单项：清空搜索内容，切换自身选中状态
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void ToolMenuItem_Click(Object sender, EventArgs e)
+        private void CatalogMenuItem_Click(Object sender, EventArgs e)
         {
             // The search text is cleared before the item toggles.
             tbKey.Text = string.Empty;
@@ -197,7 +197,7 @@ namespace ZenleVio.CAD
             if (null != selectedCatalogItem
                 && selectedCatalogItem != mSender)
             {
-                // Only one tool item stays checked. The previous one is unchecked unless it is the
+                // Only one catalog item stays checked. The previous one is unchecked unless it is the
                 // item being clicked.
                 selectedCatalogItem.Checked = false;
             }
@@ -225,7 +225,7 @@ namespace ZenleVio.CAD
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void OptionMenuItem_Click(object sender, System.EventArgs e)
+        private void FontSizeMenuItem_Click(object sender, System.EventArgs e)
         {
             //点击的是当前选项时不处理
             if (sender.Equals(selectedFontSizeItem))

@@ -127,7 +127,7 @@ namespace ZenleVio.CAD
             drawingCache = null;
             selectedCatalogItem = null;
             tsMenuCatalog.DropDownItems.Clear();
-            UIUtilities.InitCatalogMenu(tsMenuCatalog.DropDownItems, ToolMenuItem_Click);
+            UIUtilities.InitCatalogMenu(tsMenuCatalog.DropDownItems, CatalogMenuItem_Click);
             RefreshView();
         }
 
@@ -178,7 +178,7 @@ namespace ZenleVio.CAD
                     item.Checked = true;
                     selectedFontSizeItem = item;
                 }
-                item.Click += OptionMenuItem_Click;
+                item.Click += FontSizeMenuItem_Click;
                 btnFont.DropDownItems.Add(item);
             }
             ApplyFontSize();
@@ -283,7 +283,7 @@ namespace ZenleVio.CAD
                 tsMenuCatalog.Visible = true;
                 // Click handlers for the list-mode items are bound only when the list view is
                 // active.
-                ToolStripHelper.BindClick(tsMenuCatalog.DropDownItems, ToolMenuItem_Click);
+                ToolStripHelper.BindClick(tsMenuCatalog.DropDownItems, CatalogMenuItem_Click);
                 LoadRecentDrawings();
             }
             else
