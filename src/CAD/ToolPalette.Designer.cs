@@ -147,19 +147,19 @@ namespace ZenleVio.CAD
 
             this.treeData.Nodes.Add(root);
 
-            AddDicNodes(rootPath, root);
+            AddDirectoryNodes(rootPath, root);
         }
 
         /// <summary>
-        /// Recursively mirrors dicPath into parentNode: subdirectories first, each fully expanded
+        /// Recursively mirrors directory into parentNode: subdirectories first, each fully expanded
         /// before the next, then this directory's files. Depth follows the directory depth.
         /// DirectoryInfo.GetDirectories and GetFiles throw if a directory cannot be read, and
         /// nothing here catches that.
         /// </summary>
-        private void AddDicNodes(DirectoryInfo dicPath, AyTreeNode parentNode)
+        private void AddDirectoryNodes(DirectoryInfo directory, AyTreeNode parentNode)
         {
-            DirectoryInfo[] dicPaths = dicPath.GetDirectories();
-            foreach (var item in dicPaths)
+            DirectoryInfo[] subDirectories = directory.GetDirectories();
+            foreach (var item in subDirectories)
             {
                 AyTreeNode node = new AyTreeNode();
                 node.Name = item.Name;
@@ -171,9 +171,9 @@ namespace ZenleVio.CAD
                 parentNode.Nodes.Add(node);
                 // Recursing before the file loop keeps every subdirectory node above the file
                 // nodes under the same parent.
-                AddDicNodes(item, node);
+                AddDirectoryNodes(item, node);
             }
-            FileInfo[] files = dicPath.GetFiles();
+            FileInfo[] files = directory.GetFiles();
             foreach (var file in files)
             {
                 AyTreeNode node = new AyTreeNode();
