@@ -53,7 +53,7 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 常用目录菜单
         /// </summary>
-        ToolStripDropDownButton ctUsually;
+        ToolStripDropDownButton ctFrequent;
 
         /// <summary>
         /// 图库目录树
@@ -82,10 +82,10 @@ namespace ZenleVio.CAD
             CmbDash = new DashComboBox();
             CmbDash.DropDownStyle = ComboBoxStyle.DropDownList;
             MnuUI = CmbDash.Menu;
-            ctUsually = new ToolStripDropDownButton("常用");
+            ctFrequent = new ToolStripDropDownButton("常用");
             ChkBand = new ToolStripButton("联动");
             ChkBand.CheckOnClick = true;
-            ToolStrip strip = new ToolStrip(CmbDash, ctUsually, ChkBand);
+            ToolStrip strip = new ToolStrip(CmbDash, ctFrequent, ChkBand);
             treeCatalog = new TreeView();
             treeCatalog.Dock = DockStyle.Fill;
             treeCatalog.ImageList = imageListTree;
@@ -352,7 +352,7 @@ namespace ZenleVio.CAD
             // 4 items come back.
             int index = CmbDash.SelectedIndex;
             CmbDash.DropDownItems.Clear();
-            InitUsually(CmbDash, OnClickDashItem);
+            InitFrequent(CmbDash, OnClickDashItem);
             InitDash(CmbDash, OnClickDashItem, mode);
 
             if (index < CmbDash.DropDownItems.Count)
@@ -422,15 +422,15 @@ namespace ZenleVio.CAD
             }
         }
 
-        public void InitUsually()
+        public void InitFrequent()
         {
-            FSCommon.UIUtilities.InitCatalogMenu(ctUsually.DropDownItems, OnClickDashItem);
+            FSCommon.UIUtilities.InitCatalogMenu(ctFrequent.DropDownItems, OnClickDashItem);
         }
 
         /// <summary>
         /// 常用目录加入功能列表
         /// </summary>
-        void InitUsually(DashComboBox cmb, EventHandler h)
+        void InitFrequent(DashComboBox cmb, EventHandler h)
         {
             FSCommon.UIUtilities.InitCatalogMenu(cmb.DropDownItems, h);
         }
@@ -487,7 +487,7 @@ namespace ZenleVio.CAD
         void InitFunctionList(DashComboBox cmb, int mode)
         {
             cmb.DropDownItems.Clear();
-            InitUsually(CmbDash, OnClickDashItem);
+            InitFrequent(CmbDash, OnClickDashItem);
             InitDash(cmb, OnClickDashItem, mode);
         }
 
@@ -542,12 +542,12 @@ namespace ZenleVio.CAD
         {
             // Only the entries before the first separator are catalog items. Anything after a
             // separator is not searched.
-            for (int i = 0; i < ctUsually.DropDownItems.Count; i++)
+            for (int i = 0; i < ctFrequent.DropDownItems.Count; i++)
             {
-                if (ctUsually.DropDownItems[i] is ToolStripSeparator) break;
-                if (ctUsually.DropDownItems[i].Tag.ToString() == strNo)
+                if (ctFrequent.DropDownItems[i] is ToolStripSeparator) break;
+                if (ctFrequent.DropDownItems[i].Tag.ToString() == strNo)
                 {
-                    SelectTool((ToolStripMenuItem)ctUsually.DropDownItems[i], OnClickDashItem);
+                    SelectTool((ToolStripMenuItem)ctFrequent.DropDownItems[i], OnClickDashItem);
                     // A match ticks ChkBand and stops the search, so the dash menu is not scanned.
                     ChkBand.Checked = true;
                     return;
@@ -604,12 +604,12 @@ namespace ZenleVio.CAD
         /// </summary>
         public override void RefreshFont()
         {
-            for (int i = 0; i < ctUsually.DropDownItems.Count; i++)
+            for (int i = 0; i < ctFrequent.DropDownItems.Count; i++)
             {
-                if (ctUsually.DropDownItems[i] is ToolStripSeparator) break;
+                if (ctFrequent.DropDownItems[i] is ToolStripSeparator) break;
                 // Captions are looked up again by the prefixed catalog number, so a change of
                 // language or prefix shows up here.
-                ctUsually.DropDownItems[i].Text = UICatalog.GetCatalogName(_catalogPrefix + ctUsually.DropDownItems[i].Tag.ToString());
+                ctFrequent.DropDownItems[i].Text = UICatalog.GetCatalogName(_catalogPrefix + ctFrequent.DropDownItems[i].Tag.ToString());
             }
 
             foreach (ToolStripItem dashItem in CmbDash.DropDownItems)

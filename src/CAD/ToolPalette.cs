@@ -106,7 +106,7 @@ namespace ZenleVio.CAD
             BuildGroupElec();
 
             //初始化常用列表
-            InitUsually();
+            InitFrequent();
 
             //初始化功能分类
             InitFunction();
