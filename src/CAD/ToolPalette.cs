@@ -14,9 +14,9 @@ namespace ZenleVio.CAD
 {
     public partial class ToolPalette : PaletteBase
     {
-        private ToolStripMenuItem selectedItem;
-        private ToolStripMenuItem selectedFilterItem;
-        private ToolStripMenuItem selectedSortItem;
+        private ToolStripMenuItem selectedCatalogItem;
+        private ToolStripMenuItem selectedDrawTypeItem;
+        private ToolStripMenuItem selectedDrawStyleItem;
         private ToolStripMenuItem selectedFontSizeItem;
         private DateTime timestamp;
         private IContainer components;
@@ -101,12 +101,12 @@ namespace ZenleVio.CAD
             // 切换样式清空了目录树，树形样式时重新载入
             RefreshView();
 
-            // The category tree is built first, so GetCatoryNode has nodes to return even if
+            // The category tree is built first, so GetCategoryNode has nodes to return even if
             // InitFunction exits early.
             BuildGroupElec();
 
             //初始化常用列表
-            InitUsually();
+            InitFrequent();
 
             //初始化功能分类
             InitFunction();
@@ -125,9 +125,9 @@ namespace ZenleVio.CAD
         private void ResetContent()
         {
             drawingCache = null;
-            selectedItem = null;
+            selectedCatalogItem = null;
             tsMenuCatalog.DropDownItems.Clear();
-            UIUtilities.InitCatalogMenu(tsMenuCatalog.DropDownItems, ToolMenuItem_Click);
+            UIUtilities.InitCatalogMenu(tsMenuCatalog.DropDownItems, CatalogMenuItem_Click);
             RefreshView();
         }
 
@@ -178,7 +178,7 @@ namespace ZenleVio.CAD
                     item.Checked = true;
                     selectedFontSizeItem = item;
                 }
-                item.Click += OptionMenuItem_Click;
+                item.Click += FontSizeMenuItem_Click;
                 btnFont.DropDownItems.Add(item);
             }
             ApplyFontSize();
@@ -216,7 +216,7 @@ namespace ZenleVio.CAD
             PalettePanel panel = PaletteTools.GetPalette(emPaletteType.Compose);
             if (panel == null)
                 return;
-            ((ComposePalette)panel.PaletteObj).RefreshFont();
+            panel.PaletteObj.RefreshFont();
         }
         #endregion
 
@@ -230,7 +230,7 @@ namespace ZenleVio.CAD
             // The category fields still point at the removed nodes until BuildGroupElec runs
             // again.
             History.Items.Clear();
-            treeTs.Nodes.Clear();
+            treeCategory.Nodes.Clear();
         }
 
         #region 配置树
@@ -246,13 +246,13 @@ namespace ZenleVio.CAD
                 {
                     // Descends a further level only when the first child carries image index 10;
                     // otherwise the child's own branch is cleared, keeping the top two levels.
-                    if (child.Nodes.Count > 0 && child.Nodes[0].ImageIndex == 10)
+                    if (child.Nodes.Count > 0 && child.Nodes[0].ImageIndex == ResStr.nImgIndex_NavE)
                     {
                         foreach (TreeNode grandChild in child.Nodes)
                         {
                             // Same test one level deeper, so at most four levels are kept and only
                             // the fifth level is removed.
-                            if (grandChild.Nodes.Count > 0 && grandChild.Nodes[0].ImageIndex == 10)
+                            if (grandChild.Nodes.Count > 0 && grandChild.Nodes[0].ImageIndex == ResStr.nImgIndex_NavE)
                             {
                                 foreach (TreeNode leaf in grandChild.Nodes)
                                     leaf.Nodes.Clear();
@@ -283,8 +283,8 @@ namespace ZenleVio.CAD
                 tsMenuCatalog.Visible = true;
                 // Click handlers for the list-mode items are bound only when the list view is
                 // active.
-                ToolStripHelper.BindClick(tsMenuCatalog.DropDownItems, ToolMenuItem_Click);
-                InitData();
+                ToolStripHelper.BindClick(tsMenuCatalog.DropDownItems, CatalogMenuItem_Click);
+                LoadRecentDrawings();
             }
             else
             {
@@ -295,14 +295,14 @@ namespace ZenleVio.CAD
                 tsMenuCatalog.Visible = false;
                 treeData.Refresh();
             }
-            // Each view switch resets the filter to its first item and the sort to its second.
+            // Each view switch resets the drawing type to its first item and the style to its second.
             ResetMenuSelection();
         }
 
         #region 刷新工具菜单
         private void LoadToolMenu()
         {
-            ConfigItem usercfg = (ConfigItem)ConfigHelper.Config;
+            ConfigItem usercfg = ConfigHelper.Config;
             // Settings with no command groups produce no tool menu.
             if (usercfg == null || usercfg.CmdGroups == null || usercfg.CmdGroups.Count == 0)
                 return;
@@ -349,16 +349,16 @@ namespace ZenleVio.CAD
 
         private void ResetMenuSelection()
         {
-            // Unchecks the previous choice first, so only one filter and one sort item stay
+            // Unchecks the previous choice first, so only one type and one style item stay
             // checked.
-            if (selectedFilterItem != null)
-                selectedFilterItem.Checked = false;
-            selectedFilterItem = miNone;
+            if (selectedDrawTypeItem != null)
+                selectedDrawTypeItem.Checked = false;
+            selectedDrawTypeItem = miNone;
             miNone.Checked = true;
 
-            if (selectedSortItem != null)
-                selectedSortItem.Checked = false;
-            selectedSortItem = miTypeV;
+            if (selectedDrawStyleItem != null)
+                selectedDrawStyleItem.Checked = false;
+            selectedDrawStyleItem = miTypeV;
             miTypeV.Checked = true;
         }
     }

@@ -24,13 +24,13 @@ namespace ZenleVio.CAD
                 // the text of a null.
                 parentCatalogNo = string.Empty;
             }
-            string drawType = selectedFilterItem.Tag.ToString();   //图样类型
-            string drawStyle = selectedSortItem.Tag.ToString();  //图样风格
+            string drawType = selectedDrawTypeItem.Tag.ToString();   //图样类型
+            string drawStyle = selectedDrawStyleItem.Tag.ToString();  //图样风格
             string sqlWhere = string.Empty;                //数据库查询条件
             string filter = string.Empty;                  //缓存表筛选条件
             string sqlFrom = string.Empty;
             DataTable dt = null;
-            DataRow[] finded = null;
+            DataRow[] matches = null;
             DataSet ds = null;
             #endregion
 
@@ -84,12 +84,12 @@ namespace ZenleVio.CAD
                     // The filter text starts with " AND", so "1 = 1" is put in front to make it a
                     // valid Select expression. For example, "1 = 1 AND (DRAW_TYPE = 'X' OR
                     // DRAW_TYPE = 'FrameBoard')".
-                    finded = dt.Select("1 = 1" + filter);
-                    if (null != finded && 0 != finded.Length)
+                    matches = dt.Select("1 = 1" + filter);
+                    if (null != matches && 0 != matches.Length)
                     {
                         // CopyToDataTable gives a new table, so the cached table keeps all rows.
                         // When nothing matches, dt stays the whole cached table.
-                        dt = finded.CopyToDataTable();
+                        dt = matches.CopyToDataTable();
                     }
                 }
             }
@@ -98,7 +98,7 @@ namespace ZenleVio.CAD
                 //查询SQL
                 sqlFrom = @"SELECT DRAWING_ID, DRAWING_VERSION, IMG_NAME, DRAW_STYLE, DRAW_TYPE, CODE_PREFIX, D_SEARCHPOLICY_NO, D_SEARCHPOLICY_NAME, ISINVERTEDEMBED, ISFLOORHEIGTH, DISTANCE_DYNAMIC, ISCOPYVIRTICAL, ISNOTDYNAMIC, TITLE from BASE_DRAWING a, BASE_CATALOG b WHERE a.CATALOG_ID = b.CATALOG_ID {0} AND ISCURVER = 'Y' AND a.STATUS = '0' ORDER BY TITLE ASC, IMG_NAME ASC";
                 sqlFrom = String.Format(sqlFrom, sqlWhere);
-                ds = (DataSet)FSCommon.AppInstance.localdb.ExecuteSqlQuery(sqlFrom);
+                ds = FSCommon.AppInstance.localdb.ExecuteSqlQuery(sqlFrom);
                 if (null == ds || 0 == ds.Tables.Count || 0 == ds.Tables[0].Rows.Count)
                 {
                     // An empty result is returned before caching, so the next call for this
@@ -183,27 +183,27 @@ namespace ZenleVio.CAD
         }
 
         /// <summary>
-        /// 工具按钮菜单项：清空搜索内容，切换自身选中状态
+        /// 图例分类菜单项：清空搜索内容，切换自身选中状态
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void ToolMenuItem_Click(Object sender, EventArgs e)
+        private void CatalogMenuItem_Click(Object sender, EventArgs e)
         {
             // The search text is cleared before the item toggles.
             tbKey.Text = string.Empty;
             ToolStripMenuItem mSender = ((ToolStripMenuItem)sender);
 
             //取消之前经过按钮的选中状态
-            if (null != selectedItem
-                && selectedItem != mSender)
+            if (null != selectedCatalogItem
+                && selectedCatalogItem != mSender)
             {
-                // Only one tool item stays checked. The previous one is unchecked unless it is the
+                // Only one catalog item stays checked. The previous one is unchecked unless it is the
                 // item being clicked.
-                selectedItem.Checked = false;
+                selectedCatalogItem.Checked = false;
             }
 
             //添加为当前经过按钮
-            selectedItem = mSender;
+            selectedCatalogItem = mSender;
 
             //自身标志取反
             mSender.Checked = !mSender.Checked;
@@ -215,7 +215,7 @@ namespace ZenleVio.CAD
             }
             else
             {
-                InitData();
+                LoadRecentDrawings();
             }
         }
 
@@ -225,7 +225,7 @@ namespace ZenleVio.CAD
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void OptionMenuItem_Click(object sender, System.EventArgs e)
+        private void FontSizeMenuItem_Click(object sender, System.EventArgs e)
         {
             //点击的是当前选项时不处理
             if (sender.Equals(selectedFontSizeItem))
@@ -254,11 +254,11 @@ namespace ZenleVio.CAD
         private void miStyle_Click(Object sender, EventArgs e)
         {
             // 取消之前选项的选中状态
-            if (null != selectedFilterItem)
-                selectedFilterItem.Checked = false;
+            if (null != selectedDrawTypeItem)
+                selectedDrawTypeItem.Checked = false;
 
             ToolStripMenuItem mSender = ((ToolStripMenuItem)sender);
-            selectedFilterItem = mSender;
+            selectedDrawTypeItem = mSender;
             mSender.Checked = true;
 
             if (mSender.Checked)
@@ -275,7 +275,7 @@ namespace ZenleVio.CAD
             }
             else if (0 == cbMode.SelectedIndex)
             {
-                InitData();
+                LoadRecentDrawings();
             }
         }
 
@@ -287,11 +287,11 @@ namespace ZenleVio.CAD
         private void miType_Click(object sender, EventArgs e)
         {
             // 取消之前选项的选中状态
-            if (null != selectedSortItem)
-                selectedSortItem.Checked = false;
+            if (null != selectedDrawStyleItem)
+                selectedDrawStyleItem.Checked = false;
 
             ToolStripMenuItem mSender = ((ToolStripMenuItem)sender);
-            selectedSortItem = mSender;
+            selectedDrawStyleItem = mSender;
             mSender.Checked = true;
 
             if (mSender.Checked)
@@ -307,17 +307,17 @@ namespace ZenleVio.CAD
             }
             else if (0 == cbMode.SelectedIndex)
             {
-                InitData();
+                LoadRecentDrawings();
             }
         }
         #endregion
 
         /// <summary>
-        /// 当搜索类型发生变化触发
+        /// 搜索框文字发生变化时触发
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void SearchTypeComboBox_SelectedIndexChanged(object sender, EventArgs e)
+        private void tbKey_TextChanged(object sender, EventArgs e)
         {
             //搜索框未输入文字且目录树未显示时，显示目录树
             if (0 == tbKey.Text.Length

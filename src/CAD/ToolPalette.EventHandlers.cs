@@ -11,8 +11,7 @@ namespace ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void InsertDroppedDrawing(string path, MouseEventArgs e)
         {
-            bool notReady = !UIUtilities.CheckValid;
-            if (notReady)
+            if (!UIUtilities.CheckValid)
             {
                 return;
             }
@@ -23,14 +22,12 @@ namespace ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void treeData_MouseDown(object sender, MouseEventArgs e)
         {
-            bool isLeft = e.Button == MouseButtons.Left;
-            if (!isLeft)
+            if (e.Button != MouseButtons.Left)
             {
                 BaseTools.SetFocus();
                 return;
             }
-            bool notReady = !UIUtilities.CheckValid;
-            if (notReady)
+            if (!UIUtilities.CheckValid)
             {
                 return;
             }
@@ -50,7 +47,7 @@ namespace ZenleVio.CAD
             TreeNode treeNode = treeViewHitTestInfo.Node;
             // Nodes with image index 10 are group nodes, not drawings, so clicking them never
             // starts an insert.
-            if (treeNode.ImageIndex == 10)
+            if (treeNode.ImageIndex == ResStr.nImgIndex_NavE)
             {
                 return;
             }
@@ -73,14 +70,12 @@ namespace ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void lvImage_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            bool isLeft = e.Button == MouseButtons.Left;
-            if (!isLeft)
+            if (e.Button != MouseButtons.Left)
             {
                 BaseTools.SetFocus();
                 return;
             }
-            bool notReady = !UIUtilities.CheckValid;
-            if (notReady)
+            if (!UIUtilities.CheckValid)
             {
                 return;
             }
@@ -116,13 +111,13 @@ namespace ZenleVio.CAD
             {
                 return;
             }
-            string text = lvImage.SelectedItems[0].Tag.ToString();
-            string text2 = "DELETE FROM BASE_DRAWING WHERE DRAWING_ID = '{0}'";
+            string drawingId = lvImage.SelectedItems[0].Tag.ToString();
+            string sql = "DELETE FROM BASE_DRAWING WHERE DRAWING_ID = '{0}'";
             // Doubling single quotes keeps an id that contains a quote inside the SQL string
             // literal.
-            text2 = string.Format(text2, text.Replace("'", "''"));
-            int num = 0;
-            bool failed = !((DBHandler)FSCommon.AppInstance.localdb).Execute(text2, ref num);
+            sql = string.Format(sql, drawingId.Replace("'", "''"));
+            int affected = 0;
+            bool failed = !FSCommon.AppInstance.localdb.Execute(sql, ref affected);
             if (failed)
             {
                 FSCommon.Utilities.MsgBox(FSCommon.AppInstance.localdb.dbobj.LastDBErrorInfo);
@@ -163,14 +158,14 @@ namespace ZenleVio.CAD
             }
             // A first child with image index 10 means this node already holds group children, so
             // nothing is loaded.
-            bool childrenLoaded = e.Node.Nodes != null && e.Node.Nodes.Count > 0 && e.Node.Nodes[0].ImageIndex == 10;
+            bool childrenLoaded = e.Node.Nodes != null && e.Node.Nodes.Count > 0 && e.Node.Nodes[0].ImageIndex == ResStr.nImgIndex_NavE;
             if (childrenLoaded)
             {
                 return;
             }
             // Drawings are loaded lazily, only for an empty group node and only when category
             // index 1 is selected.
-            if (e.Node.Nodes.Count == 0 && cbMode.SelectedIndex == 1 && e.Node.ImageIndex == 10)
+            if (e.Node.Nodes.Count == 0 && cbMode.SelectedIndex == 1 && e.Node.ImageIndex == ResStr.nImgIndex_NavE)
             {
                 LoadDrawingNodes(e.Node);
             }

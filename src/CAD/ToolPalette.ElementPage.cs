@@ -29,7 +29,7 @@ namespace ZenleVio.CAD
         TreeNode m_nodeAirPressureSys;
         TreeNode m_nodeLowAirPressureSys;
         TreeNode m_nodeCommSys;
-        TreeNode m_nodeCommSys2;
+        TreeNode m_nodeNetSys;
         TreeNode m_nodeContrl;
         TreeNode m_nodeInstrum;
 
@@ -38,7 +38,7 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 元件分类树
         /// </summary>
-        TreeView treeTs;
+        TreeView treeCategory;
 
         /// <summary>
         /// 功能列表（下拉菜单为MnuUI）
@@ -53,7 +53,7 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 常用目录菜单
         /// </summary>
-        ToolStripDropDownButton ctUsually;
+        ToolStripDropDownButton ctFrequent;
 
         /// <summary>
         /// 图库目录树
@@ -75,17 +75,17 @@ namespace ZenleVio.CAD
         /// </summary>
         void InitElementPage()
         {
-            treeTs = new TreeView();
-            treeTs.Dock = DockStyle.Top;
-            treeTs.Height = 180;
-            treeTs.ImageList = imageListTree;
+            treeCategory = new TreeView();
+            treeCategory.Dock = DockStyle.Top;
+            treeCategory.Height = 180;
+            treeCategory.ImageList = imageListTree;
             CmbDash = new DashComboBox();
             CmbDash.DropDownStyle = ComboBoxStyle.DropDownList;
             MnuUI = CmbDash.Menu;
-            ctUsually = new ToolStripDropDownButton("常用");
+            ctFrequent = new ToolStripDropDownButton("常用");
             ChkBand = new ToolStripButton("联动");
             ChkBand.CheckOnClick = true;
-            ToolStrip strip = new ToolStrip(CmbDash, ctUsually, ChkBand);
+            ToolStrip strip = new ToolStrip(CmbDash, ctFrequent, ChkBand);
             treeCatalog = new TreeView();
             treeCatalog.Dock = DockStyle.Fill;
             treeCatalog.ImageList = imageListTree;
@@ -96,7 +96,7 @@ namespace ZenleVio.CAD
             TabPage page = new TabPage("元件");
             page.Controls.Add(treeCatalog);
             page.Controls.Add(History);
-            page.Controls.Add(treeTs);
+            page.Controls.Add(treeCategory);
             page.Controls.Add(strip);
             tabControl1.TabPages.Add(page);
         }
@@ -118,12 +118,12 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 目录编号的前缀（按它查界面目录）
         /// </summary>
-        string _strFlag = string.Empty;
+        string _catalogPrefix = string.Empty;
 
         /// <summary>
         /// 最近选中功能时功能列表的下标
         /// </summary>
-        int DataTabPaletteIndex = 0;
+        int lastFunctionIndex = 0;
 
         /// <summary>
         /// 选中的功能（功能菜单项的Tag）
@@ -162,7 +162,7 @@ namespace ZenleVio.CAD
             node.ImageIndex = ResStr.nImgIndex_NavE;
             // Top-level group nodes use the navigation image and leaf nodes use the node image.
             // Only leaves carry a category Tag.
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
             m_nodeLowAirPressureSys = new TreeNode(ResStr.strNode_Low_Subs);
             m_nodeLowAirPressureSys.SelectedImageIndex = ResStr.nImgIndex_Node;
@@ -174,7 +174,7 @@ namespace ZenleVio.CAD
             node = new TreeNode(ResStr.strNode_Air);
             node.SelectedImageIndex = ResStr.nImgIndex_NavE;
             node.ImageIndex = ResStr.nImgIndex_NavE;
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
             m_nodeAirPressureSys = new TreeNode(ResStr.strNode_Sub);
             m_nodeAirPressureSys.SelectedImageIndex = ResStr.nImgIndex_Node;
@@ -186,7 +186,7 @@ namespace ZenleVio.CAD
             node = new TreeNode(ResStr.strNode_High_Air);
             node.SelectedImageIndex = ResStr.nImgIndex_NavE;
             node.ImageIndex = ResStr.nImgIndex_NavE;
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
             m_nodeHiAirPressureSys = new TreeNode(ResStr.strNode_High_Air_Subs);
             m_nodeHiAirPressureSys.SelectedImageIndex = ResStr.nImgIndex_Node;
@@ -197,7 +197,7 @@ namespace ZenleVio.CAD
             node = new TreeNode(ResStr.strNode_Comm);
             node.SelectedImageIndex = ResStr.nImgIndex_NavE;
             node.ImageIndex = ResStr.nImgIndex_NavE;
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
             m_nodeCommSys = new TreeNode(ResStr.strNode_CommSys);
             m_nodeCommSys.SelectedImageIndex = ResStr.nImgIndex_Node;
@@ -205,17 +205,17 @@ namespace ZenleVio.CAD
             m_nodeCommSys.Tag = CtrlCatories.CommSys;
             node.Nodes.Add(m_nodeCommSys);
 
-            m_nodeCommSys2 = new TreeNode(ResStr.strNode_NetSys);
-            m_nodeCommSys2.SelectedImageIndex = ResStr.nImgIndex_Node;
-            m_nodeCommSys2.ImageIndex = ResStr.nImgIndex_Node;
-            m_nodeCommSys2.Tag = CtrlCatories.CommSys2;
-            node.Nodes.Add(m_nodeCommSys2);
+            m_nodeNetSys = new TreeNode(ResStr.strNode_NetSys);
+            m_nodeNetSys.SelectedImageIndex = ResStr.nImgIndex_Node;
+            m_nodeNetSys.ImageIndex = ResStr.nImgIndex_Node;
+            m_nodeNetSys.Tag = CtrlCatories.CommSys2;
+            node.Nodes.Add(m_nodeNetSys);
 
             //控制元件
             node = new TreeNode(ResStr.strNode_CtrlElec);
             node.SelectedImageIndex = ResStr.nImgIndex_NavE;
             node.ImageIndex = ResStr.nImgIndex_NavE;
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
             m_nodeContrl = new TreeNode(ResStr.strNode_SubCtrl);
             m_nodeContrl.SelectedImageIndex = ResStr.nImgIndex_Node;
@@ -227,7 +227,7 @@ namespace ZenleVio.CAD
             node = new TreeNode(ResStr.strNode_InstruEle );
             node.SelectedImageIndex = ResStr.nImgIndex_NavE;
             node.ImageIndex = ResStr.nImgIndex_NavE;
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
 
             m_nodeInstrum = new TreeNode(ResStr.strNode_InstruArmys);
@@ -241,7 +241,7 @@ namespace ZenleVio.CAD
             node = new TreeNode(ResStr.strNode_DwEle);
             node.SelectedImageIndex = ResStr.nImgIndex_NavE;
             node.ImageIndex = ResStr.nImgIndex_NavE;
-            treeTs.Nodes.Add(node);
+            treeCategory.Nodes.Add(node);
 
             //管道绘制系统
             TreeNode subnode;
@@ -260,38 +260,38 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 获取电气归属类别
         /// </summary>
-        public TreeNode GetCatoryNode(emElementCategory eleType)
+        public TreeNode GetCategoryNode(emElementCategory eleType)
         {
             // Starts at the low-pressure air node, so any category without a case below, including
             // the default branch, falls back to that node rather than null.
-            var nodeCatory = m_nodeLowAirPressureSys;
+            var categoryNode = m_nodeLowAirPressureSys;
             switch (eleType)
             {
                 case emElementCategory.LowAirPressureSys:
-                    nodeCatory = m_nodeLowAirPressureSys;
+                    categoryNode = m_nodeLowAirPressureSys;
                     break;
                 case emElementCategory.AirPressureSys:
-                    nodeCatory = m_nodeAirPressureSys;
+                    categoryNode = m_nodeAirPressureSys;
                     break;
                 case emElementCategory.HiAirPressureSys:
-                    nodeCatory = m_nodeHiAirPressureSys;
+                    categoryNode = m_nodeHiAirPressureSys;
                     break;
                 case emElementCategory.Contrl:
-                    nodeCatory = m_nodeContrl;
+                    categoryNode = m_nodeContrl;
                     break;
                 case emElementCategory.Instrum:
-                    nodeCatory = m_nodeInstrum;
+                    categoryNode = m_nodeInstrum;
                     break;
                 case emElementCategory.CommSys:
-                    nodeCatory = m_nodeCommSys;
+                    categoryNode = m_nodeCommSys;
                     break;
                 case emElementCategory.CommSys2:
-                    nodeCatory = m_nodeCommSys2;
+                    categoryNode = m_nodeNetSys;
                     break;
                 default:
                     break;
             }
-            return nodeCatory;
+            return categoryNode;
         }
         #endregion
 
@@ -314,7 +314,7 @@ namespace ZenleVio.CAD
             InitMenu();
         }
 
-        public int GetSelIndex()
+        public int GetSelectedMode()
         {
             // If the selected combo text is itself a command-table key, the combo is reset to its
             // first entry before the mode is read.
@@ -346,13 +346,13 @@ namespace ZenleVio.CAD
         public void UpdateFunction()
         {
             //Get Mode;
-            int mode = GetSelIndex();
+            int mode = GetSelectedMode();
             // Remember the selection so it can be restored after the rebuild. It is only restored
             // if the new list still has that many entries. For example, index 5 is dropped if only
             // 4 items come back.
             int index = CmbDash.SelectedIndex;
             CmbDash.DropDownItems.Clear();
-            InitUsually(CmbDash, OnClickDashItem);
+            InitFrequent(CmbDash, OnClickDashItem);
             InitDash(CmbDash, OnClickDashItem, mode);
 
             if (index < CmbDash.DropDownItems.Count)
@@ -373,18 +373,18 @@ namespace ZenleVio.CAD
 
             string strCatalog = Convert.ToString(item.Tag);
 
-            var btnCui = UICatalog.GetNavItem(_strFlag + strCatalog);
+            var command = UICatalog.GetNavItem(_catalogPrefix + strCatalog);
 
             // An unknown catalog number leaves every piece of state untouched, including the
             // palette index and the checked menu item.
-            if (null == btnCui) return;
+            if (null == command) return;
 
-            DataTabPaletteIndex = CmbDash.SelectedIndex;
+            lastFunctionIndex = CmbDash.SelectedIndex;
 
             if (item is ToolStripMenuItem)
             {
                 var mnuItem = (ToolStripMenuItem)item;
-                // The menu item's Tag is the image/display mode. It is also what GetSelIndex reads
+                // The menu item's Tag is the image/display mode. It is also what GetSelectedMode reads
                 // back later.
                 m_nImgMode = Convert.ToInt32(mnuItem.Tag);
                 mnuItem.Checked = true;
@@ -412,9 +412,9 @@ namespace ZenleVio.CAD
         {
             get
             {
-                // The getter adds the _strFlag prefix, but the setter stores the value without it.
+                // The getter adds _catalogPrefix, but the setter stores the value without it.
                 // Assigning the getter's result back would add the prefix twice.
-                return _strFlag + _strCatalog;
+                return _catalogPrefix + _strCatalog;
             }
             set
             {
@@ -422,15 +422,15 @@ namespace ZenleVio.CAD
             }
         }
 
-        public void InitUsually()
+        public void InitFrequent()
         {
-            FSCommon.UIUtilities.InitCatalogMenu(ctUsually.DropDownItems, OnClickDashItem);
+            FSCommon.UIUtilities.InitCatalogMenu(ctFrequent.DropDownItems, OnClickDashItem);
         }
 
         /// <summary>
         /// 常用目录加入功能列表
         /// </summary>
-        void InitUsually(DashComboBox cmb, EventHandler h)
+        void InitFrequent(DashComboBox cmb, EventHandler h)
         {
             FSCommon.UIUtilities.InitCatalogMenu(cmb.DropDownItems, h);
         }
@@ -459,9 +459,9 @@ namespace ZenleVio.CAD
         /// </summary>
         void InitSearch()
         {
-            if (DataTabPaletteIndex < CmbDash.DropDownItems.Count)
+            if (lastFunctionIndex < CmbDash.DropDownItems.Count)
             {
-                CmbDash.SelectedIndex = DataTabPaletteIndex;
+                CmbDash.SelectedIndex = lastFunctionIndex;
             }
         }
 
@@ -484,10 +484,10 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 初始列表框
         /// </summary>
-        void InitCmb2(DashComboBox cmb, int mode)
+        void InitFunctionList(DashComboBox cmb, int mode)
         {
             cmb.DropDownItems.Clear();
-            InitUsually(CmbDash, OnClickDashItem);
+            InitFrequent(CmbDash, OnClickDashItem);
             InitDash(cmb, OnClickDashItem, mode);
         }
 
@@ -498,14 +498,14 @@ namespace ZenleVio.CAD
         {
             treeCatalog.Nodes.Clear();
             //树不要这个高度就有bug
-            treeCatalog.ItemHeight = Convert.ToInt16(AdjustFont(treeCatalog, treeCatalog.Width, ResStr.strAir));
+            treeCatalog.ItemHeight = Convert.ToInt16(MeasureTextHeight(treeCatalog, treeCatalog.Width, ResStr.strAir));
             FSCommon.UIUtilities.InitCatalogTree(treeCatalog);
         }
 
         /// <summary>
         /// 按控件字体计算文字高度
         /// </summary>
-        double AdjustFont(Control ctl, int width, string text)
+        double MeasureTextHeight(Control ctl, int width, string text)
         {
             return CADUtilities.MeasureTextHeight(ctl.Font, width, text);
         }
@@ -542,12 +542,12 @@ namespace ZenleVio.CAD
         {
             // Only the entries before the first separator are catalog items. Anything after a
             // separator is not searched.
-            for (int i = 0; i < ctUsually.DropDownItems.Count; i++)
+            for (int i = 0; i < ctFrequent.DropDownItems.Count; i++)
             {
-                if (ctUsually.DropDownItems[i] is ToolStripSeparator) break;
-                if (ctUsually.DropDownItems[i].Tag.ToString() == strNo)
+                if (ctFrequent.DropDownItems[i] is ToolStripSeparator) break;
+                if (ctFrequent.DropDownItems[i].Tag.ToString() == strNo)
                 {
-                    SelectTool((ToolStripMenuItem)ctUsually.DropDownItems[i], OnClickDashItem);
+                    SelectTool((ToolStripMenuItem)ctFrequent.DropDownItems[i], OnClickDashItem);
                     // A match ticks ChkBand and stops the search, so the dash menu is not scanned.
                     ChkBand.Checked = true;
                     return;
@@ -604,12 +604,12 @@ namespace ZenleVio.CAD
         /// </summary>
         public override void RefreshFont()
         {
-            for (int i = 0; i < ctUsually.DropDownItems.Count; i++)
+            for (int i = 0; i < ctFrequent.DropDownItems.Count; i++)
             {
-                if (ctUsually.DropDownItems[i] is ToolStripSeparator) break;
+                if (ctFrequent.DropDownItems[i] is ToolStripSeparator) break;
                 // Captions are looked up again by the prefixed catalog number, so a change of
-                // language or flag shows up here.
-                ctUsually.DropDownItems[i].Text = UICatalog.GetCatalogName(_strFlag + ctUsually.DropDownItems[i].Tag.ToString());
+                // language or prefix shows up here.
+                ctFrequent.DropDownItems[i].Text = UICatalog.GetCatalogName(_catalogPrefix + ctFrequent.DropDownItems[i].Tag.ToString());
             }
 
             foreach (ToolStripItem dashItem in CmbDash.DropDownItems)
@@ -628,7 +628,7 @@ namespace ZenleVio.CAD
             // the same way.
             for (int i = 0; i < History.Items.Count; i++)
             {
-                History.Items[i].Text = UICatalog.GetCatalogName(_strFlag + History.Items[i].Tag.ToString());
+                History.Items[i].Text = UICatalog.GetCatalogName(_catalogPrefix + History.Items[i].Tag.ToString());
             }
         }
 
@@ -649,7 +649,7 @@ namespace ZenleVio.CAD
                     if (String.IsNullOrEmpty(Convert.ToString(item.Tag) ))
                       RecurseMenuItemFont(item);
                     else
-                        item.Text = UICatalog.GetCatalogName(_strFlag + item.Tag.ToString());
+                        item.Text = UICatalog.GetCatalogName(_catalogPrefix + item.Tag.ToString());
                 }
             }
 
@@ -659,7 +659,7 @@ namespace ZenleVio.CAD
                 return;
             }
 
-            menu.Text = UICatalog.GetCatalogName(_strFlag + menu.Tag.ToString());
+            menu.Text = UICatalog.GetCatalogName(_catalogPrefix + menu.Tag.ToString());
         }
 
         #endregion

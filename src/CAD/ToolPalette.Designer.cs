@@ -142,24 +142,24 @@ namespace ZenleVio.CAD
             root.Text = rootPath.Name;
             // Index 10 in imageListTree is 创建目录.png, the folder icon; it matches
             // LegendClaassification = 10 in ETreeImageID.
-            root.ImageIndex = 10;
-            root.SelectedImageIndex = 10;
+            root.ImageIndex = ResStr.nImgIndex_NavE;
+            root.SelectedImageIndex = ResStr.nImgIndex_NavE;
 
             this.treeData.Nodes.Add(root);
 
-            AddDicNodes(rootPath, root);
+            AddDirectoryNodes(rootPath, root);
         }
 
         /// <summary>
-        /// Recursively mirrors dicPath into parentNode: subdirectories first, each fully expanded
+        /// Recursively mirrors directory into parentNode: subdirectories first, each fully expanded
         /// before the next, then this directory's files. Depth follows the directory depth.
         /// DirectoryInfo.GetDirectories and GetFiles throw if a directory cannot be read, and
         /// nothing here catches that.
         /// </summary>
-        private void AddDicNodes(DirectoryInfo dicPath, AyTreeNode parentNode)
+        private void AddDirectoryNodes(DirectoryInfo directory, AyTreeNode parentNode)
         {
-            DirectoryInfo[] dicPaths = dicPath.GetDirectories();
-            foreach (var item in dicPaths)
+            DirectoryInfo[] subDirectories = directory.GetDirectories();
+            foreach (var item in subDirectories)
             {
                 AyTreeNode node = new AyTreeNode();
                 node.Name = item.Name;
@@ -171,17 +171,17 @@ namespace ZenleVio.CAD
                 parentNode.Nodes.Add(node);
                 // Recursing before the file loop keeps every subdirectory node above the file
                 // nodes under the same parent.
-                AddDicNodes(item, node);
+                AddDirectoryNodes(item, node);
             }
-            FileInfo[] files = dicPath.GetFiles();
+            FileInfo[] files = directory.GetFiles();
             foreach (var file in files)
             {
                 AyTreeNode node = new AyTreeNode();
                 node.Name = file.Name;
                 node.Text = file.Name;
                 // Index 3 in imageListTree is cad.png, so file nodes show the CAD entity icon.
-                node.ImageIndex = 3;
-                node.SelectedImageIndex = 3;
+                node.ImageIndex = ResStr.nImgIndex_Node;
+                node.SelectedImageIndex = ResStr.nImgIndex_Node;
                 // The handler reads the node from the sender rather than capturing node, so it
                 // acts on whichever AyTreeNode raised the click.
                 node.OnClick += (o, e) =>
@@ -413,7 +413,7 @@ namespace ZenleVio.CAD
             this.tbKey.Name = "tbKey";
             this.tbKey.Size = new System.Drawing.Size(148, 36);
             this.tbKey.KeyDown += new System.Windows.Forms.KeyEventHandler(this.tbKey_KeyDown);
-            this.tbKey.TextChanged += new System.EventHandler(this.SearchTypeComboBox_SelectedIndexChanged);
+            this.tbKey.TextChanged += new System.EventHandler(this.tbKey_TextChanged);
             // 
             // tsMenuCatalog
             // 
