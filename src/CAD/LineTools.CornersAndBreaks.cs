@@ -79,7 +79,7 @@ namespace ZenleVio.CAD
         /// <param name="lineType">线类型</param>
         /// <returns>添加的圆弧</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static Arc corner_arc1(Point3d pt_corner, double radius, string type, LineType lineType)
+        public static Arc add_corner_arc(Point3d pt_corner, double radius, string type, LineType lineType)
         {
             // Uses the same geometry and type codes as corner_arc, but returns the new arc so the
             // caller can collect it.

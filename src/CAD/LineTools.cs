@@ -83,9 +83,9 @@ namespace ZenleVio.CAD
                                         lineType.LineTypeId = LineTypeTools.LoadLineType(BaseTools.CADDB, lineType.Name);
                                         if (lineType.LineTypeId == ObjectId.Null) lineType = ConfigHelper.Config.Settings.LineTypes[0];
                                     }
-                                    // Linedeal erases the raw segments, so they must already be
+                                    // StraightenLines erases the raw segments, so they must already be
                                     // committed to the database (line 84) before it runs.
-                                    Curves = Linedeal(lines, emDrawLineType, lineType);
+                                    Curves = StraightenLines(lines, emDrawLineType, lineType);
                                     trans2.Commit();
                                 }
                             }
@@ -241,7 +241,7 @@ namespace ZenleVio.CAD
         /// <param name="lineType"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<Curve> Linedeal(List<Line> lines, emDrawLineType drawLineType, LineType lineType)
+        public static List<Curve> StraightenLines(List<Line> lines, emDrawLineType drawLineType, LineType lineType)
         {
             // Rebuilds the raw segments as alternating axis-aligned runs, adds the runs to model
             // space, erases the originals, and may then split the runs at crossings and blocks.
@@ -530,7 +530,7 @@ namespace ZenleVio.CAD
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<Entity> link_coner1(Point3d pt_start, Point3d pt_second, Point3d pt_end, double radius, LineType lineType, ref int arctype)
+        public static List<Entity> link_corner(Point3d pt_start, Point3d pt_second, Point3d pt_end, double radius, LineType lineType, ref int arctype)
         {
             Database db = HostApplicationServices.WorkingDatabase;
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
@@ -538,7 +538,7 @@ namespace ZenleVio.CAD
 
             // Replaces one sharp corner between pt_start and pt_end with two shortened legs and a
             // quarter arc of the given radius. arctype returns the corner code passed to
-            // corner_arc1, which is 1 to 4.
+            // add_corner_arc, which is 1 to 4.
             Arc arc = new Arc();
 
             // The midpoint Y is used to tell which way the corner turns: a second point at or
@@ -561,7 +561,7 @@ namespace ZenleVio.CAD
                 if (second_Y >= centerPoint_Y)
                 {
                     Point3d point_corner = new Point3d(pt_start.X, pt_end.Y, 0);
-                    // Each leg stops radius short of the corner, so the arc from corner_arc1
+                    // Each leg stops radius short of the corner, so the arc from add_corner_arc
                     // bridges the gap. Example: corner (0,10) with r=0.8 gives a leg ending at
                     // (0,9.2) and the next leg starting at (0.8,10).
                     line_1 = new Line(pt_start, new Point3d(point_corner.X, point_corner.Y - radius, 0));
@@ -582,7 +582,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "1", lineType);
+                    arc = add_corner_arc(point_corner, radius, "1", lineType);
                     arctype = 1;
                 }
                 else
@@ -605,7 +605,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "3", lineType);
+                    arc = add_corner_arc(point_corner, radius, "3", lineType);
                     arctype = 3;
                 }
             }
@@ -632,7 +632,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "2", lineType);
+                    arc = add_corner_arc(point_corner, radius, "2", lineType);
                     arctype = 2;
                 }
                 else
@@ -656,7 +656,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "4", lineType);
+                    arc = add_corner_arc(point_corner, radius, "4", lineType);
                     arctype = 4;
                 }
             }
@@ -682,7 +682,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "2", lineType);
+                    arc = add_corner_arc(point_corner, radius, "2", lineType);
                     arctype = 2;
                 }
                 else
@@ -705,7 +705,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "4", lineType);
+                    arc = add_corner_arc(point_corner, radius, "4", lineType);
                     arctype = 4;
                 }
             }
@@ -732,7 +732,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "1", lineType);
+                    arc = add_corner_arc(point_corner, radius, "1", lineType);
                     arctype = 1;
                 }
                 else
@@ -755,7 +755,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "3", lineType);
+                    arc = add_corner_arc(point_corner, radius, "3", lineType);
                     arctype = 3;
                 }
             }
@@ -797,7 +797,7 @@ namespace ZenleVio.CAD
         /// </summary>
         /// <param name="lineType">线类型</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void link_coner1(LineType lineType)
+        public static void link_corner(LineType lineType)
         {
             Database db = HostApplicationServices.WorkingDatabase;
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;

@@ -295,7 +295,7 @@ namespace ZenleVio.Tests
                 tr.Commit();
             }
             TestHost.Answer("0,0", "0,1000", "1000,1000");
-            LineTools.link_coner1(ConfigHelper.Config.Settings.LineTypes[0]);
+            LineTools.link_corner(ConfigHelper.Config.Settings.LineTypes[0]);
             LineTools.link_arrow(new Line(new Point3d(1000, 1000, 0), new Point3d(1000, 2000, 0)));
 
             using (Transaction tr = db.TransactionManager.StartTransaction())
