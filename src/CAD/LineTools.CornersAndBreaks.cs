@@ -307,7 +307,7 @@ namespace ZenleVio.CAD
             }
 
             // If nothing was hopped, the original is not erased. The result may be empty or may
-            // only contain l_original from line 1063.
+            // only contain l_original from the floor-line check above.
             if (left_X.Count == 0 && right_X.Count == 0 && top_Y.Count == 0 && bottom_Y.Count == 0)
                 return lines_rtn;
             // Hopped: the original is erased below, so only its pieces are returned.

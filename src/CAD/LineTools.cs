@@ -84,7 +84,7 @@ namespace ZenleVio.CAD
                                         if (lineType.LineTypeId == ObjectId.Null) lineType = ConfigHelper.Config.Settings.LineTypes[0];
                                     }
                                     // StraightenLines erases the raw segments, so they must already be
-                                    // committed to the database (line 84) before it runs.
+                                    // committed to the database by the drag loop before it runs.
                                     Curves = StraightenLines(lines, emDrawLineType, lineType);
                                     trans2.Commit();
                                 }
@@ -261,7 +261,7 @@ namespace ZenleVio.CAD
                     //方向标志
                     if (drawLineType == emDrawLineType.VCurveH)
                     {
-                        // Line 222 fixes the expected pattern for VCurveH: odd indices are
+                        // This branch fixes the expected pattern for VCurveH: odd indices are
                         // horizontal and even indices are vertical.
                         if (i % 2 == 1)
                         {
@@ -576,7 +576,7 @@ namespace ZenleVio.CAD
                     using (Transaction trans = db.TransactionManager.StartTransaction())
                     {
                         // The legs are committed in their own transaction, so their Ids are valid
-                        // for the reopen at line 665.
+                        // for the reopen at the end.
                         LinqToCAD.AddToModelSpace(db, new Entity[] { line_1, line_2 });
 
                         trans.Commit();
