@@ -55,7 +55,7 @@ namespace ZenleVio.CAD
                     // the line.
                     if (drag.Status != PromptStatus.OK)
                     {
-                        List<Curve> Curves = null;
+                        List<Curve> curves = null;
                         // ANGBASE is restored on every way out of the loop, even when nothing was
                         // drawn.
                         Application.SetSystemVariable("ANGBASE", angle);
@@ -63,18 +63,18 @@ namespace ZenleVio.CAD
                         {
                             // The first raw segment alone decides whether the whole polyline is
                             // straightened horizontal-first, vertical-first or not at all.
-                            emDrawLineType emDrawLineType = ParseDrawLineType(lines[0]);
+                            emDrawLineType drawLineType = ParseDrawLineType(lines[0]);
                             // A first segment classed as Location leaves the raw segments as drawn
                             // and returns null.
-                            if (emDrawLineType != emDrawLineType.Location)
+                            if (drawLineType != emDrawLineType.Location)
                             {
                                 using (Transaction trans2 = db.TransactionManager.StartTransaction())
                                 {
                                     LineType lineType = null;
                                     if (string.IsNullOrEmpty(lineTypeName))//按需设置线型 
-                                        lineType = setLineType();
+                                        lineType = chooseLineType();
                                     else
-                                        lineType = setLineType(lineTypeName);
+                                        lineType = chooseLineType(lineTypeName);
                                     // The "Normal" line type keeps the default linetype; every
                                     // other name must load, otherwise the first configured line
                                     // type is used instead.
@@ -85,13 +85,13 @@ namespace ZenleVio.CAD
                                     }
                                     // StraightenLines erases the raw segments, so they must already be
                                     // committed to the database by the drag loop before it runs.
-                                    Curves = StraightenLines(lines, emDrawLineType, lineType);
+                                    curves = StraightenLines(lines, drawLineType, lineType);
                                     trans2.Commit();
                                 }
                             }
                         }
                         trans.Commit();
-                        return Curves;
+                        return curves;
                     }
                     //将绘制对象添加到数据库
                     Line line = (Line)actionLine.GetEntity();
@@ -121,26 +121,26 @@ namespace ZenleVio.CAD
             // Classifies a segment by comparing its off-axis drift with a quarter of its main-axis
             // travel. Example: from (0,0) to (8,1) the allowed drift is 8/4=2 and the actual drift
             // is 1, so it is HOneV.
-            Point3d point = line.StartPoint;
-            Point3d point2 = line.EndPoint;
+            Point3d start = line.StartPoint;
+            Point3d end = line.EndPoint;
             //先按水平方向判断
-            Point3d point3 = new Point3d(point2.X, point.Y, 0.0);
+            Point3d axisPoint = new Point3d(end.X, start.Y, 0.0);
             // The quarter slope is signed by the X travel; only its magnitude is used on the next
             // line.
-            Point3d point4 = new Point3d(point3.X, point3.Y + (point3.X - point.X) / 4.0, 0.0);
-            double num = Math.Abs(point4.Y - point3.Y);
-            double num2 = Math.Abs(point2.Y - point3.Y);
+            Point3d slopePoint = new Point3d(axisPoint.X, axisPoint.Y + (axisPoint.X - start.X) / 4.0, 0.0);
+            double allowedDrift = Math.Abs(slopePoint.Y - axisPoint.Y);
+            double drift = Math.Abs(end.Y - axisPoint.Y);
             // Equality counts as horizontal, so a zero-length segment (0 >= 0) is always HOneV.
-            if (num - num2 >= 0.0)
+            if (allowedDrift - drift >= 0.0)
                 return emDrawLineType.HOneV;
             //再按垂直方向判断
-            point3 = new Point3d(point.X, point2.Y, 0.0);
+            axisPoint = new Point3d(start.X, end.Y, 0.0);
             // Checked only when the horizontal test fails: here the vertical travel must be at
             // least four times the X drift.
-            point4 = new Point3d(point3.X + (point3.Y - point.Y) / 4.0, point3.Y, 0.0);
-            num = Math.Abs(point4.X - point3.X);
-            num2 = Math.Abs(point2.X - point3.X);
-            if (num - num2 >= 0.0)
+            slopePoint = new Point3d(axisPoint.X + (axisPoint.Y - start.Y) / 4.0, axisPoint.Y, 0.0);
+            allowedDrift = Math.Abs(slopePoint.X - axisPoint.X);
+            drift = Math.Abs(end.X - axisPoint.X);
+            if (allowedDrift - drift >= 0.0)
                 return emDrawLineType.VCurveH;
             // Roughly diagonal segments, steeper than 1:4 in both directions, fall through to
             // Location.
@@ -151,7 +151,7 @@ namespace ZenleVio.CAD
 
         #region 提示用户设置菜单
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static LineType setLineType()
+        private static LineType chooseLineType()
         {
             // Asks the user for a line type only when more than one is configured. If the prompt
             // is cancelled or the answer is not an integer, the first entry is used.
@@ -183,7 +183,7 @@ namespace ZenleVio.CAD
 
         #region 设置线类型
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static LineType setLineType(string name)
+        private static LineType chooseLineType(string name)
         {
             // Looks a line type up by exact, case-sensitive name. An unknown name, or a list with
             // a single entry, gives the first configured line type.
@@ -534,7 +534,7 @@ namespace ZenleVio.CAD
         {
             Database db = HostApplicationServices.WorkingDatabase;
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
-            List<Entity> entitys = new List<Entity>();
+            List<Entity> entities = new List<Entity>();
 
             // Replaces one sharp corner between pt_start and pt_end with two shortened legs and a
             // quarter arc of the given radius. arctype returns the corner code passed to
@@ -784,11 +784,11 @@ namespace ZenleVio.CAD
             }
 
             // The list order is fixed: arc first, then the first leg, then the second leg.
-            entitys.Add(arc);
-            entitys.Add(line_1);
-            entitys.Add(line_2);
+            entities.Add(arc);
+            entities.Add(line_1);
+            entities.Add(line_2);
 
-            return entitys;
+            return entities;
 
         }
 
