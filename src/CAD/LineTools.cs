@@ -487,7 +487,6 @@ namespace ZenleVio.CAD
                 {
                     continue;
                 }
-                string device_direction_ori = string.Empty;
                 if (l_win_plrs.Count > 0)
                 {
                     List<Line> l_win_plrs_Line = line_uncrossing_Device(db, l_win_plrs, l_original,
@@ -543,12 +542,8 @@ namespace ZenleVio.CAD
 
             // The midpoint Y is used to tell which way the corner turns: a second point at or
             // above it puts the corner on the higher of the two Y levels.
-            double centerPoint_X = (pt_start.X + pt_end.X) / 2;
             double centerPoint_Y = (pt_start.Y + pt_end.Y) / 2;
 
-            Point3d ptCenter = new Point3d(centerPoint_X, centerPoint_Y, 0);
-
-            double second_X = pt_second.X;
             double second_Y = pt_second.Y;
 
             Line line_1 = new Line();
