@@ -181,16 +181,16 @@ namespace ZenleVio.CAD
             }
 
             bool isAttr = bAttr is EntityAttr;
-            bool isaxis = bAttr is Model.AxisAttr;
-            bool isaxisTag = bAttr is Model.AxisTagAttr;
+            bool isAxis = bAttr is Model.AxisAttr;
+            bool isAxisTag = bAttr is Model.AxisTagAttr;
 
-            if (!isAttr && !isaxis && !isaxisTag)
+            if (!isAttr && !isAxis && !isAxisTag)
             {
                 return "默认图层";
             }
 
             //轴线标注
-            if (isaxisTag)
+            if (isAxisTag)
             {
                 return "DIM";
             }
@@ -299,15 +299,15 @@ namespace ZenleVio.CAD
         /// <param name="layername">要创建图层的名字</param>
         /// <param name="colorIndex">图层颜色索引值</param>
         /// <param name="linetypeName">图层线型的名字</param>
-        /// <param name="iscurent">是否是当前图层, 0-不是当前图层； 1-是当前图层</param>
+        /// <param name="isCurrent">是否是当前图层, 0-不是当前图层； 1-是当前图层</param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static void CreateLayer(Document doc, string layername, short colorIndex, string linetypeName, int iscurent)
+        public static void CreateLayer(Document doc, string layername, short colorIndex, string linetypeName, int isCurrent)
         {
             //颜色
             Color cl = Color.FromColorIndex(ColorMethod.ByAci, colorIndex);
             // The ACI index is turned into a Color and then handled by the Color overload, so both
             // overloads follow the same creation rules.
-            CreateLayer(doc, layername, cl, linetypeName, iscurent);
+            CreateLayer(doc, layername, cl, linetypeName, isCurrent);
         }
 
 
@@ -317,7 +317,7 @@ namespace ZenleVio.CAD
         /// <param name="layername">要创建图层的名字</param>
         /// <param name="color">图层颜色</param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static void CreateLayer(Document doc, string layername, Color color, string linetypeName, int iscurent)
+        public static void CreateLayer(Document doc, string layername, Color color, string linetypeName, int isCurrent)
         {
             // A null document makes this a silent no-op. Otherwise the layer is built in
             // HostApplicationServices.WorkingDatabase, not necessarily doc.Database, and doc is
@@ -329,12 +329,12 @@ namespace ZenleVio.CAD
             }
 
             // CAD对象（数据库，编辑器等）
-            Database db1 = HostApplicationServices.WorkingDatabase;
+            Database db = HostApplicationServices.WorkingDatabase;
 
             Editor ed = doc.Editor;
 
             // 开启事务
-            using (Transaction tran1 = db1.TransactionManager.StartTransaction())
+            using (Transaction tran = db.TransactionManager.StartTransaction())
             {
                 try
                 {
@@ -343,19 +343,19 @@ namespace ZenleVio.CAD
                     SymbolUtilityServices.ValidateSymbolName(layername, false);
 
                     // 新建图层（已存在则取已有图层）
-                    bool isAdded = db1.AddLayer(layername) != ObjectId.Null;
+                    bool isAdded = db.AddLayer(layername) != ObjectId.Null;
                     if (isAdded)
                     {
                         // 基于此图层设置图层颜色
-                        SetLayerColor(db1, layername, color);
+                        SetLayerColor(db, layername, color);
                         // 基于此图层设置图层线型
-                        SetLayerLine(db1, tran1, layername, linetypeName);
+                        SetLayerLine(db, tran, layername, linetypeName);
 
                         // 设置被选中的图层为当前的图层
-                        bool specCol = iscurent == 1;
+                        bool specCol = isCurrent == 1;
                         if (specCol)
                         {
-                            SetCurrentLayer(db1, layername);
+                            SetCurrentLayer(db, layername);
                         }
                     }
                 }
@@ -367,7 +367,7 @@ namespace ZenleVio.CAD
                 }
 
                 // 事务提交
-                tran1.Commit();
+                tran.Commit();
             }
         }
         /// <summary>
@@ -466,14 +466,14 @@ namespace ZenleVio.CAD
             {
                 using (Transaction tran = db.TransactionManager.StartTransaction())
                 {
-                    LayerTableRecord ltFront = new LayerTableRecord();
-                    ltFront.Name = layerName;
+                    LayerTableRecord newLayer = new LayerTableRecord();
+                    newLayer.Name = layerName;
                     lt.UpgradeOpen();
-                    lt.Add(ltFront);
+                    lt.Add(newLayer);
                     // The new record must be registered with the transaction so it is committed
                     // with the table. The inner transaction is nested in the caller's, so its
                     // commit becomes final only when the outer one commits.
-                    db.TransactionManager.AddNewlyCreatedDBObject(ltFront, true);
+                    db.TransactionManager.AddNewlyCreatedDBObject(newLayer, true);
                     // Dropping back to read leaves the table as the caller expects it for the
                     // lookup that follows.
                     lt.DowngradeOpen();
@@ -636,8 +636,8 @@ namespace ZenleVio.CAD
             {
                 // The records are opened for read inside the caller's transaction, so they should
                 // be used only while that transaction is open.
-                var loay = (LayerTableRecord)layerId.GetObject(OpenMode.ForRead);
-                layerList.Add(loay);
+                var layer = (LayerTableRecord)layerId.GetObject(OpenMode.ForRead);
+                layerList.Add(layer);
             }
             return layerList;
         }
