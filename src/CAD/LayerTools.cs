@@ -50,8 +50,7 @@ namespace ZenleVio.CAD
 
             if (doc == null) doc = BaseTools.ActiveDocment;
             // With no document given and none active, nothing is created.
-            bool flag = doc == null;
-            if (!flag)
+            if (doc != null)
             {
                 Database db = doc.Database;
                 // This transaction is the top transaction that the GetObject calls in IsHaveLayer
@@ -149,8 +148,7 @@ namespace ZenleVio.CAD
                     }
                     catch (System.Exception ex)
                     {
-                        string msg = ex.Message;
-                        Console.WriteLine(msg);
+                        Console.WriteLine(ex.Message);
                     }
                     finally
                     {
@@ -174,8 +172,7 @@ namespace ZenleVio.CAD
 
             // Null input, and any attribute that is not an entity, axis or axis-tag attribute,
             // maps to 默认图层.
-            bool nullBattr = bAttr == null;
-            if (nullBattr)
+            if (bAttr == null)
             {
                 return "默认图层";
             }
@@ -322,8 +319,7 @@ namespace ZenleVio.CAD
             // A null document makes this a silent no-op. Otherwise the layer is built in
             // HostApplicationServices.WorkingDatabase, not necessarily doc.Database, and doc is
             // used only for its editor.
-            bool flag0 = doc == null;
-            if (flag0)
+            if (doc == null)
             {
                 return;
             }
@@ -352,8 +348,7 @@ namespace ZenleVio.CAD
                         SetLayerLine(db, tran, layername, linetypeName);
 
                         // 设置被选中的图层为当前的图层
-                        bool specCol = isCurrent == 1;
-                        if (specCol)
+                        if (isCurrent == 1)
                         {
                             SetCurrentLayer(db, layername);
                         }
