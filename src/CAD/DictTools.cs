@@ -25,8 +25,8 @@ namespace ZenleVio.CAD
             DBObject e = id.GetObject(OpenMode.ForRead);
             ObjectId oriExtDictId = e.ExtensionDictionary;
 
-            DBDictionary dbdictRoad;
-            bool bhasXdict;
+            DBDictionary extDict;
+            bool hasKey;
             Xrecord xrc;
 
             // An object gets its extension dictionary only on first use. Creating it needs write
@@ -41,12 +41,12 @@ namespace ZenleVio.CAD
             // been created.
             oriExtDictId = e.ExtensionDictionary;
 
-            dbdictRoad = (DBDictionary)oriExtDictId.GetObject(OpenMode.ForRead);
-            bhasXdict = dbdictRoad.Contains(searchKey);
+            extDict = (DBDictionary)oriExtDictId.GetObject(OpenMode.ForRead);
+            hasKey = extDict.Contains(searchKey);
 
             // Existing records are never overwritten. A taken key gives ObjectId.Null, so the edit
             // methods remove the old entry before calling this.
-            if (bhasXdict)
+            if (hasKey)
             {
                 return ObjectId.Null;
             }
@@ -56,13 +56,13 @@ namespace ZenleVio.CAD
                 xrc.Data = values;
                 // SetAt needs the dictionary open for write. It goes back to read once the record
                 // is stored, leaving the caller's open state as it was.
-                dbdictRoad.UpgradeOpen();
+                extDict.UpgradeOpen();
                 // 保存到扩展字典
-                ObjectId xrecId = dbdictRoad.SetAt(searchKey, xrc);
+                ObjectId xrecId = extDict.SetAt(searchKey, xrc);
                 // The new Xrecord belongs to the transaction from here on, and it is written to
                 // the drawing only when that transaction commits.
                 id.Database.TransactionManager.AddNewlyCreatedDBObject(xrc, true);
-                dbdictRoad.DowngradeOpen();
+                extDict.DowngradeOpen();
                 return xrecId;
             }
         }
@@ -86,9 +86,9 @@ namespace ZenleVio.CAD
 
 
             DBDictionary dbdict = (DBDictionary)oriExtDictId.GetObject(OpenMode.ForRead);
-            bool bhasXdict = dbdict.Contains(searchKey);
+            bool hasKey = dbdict.Contains(searchKey);
 
-            if (bhasXdict)
+            if (hasKey)
             {
                 ObjectId xrecordId = dbdict.GetAt(searchKey);
                 Xrecord xrc = (Xrecord)xrecordId.GetObject(OpenMode.ForRead);
@@ -118,9 +118,9 @@ namespace ZenleVio.CAD
 
 
             DBDictionary dbdict = (DBDictionary)oriExtDictId.GetObject(OpenMode.ForRead);
-            bool bhasXdict = dbdict.Contains(searchKey);
+            bool hasKey = dbdict.Contains(searchKey);
 
-            if (bhasXdict)
+            if (hasKey)
             {
                 ObjectId xrecordId = dbdict.GetAt(searchKey);
                 Xrecord xrc = (Xrecord)xrecordId.GetObject(OpenMode.ForRead);
@@ -373,22 +373,22 @@ namespace ZenleVio.CAD
                 ObjectId spacesDictId = db.NamedObjectsDictionaryId;
 
                 DBDictionary dbNamed = (DBDictionary)spacesDictId.GetObject(OpenMode.ForRead);
-                bool bhasPersonDict;
-                DBDictionary dictReplace;
+                bool hasDict;
+                DBDictionary newDict;
 
                 // 判断字典当中是否存在指定的字典，指定字典名称为searchKey. 如果存在返回true,否则返回false
-                bhasPersonDict = dbNamed.Contains(searchKey);
+                hasDict = dbNamed.Contains(searchKey);
 
-                if (!bhasPersonDict)
+                if (!hasDict)
                 {
-                    dictReplace = new DBDictionary();
+                    newDict = new DBDictionary();
                     dbNamed.UpgradeOpen();
-                    dictId = dbNamed.SetAt(searchKey, dictReplace);
+                    dictId = dbNamed.SetAt(searchKey, newDict);
                     dbNamed.DowngradeOpen();
 
                     // Must come after SetAt so the new dictionary is registered with the running
                     // transaction, which writes it to the drawing when it commits.
-                    db.TransactionManager.AddNewlyCreatedDBObject(dictReplace, true);
+                    db.TransactionManager.AddNewlyCreatedDBObject(newDict, true);
                 }
 
             }
@@ -568,19 +568,19 @@ namespace ZenleVio.CAD
         /// 在指定命名字典上,获取指定key的字段
         /// </summary>
         /// <param name="db"></param>
-        /// <param name="DictionaryName"></param>
+        /// <param name="dictionaryName"></param>
         /// <param name="key"></param>
         /// <returns>获取的字段</returns>
-        public static string GetNamedDictionary_value(this Database db,string DictionaryName, string key)
+        public static string GetNamedDictionary_value(this Database db,string dictionaryName, string key)
         {
             string res=null;
 
             ObjectId spacesDictId = db.NamedObjectsDictionaryId;
-            DBDictionary dbdictRoad = (DBDictionary)spacesDictId.GetObject(OpenMode.ForRead);
+            DBDictionary namedDict = (DBDictionary)spacesDictId.GetObject(OpenMode.ForRead);
 
             // GetAt throws when no dictionary of this name exists, so the name must already be
             // present.
-            ObjectId dictId = dbdictRoad.GetAt(DictionaryName);
+            ObjectId dictId = namedDict.GetAt(dictionaryName);
 
             DBDictionary dictEnt = (DBDictionary)dictId.GetObject(OpenMode.ForRead);
 
