@@ -93,7 +93,7 @@ namespace ZenleVio.CAD
                 ObjectId xrecordId = dbdict.GetAt(searchKey);
                 Xrecord xrc = (Xrecord)xrecordId.GetObject(OpenMode.ForRead);
 
-               TypedValueList values = (TypedValueList)xrc.Data;
+               TypedValueList values = xrc.Data;
 
                 return values;
             }
@@ -127,7 +127,7 @@ namespace ZenleVio.CAD
 
                 // Only the first value of the record is read and turned into text. Records written
                 // by the edit methods hold one DxfCode.Text value.
-                TypedValueList values = (TypedValueList)xrc.Data;
+                TypedValueList values = xrc.Data;
                 TypedValue tv = values[0];
                 string s = tv.Value.ToString();
                 return s;
@@ -178,7 +178,7 @@ namespace ZenleVio.CAD
                         else
                         {
                             Xrecord xrc = (Xrecord)xrecordId.GetObject(OpenMode.ForRead);
-                            TypedValueList values = (TypedValueList)xrc.Data;
+                            TypedValueList values = xrc.Data;
                             res.Add(key, values[0].Value.ToString());
                         }
                     }
@@ -227,7 +227,7 @@ namespace ZenleVio.CAD
                     ObjectId xrecordId = dbdict.GetAt(searchKey);
                     Xrecord xrc = (Xrecord)xrecordId.GetObject(OpenMode.ForRead);
 
-                    TypedValueList values = (TypedValueList)xrc.Data;
+                    TypedValueList values = xrc.Data;
                     TypedValue tv = values[0];
                     string s = tv.Value.ToString();
                     return s;
@@ -284,7 +284,7 @@ namespace ZenleVio.CAD
                     else
                     {
                         Xrecord xrc = (Xrecord)xrecordId.GetObject(OpenMode.ForRead);
-                        TypedValueList values = (TypedValueList)xrc.Data;
+                        TypedValueList values = xrc.Data;
                         res.Add(key, values[0].Value.ToString());
                     }
                 }
@@ -584,7 +584,7 @@ namespace ZenleVio.CAD
 
             DBDictionary dictEnt = (DBDictionary)dictId.GetObject(OpenMode.ForRead);
 
-            res = (string)dictEnt.Id.GetXrecord_value(key);
+            res = dictEnt.Id.GetXrecord_value(key);
 
             return res;
         }
