@@ -28,44 +28,44 @@ namespace ZenleVio.CAD
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetTag(emEntityType type)
         {
-            string json = null;
+            string tag = null;
 
             // Maps an entity type to its tag key. Types without a tag, including TEXT and the
             // serial types, give null, so callers must handle a null key.
             switch (type)
             {
                 case emEntityType.AXISTAG:
-                    json = "AxisTagTag";
+                    tag = "AxisTagTag";
                     break;
                 case emEntityType.DEVICE:
-                    json = "DeviceTag";
+                    tag = "DeviceTag";
                     break;
                 case emEntityType.ASSEMBLY:
-                    json = "ModelTag";
+                    tag = "ModelTag";
                     break;
                 case emEntityType.AXISDESCRIPTION:
-                    json = "AxisOtherTag";
+                    tag = "AxisOtherTag";
                     break;
                 case emEntityType.GRPNAME:
-                    json = "CodeTag";
+                    tag = "CodeTag";
                     break;
                 case emEntityType.FRAMEBOARD:
-                    json = "FrameBoardTag";
+                    tag = "FrameBoardTag";
                     break;
                 case emEntityType.DIVIDING:
-                    json = "DividingTag";
+                    tag = "DividingTag";
                     break;
                 case emEntityType.FLOOR:
-                    json = "FloorTag";
+                    tag = "FloorTag";
                     break;
                 case emEntityType.AXIS:
-                    json = "AxisTag";
+                    tag = "AxisTag";
                     break;
                 default:
-                    json = null;
+                    tag = null;
                     break;
             }
-            return json;
+            return tag;
         }
 
         /// <summary>
@@ -354,9 +354,9 @@ namespace ZenleVio.CAD
                 return;
 
             TypedValueList typedList = null;
-            PropertyInfo[] propertys = attr.GetType().GetProperties();
+            PropertyInfo[] properties = attr.GetType().GetProperties();
 
-            Dictionary<string, string> dict = GetPropertyValues(attr, propertys);
+            Dictionary<string, string> dict = GetPropertyValues(attr, properties);
             foreach (var kv in dict)
             {
                 try
@@ -448,8 +448,8 @@ namespace ZenleVio.CAD
         {
             // Works with any object: each public property except Items is stored as extended data
             // under its own name, with no keys skipped.
-            PropertyInfo[] propertys = attr.GetType().GetProperties();
-            Dictionary<string, string> dict = GetPropertyValues(attr, propertys);
+            PropertyInfo[] properties = attr.GetType().GetProperties();
+            Dictionary<string, string> dict = GetPropertyValues(attr, properties);
 
             TypedValueList typedList = null;
 
@@ -483,8 +483,8 @@ namespace ZenleVio.CAD
         {
             // The entity must already carry a DrawingType entry. If it is missing or not an exact,
             // case-matching member name, Enum.Parse throws.
-            string json = XDataTools.GetXDataValue(id, "DrawingType", false); //有类型
-            emEntityType type = (emEntityType)Enum.Parse(typeof(emEntityType), json);
+            string drawingType = XDataTools.GetXDataValue(id, "DrawingType", false); //有类型
+            emEntityType type = (emEntityType)Enum.Parse(typeof(emEntityType), drawingType);
 
 
             BaseAttr attr = null;
