@@ -287,8 +287,8 @@ namespace ZenleVio.CAD
                 ((EntityAttr)attrs).CodePolicyName = DataBufferUtilities.GetCodePolicyName(row["CODE_POLICY"].ToString());
                 ((EntityAttr)attrs).OrderByPriority = int.Parse(row["ORDER_PRIORITY"].ToString());
 
-                ((BaseAttr)attrs).CatalogNo = row["CATALOG_NO"].ToString();
-                ((BaseAttr)attrs).CatalogName = row["CATALOG_NAME"].ToString();
+                attrs.CatalogNo = row["CATALOG_NO"].ToString();
+                attrs.CatalogName = row["CATALOG_NAME"].ToString();
                 ((EntityAttr)attrs).CodePos = (emCodePos)Enum.Parse(typeof(emCodePos), row["CODE_POS"].ToString(), true);
                 ((EntityAttr)attrs).PricePolicyNo = row["PRICEPOLICY_NO"] == System.DBNull.Value ? string.Empty : row["PRICEPOLICY_NO"].ToString();
                 ((EntityAttr)attrs).PricePolicyName = row["PRICEPOLICY_NAME"] == System.DBNull.Value ? string.Empty : row["PRICEPOLICY_NAME"].ToString();
@@ -304,10 +304,10 @@ namespace ZenleVio.CAD
                 ((EntityAttr)attrs).IsFloorHeigth = "Y".Equals(row["ISFLOORHEIGTH"].ToString());
                 ((EntityAttr)attrs).DistansDynamic = row["DISTANCE_DYNAMIC"] == System.DBNull.Value ? string.Empty : row["DISTANCE_DYNAMIC"].ToString();
 
-                ((BaseAttr)attrs).DynamicLength = row["DY_LENGTH"] == System.DBNull.Value ? string.Empty : row["DY_LENGTH"].ToString();
-                ((BaseAttr)attrs).DynamicWidth = row["DY_WIDTH"] == System.DBNull.Value ? string.Empty : row["DY_WIDTH"].ToString();
-                ((BaseAttr)attrs).DynamicHeight = row["DY_HEIGHT"] == System.DBNull.Value ? string.Empty : row["DY_HEIGHT"].ToString();
-                ((BaseAttr)attrs).DynamicOffset = row["DY_OFFSET"] == System.DBNull.Value ? string.Empty : row["DY_OFFSET"].ToString();
+                attrs.DynamicLength = row["DY_LENGTH"] == System.DBNull.Value ? string.Empty : row["DY_LENGTH"].ToString();
+                attrs.DynamicWidth = row["DY_WIDTH"] == System.DBNull.Value ? string.Empty : row["DY_WIDTH"].ToString();
+                attrs.DynamicHeight = row["DY_HEIGHT"] == System.DBNull.Value ? string.Empty : row["DY_HEIGHT"].ToString();
+                attrs.DynamicOffset = row["DY_OFFSET"] == System.DBNull.Value ? string.Empty : row["DY_OFFSET"].ToString();
 
                 // IsNeedConfig is only ever set to true here, never cleared. It follows the same
                 // ISNEEDCODE test as IsNeedCode.
@@ -624,7 +624,7 @@ namespace ZenleVio.CAD
 
             if (attr is EntityAttr)
             {
-                ((EntityAttr)attr).ConfigData = (string)DictTools.GetXrecord_value(id, strConfig);
+                ((EntityAttr)attr).ConfigData = DictTools.GetXrecord_value(id, strConfig);
             }
             else if (attr is AxisAttr)
             {
