@@ -220,7 +220,7 @@ namespace ZenleVio.CAD
         /// 线与线交叉处添加跨线弧并打断原线
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<Line> line_uncrossing_Line(Database db, List<Line> List_line, List<Arc> rtnArclist, Line l_original, Point3d li_point_start, Point3d li_point_end, string line_direction_ori, string line_direction_ori2, LineType lineType)
+        public static List<Line> line_uncrossing_Line(Database db, List<Line> List_line, List<Arc> rtnArclist, Line l_original, Point3d li_point_start, Point3d li_point_end, string line_direction_ori, string line_heading_ori, LineType lineType)
         {
             // Cuts l_original wherever it crosses a perpendicular line, draws a semicircular hop
             // of radius 2×AngleRadius at each crossing, then erases l_original.
@@ -324,24 +324,24 @@ namespace ZenleVio.CAD
             {
                 Line line_first = new Line();
                 Line line_last = new Line();
-                if (left_X.Count != 0 && right_X.Count != 0 && line_direction_ori2 == "RIGHT")
+                if (left_X.Count != 0 && right_X.Count != 0 && line_heading_ori == "RIGHT")
                 {
                     line_first = new Line(li_point_start, new Point3d(left_X[0], li_point_start.Y, 0));
                     line_last = new Line(new Point3d(right_X[right_X.Count - 1], li_point_start.Y, 0), li_point_end);
                 }
-                else if (left_X.Count != 0 && right_X.Count != 0 && line_direction_ori2 == "LEFT")
+                else if (left_X.Count != 0 && right_X.Count != 0 && line_heading_ori == "LEFT")
                 {
                     line_first = new Line(li_point_start, new Point3d(right_X[right_X.Count - 1], li_point_start.Y, 0));
                     line_last = new Line(new Point3d(left_X[0], li_point_start.Y, 0), li_point_end);
                 }
                 // Vertical runs use the same pattern: the outer pieces reach the lowest hop bottom
                 // and the highest hop top, depending on which way the run is drawn.
-                if (top_Y.Count != 0 && bottom_Y.Count != 0 && line_direction_ori2 == "DOWN")
+                if (top_Y.Count != 0 && bottom_Y.Count != 0 && line_heading_ori == "DOWN")
                 {
                     line_first = new Line(li_point_start, new Point3d(li_point_start.X, top_Y[top_Y.Count - 1], 0));
                     line_last = new Line(new Point3d(li_point_start.X, bottom_Y[0], 0), li_point_end);
                 }
-                else if (top_Y.Count != 0 && bottom_Y.Count != 0 && line_direction_ori2 == "UP")
+                else if (top_Y.Count != 0 && bottom_Y.Count != 0 && line_heading_ori == "UP")
                 {
                     line_first = new Line(li_point_start, new Point3d(li_point_start.X, bottom_Y[0], 0));
                     line_last = new Line(new Point3d(li_point_start.X, top_Y[top_Y.Count - 1], 0), li_point_end);
@@ -411,7 +411,7 @@ namespace ZenleVio.CAD
         /// 线经过图块时在图块处打断原线
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<Line> line_uncrossing_Device(Database db, List<BlockReference> List_blr, Line l_original, Point3d li_point_start, Point3d li_point_end, string line_direction_ori, string line_direction_ori2, LineType lineType)
+        public static List<Line> line_uncrossing_Device(Database db, List<BlockReference> List_blr, Line l_original, Point3d li_point_start, Point3d li_point_end, string line_direction_ori, string line_heading_ori, LineType lineType)
         {
             // Cuts gaps in l_original across the bounding boxes of block references it passes
             // through, then erases it. Returns null if every block was skipped.
@@ -475,24 +475,24 @@ namespace ZenleVio.CAD
             {
                 Line line_first = new Line();
                 Line line_last = new Line();
-                if (left_X.Count != 0 && right_X.Count != 0 && line_direction_ori2 == "RIGHT")
+                if (left_X.Count != 0 && right_X.Count != 0 && line_heading_ori == "RIGHT")
                 {
                     line_first = new Line(li_point_start, new Point3d(left_X[0], li_point_start.Y, 0));
                     line_last = new Line(new Point3d(right_X[right_X.Count - 1], li_point_start.Y, 0), li_point_end);
                 }
-                else if (left_X.Count != 0 && right_X.Count != 0 && line_direction_ori2 == "LEFT")
+                else if (left_X.Count != 0 && right_X.Count != 0 && line_heading_ori == "LEFT")
                 {
                     line_first = new Line(li_point_start, new Point3d(right_X[right_X.Count - 1], li_point_start.Y, 0));
                     line_last = new Line(new Point3d(left_X[0], li_point_start.Y, 0), li_point_end);
                 }
                 // Vertical cuts are independent of the horizontal branch above; only one of the
                 // two can have data, because the run is either H or V.
-                if (top_Y.Count != 0 && bottom_Y.Count != 0 && line_direction_ori2 == "DOWN")
+                if (top_Y.Count != 0 && bottom_Y.Count != 0 && line_heading_ori == "DOWN")
                 {
                     line_first = new Line(li_point_start, new Point3d(li_point_start.X, top_Y[top_Y.Count - 1], 0));
                     line_last = new Line(new Point3d(li_point_start.X, bottom_Y[0], 0), li_point_end);
                 }
-                else if (top_Y.Count != 0 && bottom_Y.Count != 0 && line_direction_ori2 == "UP")
+                else if (top_Y.Count != 0 && bottom_Y.Count != 0 && line_heading_ori == "UP")
                 {
                     line_first = new Line(li_point_start, new Point3d(li_point_start.X, bottom_Y[0], 0));
                     line_last = new Line(new Point3d(li_point_start.X, top_Y[top_Y.Count - 1], 0), li_point_end);

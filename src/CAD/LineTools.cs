@@ -422,11 +422,11 @@ namespace ZenleVio.CAD
             Point3d li_point_start = new Point3d();
             Point3d li_point_end = new Point3d();
             string line_direction_ori = string.Empty;
-            string line_direction_ori2 = string.Empty;
+            string line_heading_ori = string.Empty;
 
             foreach (Line l_original in lines_original)
             {
-                line_direction_ori = get_line_direction(l_original, ref line_direction_ori2);
+                line_direction_ori = get_line_direction(l_original, ref line_heading_ori);
 
                 ViewTableTools.ZoomObject(ed, l_original.Id);
 
@@ -450,7 +450,7 @@ namespace ZenleVio.CAD
                     // was made, so the run is kept as it is.
                     tempLineList_Rtn = line_uncrossing_Line(db, l_win_lines, rtnArclist, l_original,
                                                     li_point_start, li_point_end,
-                                                    line_direction_ori, line_direction_ori2, lineType);
+                                                    line_direction_ori, line_heading_ori, lineType);
                     if (tempLineList_Rtn.Count == 0)
                         tempLineList_Rtn.Add(l_original);
                 }
@@ -469,34 +469,34 @@ namespace ZenleVio.CAD
             foreach (Line l_original in tempLineList)
             {
 
-                line_direction_ori = get_line_direction(l_original, ref line_direction_ori2);
+                line_direction_ori = get_line_direction(l_original, ref line_heading_ori);
 
                 ViewTableTools.ZoomObject(ed, l_original.Id);
 
-                List<BlockReference> l_win_plrs = new List<BlockReference>();
+                List<BlockReference> l_win_blrs = new List<BlockReference>();
                 li_point_start = l_original.StartPoint;
                 li_point_end = l_original.EndPoint;
                 //block segment determination
                 EditorTools.isNotEnterSel = true;
-                l_win_plrs = LinqToCAD.SelectCrossingWindow<BlockReference>(db, li_point_start, li_point_end);
+                l_win_blrs = LinqToCAD.SelectCrossingWindow<BlockReference>(db, li_point_start, li_point_end);
                 EditorTools.isNotEnterSel = false;
 
                 // Runs with no block in their window remain in tempLineList and are collected
                 // after the view is restored.
-                if (null == l_win_plrs || 0 >= l_win_plrs.Count)
+                if (null == l_win_blrs || 0 >= l_win_blrs.Count)
                 {
                     continue;
                 }
-                if (l_win_plrs.Count > 0)
+                if (l_win_blrs.Count > 0)
                 {
-                    List<Line> l_win_plrs_Line = line_uncrossing_Device(db, l_win_plrs, l_original,
+                    List<Line> l_win_blrs_Line = line_uncrossing_Device(db, l_win_blrs, l_original,
                                                     li_point_start, li_point_end,
-                                                    line_direction_ori, line_direction_ori2, lineType);
+                                                    line_direction_ori, line_heading_ori, lineType);
                     // A null result means every block in the window was skipped, and the run is
                     // left whole.
-                    if (null == l_win_plrs_Line || l_win_plrs_Line.Count == 0)
+                    if (null == l_win_blrs_Line || l_win_blrs_Line.Count == 0)
                         continue;
-                    foreach (Line l in l_win_plrs_Line)
+                    foreach (Line l in l_win_blrs_Line)
                     {
                         // New pieces are added here; the split run itself is erased inside
                         // line_uncrossing_Device and filtered out below.
