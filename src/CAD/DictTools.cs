@@ -370,9 +370,9 @@ namespace ZenleVio.CAD
 
             try
             {
-                ObjectId spacesDictId = db.NamedObjectsDictionaryId;
+                ObjectId namedDictId = db.NamedObjectsDictionaryId;
 
-                DBDictionary dbNamed = (DBDictionary)spacesDictId.GetObject(OpenMode.ForRead);
+                DBDictionary dbNamed = (DBDictionary)namedDictId.GetObject(OpenMode.ForRead);
                 bool hasDict;
                 DBDictionary newDict;
 
@@ -575,8 +575,8 @@ namespace ZenleVio.CAD
         {
             string res=null;
 
-            ObjectId spacesDictId = db.NamedObjectsDictionaryId;
-            DBDictionary namedDict = (DBDictionary)spacesDictId.GetObject(OpenMode.ForRead);
+            ObjectId namedDictId = db.NamedObjectsDictionaryId;
+            DBDictionary namedDict = (DBDictionary)namedDictId.GetObject(OpenMode.ForRead);
 
             // GetAt throws when no dictionary of this name exists, so the name must already be
             // present.
