@@ -25,8 +25,8 @@ namespace ZenleVio.CAD
             DBObject e = id.GetObject(OpenMode.ForRead);
             ObjectId oriExtDictId = e.ExtensionDictionary;
 
-            DBDictionary dbdictRoad;
-            bool bhasXdict;
+            DBDictionary extDict;
+            bool hasKey;
             Xrecord xrc;
 
             // An object gets its extension dictionary only on first use. Creating it needs write
@@ -41,12 +41,12 @@ namespace ZenleVio.CAD
             // been created.
             oriExtDictId = e.ExtensionDictionary;
 
-            dbdictRoad = (DBDictionary)oriExtDictId.GetObject(OpenMode.ForRead);
-            bhasXdict = dbdictRoad.Contains(searchKey);
+            extDict = (DBDictionary)oriExtDictId.GetObject(OpenMode.ForRead);
+            hasKey = extDict.Contains(searchKey);
 
             // Existing records are never overwritten. A taken key gives ObjectId.Null, so the edit
             // methods remove the old entry before calling this.
-            if (bhasXdict)
+            if (hasKey)
             {
                 return ObjectId.Null;
             }
@@ -56,13 +56,13 @@ namespace ZenleVio.CAD
                 xrc.Data = values;
                 // SetAt needs the dictionary open for write. It goes back to read once the record
                 // is stored, leaving the caller's open state as it was.
-                dbdictRoad.UpgradeOpen();
+                extDict.UpgradeOpen();
                 // 保存到扩展字典
-                ObjectId xrecId = dbdictRoad.SetAt(searchKey, xrc);
+                ObjectId xrecId = extDict.SetAt(searchKey, xrc);
                 // The new Xrecord belongs to the transaction from here on, and it is written to
                 // the drawing only when that transaction commits.
                 id.Database.TransactionManager.AddNewlyCreatedDBObject(xrc, true);
-                dbdictRoad.DowngradeOpen();
+                extDict.DowngradeOpen();
                 return xrecId;
             }
         }
@@ -86,14 +86,14 @@ namespace ZenleVio.CAD
 
 
             DBDictionary dbdict = (DBDictionary)oriExtDictId.GetObject(OpenMode.ForRead);
-            bool bhasXdict = dbdict.Contains(searchKey);
+            bool hasKey = dbdict.Contains(searchKey);
 
-            if (bhasXdict)
+            if (hasKey)
             {
                 ObjectId xrecordId = dbdict.GetAt(searchKey);
                 Xrecord xrc = (Xrecord)xrecordId.GetObject(OpenMode.ForRead);
 
-               TypedValueList values = (TypedValueList)xrc.Data;
+               TypedValueList values = xrc.Data;
 
                 return values;
             }
@@ -118,16 +118,16 @@ namespace ZenleVio.CAD
 
 
             DBDictionary dbdict = (DBDictionary)oriExtDictId.GetObject(OpenMode.ForRead);
-            bool bhasXdict = dbdict.Contains(searchKey);
+            bool hasKey = dbdict.Contains(searchKey);
 
-            if (bhasXdict)
+            if (hasKey)
             {
                 ObjectId xrecordId = dbdict.GetAt(searchKey);
                 Xrecord xrc = (Xrecord)xrecordId.GetObject(OpenMode.ForRead);
 
                 // Only the first value of the record is read and turned into text. Records written
                 // by the edit methods hold one DxfCode.Text value.
-                TypedValueList values = (TypedValueList)xrc.Data;
+                TypedValueList values = xrc.Data;
                 TypedValue tv = values[0];
                 string s = tv.Value.ToString();
                 return s;
@@ -178,7 +178,7 @@ namespace ZenleVio.CAD
                         else
                         {
                             Xrecord xrc = (Xrecord)xrecordId.GetObject(OpenMode.ForRead);
-                            TypedValueList values = (TypedValueList)xrc.Data;
+                            TypedValueList values = xrc.Data;
                             res.Add(key, values[0].Value.ToString());
                         }
                     }
@@ -227,7 +227,7 @@ namespace ZenleVio.CAD
                     ObjectId xrecordId = dbdict.GetAt(searchKey);
                     Xrecord xrc = (Xrecord)xrecordId.GetObject(OpenMode.ForRead);
 
-                    TypedValueList values = (TypedValueList)xrc.Data;
+                    TypedValueList values = xrc.Data;
                     TypedValue tv = values[0];
                     string s = tv.Value.ToString();
                     return s;
@@ -284,7 +284,7 @@ namespace ZenleVio.CAD
                     else
                     {
                         Xrecord xrc = (Xrecord)xrecordId.GetObject(OpenMode.ForRead);
-                        TypedValueList values = (TypedValueList)xrc.Data;
+                        TypedValueList values = xrc.Data;
                         res.Add(key, values[0].Value.ToString());
                     }
                 }
@@ -370,25 +370,25 @@ namespace ZenleVio.CAD
 
             try
             {
-                ObjectId spacesDictId = db.NamedObjectsDictionaryId;
+                ObjectId namedDictId = db.NamedObjectsDictionaryId;
 
-                DBDictionary dbNamed = (DBDictionary)spacesDictId.GetObject(OpenMode.ForRead);
-                bool bhasPersonDict;
-                DBDictionary dictReplace;
+                DBDictionary dbNamed = (DBDictionary)namedDictId.GetObject(OpenMode.ForRead);
+                bool hasDict;
+                DBDictionary newDict;
 
                 // 判断字典当中是否存在指定的字典，指定字典名称为searchKey. 如果存在返回true,否则返回false
-                bhasPersonDict = dbNamed.Contains(searchKey);
+                hasDict = dbNamed.Contains(searchKey);
 
-                if (!bhasPersonDict)
+                if (!hasDict)
                 {
-                    dictReplace = new DBDictionary();
+                    newDict = new DBDictionary();
                     dbNamed.UpgradeOpen();
-                    dictId = dbNamed.SetAt(searchKey, dictReplace);
+                    dictId = dbNamed.SetAt(searchKey, newDict);
                     dbNamed.DowngradeOpen();
 
                     // Must come after SetAt so the new dictionary is registered with the running
                     // transaction, which writes it to the drawing when it commits.
-                    db.TransactionManager.AddNewlyCreatedDBObject(dictReplace, true);
+                    db.TransactionManager.AddNewlyCreatedDBObject(newDict, true);
                 }
 
             }
@@ -568,23 +568,23 @@ namespace ZenleVio.CAD
         /// 在指定命名字典上,获取指定key的字段
         /// </summary>
         /// <param name="db"></param>
-        /// <param name="DictionaryName"></param>
+        /// <param name="dictionaryName"></param>
         /// <param name="key"></param>
         /// <returns>获取的字段</returns>
-        public static string GetNamedDictionary_value(this Database db,string DictionaryName, string key)
+        public static string GetNamedDictionary_value(this Database db,string dictionaryName, string key)
         {
             string res=null;
 
-            ObjectId spacesDictId = db.NamedObjectsDictionaryId;
-            DBDictionary dbdictRoad = (DBDictionary)spacesDictId.GetObject(OpenMode.ForRead);
+            ObjectId namedDictId = db.NamedObjectsDictionaryId;
+            DBDictionary namedDict = (DBDictionary)namedDictId.GetObject(OpenMode.ForRead);
 
             // GetAt throws when no dictionary of this name exists, so the name must already be
             // present.
-            ObjectId dictId = dbdictRoad.GetAt(DictionaryName);
+            ObjectId dictId = namedDict.GetAt(dictionaryName);
 
             DBDictionary dictEnt = (DBDictionary)dictId.GetObject(OpenMode.ForRead);
 
-            res = (string)dictEnt.Id.GetXrecord_value(key);
+            res = dictEnt.Id.GetXrecord_value(key);
 
             return res;
         }

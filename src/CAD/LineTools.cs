@@ -55,7 +55,7 @@ namespace ZenleVio.CAD
                     // the line.
                     if (drag.Status != PromptStatus.OK)
                     {
-                        List<Curve> Curves = null;
+                        List<Curve> curves = null;
                         // ANGBASE is restored on every way out of the loop, even when nothing was
                         // drawn.
                         Application.SetSystemVariable("ANGBASE", angle);
@@ -63,18 +63,18 @@ namespace ZenleVio.CAD
                         {
                             // The first raw segment alone decides whether the whole polyline is
                             // straightened horizontal-first, vertical-first or not at all.
-                            emDrawLineType emDrawLineType = ParseDrawLineType(lines[0]);
+                            emDrawLineType drawLineType = ParseDrawLineType(lines[0]);
                             // A first segment classed as Location leaves the raw segments as drawn
                             // and returns null.
-                            if (emDrawLineType != emDrawLineType.Location)
+                            if (drawLineType != emDrawLineType.Location)
                             {
                                 using (Transaction trans2 = db.TransactionManager.StartTransaction())
                                 {
                                     LineType lineType = null;
                                     if (string.IsNullOrEmpty(lineTypeName))//按需设置线型 
-                                        lineType = setLineType();
+                                        lineType = chooseLineType();
                                     else
-                                        lineType = setLineType(lineTypeName);
+                                        lineType = chooseLineType(lineTypeName);
                                     // The "Normal" line type keeps the default linetype; every
                                     // other name must load, otherwise the first configured line
                                     // type is used instead.
@@ -83,15 +83,15 @@ namespace ZenleVio.CAD
                                         lineType.LineTypeId = LineTypeTools.LoadLineType(BaseTools.CADDB, lineType.Name);
                                         if (lineType.LineTypeId == ObjectId.Null) lineType = ConfigHelper.Config.Settings.LineTypes[0];
                                     }
-                                    // Linedeal erases the raw segments, so they must already be
-                                    // committed to the database (line 84) before it runs.
-                                    Curves = Linedeal(lines, emDrawLineType, lineType);
+                                    // StraightenLines erases the raw segments, so they must already be
+                                    // committed to the database by the drag loop before it runs.
+                                    curves = StraightenLines(lines, drawLineType, lineType);
                                     trans2.Commit();
                                 }
                             }
                         }
                         trans.Commit();
-                        return Curves;
+                        return curves;
                     }
                     //将绘制对象添加到数据库
                     Line line = (Line)actionLine.GetEntity();
@@ -121,26 +121,26 @@ namespace ZenleVio.CAD
             // Classifies a segment by comparing its off-axis drift with a quarter of its main-axis
             // travel. Example: from (0,0) to (8,1) the allowed drift is 8/4=2 and the actual drift
             // is 1, so it is HOneV.
-            Point3d point = line.StartPoint;
-            Point3d point2 = line.EndPoint;
+            Point3d start = line.StartPoint;
+            Point3d end = line.EndPoint;
             //先按水平方向判断
-            Point3d point3 = new Point3d(point2.X, point.Y, 0.0);
+            Point3d axisPoint = new Point3d(end.X, start.Y, 0.0);
             // The quarter slope is signed by the X travel; only its magnitude is used on the next
             // line.
-            Point3d point4 = new Point3d(point3.X, point3.Y + (point3.X - point.X) / 4.0, 0.0);
-            double num = Math.Abs(point4.Y - point3.Y);
-            double num2 = Math.Abs(point2.Y - point3.Y);
+            Point3d slopePoint = new Point3d(axisPoint.X, axisPoint.Y + (axisPoint.X - start.X) / 4.0, 0.0);
+            double allowedDrift = Math.Abs(slopePoint.Y - axisPoint.Y);
+            double drift = Math.Abs(end.Y - axisPoint.Y);
             // Equality counts as horizontal, so a zero-length segment (0 >= 0) is always HOneV.
-            if (num - num2 >= 0.0)
+            if (allowedDrift - drift >= 0.0)
                 return emDrawLineType.HOneV;
             //再按垂直方向判断
-            point3 = new Point3d(point.X, point2.Y, 0.0);
+            axisPoint = new Point3d(start.X, end.Y, 0.0);
             // Checked only when the horizontal test fails: here the vertical travel must be at
             // least four times the X drift.
-            point4 = new Point3d(point3.X + (point3.Y - point.Y) / 4.0, point3.Y, 0.0);
-            num = Math.Abs(point4.X - point3.X);
-            num2 = Math.Abs(point2.X - point3.X);
-            if (num - num2 >= 0.0)
+            slopePoint = new Point3d(axisPoint.X + (axisPoint.Y - start.Y) / 4.0, axisPoint.Y, 0.0);
+            allowedDrift = Math.Abs(slopePoint.X - axisPoint.X);
+            drift = Math.Abs(end.X - axisPoint.X);
+            if (allowedDrift - drift >= 0.0)
                 return emDrawLineType.VCurveH;
             // Roughly diagonal segments, steeper than 1:4 in both directions, fall through to
             // Location.
@@ -151,7 +151,7 @@ namespace ZenleVio.CAD
 
         #region 提示用户设置菜单
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static LineType setLineType()
+        private static LineType chooseLineType()
         {
             // Asks the user for a line type only when more than one is configured. If the prompt
             // is cancelled or the answer is not an integer, the first entry is used.
@@ -183,7 +183,7 @@ namespace ZenleVio.CAD
 
         #region 设置线类型
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static LineType setLineType(string name)
+        private static LineType chooseLineType(string name)
         {
             // Looks a line type up by exact, case-sensitive name. An unknown name, or a list with
             // a single entry, gives the first configured line type.
@@ -241,7 +241,7 @@ namespace ZenleVio.CAD
         /// <param name="lineType"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<Curve> Linedeal(List<Line> lines, emDrawLineType drawLineType, LineType lineType)
+        public static List<Curve> StraightenLines(List<Line> lines, emDrawLineType drawLineType, LineType lineType)
         {
             // Rebuilds the raw segments as alternating axis-aligned runs, adds the runs to model
             // space, erases the originals, and may then split the runs at crossings and blocks.
@@ -261,7 +261,7 @@ namespace ZenleVio.CAD
                     //方向标志
                     if (drawLineType == emDrawLineType.VCurveH)
                     {
-                        // Line 222 fixes the expected pattern for VCurveH: odd indices are
+                        // This branch fixes the expected pattern for VCurveH: odd indices are
                         // horizontal and even indices are vertical.
                         if (i % 2 == 1)
                         {
@@ -422,11 +422,11 @@ namespace ZenleVio.CAD
             Point3d li_point_start = new Point3d();
             Point3d li_point_end = new Point3d();
             string line_direction_ori = string.Empty;
-            string line_direction_ori2 = string.Empty;
+            string line_heading_ori = string.Empty;
 
             foreach (Line l_original in lines_original)
             {
-                line_direction_ori = get_line_direction(l_original, ref line_direction_ori2);
+                line_direction_ori = get_line_direction(l_original, ref line_heading_ori);
 
                 ViewTableTools.ZoomObject(ed, l_original.Id);
 
@@ -450,7 +450,7 @@ namespace ZenleVio.CAD
                     // was made, so the run is kept as it is.
                     tempLineList_Rtn = line_uncrossing_Line(db, l_win_lines, rtnArclist, l_original,
                                                     li_point_start, li_point_end,
-                                                    line_direction_ori, line_direction_ori2, lineType);
+                                                    line_direction_ori, line_heading_ori, lineType);
                     if (tempLineList_Rtn.Count == 0)
                         tempLineList_Rtn.Add(l_original);
                 }
@@ -469,35 +469,34 @@ namespace ZenleVio.CAD
             foreach (Line l_original in tempLineList)
             {
 
-                line_direction_ori = get_line_direction(l_original, ref line_direction_ori2);
+                line_direction_ori = get_line_direction(l_original, ref line_heading_ori);
 
                 ViewTableTools.ZoomObject(ed, l_original.Id);
 
-                List<BlockReference> l_win_plrs = new List<BlockReference>();
+                List<BlockReference> l_win_blrs = new List<BlockReference>();
                 li_point_start = l_original.StartPoint;
                 li_point_end = l_original.EndPoint;
                 //block segment determination
                 EditorTools.isNotEnterSel = true;
-                l_win_plrs = LinqToCAD.SelectCrossingWindow<BlockReference>(db, li_point_start, li_point_end);
+                l_win_blrs = LinqToCAD.SelectCrossingWindow<BlockReference>(db, li_point_start, li_point_end);
                 EditorTools.isNotEnterSel = false;
 
                 // Runs with no block in their window remain in tempLineList and are collected
                 // after the view is restored.
-                if (null == l_win_plrs || 0 >= l_win_plrs.Count)
+                if (null == l_win_blrs || 0 >= l_win_blrs.Count)
                 {
                     continue;
                 }
-                string device_direction_ori = string.Empty;
-                if (l_win_plrs.Count > 0)
+                if (l_win_blrs.Count > 0)
                 {
-                    List<Line> l_win_plrs_Line = line_uncrossing_Device(db, l_win_plrs, l_original,
+                    List<Line> l_win_blrs_Line = line_uncrossing_Device(db, l_win_blrs, l_original,
                                                     li_point_start, li_point_end,
-                                                    line_direction_ori, line_direction_ori2, lineType);
+                                                    line_direction_ori, line_heading_ori, lineType);
                     // A null result means every block in the window was skipped, and the run is
                     // left whole.
-                    if (null == l_win_plrs_Line || l_win_plrs_Line.Count == 0)
+                    if (null == l_win_blrs_Line || l_win_blrs_Line.Count == 0)
                         continue;
-                    foreach (Line l in l_win_plrs_Line)
+                    foreach (Line l in l_win_blrs_Line)
                     {
                         // New pieces are added here; the split run itself is erased inside
                         // line_uncrossing_Device and filtered out below.
@@ -530,25 +529,21 @@ namespace ZenleVio.CAD
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<Entity> link_coner1(Point3d pt_start, Point3d pt_second, Point3d pt_end, double radius, LineType lineType, ref int arctype)
+        public static List<Entity> link_corner(Point3d pt_start, Point3d pt_second, Point3d pt_end, double radius, LineType lineType, ref int arctype)
         {
             Database db = HostApplicationServices.WorkingDatabase;
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
-            List<Entity> entitys = new List<Entity>();
+            List<Entity> entities = new List<Entity>();
 
             // Replaces one sharp corner between pt_start and pt_end with two shortened legs and a
             // quarter arc of the given radius. arctype returns the corner code passed to
-            // corner_arc1, which is 1 to 4.
+            // add_corner_arc, which is 1 to 4.
             Arc arc = new Arc();
 
             // The midpoint Y is used to tell which way the corner turns: a second point at or
             // above it puts the corner on the higher of the two Y levels.
-            double centerPoint_X = (pt_start.X + pt_end.X) / 2;
             double centerPoint_Y = (pt_start.Y + pt_end.Y) / 2;
 
-            Point3d ptCenter = new Point3d(centerPoint_X, centerPoint_Y, 0);
-
-            double second_X = pt_second.X;
             double second_Y = pt_second.Y;
 
             Line line_1 = new Line();
@@ -561,7 +556,7 @@ namespace ZenleVio.CAD
                 if (second_Y >= centerPoint_Y)
                 {
                     Point3d point_corner = new Point3d(pt_start.X, pt_end.Y, 0);
-                    // Each leg stops radius short of the corner, so the arc from corner_arc1
+                    // Each leg stops radius short of the corner, so the arc from add_corner_arc
                     // bridges the gap. Example: corner (0,10) with r=0.8 gives a leg ending at
                     // (0,9.2) and the next leg starting at (0.8,10).
                     line_1 = new Line(pt_start, new Point3d(point_corner.X, point_corner.Y - radius, 0));
@@ -576,13 +571,13 @@ namespace ZenleVio.CAD
                     using (Transaction trans = db.TransactionManager.StartTransaction())
                     {
                         // The legs are committed in their own transaction, so their Ids are valid
-                        // for the reopen at line 665.
+                        // for the reopen at the end.
                         LinqToCAD.AddToModelSpace(db, new Entity[] { line_1, line_2 });
 
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "1", lineType);
+                    arc = add_corner_arc(point_corner, radius, "1", lineType);
                     arctype = 1;
                 }
                 else
@@ -605,7 +600,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "3", lineType);
+                    arc = add_corner_arc(point_corner, radius, "3", lineType);
                     arctype = 3;
                 }
             }
@@ -632,7 +627,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "2", lineType);
+                    arc = add_corner_arc(point_corner, radius, "2", lineType);
                     arctype = 2;
                 }
                 else
@@ -656,7 +651,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "4", lineType);
+                    arc = add_corner_arc(point_corner, radius, "4", lineType);
                     arctype = 4;
                 }
             }
@@ -682,7 +677,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "2", lineType);
+                    arc = add_corner_arc(point_corner, radius, "2", lineType);
                     arctype = 2;
                 }
                 else
@@ -705,7 +700,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "4", lineType);
+                    arc = add_corner_arc(point_corner, radius, "4", lineType);
                     arctype = 4;
                 }
             }
@@ -732,7 +727,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "1", lineType);
+                    arc = add_corner_arc(point_corner, radius, "1", lineType);
                     arctype = 1;
                 }
                 else
@@ -755,7 +750,7 @@ namespace ZenleVio.CAD
                         trans.Commit();
                     }
 
-                    arc = corner_arc1(point_corner, radius, "3", lineType);
+                    arc = add_corner_arc(point_corner, radius, "3", lineType);
                     arctype = 3;
                 }
             }
@@ -784,11 +779,11 @@ namespace ZenleVio.CAD
             }
 
             // The list order is fixed: arc first, then the first leg, then the second leg.
-            entitys.Add(arc);
-            entitys.Add(line_1);
-            entitys.Add(line_2);
+            entities.Add(arc);
+            entities.Add(line_1);
+            entities.Add(line_2);
 
-            return entitys;
+            return entities;
 
         }
 
@@ -797,7 +792,7 @@ namespace ZenleVio.CAD
         /// </summary>
         /// <param name="lineType">线类型</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void link_coner1(LineType lineType)
+        public static void link_corner(LineType lineType)
         {
             Database db = HostApplicationServices.WorkingDatabase;
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
