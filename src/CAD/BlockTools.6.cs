@@ -553,7 +553,7 @@ namespace ZenleVio.CAD
         public static void ChangeBlockNameAsFloor(string text)
         {
             // Does nothing while the trigger service is running.
-            if (!TrrigerService.isRunning)
+            if (!TriggerService.isRunning)
             {
                 HeightRange hr = CalcFloorHeight.GetFloders();
                 if (hr != null)
