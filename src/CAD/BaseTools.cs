@@ -18,7 +18,7 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 当前活动文档（没有打开的图纸时为null）
         /// </summary>
-        public static Document ActiveDocment
+        public static Document ActiveDocument
         {
             get { return Application.DocumentManager.MdiActiveDocument; }
         }
@@ -28,7 +28,7 @@ namespace ZenleVio.CAD
         /// </summary>
         public static Editor ActiveEditor
         {
-            get { return ActiveDocment?.Editor; }
+            get { return ActiveDocument?.Editor; }
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace ZenleVio.CAD
         /// </summary>
         public static Database CADDB
         {
-            get { return ActiveDocment?.Database; }
+            get { return ActiveDocument?.Database; }
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace ZenleVio.CAD
         /// </summary>
         public static void SetFocus()
         {
-            Document doc = ActiveDocment;
+            Document doc = ActiveDocument;
             // 没有原生窗口句柄（如脱离AutoCAD运行）时无窗口可设焦点
             if (doc != null && doc.Window.Handle != IntPtr.Zero)
             {

@@ -72,7 +72,7 @@ namespace ZenleVio.CAD
             }
             // Samples taken while the cursor is outside the drawing area leave the block where it
             // was.
-            bool notInArea = !CADUtilities.CursorIsInArea(BaseTools.ActiveDocment);
+            bool notInArea = !CADUtilities.CursorIsInArea(BaseTools.ActiveDocument);
             if (notInArea)
             {
                 return SamplerStatus.NoChange;

@@ -205,7 +205,7 @@ namespace ZenleVio.CAD
                 // trailing newline submits "zpc" at the command line, and the command then reads
                 // this id.
                 CADInstance.LastCompleteID = item.Node.Tag.ToString();
-                CommandTools.SendCommand(BaseTools.ActiveDocment, "zpc\n");
+                CommandTools.SendCommand(BaseTools.ActiveDocument, "zpc\n");
                 #endregion
             }
             // Focus goes back to the drawing after any mouse button, even when no drawing was

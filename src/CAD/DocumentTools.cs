@@ -90,7 +90,7 @@ namespace ZenleVio.CAD
             Debug.WriteLine("CommandEnded:" + e.GlobalCommandName);
             // Command-ended handlers run outside the command's own lock, so the document is locked
             // here before any object is opened for write.
-            using (DocumentLock l1 = BaseTools.ActiveDocment.LockDocument())
+            using (DocumentLock l1 = BaseTools.ActiveDocument.LockDocument())
             {
                 using (var tr = BaseTools.CADDB.TransactionManager.StartTransaction())
                 {

@@ -124,7 +124,7 @@ namespace ZenleVio.CAD
             List<ObjectId> ids;
             ids = CADInstance.LastSelIds;
             if (ids == null || ids.Count <= 1) return;
-            using (Autodesk.AutoCAD.ApplicationServices.DocumentLock l = BaseTools.ActiveDocment.LockDocument())
+            using (Autodesk.AutoCAD.ApplicationServices.DocumentLock l = BaseTools.ActiveDocument.LockDocument())
             using (Transaction trans = BaseTools.CADDB.TransactionManager.StartTransaction())
             {
                 try
@@ -430,7 +430,7 @@ namespace ZenleVio.CAD
             if (cbIDs.SelectedIndex == -1) return;
             EntityAttr entity = (EntityAttr)propertyGrid1.SelectedObject;
             ObjectId id = ids[cbIDs.SelectedIndex];
-            using (Autodesk.AutoCAD.ApplicationServices.DocumentLock l = BaseTools.ActiveDocment.LockDocument())
+            using (Autodesk.AutoCAD.ApplicationServices.DocumentLock l = BaseTools.ActiveDocument.LockDocument())
             using (Transaction trans = BaseTools.CADDB.TransactionManager.StartTransaction())
             {
                 try
@@ -465,7 +465,7 @@ namespace ZenleVio.CAD
             // Dynamic states collected while copying devices are restored after the transaction
             // has been committed.
             List<DynamicItem> definedlist = null;
-            using (Autodesk.AutoCAD.ApplicationServices.DocumentLock l = BaseTools.ActiveDocment.LockDocument())
+            using (Autodesk.AutoCAD.ApplicationServices.DocumentLock l = BaseTools.ActiveDocument.LockDocument())
             using (Transaction trans = BaseTools.CADDB.TransactionManager.StartTransaction())
             {
                 try

@@ -36,7 +36,7 @@ namespace ZenleVio.CAD
         {
             if (layerNames.Exists(name => !IsHaveLayer(name)))
             {
-                InitialLayer(BaseTools.ActiveDocment);
+                InitialLayer(BaseTools.ActiveDocument);
             }
         }
 
@@ -48,7 +48,7 @@ namespace ZenleVio.CAD
         {
             //手工创建全局图层
 
-            if (doc == null) doc = BaseTools.ActiveDocment;
+            if (doc == null) doc = BaseTools.ActiveDocument;
             // With no document given and none active, nothing is created.
             bool flag = doc == null;
             if (!flag)

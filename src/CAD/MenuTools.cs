@@ -50,7 +50,7 @@ namespace ZenleVio.CAD
             // load, or at once when the menus are already loaded, and its changes are discarded.
             Document doc = Application.DocumentManager.Add("acadiso.dwt");
 
-            customSect = CUITools.AddCui(BaseTools.ActiveDocment, CUITools.CuiFile, FSCommon.Constant.con_menugroup_name);
+            customSect = CUITools.AddCui(BaseTools.ActiveDocument, CUITools.CuiFile, FSCommon.Constant.con_menugroup_name);
 
             var partCuiFiles = customSect.PartialCuiFiles;
             var cuiFileName = customSect.CUIFileName;

@@ -179,7 +179,7 @@ namespace ZenleVio.CAD
             string name = string.Empty;
             // The document is locked before the transaction so the block import can write to the
             // database even when this is not running inside a document command.
-            using (DocumentLock loc = BaseTools.ActiveDocment.LockDocument())
+            using (DocumentLock loc = BaseTools.ActiveDocument.LockDocument())
             {
                 using (Autodesk.AutoCAD.DatabaseServices.Transaction trans = BaseTools.CADDB.TransactionManager.StartTransaction())
                 {

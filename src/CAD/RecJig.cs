@@ -25,7 +25,7 @@ namespace ZenleVio.CAD
         }
         protected override SamplerStatus Sampler(JigPrompts prompts)
         {
-            bool isInView = CADUtilities.CursorIsInArea(BaseTools.ActiveDocment);
+            bool isInView = CADUtilities.CursorIsInArea(BaseTools.ActiveDocument);
             // Outside the drawing area the last outline stays as drawn.
             if (!isInView)
             {

@@ -66,7 +66,7 @@ namespace ZenleVio.CAD
             CADInstance.LastDrawingID = treeNode.Name;
             // The trailing newline ends the command text so that it runs as if Enter had been
             // pressed.
-            CommandTools.SendCommand(BaseTools.ActiveDocment, "zpb\n");
+            CommandTools.SendCommand(BaseTools.ActiveDocument, "zpb\n");
             BaseTools.SetFocus();
         }
 
@@ -101,7 +101,7 @@ namespace ZenleVio.CAD
             }
             timestamp = DateTime.Now;
             CADInstance.LastDrawingID = listViewItem.Tag.ToString();
-            CommandTools.SendCommand(BaseTools.ActiveDocment, "zpb\n");
+            CommandTools.SendCommand(BaseTools.ActiveDocument, "zpb\n");
             BaseTools.SetFocus();
         }
 

@@ -338,7 +338,7 @@ namespace ZenleVio.CAD
             {
                 navBar = new NavBar();
                 navBar.Dock = DockStyle.Fill;
-                navBar.OnToolCommandExec += (cmd, e) => CommandTools.SendCommand(BaseTools.ActiveDocment, cmd);
+                navBar.OnToolCommandExec += (cmd, e) => CommandTools.SendCommand(BaseTools.ActiveDocument, cmd);
                 TabPage page = new TabPage("工具");
                 page.Controls.Add(navBar);
                 tabControl1.TabPages.Insert((int)ETabPage.TabPageSketchTool, page);

@@ -310,7 +310,7 @@ namespace ZenleVio.Property
         {
             // The document is locked before the transaction starts and released in the outer
             // finally, so the lock is released even if starting the transaction throws.
-            var documentLock = BaseTools.ActiveDocment.LockDocument();
+            var documentLock = BaseTools.ActiveDocument.LockDocument();
             try
             {
                 using (Transaction tr = BaseTools.CADDB.TransactionManager.StartTransaction())

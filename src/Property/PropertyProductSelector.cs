@@ -56,7 +56,7 @@ namespace ZenleVio.Property
                 bool flag = value != null;
                 if (flag)
                 {
-                    DocumentLock documentLock = CAD.BaseTools.ActiveDocment.LockDocument();
+                    DocumentLock documentLock = CAD.BaseTools.ActiveDocument.LockDocument();
                     try
                     {
                         Transaction transaction = CAD.BaseTools.CADDB.TransactionManager.StartTransaction();
@@ -104,7 +104,7 @@ namespace ZenleVio.Property
             {
                 return;
             }
-            DocumentLock documentLock = CAD.BaseTools.ActiveDocment.LockDocument();
+            DocumentLock documentLock = CAD.BaseTools.ActiveDocument.LockDocument();
             try
             {
                 Transaction transaction = CAD.BaseTools.CADDB.TransactionManager.StartTransaction();

@@ -56,7 +56,7 @@ namespace ZenleVio.CAD.DrawingTools
             }
             #endregion
 
-            LayerTools.InitialLayer(BaseTools.ActiveDocment);
+            LayerTools.InitialLayer(BaseTools.ActiveDocument);
             #region 初始化线型
 
             LinetypeTable linetypeTable = (LinetypeTable)targetDatabase.LinetypeTableId.GetObject(

@@ -69,7 +69,7 @@ namespace ZenleVio.CAD.DrawingTools
             var blockNameY = blockName + "_Y";
 
             //初始化
-            var doc = BaseTools.ActiveDocment; //模型图形
+            var doc = BaseTools.ActiveDocument; //模型图形
             var ed = BaseTools.ActiveEditor;//模型编辑器
             var db = BaseTools.CADDB;//CAD数据库
 
@@ -178,7 +178,7 @@ namespace ZenleVio.CAD.DrawingTools
 
             // Layers and the CENTER2 linetype are prepared before any entity is placed on the 轴网_
             // layers below.
-            LayerTools.InitialLayer(BaseTools.ActiveDocment);
+            LayerTools.InitialLayer(BaseTools.ActiveDocument);
             LineTypeTools.AddLineType(BaseTools.CADDB, "CENTER2");
             LineTypeTools.LoadLineType(BaseTools.CADDB, "CENTER2");
 

@@ -267,7 +267,7 @@ namespace ZenleVio.CAD.DrawingTools
             List<DynamicItem> dyItem = null;
 
 
-            using (ActiveDocment.LockDocument())
+            using (ActiveDocument.LockDocument())
             {
                 using (Transaction trans = CADDB.TransactionManager.StartTransaction())
                 {

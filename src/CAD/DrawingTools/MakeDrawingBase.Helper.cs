@@ -23,7 +23,7 @@ namespace ZenleVio.CAD.DrawingTools
         /// <param name="style"></param>
         private static void RebuildHoleTag(Transaction trans, List<BlockReference> embeddeds, emHoleTagStyle style = emHoleTagStyle.Embedded)
         {
-            Document doc = BaseTools.ActiveDocment;
+            Document doc = BaseTools.ActiveDocument;
             Editor edt = doc.Editor;
             Database db = doc.Database;
 
