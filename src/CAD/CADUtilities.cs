@@ -263,7 +263,7 @@ namespace ZenleVio.CAD
             }
 
             // 保存新图块数据
-            byte[] drawingByte = (byte[])FSCommon.Utilities.UnCompressed(drawingRow["FILE_CONTENT"] as byte[]);
+            byte[] drawingByte = FSCommon.Utilities.UnCompressed(drawingRow["FILE_CONTENT"] as byte[]);
             // FileMode.Create overwrites any file already at this versioned path.
             using (System.IO.FileStream fStream = new System.IO.FileStream(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {

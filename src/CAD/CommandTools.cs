@@ -19,7 +19,7 @@ namespace ZenleVio.CAD
 
         public static void SendCommand(string cmd)
         {
-            Document doc = BaseTools.ActiveDocument as Document;
+            Document doc = BaseTools.ActiveDocument;
             // Queued to run after the current command ends, echoed, with the drawing activated;
             // nothing runs synchronously.
             doc.SendStringToExecute(cmd, true, false, true);
@@ -66,7 +66,7 @@ namespace ZenleVio.CAD
         {
             try
             {
-                Document doc = BaseTools.ActiveDocument as Document;
+                Document doc = BaseTools.ActiveDocument;
                 var ed = doc.Editor;
 
                 Type type = CompatibilityTools.GetAcadDocument(doc).GetType();

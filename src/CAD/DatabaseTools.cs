@@ -55,13 +55,13 @@ namespace ZenleVio.CAD
             Database db = (Database)a;
 
             #region 拖动和粘贴时忽略
-            var dbObj = (DBObject)b.DBObject;
+            var dbObj = b.DBObject;
             if (dbObj != null && (dbObj.IsErased || !dbObj.IsModified || dbObj.Handle.Value == 31 || dbObj.IsModifiedXData || dbObj.IsCancelling || dbObj.IsDisposed))
             {
                 return;
             }
-            var transaction = (Transaction)db.TransactionManager.TopTransaction;
-            var key = (string)XDataTools.GetXDataValue(dbObj, "Handle");
+            var transaction = db.TransactionManager.TopTransaction;
+            var key = XDataTools.GetXDataValue(dbObj, "Handle");
             bool iscommit = false;
             // With no outer transaction one is opened here only for objects that already carry a
             // "Handle" key; objects without the key need no write and return early.
@@ -131,15 +131,15 @@ namespace ZenleVio.CAD
 
             #region 拖动和粘贴时忽略
 
-            var dbObj = (DBObject)b.DBObject;
+            var dbObj = b.DBObject;
             if (dbObj != null && (dbObj.IsErased || !dbObj.IsModified || dbObj.Handle.Value == 31 || dbObj.IsModifiedXData || dbObj.IsCancelling || dbObj.IsDisposed))
             {
                 return;
             }
 
-            var transaction = (Transaction)db.TransactionManager.TopTransaction;
+            var transaction = db.TransactionManager.TopTransaction;
             bool iscommit = false;
-            var key = (string)XDataTools.GetXDataValue(dbObj, "Handle");
+            var key = XDataTools.GetXDataValue(dbObj, "Handle");
             if (transaction == null)
             {
                 if (string.IsNullOrEmpty(key))

@@ -267,14 +267,14 @@ namespace ZenleVio.CAD
         private void SelectObj()
         {
             List<ObjectId> impliedSelIds = BlockTools.GetSelectionObjectIds(BaseTools.CADDB, BaseTools.ActiveEditor, true);
-            PalettePanel famParamPanel = (PalettePanel)PaletteTools.GetPalette(FSCommon.emPaletteType.CAD);
+            PalettePanel famParamPanel = PaletteTools.GetPalette(FSCommon.emPaletteType.CAD);
             #region 设备
 
             // An empty selection or a hidden panel clears the panel rather than refreshing it with
             // stale ids; a panel not yet made has nothing to clear.
             if (impliedSelIds == null || impliedSelIds.Count == 0 || famParamPanel == null || !famParamPanel.IsShow)
             {
-                ((PaletteBase)famParamPanel?.PaletteObj)?.Clear();
+                famParamPanel?.PaletteObj?.Clear();
                 return;
             }
             ((EntityPalette)famParamPanel.PaletteObj).RefreshData(impliedSelIds);
@@ -481,7 +481,7 @@ namespace ZenleVio.CAD
                             continue;
                         if (string.IsNullOrEmpty(XDataTools.GetXDataValue(id, "FloorNo", false)))
                             continue;
-                        opAttr = (BaseAttr)PropertyTools.GetProperty(id, transaction);
+                        opAttr = PropertyTools.GetProperty(id, transaction);
                         DeviceDrawingTools.CopyDeviceForFloor(transaction, opAttr, ref dynamicItems);
                     }
                 }

@@ -32,7 +32,7 @@ namespace ZenleVio.CAD
                 while (dictenum.MoveNext())
                 {
                     DBDictionaryEntry entry = dictenum.Current;
-                    Group gp = (Group)trans.GetObject((ObjectId)entry.Value, OpenMode.ForRead); //open the owner group
+                    Group gp = (Group)trans.GetObject(entry.Value, OpenMode.ForRead); //open the owner group
                     // The comparison is ordinal and case-sensitive, so names differing only in
                     // case count as different groups.
                     bool fl = gp.Name.Equals(groupName);
@@ -210,7 +210,7 @@ namespace ZenleVio.CAD
             {
                 // Erasing marks the group but keeps its dictionary entry until commit, so the
                 // enumeration continues safely.
-                Group e = (Group)trans.GetObject((ObjectId)entry.Value, OpenMode.ForWrite);
+                Group e = (Group)trans.GetObject(entry.Value, OpenMode.ForWrite);
                 e.Erase();
             }
         }
@@ -226,7 +226,7 @@ namespace ZenleVio.CAD
                                       OpenMode.ForRead);
             foreach (DBDictionaryEntry entry in dictionary)
             {
-                Group e = (Group)trans.GetObject((ObjectId)entry.Value, OpenMode.ForRead);
+                Group e = (Group)trans.GetObject(entry.Value, OpenMode.ForRead);
                 // Groups whose name contains "PART-", or unnamed groups with exactly two members,
                 // count as part groups; only those whose name holds groupName are deleted.
                 if (e.Name.Contains(groupName) && (e.Name.Contains("PART-") || (e.IsAnonymous && e.NumEntities == 2)))

@@ -31,7 +31,7 @@ namespace ZenleVio.CAD
             var id = dict.GetAt(dictName);
             // The values hang off the sub-dictionary's extension dictionary, not the
             // sub-dictionary itself, so this second hop mirrors how AddOrUpdateValues stores them.
-            id = ((DBObject)id.GetObject(OpenMode.ForRead)).ExtensionDictionary;
+            id = id.GetObject(OpenMode.ForRead).ExtensionDictionary;
             dict = (DBDictionary)id.GetObject(OpenMode.ForRead);
             // A property never saved in the group gives null too.
             if (!dict.Contains(propName))
