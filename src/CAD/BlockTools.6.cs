@@ -555,7 +555,7 @@ namespace ZenleVio.CAD
             // Does nothing while the trigger service is running.
             if (!TriggerService.isRunning)
             {
-                HeightRange hr = CalcFloorHeight.GetFloders();
+                HeightRange hr = CalcFloorHeight.GetHeightRange();
                 if (hr != null)
                 {
                     CalcFloorHeight.GetBlockrefsHeight(hr);
