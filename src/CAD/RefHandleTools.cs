@@ -65,7 +65,7 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 关联句柄串中，对象的绘图样式（扩展数据DrawingStyle）为style的句柄
         /// </summary>
-        public static List<string> FixedRenHandle(string refHandle, emEntityStyle style)
+        public static List<string> GetRefHandlesOfStyle(string refHandle, emEntityStyle style)
         {
             return Split(refHandle).Where(h => style.ToString().Equals(XDataTools.GetXDataValue(BlockTools.GetObjectId(long.Parse(h)), "DrawingStyle"))).ToList();
         }

@@ -187,8 +187,8 @@ namespace ZenleVio.CAD.DrawingTools
                 List<string> handles = null;
                 //暗装转明装增加一个判断条件，看refhandle中已转过的施工器材是否与当前视角中已转的施工器材是同一个，这样才
                 //可以不用转，否则要转了
-                if (holeDirection == emHoleDirection.Shag) handles = RefHandleTools.FixedRenHandle(refhandle, emEntityStyle.HoleVFrmae);
-                else handles = RefHandleTools.FixedRenHandle(refhandle, emEntityStyle.HoleHFrmae);
+                if (holeDirection == emHoleDirection.Shag) handles = RefHandleTools.GetRefHandlesOfStyle(refhandle, emEntityStyle.HoleVFrmae);
+                else handles = RefHandleTools.GetRefHandlesOfStyle(refhandle, emEntityStyle.HoleHFrmae);
                 bool isExisted = false;
                 if (handles != null && handles.Count > 0)
                 {
