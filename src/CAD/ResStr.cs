@@ -43,7 +43,7 @@ namespace ZenleVio.CAD
     /// <summary>
     /// 元件分类树节点的Tag：电气气动元件分类
     /// </summary>
-    public static class CtrlCatories
+    public static class CtrlCategories
     {
         public const emElementCategory LowAirPressureSys = emElementCategory.LowAirPressureSys;
         public const emElementCategory AirPressureSys = emElementCategory.AirPressureSys;

@@ -167,7 +167,7 @@ namespace ZenleVio.CAD
             m_nodeLowAirPressureSys = new TreeNode(ResStr.strNode_Low_Subs);
             m_nodeLowAirPressureSys.SelectedImageIndex = ResStr.nImgIndex_Node;
             m_nodeLowAirPressureSys.ImageIndex = ResStr.nImgIndex_Node;
-            m_nodeLowAirPressureSys.Tag = CtrlCatories.LowAirPressureSys;
+            m_nodeLowAirPressureSys.Tag = CtrlCategories.LowAirPressureSys;
             node.Nodes.Add(m_nodeLowAirPressureSys);
 
             //普通气源系统
@@ -179,7 +179,7 @@ namespace ZenleVio.CAD
             m_nodeAirPressureSys = new TreeNode(ResStr.strNode_Sub);
             m_nodeAirPressureSys.SelectedImageIndex = ResStr.nImgIndex_Node;
             m_nodeAirPressureSys.ImageIndex = ResStr.nImgIndex_Node;
-            m_nodeAirPressureSys.Tag = CtrlCatories.AirPressureSys;
+            m_nodeAirPressureSys.Tag = CtrlCategories.AirPressureSys;
             node.Nodes.Add(m_nodeAirPressureSys);
 
             //高压气源系统
@@ -191,7 +191,7 @@ namespace ZenleVio.CAD
             m_nodeHiAirPressureSys = new TreeNode(ResStr.strNode_High_Air_Subs);
             m_nodeHiAirPressureSys.SelectedImageIndex = ResStr.nImgIndex_Node;
             m_nodeHiAirPressureSys.ImageIndex = ResStr.nImgIndex_Node;
-            m_nodeHiAirPressureSys.Tag = CtrlCatories.HiAirPressureSys;
+            m_nodeHiAirPressureSys.Tag = CtrlCategories.HiAirPressureSys;
             node.Nodes.Add(m_nodeHiAirPressureSys);
             //通讯系统
             node = new TreeNode(ResStr.strNode_Comm);
@@ -202,13 +202,13 @@ namespace ZenleVio.CAD
             m_nodeCommSys = new TreeNode(ResStr.strNode_CommSys);
             m_nodeCommSys.SelectedImageIndex = ResStr.nImgIndex_Node;
             m_nodeCommSys.ImageIndex = ResStr.nImgIndex_Node;
-            m_nodeCommSys.Tag = CtrlCatories.CommSys;
+            m_nodeCommSys.Tag = CtrlCategories.CommSys;
             node.Nodes.Add(m_nodeCommSys);
 
             m_nodeCommSys2 = new TreeNode(ResStr.strNode_NetSys);
             m_nodeCommSys2.SelectedImageIndex = ResStr.nImgIndex_Node;
             m_nodeCommSys2.ImageIndex = ResStr.nImgIndex_Node;
-            m_nodeCommSys2.Tag = CtrlCatories.CommSys2;
+            m_nodeCommSys2.Tag = CtrlCategories.CommSys2;
             node.Nodes.Add(m_nodeCommSys2);
 
             //控制元件
@@ -220,7 +220,7 @@ namespace ZenleVio.CAD
             m_nodeContrl = new TreeNode(ResStr.strNode_SubCtrl);
             m_nodeContrl.SelectedImageIndex = ResStr.nImgIndex_Node;
             m_nodeContrl.ImageIndex = ResStr.nImgIndex_Node;
-            m_nodeContrl.Tag = CtrlCatories.Contrl;
+            m_nodeContrl.Tag = CtrlCategories.Contrl;
             node.Nodes.Add(m_nodeContrl);
 
             //检测控制元件
@@ -233,7 +233,7 @@ namespace ZenleVio.CAD
             m_nodeInstrum = new TreeNode(ResStr.strNode_InstruArmys);
             m_nodeInstrum.SelectedImageIndex = ResStr.nImgIndex_Node;
             m_nodeInstrum.ImageIndex = ResStr.nImgIndex_Node;
-            m_nodeInstrum.Tag = CtrlCatories.Instrum;
+            m_nodeInstrum.Tag = CtrlCategories.Instrum;
             node.Nodes.Add(m_nodeInstrum);
 
 
