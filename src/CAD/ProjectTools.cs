@@ -119,7 +119,7 @@ namespace ZenleVio.CAD
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string RecordBeginDateTime()
         {
-            return dptime(false);
+            return StampDesignTime(false);
         }
         /// <summary>
         /// 记录结束时间
@@ -127,7 +127,7 @@ namespace ZenleVio.CAD
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string RecordEndDateTime()
         {
-            return dptime(true);
+            return StampDesignTime(true);
 
         }
         /// <summary>
@@ -135,7 +135,7 @@ namespace ZenleVio.CAD
         /// </summary>
         /// <param name="endTime"></param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string dptime(bool endTime)
+        private static string StampDesignTime(bool endTime)
         {
             ProjectItem pi = GetProjectInfo();
             // A missing record falls back to an empty item, so the first call still creates the
