@@ -71,7 +71,7 @@ namespace ZenleVio.CAD
         /// 计算设计合同确认设计周期，返回小时数
         /// </summary>
         /// <returns></returns>
-        public double CalcDesignDay()
+        public double CalcDesignHours()
         {
             // Either date missing yields a span of zero rather than a parse failure; a malformed
             // non-empty string still makes DateTime.Parse throw.
@@ -82,7 +82,7 @@ namespace ZenleVio.CAD
             // Parsing follows the current culture, so the same text can read differently on
             // another machine. A delivery date earlier than the start gives a negative span.
             TimeSpan ts = DateTime.Parse(END_DATETIME) - DateTime.Parse(BEGIN_DATETIME);
-            // The result is in hours despite the method name, e.g. 1 to 3 of a month is 48.
+            // The result is in hours, e.g. 1 to 3 of a month is 48.
             return ts.TotalHours;
         }
     }

@@ -109,7 +109,7 @@ namespace ZenleVio.Upload
             // recorded when it finishes, and the project is saved only after the file details are
             // accepted.
             _pi.END_DATETIME = CAD.ProjectTools.RecordEndDateTime();
-            _upItem.duration = _pi.CalcDesignDay();
+            _upItem.duration = _pi.CalcDesignHours();
 
             if (_upload == null)
             {
