@@ -95,7 +95,7 @@ namespace  ZenleVio.CAD
 
             // 文档管理 Database就包含文档流程，所以放在这里。
             BaseTools.DocCollection.DocumentLockModeChanged +=
-                new DocumentLockModeChangedEventHandler(DocCollcetion_DocumentLockModeChanged);
+                new DocumentLockModeChangedEventHandler(DocCollection_DocumentLockModeChanged);
 
             // Handlers are added with +=, so calling Begin twice attaches each handler twice and
             // every event runs twice.
@@ -120,7 +120,7 @@ namespace  ZenleVio.CAD
             BaseTools.DocCollection.DocumentToBeDestroyed +=
                new DocumentCollectionEventHandler(DocumentCollection_DocumentToBeDestroyed);
 
-            // DocumentLockModeChanged gets two handlers: DocCollcetion_DocumentLockModeChanged,
+            // DocumentLockModeChanged gets two handlers: DocCollection_DocumentLockModeChanged,
             // attached first, and this one.
             BaseTools.DocCollection.DocumentLockModeChanged +=
                 new DocumentLockModeChangedEventHandler(acDocMgr_DocumentLockModeChanged);
@@ -136,7 +136,7 @@ namespace  ZenleVio.CAD
             // database twice, because it runs on quit and can also be called directly.
             Autodesk.AutoCAD.ApplicationServices.Core.Application.QuitWillStart -=
                 new EventHandler(Application_QuitWillStart);
-            BaseTools.DocCollection.DocumentLockModeChanged -= DocCollcetion_DocumentLockModeChanged;
+            BaseTools.DocCollection.DocumentLockModeChanged -= DocCollection_DocumentLockModeChanged;
             BaseTools.DocCollection.DocumentCreated -= DocumentManager_DocumentCreated;
             BaseTools.DocCollection.DocumentDestroyed -= DocumentManager_DocumentDestroyed;
             BaseTools.DocCollection.DocumentCreationCanceled -= DocumentManager_DocumentCreationCanceled;
@@ -245,7 +245,7 @@ namespace  ZenleVio.CAD
         /// <param name="sender"></param>
         /// <param name="e"></param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void DocCollcetion_DocumentLockModeChanged(object sender, DocumentLockModeChangedEventArgs e)
+        void DocCollection_DocumentLockModeChanged(object sender, DocumentLockModeChangedEventArgs e)
         {
             Debug.WriteLine("DocumentLockModeChanged:" + e.GlobalCommandName);
             // Both branches call DocumentInit, so every lock change except one raised by CLOSE
