@@ -122,7 +122,7 @@ namespace ZenleVio.CAD
             }
             catch (Autodesk.AutoCAD.Runtime.Exception ex)
             {
-                ex.Message.addShow();
+                ex.Message.LogAndShowError();
                 return string.Empty;
             }
             finally

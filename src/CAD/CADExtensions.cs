@@ -131,7 +131,7 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 错误信息：写入错误日志，并在命令行输出
         /// </summary>
-        public static void addShow(this string info)
+        public static void LogAndShowError(this string info)
         {
             ErrorLogHandler.LogException(new Exception(info));
             info.WriteSystemInfoLn();
