@@ -36,7 +36,7 @@ namespace ZenleVio.CAD
         /// <param name="doc"></param>
         public void End(Document doc)
         {
-            // Stopping forgets the last selection, so makeAccessGeometry and GetCurObj must not
+            // Stopping forgets the last selection, so HighlightLinkedBlocks and GetCurObj must not
             // run until a new selection fills it.
             CADInstance.LastSelIds = null;
             Editor ed = doc.Editor;
@@ -89,10 +89,10 @@ namespace ZenleVio.CAD
         }
 
         /// <summary>
-        ///  制作绘图区备用几何体；
+        ///  高亮所选对象的关联图块；
         /// </summary>
         ///
-        private void makeAccessGeometry()
+        private void HighlightLinkedBlocks()
         {
             // Linked blocks are only looked up for a single picked object.
             if (CADInstance.LastSelIds.Count != 1)
@@ -149,7 +149,7 @@ namespace ZenleVio.CAD
             }
         }
 
-        private void deleteAccessGeometry()
+        private void UnhighlightLinkedBlocks()
         {
             if (OldSelBlocks == null || OldSelBlocks.Count() == 0)
             {
@@ -185,7 +185,7 @@ namespace ZenleVio.CAD
             }
             // Old highlights are cleared before the status check, so a cancelled or failed prompt
             // also removes them.
-            deleteAccessGeometry();
+            UnhighlightLinkedBlocks();
             bool isSelEnterKey = e.Result.Status == PromptStatus.OK;
             if (!isSelEnterKey)
             {
@@ -207,7 +207,7 @@ namespace ZenleVio.CAD
 
             if (selIds.Count() == 1)
             {
-                makeAccessGeometry();
+                HighlightLinkedBlocks();
             }
         }
         
