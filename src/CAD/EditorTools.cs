@@ -58,11 +58,11 @@ namespace ZenleVio.CAD
             List<ObjectId> res = null;
             //1.首先查找1个，判断当前选择的是图块还是实体；
             res = DrawingTools.MakeDrawingBase.FindDeviceByRefHandle(tr, CADInstance.LastSelIds.First(), emEntityStyle.Style, emEntityType.Block, false);
-            string mainId = XDataTools.GetXDataValue(CADInstance.LastSelIds.First(), "IsCopyVirtical", false);
+            string copyVertical = XDataTools.GetXDataValue(CADInstance.LastSelIds.First(), "IsCopyVirtical", false);
             bool mark = true;
             // Matches when the stored value reads "true" in any letter case, so the picked object
             // is marked as a vertical copy.
-            bool add = mark.ToString().ToLower().Equals(mainId.ToLower());
+            bool add = mark.ToString().ToLower().Equals(copyVertical.ToLower());
             if (add)
             {
                 // The picked object joins the candidates. The first candidate not marked "true"

@@ -100,8 +100,8 @@ namespace ZenleVio.CAD
                                 continue;
                             }
                             ObjectId[] ids = gp.GetAllEntityIds();
-                            bool notff = ids != null && ids.Length != 0;
-                            if (notff)
+                            bool hasIds = ids != null && ids.Length != 0;
+                            if (hasIds)
                             {
                                 return ids;
                             }

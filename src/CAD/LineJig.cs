@@ -34,9 +34,8 @@ namespace ZenleVio.CAD
 
             PromptPointResult ppr = prompts.AcquirePoint(jigOpts);
             Point3d cursorInfoPosition = ppr.Value;
-            // Despite its name, this flag is true when the user cancelled.
-            bool isNotNag = ppr.Status == PromptStatus.Cancel;
-            if (isNotNag)
+            bool isCancelled = ppr.Status == PromptStatus.Cancel;
+            if (isCancelled)
             {
                 return SamplerStatus.Cancel;
             }

@@ -47,12 +47,12 @@ namespace ZenleVio.CAD
                 return;
             }
             string type;
-            bool make;
+            bool isNormal;
             foreach (LineType item in LineTypes)
             {
                 // The configured "Normal" entry is never built and is skipped here.
-                make = "Normal".Equals(item.Name);
-                if (make)
+                isNormal = "Normal".Equals(item.Name);
+                if (isNormal)
                 {
                     continue;
                 }
@@ -82,20 +82,20 @@ namespace ZenleVio.CAD
                         return;
                     }
                     TextStyleTable textStyleTable = trans.GetObject(BaseTools.CADDB.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
-                    ObjectId blk_id = new ObjectId();
+                    ObjectId linetypeId = new ObjectId();
 
 
                     if (!is_exist)
                     {
                         // The name was just checked as absent, so this always adds a fresh record;
                         // the else branch below is never reached.
-                        blk_id = BaseTools.CADDB.AddLineType(item.Name);
+                        linetypeId = BaseTools.CADDB.AddLineType(item.Name);
                     }
                     else
                     {
-                        blk_id = linetypeTable[item.Name];
+                        linetypeId = linetypeTable[item.Name];
                     }
-                    LinetypeTableRecord type_record = trans.GetObject(blk_id, OpenMode.ForWrite) as LinetypeTableRecord;
+                    LinetypeTableRecord type_record = trans.GetObject(linetypeId, OpenMode.ForWrite) as LinetypeTableRecord;
                     type_record.AsciiDescription = item.Desp;
                     type_record.PatternLength = item.PatternLength;
                     // NumDashes must be set before SetDashLengthAt, and DashLength should hold no
