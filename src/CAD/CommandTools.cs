@@ -98,8 +98,8 @@ namespace ZenleVio.CAD
             {
                 // On the CAD2004 host the expression is posted natively; every other version goes
                 // through SendStringToExecute.
-                bool is80 = BaseTools.CADVersion == emCADVer.CAD2004;
-                if (is80) acedPostCommand(expression);
+                bool isCad2004 = BaseTools.CADVersion == emCADVer.CAD2004;
+                if (isCad2004) acedPostCommand(expression);
                 else SendCommand(expression);
             }
             catch (System.Exception e)
@@ -110,7 +110,7 @@ namespace ZenleVio.CAD
 
         public static void LoadQTTools()
         {
-            bool is80 = BaseTools.CADVersion == emCADVer.CAD2004;
+            bool isCad2004 = BaseTools.CADVersion == emCADVer.CAD2004;
 
             // 获取自定义文件路径
             string sFile = Utilities.GetDllPath() + "SimpleTool_V2.VLX";
@@ -120,16 +120,16 @@ namespace ZenleVio.CAD
 
             string cmd1 = "(load \"" + sFile + "\" ) ";
 
-            if (is80) CommandTools.SendCommand(new string[] { cmd1 });
+            if (isCad2004) CommandTools.SendCommand(new string[] { cmd1 });
             else CommandTools.SendCommand(cmd1);
         }
 
         public static void Load()
         {
-            object var = 0, var2 = 0;
+            object oldFileDia = 0, oldCmdEcho = 0;
 
-            var2 = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("CMDECHO");
-            var = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("FILEDIA");
+            oldCmdEcho = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("CMDECHO");
+            oldFileDia = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("FILEDIA");
 
             // Command echo and file dialogs are turned off so the queued netload reads its path
             // from the command line without prompting.
@@ -170,8 +170,8 @@ namespace ZenleVio.CAD
             }
             finally
             {
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("FILEDIA", var);
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("CMDECHO", var2);
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("FILEDIA", oldFileDia);
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("CMDECHO", oldCmdEcho);
             }
         }
     }

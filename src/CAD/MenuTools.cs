@@ -15,10 +15,10 @@ namespace ZenleVio.CAD
         {
             // Only the ZWCAD host gets the customization file, toolbar and context menu; every
             // other host gets a ribbon panel, and its result is returned as is.
-            var b = BaseTools.CADVersion == FSCommon.emCADVer.ZWCAD;
+            var isZWCAD = BaseTools.CADVersion == FSCommon.emCADVer.ZWCAD;
 
             var successLoad = false;
-            if (!b)
+            if (!isZWCAD)
             {
                 // 功能区用WPF建立，只在AutoCAD中可用；没有WPF时建立失败，按未加载返回
                 try
@@ -32,9 +32,9 @@ namespace ZenleVio.CAD
                 return successLoad;
             }
 
-            var preFix = "cui";
+            var extension = "cui";
 
-            var menuPath = FSCommon.Utilities.GetDllPath() + "MyCustom." + preFix;
+            var menuPath = FSCommon.Utilities.GetDllPath() + "MyCustom." + extension;
             // If MyCustom.cui already sits beside the plug-in DLL, the interface counts as loaded
             // and nothing is built.
             var isLoadMenu = File.Exists(menuPath);
