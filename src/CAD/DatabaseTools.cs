@@ -41,21 +41,21 @@ namespace ZenleVio.CAD
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void db_Erasing(object a, ObjectErasedEventArgs b)
+        void db_Erasing(object sender, ObjectErasedEventArgs e)
         {
         }
            
-        private void db_ObjectModified(object a, ObjectEventArgs b)
+        private void db_ObjectModified(object sender, ObjectEventArgs e)
         {
             if (FSCommon.AppInstance.IsExit)
                 return;
             if (BaseTools.IsDBEventEnd)
                 return;
 
-            Database db = (Database)a;
+            Database db = (Database)sender;
 
             #region 拖动和粘贴时忽略
-            var dbObj = b.DBObject;
+            var dbObj = e.DBObject;
             if (dbObj != null && (dbObj.IsErased || !dbObj.IsModified || dbObj.Handle.Value == 31 || dbObj.IsModifiedXData || dbObj.IsCancelling || dbObj.IsDisposed))
             {
                 return;
@@ -93,8 +93,7 @@ namespace ZenleVio.CAD
             }
             catch (Exception ex)
             {
-                string value = ex.Message;
-                CADUtilities.CADMsgBox(value);
+                CADUtilities.CADMsgBox(ex.Message);
             }
             finally
             {
@@ -115,10 +114,10 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 添加事件,如果数据由修改，复制，复制粘贴，块拖动等产生，改变添加对象的ADNOD关联标记
         /// </summary>
-        /// <param name="a"></param>
-        /// <param name="b"></param>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void db_ObjectAppended(object a, ObjectEventArgs b)
+        private void db_ObjectAppended(object sender, ObjectEventArgs e)
         {
             if (FSCommon.AppInstance.IsExit)
                 return;
@@ -127,11 +126,11 @@ namespace ZenleVio.CAD
             if (BaseTools.IsDBEventEnd && !CADInstance.IsCopyStatus)
                 return;
 
-            Database db = (Database)a;
+            Database db = (Database)sender;
 
             #region 拖动和粘贴时忽略
 
-            var dbObj = b.DBObject;
+            var dbObj = e.DBObject;
             if (dbObj != null && (dbObj.IsErased || !dbObj.IsModified || dbObj.Handle.Value == 31 || dbObj.IsModifiedXData || dbObj.IsCancelling || dbObj.IsDisposed))
             {
                 return;
@@ -178,8 +177,7 @@ namespace ZenleVio.CAD
             }
             catch (Exception ex)
             {
-                string value = ex.Message;
-                CADUtilities.CADMsgBox(value);
+                CADUtilities.CADMsgBox(ex.Message);
             }
             finally
             {
