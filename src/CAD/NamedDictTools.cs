@@ -64,15 +64,15 @@ namespace ZenleVio.CAD
             if (!exists)
             {
                 //如果没有,就创建一个子字典
-                var dict3 = new DBDictionary();
+                var groupDict = new DBDictionary();
                 // SetAt needs write access on the named-object dictionary; it is opened for read
                 // first so nothing is locked for writing when the group already exists.
                 dict.UpgradeOpen(); //升级为写入
-                dict.SetAt(dictName, dict3);
+                dict.SetAt(dictName, groupDict);
                 dict.DowngradeOpen(); //降级为读取
                 // The new dictionary must join the transaction after SetAt gives it an owner and
                 // id, or it is not kept.
-                database.TransactionManager.AddNewlyCreatedDBObject(dict3, true); //添加到事务
+                database.TransactionManager.AddNewlyCreatedDBObject(groupDict, true); //添加到事务
             }
 
             id = dict.GetAt(dictName);
@@ -88,13 +88,13 @@ namespace ZenleVio.CAD
             // Read again after creation, because the id read before creation is still null.
             id = obj.ExtensionDictionary;
 
-            var dict2 = (DBDictionary)id.GetObject(OpenMode.ForRead);
+            var propDict = (DBDictionary)id.GetObject(OpenMode.ForRead);
 
-            exists = dict2.Contains(propName);
+            exists = propDict.Contains(propName);
             if (exists)
             {
                 //如果存在就覆盖
-                var xrecNative = dict2.GetAt(propName).GetObject(OpenMode.ForWrite) as Xrecord;
+                var xrecNative = propDict.GetAt(propName).GetObject(OpenMode.ForWrite) as Xrecord;
                 // Overwriting replaces the whole list; values absent from the new list are not
                 // kept.
                 xrecNative.Data = (ResultBuffer)list;
@@ -105,12 +105,12 @@ namespace ZenleVio.CAD
             //如果不存在就新增
             var xrec = new Xrecord();
             xrec.Data = (ResultBuffer)list;
-            dict2.UpgradeOpen(); //升级为写入
+            propDict.UpgradeOpen(); //升级为写入
             // 添加到扩展字典并设置数据
-            id = dict2.SetAt(propName, xrec); //使用属性名作为键
+            id = propDict.SetAt(propName, xrec); //使用属性名作为键
             database.TransactionManager.AddNewlyCreatedDBObject(xrec, true); //添加到事务
 
-            dict2.DowngradeOpen(); //降级为读取
+            propDict.DowngradeOpen(); //降级为读取
             return;
         }
 
