@@ -91,22 +91,19 @@ public class CompatibilityTools
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static void SetTextStyle(object obj, ObjectId objid)
     {
-        bool flag = obj is AttributeReference;
-        if (flag)
+        if (obj is AttributeReference)
         {
             ((AttributeReference)obj).TextStyleId = objid;
             return;
         }
 
-        bool flag2 = obj is DBText;
-        if (flag2)
+        if (obj is DBText)
         {
             ((DBText)obj).TextStyleId = objid;
             return;
         }
 
-        bool flag3 = obj is MText;
-        if (flag3)
+        if (obj is MText)
         {
             ((MText)obj).TextStyleId = objid;
         }

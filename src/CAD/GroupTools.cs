@@ -35,8 +35,7 @@ namespace ZenleVio.CAD
                     Group gp = (Group)trans.GetObject(entry.Value, OpenMode.ForRead); //open the owner group
                     // The comparison is ordinal and case-sensitive, so names differing only in
                     // case count as different groups.
-                    bool fl = gp.Name.Equals(groupName);
-                    if (fl)
+                    if (gp.Name.Equals(groupName))
                     {
                         return true;
                     }
@@ -56,8 +55,7 @@ namespace ZenleVio.CAD
             Group gp = (Group)trans.GetObject(groupid, OpenMode.ForRead); //open the owner group
             // This check happens after a direct cast, so a wrong object type throws before it; an
             // empty string is returned only when the open gives null.
-            bool notf = gp == null;
-            if (notf)
+            if (gp == null)
             {
                 return string.Empty;
             }
@@ -84,8 +82,7 @@ namespace ZenleVio.CAD
                     {
                         ObjectId gi = ier.Current;
                         Group gp = (Group)trans.GetObject(gi, OpenMode.ForRead); //open the owner group
-                        bool notf = gp == null;
-                        if (notf)
+                        if (gp == null)
                         {
                             continue;
                         }
@@ -94,8 +91,7 @@ namespace ZenleVio.CAD
                             // Only groups whose name starts with "H_" are considered; the first
                             // such group decides the result, and an empty one gives null without
                             // looking at any later group.
-                            bool notH = !gp.Name.StartsWith("H_");
-                            if (notH)
+                            if (!gp.Name.StartsWith("H_"))
                             {
                                 continue;
                             }
@@ -259,7 +255,6 @@ namespace ZenleVio.CAD
         public static void DeleteGroup(Transaction trans, List<ObjectId> ids)
         {
             DBDictionary dictionary = (DBDictionary)BaseTools.CADDB.GroupDictionaryId.GetObject(OpenMode.ForRead);
-            List<string> plan = new List<string>();
             Group g = null;
             foreach (var id in ids)
             {

@@ -149,8 +149,7 @@ namespace ZenleVio.CAD
             // Uses GetObject with no transaction argument, so a transaction must already be active
             // on this database when this is called.
             table = id.GetObject(OpenMode.ForRead) as LinetypeTable;
-            bool flag = !table.Has(typeName);
-            if (flag)
+            if (!table.Has(typeName))
             {
                 table.UpgradeOpen();
                 LinetypeTableRecord ltrec = new LinetypeTableRecord();
@@ -173,8 +172,7 @@ namespace ZenleVio.CAD
             ObjectId linetype = Autodesk.AutoCAD.DatabaseServices.ObjectId.Null;
             linetype = db.LinetypeTableId;
             table = (LinetypeTable)linetype.GetObject(OpenMode.ForRead);
-            bool flag = !table.Has(typeName);
-            if (flag)
+            if (!table.Has(typeName))
             {
                 try
                 {
@@ -208,9 +206,8 @@ namespace ZenleVio.CAD
             tr = db.TransactionManager;
             table = (LinetypeTable)tr.GetObject(db.LinetypeTableId, OpenMode.ForRead);
             
-            bool flag = table.Has(typeName);
             // An unknown name leaves the current line type unchanged and gives no error.
-            if (flag)
+            if (table.Has(typeName))
             {
                 db.Celtype = table[typeName];
             }
