@@ -126,7 +126,7 @@ namespace ZenleVio.CAD
         /// <summary>
         /// 添加工具栏分隔条
         /// </summary>
-        public static ToolbarSeparator AddToolbarSeparate(Toolbar parent, int index)
+        public static ToolbarSeparator AddToolbarSeparator(Toolbar parent, int index)
         {
             return new ToolbarSeparator(parent, index);
         }

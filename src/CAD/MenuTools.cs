@@ -158,7 +158,7 @@ namespace ZenleVio.CAD
             foreach (ToolbarCfg item in config.Toolbars)
             {
                 if (string.IsNullOrEmpty(item.name))
-                    CUITools.AddToolbarSeparate(toolbar, -1);
+                    CUITools.AddToolbarSeparator(toolbar, -1);
                 else
                     CUITools.AddToolbarButton(toolbar, -1, item.name, item.id);
             }

@@ -19,7 +19,7 @@ namespace ZenleVio.CAD
         public const string strNode_CtrlElec = "控制元件";
         public const string strNode_SubCtrl = "控制子元件";
         public const string strNode_InstruEle = "检测控制元件";
-        public const string strNode_InstruArmys = "检测仪表";
+        public const string strNode_Instruments = "检测仪表";
         public const string strNode_DwEle = "绘图元件";
         public const string strStat_DrawPipe = "管道绘制系统";
         public const string strStat_DrawDeviceSys = "设备图形系统";

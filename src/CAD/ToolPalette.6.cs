@@ -230,7 +230,7 @@ namespace ZenleVio.CAD
             treeTs.Nodes.Add(node);
 
 
-            m_nodeInstrum = new TreeNode(ResStr.strNode_InstruArmys);
+            m_nodeInstrum = new TreeNode(ResStr.strNode_Instruments);
             m_nodeInstrum.SelectedImageIndex = ResStr.nImgIndex_Node;
             m_nodeInstrum.ImageIndex = ResStr.nImgIndex_Node;
             m_nodeInstrum.Tag = CtrlCategories.Instrum;

@@ -163,7 +163,7 @@ namespace ZenleVio.CAD.DrawingTools
                 // blocks. The LEVEL list only decides whether a search happens. If several match,
                 // the first one wins.
                 IEnumerable<ObjectId> ids = axisIds.Where(a => (int)AxisType.CURRENTFLOOR_FLOORLINE ==
-                    WinIFCUtils.GetIfstoreyDrawingStyle(a.Handle));
+                    WinIFCUtils.GetIfcStoreyDrawingStyle(a.Handle));
 
                 if (ids != null && ids.Count() > 0) axisID = ids.First();
             }

@@ -12,7 +12,7 @@ namespace ZenleVio.CAD.Export.Common
         /// 句柄对应图元的楼层轴线类型：楼层为一层的平面轴网是当前楼层轴线
         /// （AxisType.CURRENTFLOOR_FLOORLINE），其余图元为0
         /// </summary>
-        public static int GetIfstoreyDrawingStyle(Handle handle)
+        public static int GetIfcStoreyDrawingStyle(Handle handle)
         {
             ObjectId id = BlockTools.GetObjectId(handle.Value);
             if (id.IsNull)
