@@ -558,7 +558,7 @@ namespace ZenleVio.CAD
                 HeightRange hr = CalcFloorHeight.GetHeightRange();
                 if (hr != null)
                 {
-                    CalcFloorHeight.GetBlockrefsHeight(hr);
+                    CalcFloorHeight.AddFloorNumbers(hr);
                     // Pads the floor height range by 100 drawing units on each side so blocks
                     // lying on its edge are still picked up by the crossing window.
                     Point3d BottomLeft = new Point3d(hr.MinX - 100, hr.MinY - 100, 0);
