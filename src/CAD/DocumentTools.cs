@@ -295,8 +295,8 @@ namespace ZenleVio.CAD
             string refHandle = string.Empty;
             string[] refHandleArr = null;
             ObjectId opId = ObjectId.Null, ownerId = ObjectId.Null;
-            BlockReference opRef = null, sopRef = null;
-            Geometry.Point3d opPt;
+            BlockReference ownerRef = null, codeRef = null;
+            Geometry.Point3d ownerPt;
             Geometry.Vector3d move;
             foreach (ObjectId selId in CADInstance.LastSelIds)
             {
@@ -334,8 +334,8 @@ namespace ZenleVio.CAD
                 // opId names the selected code block it follows.
                 ownerId = opId;
                 opId = selId;
-                opRef = (BlockReference)transaction.GetObject(ownerId, OpenMode.ForRead);
-                sopRef = (BlockReference)transaction.GetObject(opId, OpenMode.ForRead);
+                ownerRef = (BlockReference)transaction.GetObject(ownerId, OpenMode.ForRead);
+                codeRef = (BlockReference)transaction.GetObject(opId, OpenMode.ForRead);
                 string curCodePos = XDataTools.GetXDataValue(opId, "CurCodePos", false);
                 if (string.IsNullOrEmpty(curCodePos))
                     continue;
@@ -343,8 +343,8 @@ namespace ZenleVio.CAD
                 // block at (100,50,0) with an offset of (-10,5,0) puts the owner at (90,55,0).
                 Geometry.Point3d delta = BaseTools.StringToPoint3d(curCodePos);
                 move = new Geometry.Vector3d(delta.X, delta.Y, delta.Z);
-                opPt = sopRef.Position + move;
-                BlockTools.Move(opRef, opRef.Position, opPt);
+                ownerPt = codeRef.Position + move;
+                BlockTools.Move(ownerRef, ownerRef.Position, ownerPt);
             }
         }
 
@@ -365,7 +365,7 @@ namespace ZenleVio.CAD
                 BinDrawingTools.UpdateElevationBinStyle(transaction, CADInstance.LastSelIds);
 
                 ObjectId ownerId = ObjectId.Null;
-                List<ObjectId> removeIds = null;
+                List<ObjectId> linkedIds = null;
                 foreach (var id in CADInstance.LastSelIds)
                 {
                     // Only selections that resolve to a root object through RefHandle have their
@@ -374,8 +374,8 @@ namespace ZenleVio.CAD
                     if (ownerId == ObjectId.Null)
                         continue;
 
-                    removeIds = MakeDrawingBase.GetRefHandleDevice(transaction, id, true);
-                    BinDrawingTools.ModifyBinDynamicProp(transaction, removeIds);
+                    linkedIds = MakeDrawingBase.GetRefHandleDevice(transaction, id, true);
+                    BinDrawingTools.ModifyBinDynamicProp(transaction, linkedIds);
                 }
 
             }
