@@ -127,12 +127,12 @@ namespace ZenleVio.CAD
         {
             if (ids == null || ids.Count == 0) return false;
             Group pg = new Group(groupName, true);
-            foreach (var id1 in ids)
+            foreach (var id in ids)
             {
                 // Each object is first taken out of every group it belongs to, and groups left
                 // empty are erased, so an object ends up in the new group alone.
-                DeleteEntityFromGroup(trans, id1);
-                pg.Append(id1);
+                DeleteEntityFromGroup(trans, id);
+                pg.Append(id);
             }
             DBDictionary dictionary = trans.GetObject(BaseTools.CADDB.GroupDictionaryId, OpenMode.ForWrite) as DBDictionary;
             pg.Selectable = true;
@@ -180,18 +180,18 @@ namespace ZenleVio.CAD
         /// <returns></returns>
         public static IEnumerable<ObjectId> GetGroupFromID(this ObjectId id)
         {
-            DBObject group = id.GetObject(OpenMode.ForRead);
+            DBObject obj = id.GetObject(OpenMode.ForRead);
             // A group lists itself among its members' persistent reactors, so the reactor ids are
             // where an object's groups are found. Null is returned when there are none, so every
             // caller checks for null before counting.
-            ObjectIdCollection objs = group.GetPersistentReactorIds();
+            ObjectIdCollection objs = obj.GetPersistentReactorIds();
             if (objs == null || objs.Count == 0) return null;
             // The query is deferred: each enumeration opens every reactor again, so Count()
             // followed by a loop or First() does the work twice.
-            return from ObjectId id1 in objs
-                   let reactor = id1.GetObject(OpenMode.ForRead, true)
+            return from ObjectId reactorId in objs
+                   let reactor = reactorId.GetObject(OpenMode.ForRead, true)
                    where reactor is Group
-                   select id1;
+                   select reactorId;
         }
         /// <summary>
         /// 刪除所有組
@@ -206,8 +206,8 @@ namespace ZenleVio.CAD
             {
                 // Erasing marks the group but keeps its dictionary entry until commit, so the
                 // enumeration continues safely.
-                Group e = (Group)trans.GetObject(entry.Value, OpenMode.ForWrite);
-                e.Erase();
+                Group group = (Group)trans.GetObject(entry.Value, OpenMode.ForWrite);
+                group.Erase();
             }
         }
 
@@ -222,15 +222,15 @@ namespace ZenleVio.CAD
                                       OpenMode.ForRead);
             foreach (DBDictionaryEntry entry in dictionary)
             {
-                Group e = (Group)trans.GetObject(entry.Value, OpenMode.ForRead);
+                Group group = (Group)trans.GetObject(entry.Value, OpenMode.ForRead);
                 // Groups whose name contains "PART-", or unnamed groups with exactly two members,
                 // count as part groups; only those whose name holds groupName are deleted.
-                if (e.Name.Contains(groupName) && (e.Name.Contains("PART-") || (e.IsAnonymous && e.NumEntities == 2)))
+                if (group.Name.Contains(groupName) && (group.Name.Contains("PART-") || (group.IsAnonymous && group.NumEntities == 2)))
                 {
                     //是否要进行打断
                     if (!isOnlyBreak)
                     {
-                        ObjectId[] ids = e.GetAllEntityIds();
+                        ObjectId[] ids = group.GetAllEntityIds();
                         foreach (ObjectId id in ids)
                         {
                             Entity entity = (Entity)id.GetObject(OpenMode.ForWrite);
@@ -240,9 +240,9 @@ namespace ZenleVio.CAD
                     }
                     // The group was opened for read, so it is upgraded for the erase and then
                     // downgraded back to read.
-                    e.UpgradeOpen();
-                    e.Erase(true);
-                    e.DowngradeOpen();
+                    group.UpgradeOpen();
+                    group.Erase(true);
+                    group.DowngradeOpen();
                 }
             }
         }
