@@ -38,17 +38,12 @@ public class CompatibilityTools
         // DBMOD is nonzero whenever the drawing has unsaved changes; it is read from the active
         // document's system variables, not from the doc argument.
         object num = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("DBMOD");
-        bool flag = Convert.ToInt16(num) != 0;
-
-        bool result;
-        if (flag)
+        if (Convert.ToInt16(num) != 0)
         {
-            result = true;
-            return result;
+            return true;
         }
 
-        result = false;
-        return result;
+        return false;
 
     }
 

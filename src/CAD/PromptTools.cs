@@ -24,9 +24,8 @@ namespace ZenleVio.CAD
             {
                 // Keyword names are the zero-based positions as strings, so a caller reads the
                 // chosen index back from StringResult.
-                int _i = _Index;
                 pko.Keywords.Add(_Index.ToString(), _Index.ToString(), $"{item.Name} ({_Index.ToString()})");
-                _Index = _i + 1;
+                _Index++;
             }
             // Default "0" assumes at least one line type is configured; with none, the default
             // names no keyword.
@@ -40,11 +39,10 @@ namespace ZenleVio.CAD
             int _Index = 0;
             foreach (KeyValuePair<string, string> item in values)
             {
-                int _i = _Index;
                 // Each dictionary key becomes the displayed text and each value the global name,
                 // while the local name is the position; order follows dictionary enumeration.
                 pko.Keywords.Add(_Index.ToString(), item.Value, item.Key);
-                _Index = _i + 1;
+                _Index++;
             }
             // defaultValue has to match one of the position strings ("0", "1", ...), not a
             // dictionary key.
@@ -60,12 +58,11 @@ namespace ZenleVio.CAD
             int _Index = 0;
             foreach (KeyValuePair<string, string> item in values)
             {
-                int _i = _Index;
                 // Keywords here are offered alongside object picking. A typed keyword reaches only
                 // KeywordInput, which ends the prompt with an exception whose message is the
                 // keyword's global name, so the caller catches it to learn the choice.
                 pso.Keywords.Add(_Index.ToString(), item.Value, item.Key);
-                _Index = _i + 1;
+                _Index++;
             }
             pso.Keywords.Default = defaultValue;
             pso.KeywordInput += (s, e) => { throw new Autodesk.AutoCAD.Runtime.Exception(Autodesk.AutoCAD.Runtime.ErrorStatus.OK, e.Input); };
