@@ -90,7 +90,7 @@ namespace ZenleVio.CAD
             Debug.WriteLine("CommandEnded:" + e.GlobalCommandName);
             // Command-ended handlers run outside the command's own lock, so the document is locked
             // here before any object is opened for write.
-            using (DocumentLock l1 = BaseTools.ActiveDocument.LockDocument())
+            using (DocumentLock docLock = BaseTools.ActiveDocument.LockDocument())
             {
                 using (var tr = BaseTools.CADDB.TransactionManager.StartTransaction())
                 {
@@ -267,17 +267,17 @@ namespace ZenleVio.CAD
         private void SelectObj()
         {
             List<ObjectId> impliedSelIds = BlockTools.GetSelectionObjectIds(BaseTools.CADDB, BaseTools.ActiveEditor, true);
-            PalettePanel famParamPanel = PaletteTools.GetPalette(FSCommon.emPaletteType.CAD);
+            PalettePanel cadPanel = PaletteTools.GetPalette(FSCommon.emPaletteType.CAD);
             #region 设备
 
             // An empty selection or a hidden panel clears the panel rather than refreshing it with
             // stale ids; a panel not yet made has nothing to clear.
-            if (impliedSelIds == null || impliedSelIds.Count == 0 || famParamPanel == null || !famParamPanel.IsShow)
+            if (impliedSelIds == null || impliedSelIds.Count == 0 || cadPanel == null || !cadPanel.IsShow)
             {
-                famParamPanel?.PaletteObj?.Clear();
+                cadPanel?.PaletteObj?.Clear();
                 return;
             }
-            ((EntityPalette)famParamPanel.PaletteObj).RefreshData(impliedSelIds);
+            ((EntityPalette)cadPanel.PaletteObj).RefreshData(impliedSelIds);
             #endregion
         }
 

@@ -114,26 +114,26 @@ namespace ZenleVio.CAD
 
                     if (OldSelBlocks == null) OldSelBlocks = new List<BlockReference>();
 
-                    BlockReference refs = null;
+                    BlockReference blockRef = null;
                     foreach (ObjectId obj in ids)
                     {
                         if (obj.IsNull || obj.IsErased)
                         {
                             continue;
                         }
-                        refs = (BlockReference)tr.GetObject(obj, OpenMode.ForRead);
-                        if (refs == null)
+                        blockRef = (BlockReference)tr.GetObject(obj, OpenMode.ForRead);
+                        if (blockRef == null)
                         {
                             continue;
                         }
                         // Compared by handle value: the object the user picked is never added to
                         // the highlights, only its linked blocks are.
-                        if (refs.Handle.Value == CADInstance.LastSelIds.First().Handle.Value)
+                        if (blockRef.Handle.Value == CADInstance.LastSelIds.First().Handle.Value)
                         {
                             continue;
                         }
-                        refs.Highlight();
-                        OldSelBlocks.Add(refs);
+                        blockRef.Highlight();
+                        OldSelBlocks.Add(blockRef);
                     }
                 }
                 catch (Exception ex)

@@ -144,7 +144,7 @@ namespace ZenleVio.CAD
             DateTime ct = DateTime.Now;
             // Times are stored as text in this fixed format, and emptiness is what marks a time as
             // not yet set.
-            string Time = ct.ToString("yyyy-MM-dd HH:mm:ss");
+            string time = ct.ToString("yyyy-MM-dd HH:mm:ss");
             if (endTime == true)
             {
                 // The end time is never stamped before a start time exists; this returns an empty
@@ -157,7 +157,7 @@ namespace ZenleVio.CAD
                 // yet still save and return the current time.
                 if (string.IsNullOrEmpty(pi.END_DATETIME))
                 {
-                    pi.END_DATETIME = Time;
+                    pi.END_DATETIME = time;
                 }
             }
             else
@@ -165,7 +165,7 @@ namespace ZenleVio.CAD
                 //开始时间
                 if (string.IsNullOrEmpty(pi.BEGIN_DATETIME))
                 {
-                    pi.BEGIN_DATETIME = Time;
+                    pi.BEGIN_DATETIME = time;
                 }
             }
             // Every field is written back, including values that were just read, so a failed read
@@ -173,7 +173,7 @@ namespace ZenleVio.CAD
             SaveProjectInfo(pi);
             // The returned value is always the time of this call, even when the stored begin or
             // end time was kept, so callers cannot read it as the recorded time.
-            return Time;
+            return time;
         }
     }
 }
