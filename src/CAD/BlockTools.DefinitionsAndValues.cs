@@ -553,12 +553,12 @@ namespace ZenleVio.CAD
         public static void ChangeBlockNameAsFloor(string title)
         {
             // Does nothing while the trigger service is running.
-            if (!TrrigerService.isRunning)
+            if (!TriggerService.isRunning)
             {
-                HeightRange hr = CalcFloorHeight.GetFloders();
+                HeightRange hr = CalcFloorHeight.GetHeightRange();
                 if (hr != null)
                 {
-                    CalcFloorHeight.GetBlockrefsHeight(hr);
+                    CalcFloorHeight.AddFloorNumbers(hr);
                     // Pads the floor height range by 100 drawing units on each side so blocks
                     // lying on its edge are still picked up by the crossing window.
                     Point3d bottomLeft = new Point3d(hr.MinX - 100, hr.MinY - 100, 0);

@@ -38,17 +38,12 @@ public class CompatibilityTools
         // DBMOD is nonzero whenever the drawing has unsaved changes; it is read from the active
         // document's system variables, not from the doc argument.
         object num = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("DBMOD");
-        bool flag = Convert.ToInt16(num) != 0;
-
-        bool result;
-        if (flag)
+        if (Convert.ToInt16(num) != 0)
         {
-            result = true;
-            return result;
+            return true;
         }
 
-        result = false;
-        return result;
+        return false;
 
     }
 
@@ -91,22 +86,19 @@ public class CompatibilityTools
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static void SetTextStyle(object obj, ObjectId objid)
     {
-        bool flag = obj is AttributeReference;
-        if (flag)
+        if (obj is AttributeReference)
         {
             ((AttributeReference)obj).TextStyleId = objid;
             return;
         }
 
-        bool flag2 = obj is DBText;
-        if (flag2)
+        if (obj is DBText)
         {
             ((DBText)obj).TextStyleId = objid;
             return;
         }
 
-        bool flag3 = obj is MText;
-        if (flag3)
+        if (obj is MText)
         {
             ((MText)obj).TextStyleId = objid;
         }

@@ -36,7 +36,7 @@ namespace ZenleVio.CAD
         /// <param name="doc"></param>
         public void End(Document doc)
         {
-            // Stopping forgets the last selection, so makeAccessGeometry and GetCurObj must not
+            // Stopping forgets the last selection, so HighlightLinkedBlocks and GetCurObj must not
             // run until a new selection fills it.
             CADInstance.LastSelIds = null;
             Editor ed = doc.Editor;
@@ -58,11 +58,11 @@ namespace ZenleVio.CAD
             List<ObjectId> res = null;
             //1.首先查找1个，判断当前选择的是图块还是实体；
             res = DrawingTools.MakeDrawingBase.FindDeviceByRefHandle(tr, CADInstance.LastSelIds.First(), emEntityStyle.Style, emEntityType.Block, false);
-            string mainId = XDataTools.GetXDataValue(CADInstance.LastSelIds.First(), "IsCopyVirtical", false);
+            string copyVertical = XDataTools.GetXDataValue(CADInstance.LastSelIds.First(), "IsCopyVirtical", false);
             bool mark = true;
             // Matches when the stored value reads "true" in any letter case, so the picked object
             // is marked as a vertical copy.
-            bool add = mark.ToString().ToLower().Equals(mainId.ToLower());
+            bool add = mark.ToString().ToLower().Equals(copyVertical.ToLower());
             if (add)
             {
                 // The picked object joins the candidates. The first candidate not marked "true"
@@ -89,10 +89,10 @@ namespace ZenleVio.CAD
         }
 
         /// <summary>
-        ///  制作绘图区备用几何体；
+        ///  高亮所选对象的关联图块；
         /// </summary>
         ///
-        private void makeAccessGeometry()
+        private void HighlightLinkedBlocks()
         {
             // Linked blocks are only looked up for a single picked object.
             if (CADInstance.LastSelIds.Count != 1)
@@ -114,26 +114,26 @@ namespace ZenleVio.CAD
 
                     if (OldSelBlocks == null) OldSelBlocks = new List<BlockReference>();
 
-                    BlockReference refs = null;
+                    BlockReference blockRef = null;
                     foreach (ObjectId obj in ids)
                     {
                         if (obj.IsNull || obj.IsErased)
                         {
                             continue;
                         }
-                        refs = (BlockReference)tr.GetObject(obj, OpenMode.ForRead);
-                        if (refs == null)
+                        blockRef = (BlockReference)tr.GetObject(obj, OpenMode.ForRead);
+                        if (blockRef == null)
                         {
                             continue;
                         }
                         // Compared by handle value: the object the user picked is never added to
                         // the highlights, only its linked blocks are.
-                        if (refs.Handle.Value == CADInstance.LastSelIds.First().Handle.Value)
+                        if (blockRef.Handle.Value == CADInstance.LastSelIds.First().Handle.Value)
                         {
                             continue;
                         }
-                        refs.Highlight();
-                        OldSelBlocks.Add(refs);
+                        blockRef.Highlight();
+                        OldSelBlocks.Add(blockRef);
                     }
                 }
                 catch (Exception ex)
@@ -149,7 +149,7 @@ namespace ZenleVio.CAD
             }
         }
 
-        private void deleteAccessGeometry()
+        private void UnhighlightLinkedBlocks()
         {
             if (OldSelBlocks == null || OldSelBlocks.Count() == 0)
             {
@@ -185,7 +185,7 @@ namespace ZenleVio.CAD
             }
             // Old highlights are cleared before the status check, so a cancelled or failed prompt
             // also removes them.
-            deleteAccessGeometry();
+            UnhighlightLinkedBlocks();
             bool isSelEnterKey = e.Result.Status == PromptStatus.OK;
             if (!isSelEnterKey)
             {
@@ -207,7 +207,7 @@ namespace ZenleVio.CAD
 
             if (selIds.Count() == 1)
             {
-                makeAccessGeometry();
+                HighlightLinkedBlocks();
             }
         }
         

@@ -47,12 +47,12 @@ namespace ZenleVio.CAD
                 return;
             }
             string type;
-            bool make;
+            bool isNormal;
             foreach (LineType item in LineTypes)
             {
                 // The configured "Normal" entry is never built and is skipped here.
-                make = "Normal".Equals(item.Name);
-                if (make)
+                isNormal = "Normal".Equals(item.Name);
+                if (isNormal)
                 {
                     continue;
                 }
@@ -82,20 +82,20 @@ namespace ZenleVio.CAD
                         return;
                     }
                     TextStyleTable textStyleTable = trans.GetObject(BaseTools.CADDB.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
-                    ObjectId blk_id = new ObjectId();
+                    ObjectId linetypeId = new ObjectId();
 
 
                     if (!is_exist)
                     {
                         // The name was just checked as absent, so this always adds a fresh record;
                         // the else branch below is never reached.
-                        blk_id = BaseTools.CADDB.AddLineType(item.Name);
+                        linetypeId = BaseTools.CADDB.AddLineType(item.Name);
                     }
                     else
                     {
-                        blk_id = linetypeTable[item.Name];
+                        linetypeId = linetypeTable[item.Name];
                     }
-                    LinetypeTableRecord type_record = trans.GetObject(blk_id, OpenMode.ForWrite) as LinetypeTableRecord;
+                    LinetypeTableRecord type_record = trans.GetObject(linetypeId, OpenMode.ForWrite) as LinetypeTableRecord;
                     type_record.AsciiDescription = item.Desp;
                     type_record.PatternLength = item.PatternLength;
                     // NumDashes must be set before SetDashLengthAt, and DashLength should hold no
@@ -149,8 +149,7 @@ namespace ZenleVio.CAD
             // Uses GetObject with no transaction argument, so a transaction must already be active
             // on this database when this is called.
             table = id.GetObject(OpenMode.ForRead) as LinetypeTable;
-            bool flag = !table.Has(typeName);
-            if (flag)
+            if (!table.Has(typeName))
             {
                 table.UpgradeOpen();
                 LinetypeTableRecord ltrec = new LinetypeTableRecord();
@@ -173,8 +172,7 @@ namespace ZenleVio.CAD
             ObjectId linetype = Autodesk.AutoCAD.DatabaseServices.ObjectId.Null;
             linetype = db.LinetypeTableId;
             table = (LinetypeTable)linetype.GetObject(OpenMode.ForRead);
-            bool flag = !table.Has(typeName);
-            if (flag)
+            if (!table.Has(typeName))
             {
                 try
                 {
@@ -208,9 +206,8 @@ namespace ZenleVio.CAD
             tr = db.TransactionManager;
             table = (LinetypeTable)tr.GetObject(db.LinetypeTableId, OpenMode.ForRead);
             
-            bool flag = table.Has(typeName);
             // An unknown name leaves the current line type unchanged and gives no error.
-            if (flag)
+            if (table.Has(typeName))
             {
                 db.Celtype = table[typeName];
             }

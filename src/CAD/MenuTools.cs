@@ -15,10 +15,10 @@ namespace ZenleVio.CAD
         {
             // Only the ZWCAD host gets the customization file, toolbar and context menu; every
             // other host gets a ribbon panel, and its result is returned as is.
-            var b = BaseTools.CADVersion == FSCommon.emCADVer.ZWCAD;
+            var isZWCAD = BaseTools.CADVersion == FSCommon.emCADVer.ZWCAD;
 
             var successLoad = false;
-            if (!b)
+            if (!isZWCAD)
             {
                 // 功能区用WPF建立，只在AutoCAD中可用；没有WPF时建立失败，按未加载返回
                 try
@@ -32,9 +32,9 @@ namespace ZenleVio.CAD
                 return successLoad;
             }
 
-            var preFix = "cui";
+            var extension = "cui";
 
-            var menuPath = FSCommon.Utilities.GetDllPath() + "MyCustom." + preFix;
+            var menuPath = FSCommon.Utilities.GetDllPath() + "MyCustom." + extension;
             // If MyCustom.cui already sits beside the plug-in DLL, the interface counts as loaded
             // and nothing is built.
             var isLoadMenu = File.Exists(menuPath);
@@ -50,7 +50,7 @@ namespace ZenleVio.CAD
             // load, or at once when the menus are already loaded, and its changes are discarded.
             Document doc = Application.DocumentManager.Add("acadiso.dwt");
 
-            customSect = CUITools.AddCui(BaseTools.ActiveDocment, CUITools.CuiFile, FSCommon.Constant.con_menugroup_name);
+            customSect = CUITools.AddCui(BaseTools.ActiveDocument, CUITools.CuiFile, FSCommon.Constant.con_menugroup_name);
 
             var partCuiFiles = customSect.PartialCuiFiles;
             var cuiFileName = customSect.CUIFileName;
@@ -158,7 +158,7 @@ namespace ZenleVio.CAD
             foreach (ToolbarCfg item in config.Toolbars)
             {
                 if (string.IsNullOrEmpty(item.name))
-                    CUITools.AddToolbarSeparate(toolbar, -1);
+                    CUITools.AddToolbarSeparator(toolbar, -1);
                 else
                     CUITools.AddToolbarButton(toolbar, -1, item.name, item.id);
             }
