@@ -208,7 +208,7 @@ namespace ZenleVio.Update
                 throw new Exception(item + ":更新已取消");
 
             List<string> primaryKeys = new List<string>();
-            List<Feild> feilds = new List<Feild>();
+            List<Field> fields = new List<Field>();
 
             string sql = "pragma table_info([" + item + "])";
             DataSet ds = null;
@@ -220,7 +220,7 @@ namespace ZenleVio.Update
             {
                 if (int.Parse(row["pk"].ToString()) > 0)
                     primaryKeys.Add(row["name"].ToString());
-                feilds.Add(new Feild { FeildName = row["name"].ToString(), FeildType = row["type"].ToString(), isKey = int.Parse(row["pk"].ToString()) > 0 ? true : false });
+                fields.Add(new Field { FieldName = row["name"].ToString(), FieldType = row["type"].ToString(), IsKey = int.Parse(row["pk"].ToString()) > 0 });
             }
             // Update and delete both need a key to target a single row, so a keyless table aborts
             // the sync.
@@ -228,19 +228,19 @@ namespace ZenleVio.Update
                 throw new Exception(item + ":没有主键");
 
             string sql_insert = "insert into " + item + " values(";
-            foreach (Feild feild in feilds)
-                sql_insert += "@" + feild.FeildName + ",";
+            foreach (Field field in fields)
+                sql_insert += "@" + field.FieldName + ",";
             sql_insert = sql_insert.TrimEnd(',');
             sql_insert += ")";
 
             string sql_update = "update " + item + " set ";
-            foreach (Feild feild in feilds)
+            foreach (Field field in fields)
             {
-                if (feild.isKey)
+                if (field.IsKey)
                 {
                     continue;
                 }
-                sql_update += feild.FeildName + "=@" + feild.FeildName + ",";
+                sql_update += field.FieldName + "=@" + field.FieldName + ",";
             }
             sql_update = sql_update.TrimEnd(',');
             // Key values are filled into the {0}, {1}, … placeholders by string.Format in
@@ -273,24 +273,24 @@ namespace ZenleVio.Update
                 {
                     List<CZStudio.CommonLibrary.DataBaseService.DBSPParamater> params_list = new List<CZStudio.CommonLibrary.DataBaseService.DBSPParamater>();
                     string sql_exec = string.Format(sql_update, keyValues.ToArray());
-                    foreach (Feild feild in feilds)
+                    foreach (Field field in fields)
                     {
-                        if (feild.isKey) continue;
+                        if (field.IsKey) continue;
                         // Types are matched by substring and each check is independent. VARCHAR
                         // matches "CHAR" and INTEGER matches "INT". A column whose type matches
                         // none of these gets no parameter at all.
-                        if (feild.FeildType.Contains("CHAR"))
+                        if (field.FieldType.Contains("CHAR"))
                         {
                             CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                            para.Name = "@" + feild.FeildName;
-                            para.Value = dr[feild.FeildName].ToString();
+                            para.Name = "@" + field.FieldName;
+                            para.Value = dr[field.FieldName].ToString();
                             params_list.Add(para);
                         }
-                        if (feild.FeildType.Contains("NUMBER") || feild.FeildType.Contains("NUMERIC"))
+                        if (field.FieldType.Contains("NUMBER") || field.FieldType.Contains("NUMERIC"))
                         {
                             CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                            para.Name = "@" + feild.FeildName;
-                            string value = dr[feild.FeildName].ToString();
+                            para.Name = "@" + field.FieldName;
+                            string value = dr[field.FieldName].ToString();
                             // An empty string here means a null source value, so it is stored as
                             // DBNULL rather than parsed. Any other text that fails to parse throws
                             // and aborts the whole sync.
@@ -300,40 +300,40 @@ namespace ZenleVio.Update
                                 para.Value = decimal.Parse(value);
                             params_list.Add(para);
                         }
-                        if (feild.FeildType.Contains("INT"))
+                        if (field.FieldType.Contains("INT"))
                         {
                             CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                            para.Name = "@" + feild.FeildName;
-                            string value = dr[feild.FeildName].ToString();
+                            para.Name = "@" + field.FieldName;
+                            string value = dr[field.FieldName].ToString();
                             if (value == "")
                                 para.Value = DBNull.Value;
                             else
                                 para.Value = int.Parse(value);
                             params_list.Add(para);
                         }
-                        if (feild.FeildType.Contains("DOUBLE"))
+                        if (field.FieldType.Contains("DOUBLE"))
                         {
                             CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                            para.Name = "@" + feild.FeildName;
-                            string value = dr[feild.FeildName].ToString();
+                            para.Name = "@" + field.FieldName;
+                            string value = dr[field.FieldName].ToString();
                             if (value == "")
                                 para.Value = DBNull.Value;
                             else
                                 para.Value = double.Parse(value);
                             params_list.Add(para);
                         }
-                        if (feild.FeildType.Contains("BLOB"))
+                        if (field.FieldType.Contains("BLOB"))
                         {
                             CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                            para.Name = "@" + feild.FeildName;
-                            para.Value = dr[feild.FeildName] as byte[];
+                            para.Name = "@" + field.FieldName;
+                            para.Value = dr[field.FieldName] as byte[];
                             params_list.Add(para);
                         }
-                        if (feild.FeildType.Contains("TEXT") || feild.FeildType.Contains("CLOB"))
+                        if (field.FieldType.Contains("TEXT") || field.FieldType.Contains("CLOB"))
                         {
                             CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                            para.Name = "@" + feild.FeildName;
-                            para.Value = dr[feild.FeildName];
+                            para.Name = "@" + field.FieldName;
+                            para.Value = dr[field.FieldName];
                             params_list.Add(para);
                         }
                     }
@@ -344,60 +344,60 @@ namespace ZenleVio.Update
                     {
                         sql_exec = sql_insert;
                         params_list.Clear();
-                        foreach (Feild feild in feilds)
+                        foreach (Field field in fields)
                         {
-                            if (feild.FeildType.Contains("CHAR"))
+                            if (field.FieldType.Contains("CHAR"))
                             {
                                 CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                                para.Name = "@" + feild.FeildName;
-                                para.Value = dr[feild.FeildName].ToString();
+                                para.Name = "@" + field.FieldName;
+                                para.Value = dr[field.FieldName].ToString();
                                 params_list.Add(para);
                             }
-                            if (feild.FeildType.Contains("NUMBER") || feild.FeildType.Contains("NUMERIC"))
+                            if (field.FieldType.Contains("NUMBER") || field.FieldType.Contains("NUMERIC"))
                             {
                                 CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                                para.Name = "@" + feild.FeildName;
-                                string value = dr[feild.FeildName].ToString();
+                                para.Name = "@" + field.FieldName;
+                                string value = dr[field.FieldName].ToString();
                                 if (value == "")
                                     para.Value = DBNull.Value;
                                 else
                                     para.Value = decimal.Parse(value);
                                 params_list.Add(para);
                             }
-                            if (feild.FeildType.Contains("INT"))
+                            if (field.FieldType.Contains("INT"))
                             {
                                 CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                                para.Name = "@" + feild.FeildName;
-                                string value = dr[feild.FeildName].ToString();
+                                para.Name = "@" + field.FieldName;
+                                string value = dr[field.FieldName].ToString();
                                 if (value == "")
                                     para.Value = DBNull.Value;
                                 else
                                     para.Value = int.Parse(value);
                                 params_list.Add(para);
                             }
-                            if (feild.FeildType.Contains("DOUBLE"))
+                            if (field.FieldType.Contains("DOUBLE"))
                             {
                                 CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                                para.Name = "@" + feild.FeildName;
-                                string value = dr[feild.FeildName].ToString();
+                                para.Name = "@" + field.FieldName;
+                                string value = dr[field.FieldName].ToString();
                                 if (value == "")
                                     para.Value = DBNull.Value;
                                 else
                                     para.Value = double.Parse(value);
                                 params_list.Add(para);
                             }
-                            if (feild.FeildType.Contains("BLOB"))
+                            if (field.FieldType.Contains("BLOB"))
                             {
                                 CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                                para.Name = "@" + feild.FeildName;
-                                para.Value = dr[feild.FeildName] as byte[];
+                                para.Name = "@" + field.FieldName;
+                                para.Value = dr[field.FieldName] as byte[];
                                 params_list.Add(para);
                             }
-                            if (feild.FeildType.Contains("TEXT") || feild.FeildType.Contains("CLOB"))
+                            if (field.FieldType.Contains("TEXT") || field.FieldType.Contains("CLOB"))
                             {
                                 CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                                para.Name = "@" + feild.FeildName;
-                                para.Value = dr[feild.FeildName];
+                                para.Name = "@" + field.FieldName;
+                                para.Value = dr[field.FieldName];
                                 params_list.Add(para);
                             }
                         }
