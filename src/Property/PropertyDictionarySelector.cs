@@ -49,7 +49,7 @@ namespace ZenleVio.Property
                     }
 
                     //这里定义了一个自己的winform 
-                    using (FrmSelDictioany FrmEditor = new FrmSelDictioany(dataNo))
+                    using (FrmSelDictionary FrmEditor = new FrmSelDictionary(dataNo))
                     {
                         //弹出选择窗体                       
 

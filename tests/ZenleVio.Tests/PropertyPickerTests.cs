@@ -116,7 +116,7 @@ namespace ZenleVio.Tests
             Assert.Equal("消防设备", Edit(new PropertyGridDataSelector(), attr, "SubjectsName"));
             Assert.Equal("S002", attr.SubjectsNo);
 
-            OnNextDialog<FrmSelDictioany>(form =>
+            OnNextDialog<FrmSelDictionary>(form =>
             {
                 DataGridView grid = Get<DataGridView>(form, "dataGridView1");
                 grid.CurrentCell = grid.Rows[1].Cells[0];

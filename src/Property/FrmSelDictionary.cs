@@ -10,7 +10,7 @@ namespace ZenleVio.Property
     /// <summary>
     /// 数据字典选择窗口：列出编号为"dataNo-xx"的字典项（BASE_DATADIC），returnRow返回选中项（DATADIC_NO、ZH_CN、EN_US）
     /// </summary>
-    public class FrmSelDictioany : Form
+    public class FrmSelDictionary : Form
     {
         /// <summary>
         /// 选中的字典项；未选中时为null
@@ -24,7 +24,7 @@ namespace ZenleVio.Property
         private Button btnOK;
         private Button btnClose;
 
-        public FrmSelDictioany(string dataNo)
+        public FrmSelDictionary(string dataNo)
         {
             InitializeComponent();
             // 名称列显示当前语言的列
@@ -118,7 +118,7 @@ namespace ZenleVio.Property
             this.panel1.Size = new Size(300, 41);
             this.panel1.TabIndex = 1;
             // 
-            // FrmSelDictioany
+            // FrmSelDictionary
             // 
             this.AutoScaleDimensions = new SizeF(96F, 96F);
             this.AutoScaleMode = AutoScaleMode.Dpi;
@@ -126,7 +126,7 @@ namespace ZenleVio.Property
             this.ClientSize = new Size(300, 320);
             this.Controls.Add(this.dataGridView1);
             this.Controls.Add(this.panel1);
-            this.Name = "FrmSelDictioany";
+            this.Name = "FrmSelDictionary";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "数据字典";
             ((ISupportInitialize)(this.dataGridView1)).EndInit();
