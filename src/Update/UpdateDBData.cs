@@ -26,7 +26,7 @@ namespace ZenleVio.Update
                 return;
             try
             {
-                (new Thread(BeginSqleteUpdate)).Start();
+                (new Thread(BeginSqliteUpdate)).Start();
             }
             catch (Exception ex)
             {
@@ -38,13 +38,13 @@ namespace ZenleVio.Update
         /// Runs on a worker thread. A missing local timestamp or any fetch failure ends the run
         /// before anything is written locally.
         /// </summary>
-        private void BeginSqleteUpdate()
+        private void BeginSqliteUpdate()
         {
             try
             {
                 DataSet _temp = null;
                 string sel_version = "select DatabaseVer from VERSION";
-                DateTimeOffset product_newTime;
+                DateTimeOffset lastSyncTime;
                 if (!cadDBHandle.OpenDataBase())
                 {
                     MessageBox.Show("本地数据库打开失败！");
@@ -64,12 +64,12 @@ namespace ZenleVio.Update
                 else
                 {
                     // Only the first VERSION row is used as the last sync time.
-                    product_newTime = DateTimeOffset.Parse(_dt.Rows[0][0].ToString());
+                    lastSyncTime = DateTimeOffset.Parse(_dt.Rows[0][0].ToString());
                 }
 
                 // This holds the fallback sync time. It is replaced by the server clock when the
                 // server query at the end succeeds.
-                DateTimeOffset PlatformProductdatabase_UpdatetimesTemp = DateTimeOffset.Now;
+                DateTimeOffset syncTime = DateTimeOffset.Now;
                 if (!srvDBHandle.OpenDataBase())
                 {
                     Utilities.MsgBox("远程数据库打开失败！");
@@ -87,7 +87,7 @@ namespace ZenleVio.Update
                 int n = 0;
                 foreach (Tables item in table_list)
                 {
-                    if (!GetSqliteData(product_newTime, item))
+                    if (!GetServerChanges(lastSyncTime, item))
                     {
                         Utilities.MsgBox("获取远程数据库数据失败!");
                         return;
@@ -121,23 +121,23 @@ namespace ZenleVio.Update
                     int i = 1;
                     foreach (Tables item in table_list)
                     {
-                        Init(item.Table, item.TableName, process);
+                        UpdateLocalTable(item.Table, item.TableName, process);
                         SetProgress(1, i++, table_list.Count);
                     }
 
                     string sql = "select SYSTIMESTAMP as VALUE from dual";
                     _temp=null;
                     if (srvDBHandle.dbobj.ExecuteSQL(sql, ref _temp, null))//更新数据库时间戳
-                        PlatformProductdatabase_UpdatetimesTemp = new DateTimeOffset(DateTime.Parse(_temp.Tables[0].Rows[0]["VALUE"].ToString()));
+                        syncTime = new DateTimeOffset(DateTime.Parse(_temp.Tables[0].Rows[0]["VALUE"].ToString()));
                     // The new sync time is written inside the same transaction, so it advances
                     // only if every table applied.
-                    cadDBHandle.dbobj.ExecuteSQL("update version set DatabaseVer = '" + PlatformProductdatabase_UpdatetimesTemp.ToString("yyyy-MM-dd HH:mm:ss") + "'");
+                    cadDBHandle.dbobj.ExecuteSQL("update version set DatabaseVer = '" + syncTime.ToString("yyyy-MM-dd HH:mm:ss") + "'");
                     cadDBHandle.dbobj.Commit();
                 }
                 catch (Exception ex)
                 {
-                    // Any exception from Init or the version update undoes all local changes made
-                    // in this run.
+                    // Any exception from UpdateLocalTable or the version update undoes all local
+                    // changes made in this run.
                     cadDBHandle.dbobj.Rollback();
                     Utilities.MsgBox("更新失败\r\n" + ex.Message);
                 }
@@ -161,7 +161,7 @@ namespace ZenleVio.Update
         /// are not fetched again. On failure it shows the error with the SQL, closes the server
         /// connection and returns false.
         /// </summary>
-        private bool GetSqliteData(DateTimeOffset ts, Tables table)
+        private bool GetServerChanges(DateTimeOffset ts, Tables table)
         {
             string sql = "select * from " + table.TableName + " where TIME_STAMP > TO_TIMESTAMP_TZ('" + ts.ToString("yyyy-MM-dd HH:mm:ss") + "','YYYY-MM-DD HH24:MI:SS')";
             // The material filter limits materials to those referenced by product, perform or
@@ -200,7 +200,7 @@ namespace ZenleVio.Update
         /// local column set decides what is written. Any failure throws, which makes the caller
         /// roll back every table.
         /// </summary>
-        private void Init(DataTable table, string item, FrmUpdateProcess process)
+        private void UpdateLocalTable(DataTable table, string item, FrmUpdateProcess process)
         {
             // If the progress form is missing or already closed by the user, the sync stops here
             // and the caller rolls back every table, so the sync time is not advanced.
@@ -409,8 +409,8 @@ namespace ZenleVio.Update
                 // it is written, so only current versions stay locally.
                 if (item == "COBASE_COST_TEMPLATE" || item == "DSBASE_PRODUCT_DRAWING")
                 {
-                    string draftilVer = dr["ISCURVER"].ToString();
-                    if (draftilVer == "N")//更新时处理造价模板图纸的存储版
+                    string isCurVer = dr["ISCURVER"].ToString();
+                    if (isCurVer == "N")//更新时处理造价模板图纸的存储版
                     {
                         string ex_sql = string.Format(sql_ex, keyValues.ToArray());
                         if (!cadDBHandle.dbobj.ExecuteSQL(ex_sql))
@@ -457,11 +457,11 @@ namespace ZenleVio.Update
             {
                 while (process == null) { }
                 while (!process.IsHandleCreated && !process.IsDisposed) { }
-                Action setprogress = delegate ()
+                Action close = delegate ()
                 {
                     process.Close();
                 };
-                process.BeginInvoke(setprogress);
+                process.BeginInvoke(close);
             }
             catch (Exception ex)
             {
