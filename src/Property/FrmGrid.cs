@@ -120,7 +120,7 @@ namespace ZenleVio.Property {
         /// offset 8 px from the left and Y is flipped so the grid grows upward from 207. For
         /// example, with n = 60, the model point (6000, 3000) lands at (108, 157).
         /// </summary>
-        PointF ChageToCanvasPoint(Point point, float n) {
+        PointF ChangeToCanvasPoint(Point point, float n) {
             return new PointF(8f + point.X / n, 207f - point.Y / n);
         }
 
@@ -149,7 +149,7 @@ namespace ZenleVio.Property {
             Graphics g = Graphics.FromImage(bg);
             g.Clear(Color.Black);
 
-            var _current_pos = this.listBox_CZizeList.SelectedIndex;
+            var _current_pos = this.listBox_GridList.SelectedIndex;
             if (_current_pos != -1) {
                 // The highlight is drawn before the grid lines so the red lines stay visible over
                 // the gray band.
@@ -157,13 +157,13 @@ namespace ZenleVio.Property {
                 if (radioButton_GridType_Width.Checked) {
                     // The left edge of a width bay is the running sum before it, so index i pairs
                     // with widths_xy[i].
-                    PointF wwd_c = ChageToCanvasPoint(new Point(widths_xy[_current_pos], 0), n);//选中开间
+                    PointF wwd_c = ChangeToCanvasPoint(new Point(widths_xy[_current_pos], 0), n);//选中开间
                     g.FillRectangle(bb, new RectangleF(wwd_c.X, 0f, GridWidths[_current_pos] / n, bg.Height));
                 }
                 else if (radioButton_GridType_Depth.Checked) {
                     // Y is flipped, so the top edge of a depth bay is its far line (index + 1),
                     // not its near one. The rectangle then extends downward by the bay's height.
-                    PointF hhd_c = ChageToCanvasPoint(new Point(0, heights_xy[_current_pos + 1]), n);//选中进深
+                    PointF hhd_c = ChangeToCanvasPoint(new Point(0, heights_xy[_current_pos + 1]), n);//选中进深
                     g.FillRectangle(bb, new RectangleF(0f, hhd_c.Y, bg.Width, GridDepths[_current_pos] / n));
                 }
                 bb.Dispose();
@@ -171,25 +171,25 @@ namespace ZenleVio.Property {
 
             Pen p = new Pen(Color.Red, 1f);
             foreach (int item1 in widths_xy) {
-                PointF wu = ChageToCanvasPoint(new Point(item1, 0), n);
+                PointF wu = ChangeToCanvasPoint(new Point(item1, 0), n);
                 // Each grid line is pushed 2 px past the outer lines at both ends so the lines
                 // read as crossing.
                 wu = new PointF(wu.X, wu.Y + 2f);
-                PointF wd = ChageToCanvasPoint(new Point(item1, heights_xy.Last()), n);
+                PointF wd = ChangeToCanvasPoint(new Point(item1, heights_xy.Last()), n);
                 wd = new PointF(wd.X, wd.Y - 2f);
                 g.DrawLine(p, wu, wd);
             }
             foreach (int item2 in heights_xy) {
-                PointF hl = ChageToCanvasPoint(new Point(0, item2), n);
+                PointF hl = ChangeToCanvasPoint(new Point(0, item2), n);
                 hl = new PointF(hl.X - 2f, hl.Y);
-                PointF hr = ChageToCanvasPoint(new Point(widths_xy.Last(), item2), n);
+                PointF hr = ChangeToCanvasPoint(new Point(widths_xy.Last(), item2), n);
                 hr = new PointF(hr.X + 2f, hr.Y);
                 g.DrawLine(p, hl, hr);
             }
 
             //原点
             p.Color = Color.White;
-            PointF oo_c = ChageToCanvasPoint(new Point(0, 0), n);
+            PointF oo_c = ChangeToCanvasPoint(new Point(0, 0), n);
             g.DrawLine(p, new PointF(oo_c.X - 2f, oo_c.Y - 2f), new PointF(oo_c.X + 2f, oo_c.Y + 2f));
             g.DrawLine(p, new PointF(oo_c.X + 2f, oo_c.Y - 2f), new PointF(oo_c.X - 2f, oo_c.Y + 2f));
 
@@ -204,20 +204,20 @@ namespace ZenleVio.Property {
         void BindGridList(int index) {
             // DataSource is cleared first because assigning the same list again would not refresh
             // the items shown after an edit.
-            listBox_CZizeList.DataSource = null;
+            listBox_GridList.DataSource = null;
             if (radioButton_GridType_Width.Checked) {
-                listBox_CZizeList.DataSource = GridWidths;
+                listBox_GridList.DataSource = GridWidths;
                 // The wanted index is clamped to the last item, so it stays valid after a delete.
                 // On an empty list, or when -1 is passed, it becomes -1 and nothing is selected.
                 if (index > GridWidths.Count - 1)
                     index = GridWidths.Count - 1;
-                listBox_CZizeList.SelectedIndex = index;
+                listBox_GridList.SelectedIndex = index;
             }
             else if (radioButton_GridType_Depth.Checked) {
-                listBox_CZizeList.DataSource = GridDepths;
+                listBox_GridList.DataSource = GridDepths;
                 if (index > GridDepths.Count - 1)
                     index = GridDepths.Count - 1;
-                listBox_CZizeList.SelectedIndex = index;
+                listBox_GridList.SelectedIndex = index;
             }
         }
 
@@ -285,7 +285,7 @@ namespace ZenleVio.Property {
         /// 单个删除开间或进深
         /// </summary>
         private void button_Del_Click(object sender, EventArgs e) {
-            int selectedindex = listBox_CZizeList.SelectedIndex;
+            int selectedindex = listBox_GridList.SelectedIndex;
             if (selectedindex == -1)
                 return;
 
@@ -318,7 +318,7 @@ namespace ZenleVio.Property {
         /// 单个上移
         /// </summary>
         private void button_Up_Click(object sender, EventArgs e) {
-            int selectedindex = listBox_CZizeList.SelectedIndex;
+            int selectedindex = listBox_GridList.SelectedIndex;
 
             // An index below 1 covers both no selection (-1) and the first item, neither of which
             // can move up.
@@ -337,8 +337,8 @@ namespace ZenleVio.Property {
                 int temp = GridDepths[selectedindex];
                 GridDepths[selectedindex] = GridDepths[previndex];
                 GridDepths[previndex] = temp;
-                listBox_CZizeList.DataSource = null;
-                listBox_CZizeList.DataSource = GridDepths;
+                listBox_GridList.DataSource = null;
+                listBox_GridList.DataSource = GridDepths;
                 BindGridList(previndex);
             }
             ShowCanvas();
@@ -348,7 +348,7 @@ namespace ZenleVio.Property {
         /// 单个下移
         /// </summary>
         private void button_Down_Click(object sender, EventArgs e) {
-            int selectedindex = this.listBox_CZizeList.SelectedIndex;
+            int selectedindex = this.listBox_GridList.SelectedIndex;
             if (selectedindex == -1)
                 return;
 
@@ -362,11 +362,11 @@ namespace ZenleVio.Property {
                 int temp = GridWidths[selectedindex];
                 GridWidths[selectedindex] = GridWidths[nextindex];
                 GridWidths[nextindex] = temp;
-                listBox_CZizeList.DataSource = null;
-                this.listBox_CZizeList.DataSource = GridWidths;
+                listBox_GridList.DataSource = null;
+                this.listBox_GridList.DataSource = GridWidths;
                 // Setting SelectedIndex raises SelectedIndexChanged, which refreshes the text
                 // boxes and redraws the preview.
-                this.listBox_CZizeList.SelectedIndex = nextindex;
+                this.listBox_GridList.SelectedIndex = nextindex;
             }
             else if (radioButton_GridType_Depth.Checked) {
                 var lastgriddepth = GridDepths.Count - 1;
@@ -377,9 +377,9 @@ namespace ZenleVio.Property {
                 int temp = GridDepths[selectedindex];
                 GridDepths[selectedindex] = GridDepths[nextindex];
                 GridDepths[nextindex] = temp;
-                listBox_CZizeList.DataSource = null;
-                this.listBox_CZizeList.DataSource = GridDepths;
-                this.listBox_CZizeList.SelectedIndex = nextindex;
+                listBox_GridList.DataSource = null;
+                this.listBox_GridList.DataSource = GridDepths;
+                this.listBox_GridList.SelectedIndex = nextindex;
             }
             ShowCanvas();
         }
@@ -390,7 +390,7 @@ namespace ZenleVio.Property {
 
             int ii = int.Parse(this.textBox_Count.Text);
             int jj = int.Parse(this.textBox_Size.Text);
-            int selectedindex = listBox_CZizeList.SelectedIndex;
+            int selectedindex = listBox_GridList.SelectedIndex;
 
             // 处理
             if (radioButton_GridType_Width.Checked) {
@@ -418,7 +418,7 @@ namespace ZenleVio.Property {
             if (textBox_Count.Text == "" || textBox_Size.Text == "")
                 return;
 
-            int selectedindex = listBox_CZizeList.SelectedIndex;
+            int selectedindex = listBox_GridList.SelectedIndex;
             if (selectedindex == -1)
                 return;
 
@@ -449,15 +449,15 @@ namespace ZenleVio.Property {
         /// <summary>
         /// 换进深或开间选中项
         /// </summary>
-        private void listBox_CZizeList_SelectedIndexChanged(object sender, EventArgs e) {
-            if (listBox_CZizeList.SelectedIndex == -1) {
+        private void listBox_GridList_SelectedIndexChanged(object sender, EventArgs e) {
+            if (listBox_GridList.SelectedIndex == -1) {
                 return;
             }
 
             // After picking an item, the count is reset to 1 and the size is loaded from that
             // item, so Replace then defaults to rewriting it with its own value.
             textBox_Count.Text = "1";
-            textBox_Size.Text = listBox_CZizeList.SelectedItem.ToString();
+            textBox_Size.Text = listBox_GridList.SelectedItem.ToString();
 
             ShowCanvas();
         }
@@ -608,7 +608,7 @@ namespace ZenleVio.Property {
         private Button button_Del;
         private Label label_SizeType;
         private Button button_Add;
-        private ListBox listBox_CZizeList;
+        private ListBox listBox_GridList;
         private GroupBox groupBox3;
         private RadioButton radioButton_D_Right;
         private Label label7;
@@ -657,7 +657,7 @@ namespace ZenleVio.Property {
             this.button_Del = new System.Windows.Forms.Button();
             this.label_SizeType = new System.Windows.Forms.Label();
             this.button_Add = new System.Windows.Forms.Button();
-            this.listBox_CZizeList = new System.Windows.Forms.ListBox();
+            this.listBox_GridList = new System.Windows.Forms.ListBox();
             this.groupBox3 = new System.Windows.Forms.GroupBox();
             this.radioButton_D_Right = new System.Windows.Forms.RadioButton();
             this.label7 = new System.Windows.Forms.Label();
@@ -718,7 +718,7 @@ namespace ZenleVio.Property {
             this.tabPage1.Controls.Add(this.button_Del);
             this.tabPage1.Controls.Add(this.label_SizeType);
             this.tabPage1.Controls.Add(this.button_Add);
-            this.tabPage1.Controls.Add(this.listBox_CZizeList);
+            this.tabPage1.Controls.Add(this.listBox_GridList);
             this.tabPage1.Location = new System.Drawing.Point(4, 22);
             this.tabPage1.Margin = new System.Windows.Forms.Padding(2, 2, 2, 2);
             this.tabPage1.Name = "tabPage1";
@@ -1029,15 +1029,15 @@ namespace ZenleVio.Property {
             this.button_Add.UseVisualStyleBackColor = true;
             this.button_Add.Click += new System.EventHandler(this.button_Add_Click);
             // 
-            // listBox_CZizeList
+            // listBox_GridList
             // 
-            this.listBox_CZizeList.FormattingEnabled = true;
-            this.listBox_CZizeList.ItemHeight = 12;
-            this.listBox_CZizeList.Location = new System.Drawing.Point(243, 25);
-            this.listBox_CZizeList.Name = "listBox_CZizeList";
-            this.listBox_CZizeList.Size = new System.Drawing.Size(92, 160);
-            this.listBox_CZizeList.TabIndex = 8;
-            this.listBox_CZizeList.SelectedIndexChanged += new System.EventHandler(this.listBox_CZizeList_SelectedIndexChanged);
+            this.listBox_GridList.FormattingEnabled = true;
+            this.listBox_GridList.ItemHeight = 12;
+            this.listBox_GridList.Location = new System.Drawing.Point(243, 25);
+            this.listBox_GridList.Name = "listBox_GridList";
+            this.listBox_GridList.Size = new System.Drawing.Size(92, 160);
+            this.listBox_GridList.TabIndex = 8;
+            this.listBox_GridList.SelectedIndexChanged += new System.EventHandler(this.listBox_GridList_SelectedIndexChanged);
             // 
             // groupBox3
             // 

@@ -144,7 +144,7 @@ namespace ZenleVio.Tests
             using (FrmGrid form = new FrmGrid(new List<int> { 3000, 6000 }, null, 0, false, "Top", "Right"))
             {
                 form.Show();
-                ListBox bays = Get<ListBox>(form, "listBox_CZizeList");
+                ListBox bays = Get<ListBox>(form, "listBox_GridList");
                 Get<RadioButton>(form, "radioButton_GridType_Depth").Checked = true;
                 Get<TextBox>(form, "textBox_Count").Text = "2";
                 Get<TextBox>(form, "textBox_Size").Text = "4500";
