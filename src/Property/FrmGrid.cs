@@ -58,9 +58,9 @@ namespace ZenleVio.Property {
             this.IsSteel = isSteel;
 
             if (isSteel)
-                rbSteel1.Checked = true;
-            else
                 rbSteel.Checked = true;
+            else
+                rbConcrete.Checked = true;
 
             //方向 
             if (string.IsNullOrEmpty(WDirection))
@@ -256,11 +256,10 @@ namespace ZenleVio.Property {
 
             this.PillarWidth = double.Parse(this.tbPillarWidth.Text);
 
-            // rbSteel is the concrete option and rbSteel1 is the steel option.
-            if (this.rbSteel.Checked) {
+            if (this.rbConcrete.Checked) {
                 IsSteel = false;
             }
-            else if (this.rbSteel1.Checked) {
+            else if (this.rbSteel.Checked) {
                 IsSteel = true;
             }
 
@@ -590,8 +589,8 @@ namespace ZenleVio.Property {
         private Label label1;
         private Panel panel1;
         private Label label4;
-        private RadioButton rbSteel1;
         private RadioButton rbSteel;
+        private RadioButton rbConcrete;
         private TextBox tbPillarWidth;
         private Label label3;
         private TextBox textBox_Count;
@@ -639,8 +638,8 @@ namespace ZenleVio.Property {
             this.button_OK = new System.Windows.Forms.Button();
             this.panel1 = new System.Windows.Forms.Panel();
             this.label4 = new System.Windows.Forms.Label();
-            this.rbSteel1 = new System.Windows.Forms.RadioButton();
             this.rbSteel = new System.Windows.Forms.RadioButton();
+            this.rbConcrete = new System.Windows.Forms.RadioButton();
             this.tbPillarWidth = new System.Windows.Forms.TextBox();
             this.label3 = new System.Windows.Forms.Label();
             this.textBox_Count = new System.Windows.Forms.TextBox();
@@ -837,8 +836,8 @@ namespace ZenleVio.Property {
             // panel1
             // 
             this.panel1.Controls.Add(this.label4);
-            this.panel1.Controls.Add(this.rbSteel1);
             this.panel1.Controls.Add(this.rbSteel);
+            this.panel1.Controls.Add(this.rbConcrete);
             this.panel1.Controls.Add(this.tbPillarWidth);
             this.panel1.Controls.Add(this.label3);
             this.panel1.Location = new System.Drawing.Point(6, 191);
@@ -855,27 +854,27 @@ namespace ZenleVio.Property {
             this.label4.TabIndex = 4;
             this.label4.Text = "mm";
             // 
-            // rbSteel1
-            // 
-            this.rbSteel1.AutoSize = true;
-            this.rbSteel1.Location = new System.Drawing.Point(252, 7);
-            this.rbSteel1.Name = "rbSteel1";
-            this.rbSteel1.Size = new System.Drawing.Size(59, 16);
-            this.rbSteel1.TabIndex = 3;
-            this.rbSteel1.Text = "钢结构";
-            this.rbSteel1.UseVisualStyleBackColor = true;
-            // 
             // rbSteel
             // 
             this.rbSteel.AutoSize = true;
-            this.rbSteel.Checked = true;
-            this.rbSteel.Location = new System.Drawing.Point(176, 7);
+            this.rbSteel.Location = new System.Drawing.Point(252, 7);
             this.rbSteel.Name = "rbSteel";
             this.rbSteel.Size = new System.Drawing.Size(59, 16);
-            this.rbSteel.TabIndex = 2;
-            this.rbSteel.TabStop = true;
-            this.rbSteel.Text = "混凝土";
+            this.rbSteel.TabIndex = 3;
+            this.rbSteel.Text = "钢结构";
             this.rbSteel.UseVisualStyleBackColor = true;
+            // 
+            // rbConcrete
+            // 
+            this.rbConcrete.AutoSize = true;
+            this.rbConcrete.Checked = true;
+            this.rbConcrete.Location = new System.Drawing.Point(176, 7);
+            this.rbConcrete.Name = "rbConcrete";
+            this.rbConcrete.Size = new System.Drawing.Size(59, 16);
+            this.rbConcrete.TabIndex = 2;
+            this.rbConcrete.TabStop = true;
+            this.rbConcrete.Text = "混凝土";
+            this.rbConcrete.UseVisualStyleBackColor = true;
             // 
             // tbPillarWidth
             // 

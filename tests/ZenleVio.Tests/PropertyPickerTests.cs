@@ -157,7 +157,7 @@ namespace ZenleVio.Tests
                 bays.SelectedIndex = 1;
                 Get<Button>(form, "button_Del").PerformClick();
                 Get<TextBox>(form, "tbPillarWidth").Text = "600";
-                Get<RadioButton>(form, "rbSteel1").Checked = true;
+                Get<RadioButton>(form, "rbSteel").Checked = true;
                 Get<Button>(form, "button_OK").PerformClick();
 
                 Assert.Equal(DialogResult.OK, form.DialogResult);
