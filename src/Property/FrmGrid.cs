@@ -149,49 +149,49 @@ namespace ZenleVio.Property {
             Graphics g = Graphics.FromImage(bg);
             g.Clear(Color.Black);
 
-            var _current_pos = this.listBox_GridList.SelectedIndex;
-            if (_current_pos != -1) {
+            var selected = this.listBox_GridList.SelectedIndex;
+            if (selected != -1) {
                 // The highlight is drawn before the grid lines so the red lines stay visible over
                 // the gray band.
-                Brush bb = new SolidBrush(Color.Gray);
+                Brush brush = new SolidBrush(Color.Gray);
                 if (radioButton_GridType_Width.Checked) {
                     // The left edge of a width bay is the running sum before it, so index i pairs
                     // with widths_xy[i].
-                    PointF wwd_c = ChangeToCanvasPoint(new Point(widths_xy[_current_pos], 0), n);//选中开间
-                    g.FillRectangle(bb, new RectangleF(wwd_c.X, 0f, GridWidths[_current_pos] / n, bg.Height));
+                    PointF bayLeft = ChangeToCanvasPoint(new Point(widths_xy[selected], 0), n);//选中开间
+                    g.FillRectangle(brush, new RectangleF(bayLeft.X, 0f, GridWidths[selected] / n, bg.Height));
                 }
                 else if (radioButton_GridType_Depth.Checked) {
                     // Y is flipped, so the top edge of a depth bay is its far line (index + 1),
                     // not its near one. The rectangle then extends downward by the bay's height.
-                    PointF hhd_c = ChangeToCanvasPoint(new Point(0, heights_xy[_current_pos + 1]), n);//选中进深
-                    g.FillRectangle(bb, new RectangleF(0f, hhd_c.Y, bg.Width, GridDepths[_current_pos] / n));
+                    PointF bayTop = ChangeToCanvasPoint(new Point(0, heights_xy[selected + 1]), n);//选中进深
+                    g.FillRectangle(brush, new RectangleF(0f, bayTop.Y, bg.Width, GridDepths[selected] / n));
                 }
-                bb.Dispose();
+                brush.Dispose();
             }
 
             Pen p = new Pen(Color.Red, 1f);
-            foreach (int item1 in widths_xy) {
-                PointF wu = ChangeToCanvasPoint(new Point(item1, 0), n);
+            foreach (int x in widths_xy) {
+                PointF wu = ChangeToCanvasPoint(new Point(x, 0), n);
                 // Each grid line is pushed 2 px past the outer lines at both ends so the lines
                 // read as crossing.
                 wu = new PointF(wu.X, wu.Y + 2f);
-                PointF wd = ChangeToCanvasPoint(new Point(item1, heights_xy.Last()), n);
+                PointF wd = ChangeToCanvasPoint(new Point(x, heights_xy.Last()), n);
                 wd = new PointF(wd.X, wd.Y - 2f);
                 g.DrawLine(p, wu, wd);
             }
-            foreach (int item2 in heights_xy) {
-                PointF hl = ChangeToCanvasPoint(new Point(0, item2), n);
+            foreach (int y in heights_xy) {
+                PointF hl = ChangeToCanvasPoint(new Point(0, y), n);
                 hl = new PointF(hl.X - 2f, hl.Y);
-                PointF hr = ChangeToCanvasPoint(new Point(widths_xy.Last(), item2), n);
+                PointF hr = ChangeToCanvasPoint(new Point(widths_xy.Last(), y), n);
                 hr = new PointF(hr.X + 2f, hr.Y);
                 g.DrawLine(p, hl, hr);
             }
 
             //原点
             p.Color = Color.White;
-            PointF oo_c = ChangeToCanvasPoint(new Point(0, 0), n);
-            g.DrawLine(p, new PointF(oo_c.X - 2f, oo_c.Y - 2f), new PointF(oo_c.X + 2f, oo_c.Y + 2f));
-            g.DrawLine(p, new PointF(oo_c.X + 2f, oo_c.Y - 2f), new PointF(oo_c.X - 2f, oo_c.Y + 2f));
+            PointF origin = ChangeToCanvasPoint(new Point(0, 0), n);
+            g.DrawLine(p, new PointF(origin.X - 2f, origin.Y - 2f), new PointF(origin.X + 2f, origin.Y + 2f));
+            g.DrawLine(p, new PointF(origin.X + 2f, origin.Y - 2f), new PointF(origin.X - 2f, origin.Y + 2f));
 
             p.Dispose();
             g.Dispose();
@@ -387,20 +387,20 @@ namespace ZenleVio.Property {
             if (textBox_Count.Text == "" || textBox_Size.Text == "")
                 return;
 
-            int ii = int.Parse(this.textBox_Count.Text);
-            int jj = int.Parse(this.textBox_Size.Text);
+            int count = int.Parse(this.textBox_Count.Text);
+            int size = int.Parse(this.textBox_Size.Text);
             int selectedindex = listBox_GridList.SelectedIndex;
 
             // 处理
             if (radioButton_GridType_Width.Checked) {
                 // New bays always go to the end of the list. The current selection index is kept.
-                for (int i = 0; i < ii; i++) {
-                    GridWidths.Add(jj);
+                for (int i = 0; i < count; i++) {
+                    GridWidths.Add(size);
                 }
             }
             else if (radioButton_GridType_Depth.Checked) {
-                for (int i = 0; i < ii; i++) {
-                    GridDepths.Add(jj);
+                for (int i = 0; i < count; i++) {
+                    GridDepths.Add(size);
                 }
             }
 
@@ -421,22 +421,22 @@ namespace ZenleVio.Property {
             if (selectedindex == -1)
                 return;
 
-            int ii = int.Parse(this.textBox_Count.Text);
-            int jj = int.Parse(this.textBox_Size.Text);
+            int count = int.Parse(this.textBox_Count.Text);
+            int size = int.Parse(this.textBox_Size.Text);
 
             // 处理
             if (radioButton_GridType_Width.Checked) {
-                // The selected bay is replaced by ii copies of jj at the same position. A count of
-                // 0 therefore just removes the bay.
+                // The selected bay is replaced by count copies of size at the same position. A
+                // count of 0 therefore just removes the bay.
                 GridWidths.RemoveAt(selectedindex);
-                for (int i = 0; i < ii; i++) {
-                    GridWidths.Insert(selectedindex, jj);
+                for (int i = 0; i < count; i++) {
+                    GridWidths.Insert(selectedindex, size);
                 }
             }
             else if (radioButton_GridType_Depth.Checked) {
                 GridDepths.RemoveAt(selectedindex);
-                for (int i = 0; i < ii; i++) {
-                    GridDepths.Insert(selectedindex, jj);
+                for (int i = 0; i < count; i++) {
+                    GridDepths.Insert(selectedindex, size);
                 }
             }
 
