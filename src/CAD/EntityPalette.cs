@@ -476,7 +476,7 @@ namespace ZenleVio.CAD
                     BlockReference block = (BlockReference)trans.GetObject(id, OpenMode.ForRead);
                     Autodesk.AutoCAD.Geometry.Point3d position = block.Position;
                     BaseAttr oldAttr = (BaseAttr)PropertyTools.GetProperty(id, trans);
-                    PropertyHandler.FixedFloor(id);
+                    PropertyHandler.FixFloor(id);
                     string key = e.ChangedItem.PropertyDescriptor.Name;
 
                     // Plane-view objects cannot change IsInvertedEmbed. The grid is reset to the

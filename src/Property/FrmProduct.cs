@@ -71,7 +71,7 @@ namespace ZenleVio.Property
             Close();
         }
 
-        private void Btnok_Click(object sender, EventArgs e)
+        private void BtnOK_Click(object sender, EventArgs e)
         {
             // Setting DialogResult closes a modal dialog, so no explicit Close is needed; the
             // result is OK even when nothing was selected.
@@ -99,7 +99,7 @@ namespace ZenleVio.Property
             CustomSearch();
         }
 
-        private void KeyUp_ToolStripControlHost(object sender, KeyEventArgs e)
+        private void tbKey_KeyUp(object sender, KeyEventArgs e)
         {
             // Only Return starts a search; typing alone does not refresh the list.
             if (e.KeyCode == Keys.Return) {
@@ -269,7 +269,7 @@ namespace ZenleVio.Property
             this.btnOK.TabIndex = 0;
             this.btnOK.Text = "确定(&Q)";
             this.btnOK.UseVisualStyleBackColor = true;
-            this.btnOK.Click += new EventHandler(this.Btnok_Click);
+            this.btnOK.Click += new EventHandler(this.BtnOK_Click);
             // 
             // splitContainer1
             // 
@@ -334,7 +334,7 @@ namespace ZenleVio.Property
             // 
             this.tbKey.Name = "tbKey";
             this.tbKey.Size = new Size(150, 25);
-            this.tbKey.KeyUp += new KeyEventHandler(this.KeyUp_ToolStripControlHost);
+            this.tbKey.KeyUp += new KeyEventHandler(this.tbKey_KeyUp);
             // 
             // tsMenuCatalog
             // 

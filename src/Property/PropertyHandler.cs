@@ -378,7 +378,7 @@ namespace ZenleVio.Property
         /// 修正图元楼层为FloorNo字段
         /// </summary>
         /// <param name="id">校验图元的ID</param>
-        public static void FixedFloor(ObjectId id)
+        public static void FixFloor(ObjectId id)
         {
             // Entities whose FloorNo is already set, or that have no DeviceFloor, are left
             // untouched. Only missing floor data is filled in.

@@ -67,7 +67,7 @@ namespace ZenleVio.Property
                                 PropertyHandler.SaveModel(transaction, entityAttr);
                                 // This opens its own lock and transaction while the outer ones are
                                 // still open, so it runs nested inside them.
-                                this.UpDataChildren(entityAttr);
+                                this.UpdateOtherSelected(entityAttr);
                             }
                             catch (Exception ex)
                             {
@@ -76,7 +76,7 @@ namespace ZenleVio.Property
                             finally
                             {
                                 // The commit sits in finally, so it still runs after an exception
-                                // from SaveModel or UpDataChildren and keeps whatever was written
+                                // from SaveModel or UpdateOtherSelected and keeps whatever was written
                                 // before the failure.
                                 transaction.Commit();
                             }
@@ -96,7 +96,7 @@ namespace ZenleVio.Property
             return value;
         }
 
-        private void UpDataChildren(EntityAttr attr)
+        private void UpdateOtherSelected(EntityAttr attr)
         {
             // A selection of one item holds only the edited item itself, so there is nothing to
             // copy.

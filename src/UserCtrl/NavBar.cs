@@ -121,11 +121,11 @@ namespace ZenleVio.UserCtrl
             temp.View = View.SmallIcon;
             if (menuStrip != null) temp.ContextMenuStrip = menuStrip;
             temp.MultiSelect = false;
-            temp.MouseUp += Temp_MouseUp;
+            temp.MouseUp += ItemView_MouseUp;
             return temp;
         }
 
-        private void Temp_MouseUp(object sender, MouseEventArgs e)
+        private void ItemView_MouseUp(object sender, MouseEventArgs e)
         {
             ListView temp = (ListView)sender;
             // In edit mode, clicks only select items and raise no command.

@@ -35,7 +35,7 @@ namespace ZenleVio.UserCtrl
             this.OnConfigComplete = null;
         }
         #region 事件处理
-        private void toolWhere_Click(object sender, EventArgs e)
+        private void btnOK_Click(object sender, EventArgs e)
         {
             // The export runs before the event, so subscribers receive the finished configuration,
             // which may be null.
@@ -313,7 +313,7 @@ namespace ZenleVio.UserCtrl
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new System.Drawing.Size(60, 28);
             this.btnOK.Text = "确认";
-            this.btnOK.Click += new System.EventHandler(this.toolWhere_Click);
+            this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
             // 
             // btnReset
             // 
