@@ -103,7 +103,7 @@ namespace ZenleVio.Property
         {
             // Only Return starts a search; typing alone does not refresh the list.
             if (e.KeyCode == Keys.Return) {
-                _productName = (string)tbKey.Text;
+                _productName = tbKey.Text;
                 CustomSearch();
                 return;
             }

@@ -70,7 +70,7 @@ namespace ZenleVio.Property
                                         // The display text is read from the column named after the
                                         // current language, so the picker's rows must carry that
                                         // column.
-                                        attr.Floor = FrmEditor.returnRow[FSCommon.Internationalize.Language().ToString()].ToString();
+                                        attr.Floor = FrmEditor.returnRow[FSCommon.Internationalize.Language()].ToString();
 
                                         value = attr.Floor;
 
@@ -81,7 +81,7 @@ namespace ZenleVio.Property
                                         EntityAttr ent_attr = (EntityAttr)attr;
                                         ent_attr.TextureNo = FrmEditor.returnRow["DATADIC_NO"].ToString();
 
-                                        ent_attr.Texture = FrmEditor.returnRow[FSCommon.Internationalize.Language().ToString()].ToString();
+                                        ent_attr.Texture = FrmEditor.returnRow[FSCommon.Internationalize.Language()].ToString();
 
                                         value = ent_attr.Texture;
 

@@ -68,7 +68,7 @@ namespace ZenleVio.Property
 
                     // Single quotes in the chosen material number are doubled because the value is
                     // formatted straight into the SQL text. A null choice becomes an empty string.
-                    DataSet dsConfigure = (DataSet)FSCommon.AppInstance.localdb.Execute(string.Format(sql, (popup.ProdMaterialNo ?? string.Empty).Replace("'", "''")));
+                    DataSet dsConfigure = FSCommon.AppInstance.localdb.Execute(string.Format(sql, (popup.ProdMaterialNo ?? string.Empty).Replace("'", "''")));
 
                     // When the material number matches no row, the entity is left unchanged and
                     // the caller's value is returned.
@@ -191,7 +191,7 @@ namespace ZenleVio.Property
         private static string BuildGroupFilter()
         {
             System.Data.DataTable groups = FSCommon.DataBufferUtilities.LoadCatalogGroup();
-            string catalogGroup = string.Empty, result;
+            string catalogGroup = string.Empty;
 
             if (groups != null && groups.Rows.Count > 0)
             {
@@ -209,9 +209,7 @@ namespace ZenleVio.Property
             {
                 catalogGroup = string.Empty;
             }
-            result = catalogGroup;
-
-            return result;
+            return catalogGroup;
         }
 
         /// <summary>
@@ -226,7 +224,7 @@ namespace ZenleVio.Property
             {
                 if (DialogResult.OK == popup.ShowDialog() && popup.SelectItem != null)
                 {
-                    ProductAttr result = (ProductAttr)popup.SelectItem;
+                    ProductAttr result = popup.SelectItem;
                     // Picking the same model as the current value leaves every field on the entity
                     // unchanged, including its configuration.
                     if (!result.MATERIAL_MODEL.Equals(defaultValue))

@@ -32,7 +32,7 @@ namespace ZenleVio.Property
             if (service != null)
             {
                 EntityAttr entityAttr = (EntityAttr)context.Instance;
-                string text = (string)entityAttr.SearchPolicyNo;
+                string text = entityAttr.SearchPolicyNo;
                 // Only these three policy numbers open a selector; any other value returns the
                 // original value unchanged and saves nothing.
                 if (text == "00269-01")
@@ -53,8 +53,7 @@ namespace ZenleVio.Property
                 }
                 // A null result from a selector means nothing was picked, so no document lock or
                 // transaction is opened.
-                bool flag = value != null;
-                if (flag)
+                if (value != null)
                 {
                     DocumentLock documentLock = CAD.BaseTools.ActiveDocment.LockDocument();
                     try
@@ -83,12 +82,12 @@ namespace ZenleVio.Property
                         }
                         finally
                         {
-                            ((IDisposable)transaction)?.Dispose();
+                            transaction?.Dispose();
                         }
                     }
                     finally
                     {
-                        ((IDisposable)documentLock)?.Dispose();
+                        documentLock?.Dispose();
                     }
                 }
                 return value;
@@ -116,7 +115,7 @@ namespace ZenleVio.Property
                         // caller has saved it with its own configuration.
                         foreach (ObjectId id in CAD.CADInstance.LastSelIds)
                         {
-                            BaseAttr baseAttr = (BaseAttr)CAD.PropertyTools.GetProperty(id, transaction);
+                            BaseAttr baseAttr = CAD.PropertyTools.GetProperty(id, transaction);
                             if (baseAttr != null)
                             {
                                 // Only block items receive the choice; other drawing types are
@@ -128,8 +127,7 @@ namespace ZenleVio.Property
                                 EntityAttr entityAttr = (EntityAttr)baseAttr;
                                 // Copying is limited to the same catalogue, so a product from one
                                 // catalogue never lands on an item of another.
-                                bool flag = (string)baseAttr.CatalogNo != (string)attr.CatalogNo || id.Handle.Value == attr.Handle;
-                                if (flag)
+                                if (baseAttr.CatalogNo != attr.CatalogNo || id.Handle.Value == attr.Handle)
                                 {
                                     continue;
                                 }
@@ -164,12 +162,12 @@ namespace ZenleVio.Property
                 }
                 finally
                 {
-                    ((IDisposable)transaction)?.Dispose();
+                    transaction?.Dispose();
                 }
             }
             finally
             {
-                ((IDisposable)documentLock)?.Dispose();
+                documentLock?.Dispose();
             }
         }
     }

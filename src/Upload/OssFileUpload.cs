@@ -193,7 +193,7 @@ namespace ZenleVio.Upload
         private void HandleUploadError(Exception a)
         {
             this.IsUploading = false;
-            DialogResult result = FSCommon.MessageBox.Show(a.Message);
+            FSCommon.MessageBox.Show(a.Message);
         }
         /// <summary>
         /// 上传成功

@@ -187,7 +187,7 @@ namespace ZenleVio.UserCtrl
             NavItem item = null;
             if (CurrentGroup == null) item = null;
             else if (CurrentGroup.ViewCtrl == null) item = null;
-            else if ((CurrentGroup.ViewCtrl as ListView).SelectedItems.Count > 0) item = CurrentGroup.Items[(CurrentGroup.ViewCtrl as ListView).SelectedItems[0].Index];
+            else if (CurrentGroup.ViewCtrl.SelectedItems.Count > 0) item = CurrentGroup.Items[CurrentGroup.ViewCtrl.SelectedItems[0].Index];
             return item;
         }
         protected override void Dispose(bool disposing)

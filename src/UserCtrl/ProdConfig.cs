@@ -161,7 +161,7 @@ namespace ZenleVio.UserCtrl
             // reaches the picker.
             if (attr.ConfigInfo != null && (attr.ConfigInfo.Length > 0))
             {
-                priceConfig = (PriceConfig)PriceConfig.ToObject(attr.ConfigInfo);
+                priceConfig = PriceConfig.ToObject(attr.ConfigInfo);
                 if (priceConfig != null)
                 {
                     data.TotalPower = attr.Power;
@@ -207,7 +207,7 @@ namespace ZenleVio.UserCtrl
             {
                 return;
             }
-            priceConfig = (PriceConfig)PriceConfig.ToObject(this.m_EntityAttr.ConfigInfo);
+            priceConfig = PriceConfig.ToObject(this.m_EntityAttr.ConfigInfo);
             if (priceConfig != null)
             {
                 this.m_totalPrice = priceConfig.StandardPrice;
@@ -219,7 +219,7 @@ namespace ZenleVio.UserCtrl
             prodPrice = null;
             if (!string.IsNullOrEmpty(this.m_EntityAttr.ConfigData))
             {
-                prodPrice = (ProductConfig)ProductConfig.ToObject(this.m_EntityAttr.ConfigData);
+                prodPrice = ProductConfig.ToObject(this.m_EntityAttr.ConfigData);
             }
             hasSpecial = prodPrice != null && prodPrice.SpecialConfig != null && prodPrice.SpecialConfig.Rows.Count > 0;
             if (!hasSpecial)
