@@ -105,7 +105,7 @@ namespace ZenleVio
         /// <summary>
         /// 线型所用的颜色号
         /// </summary>
-        public int GetId()
+        public int GetColorIndex()
         {
             return ColorIndex;
         }

@@ -321,10 +321,10 @@ namespace ZenleVio.CAD
             if (lineType == null)
                 flag = false;
             else
-                flag = lineType.GetId() > -1;
+                flag = lineType.GetColorIndex() > -1;
 
             if (flag)
-                line.ColorIndex = lineType.GetId();
+                line.ColorIndex = lineType.GetColorIndex();
 
             // The linetype is loaded into the working database, which may differ from the database
             // of spaceId.
