@@ -91,12 +91,12 @@ namespace ZenleVio.Upload
             this.FilePath = filePath;
             this.SetName(Path.GetFileName(filePath));
             SetStatus("waiting......");
-            string n = Path.GetFileName(filePath);
+            string fileName = Path.GetFileName(filePath);
             // Length is read here, so a missing file throws before any upload starts.
             FileInfo fi = new FileInfo(filePath);
             // The object key is the project id, then a fixed folder path, then the bare file name.
             // Uploading a file with the same name under the same project reuses the same key.
-            string saveAs = _pi.PROJECT_ID + "/设计文档/方案图纸/" + n;
+            string saveAs = _pi.PROJECT_ID + "/设计文档/方案图纸/" + fileName;
             // One item is reused across uploads, and every field it reports is overwritten below
             // before each upload.
             if (_upItem == null)
@@ -132,15 +132,15 @@ namespace ZenleVio.Upload
         /// <summary>
         /// 上传进度
         /// </summary>
-        /// <param name="a"></param>
-        private void HandleUploadProgress(StreamTransferProgressArgs a)
+        /// <param name="args"></param>
+        private void HandleUploadProgress(StreamTransferProgressArgs args)
         {
             this.progressBar.Maximum = 100;
             this.progressBar.Minimum = 0;
             // Percent of bytes sent. For example, 3,000 of 12,000 bytes gives 25, which stays
             // within the bar's range of 0 to 100. A TotalBytes of zero would throw a
             // divide-by-zero exception before the bar updates.
-            this.progressBar.Value = Convert.ToInt16(a.TransferredBytes * 100 / a.TotalBytes);
+            this.progressBar.Value = Convert.ToInt16(args.TransferredBytes * 100 / args.TotalBytes);
             // Pumps pending window messages so the bar repaints while the progress event is being
             // handled.
             Application.DoEvents();
@@ -189,11 +189,11 @@ namespace ZenleVio.Upload
         /// <summary>
         /// 上传过程中出错
         /// </summary>
-        /// <param name="a"></param>
-        private void HandleUploadError(Exception a)
+        /// <param name="ex"></param>
+        private void HandleUploadError(Exception ex)
         {
             this.IsUploading = false;
-            FSCommon.MessageBox.Show(a.Message);
+            FSCommon.MessageBox.Show(ex.Message);
         }
         /// <summary>
         /// 上传成功

@@ -88,7 +88,7 @@ namespace ZenleVio.UserCtrl
         }
         public void LoadConfig(EntityAttr attr)
         {
-            string str, tmp, productId;
+            string str, templateItemId, productId;
             FSConfig.Config.ProductConfig data;
             FSConfig.Config.emPriceShowPolicy policy;
             bool isAuthPrice, isEmpty, isFail;
@@ -138,12 +138,12 @@ namespace ZenleVio.UserCtrl
             }
             // Only the first matching template item is used. The DataSet is released once its ID
             // has been read.
-            tmp = ds.Tables[0].Rows[0]["COST_TEMPLATE_ITEM_ID"].ToString();
+            templateItemId = ds.Tables[0].Rows[0]["COST_TEMPLATE_ITEM_ID"].ToString();
             ds.Dispose();
 
             // If the picker cannot be initialised, the method returns with no configuration loaded
             // and raises no error.
-            isFail = !this.picker.InitControl(FSCommon.AppInstance.localdb, tmp, productId, policy, FSConfig.Config.emGetDataType.ID, true, isAuthPrice, ref str, false, false, null, FSCommon.AppInstance.IsEnglish);
+            isFail = !this.picker.InitControl(FSCommon.AppInstance.localdb, templateItemId, productId, policy, FSConfig.Config.emGetDataType.ID, true, isAuthPrice, ref str, false, false, null, FSCommon.AppInstance.IsEnglish);
             if (isFail)
             {
                 return;
