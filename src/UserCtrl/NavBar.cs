@@ -54,58 +54,58 @@ namespace ZenleVio.UserCtrl
             CurrentGroup = groups[0];
             if (groups.Count > 1)
             {
-                Button tt = null;
+                Button groupBtn = null;
                 for (int i = 1; i < groups.Count; i++)
                 {
-                    tt = NewGroupButton(groups[i], DockStyle.Bottom);
-                    groups[i].GroupBtn = tt;
-                    this.Controls.Add(tt);
+                    groupBtn = NewGroupButton(groups[i], DockStyle.Bottom);
+                    groups[i].GroupBtn = groupBtn;
+                    this.Controls.Add(groupBtn);
                 }
             }
         }
         private Button NewGroupButton(NavGroup group, DockStyle position)
         {
-            Button temp = new Button();
-            temp.Dock = position;
-            temp.Text = group.Name;
-            temp.Tag = group.No;
-            temp.Size = new Size(this.Width, GroupHeight);
-            temp.Visible = true;
-            group.GroupBtn = temp;
-            temp.Click += new EventHandler(GroupButton_Click);
-            return temp;
+            Button btn = new Button();
+            btn.Dock = position;
+            btn.Text = group.Name;
+            btn.Tag = group.No;
+            btn.Size = new Size(this.Width, GroupHeight);
+            btn.Visible = true;
+            group.GroupBtn = btn;
+            btn.Click += new EventHandler(GroupButton_Click);
+            return btn;
         }
         private void AddGroupViews(List<NavGroup> groups)
         {
             if (groups == null || groups.Count == 0) return;
-            ListView temp = null;
-            ListViewItem tmpItem = null;
+            ListView view = null;
+            ListViewItem listItem = null;
             foreach (NavGroup gItem in groups)
             {
-                temp = NewItemView(gItem);
-                temp.SmallImageList = this.imageList;
-                gItem.ViewCtrl = temp;
-                this.Controls.Add(temp);
-                gItem.ViewCtrl = temp;
+                view = NewItemView(gItem);
+                view.SmallImageList = this.imageList;
+                gItem.ViewCtrl = view;
+                this.Controls.Add(view);
+                gItem.ViewCtrl = view;
                 if (gItem.Items == null || gItem.Items.Count == 0) continue;
                 foreach (NavItem item in gItem.Items)
                 {
-                    tmpItem = new ListViewItem(item.Name);
+                    listItem = new ListViewItem(item.Name);
                     if (item.Icon != null)
                     {
                         // Icons are shared by key in the one image list, so the first image added
                         // under a key is used for every item with that key.
                         if (!this.imageList.Images.ContainsKey(item.IcoKey))
                             this.imageList.Images.Add(item.IcoKey, item.Icon);
-                        tmpItem.ImageKey = item.IcoKey;
+                        listItem.ImageKey = item.IcoKey;
                         // Tag and ItemCtrl are set only for items that have an icon, so an item
                         // without one never raises a command.
-                        tmpItem.Tag = item.Command;
-                        item.ItemCtrl = tmpItem;
+                        listItem.Tag = item.Command;
+                        item.ItemCtrl = listItem;
                     }
                     // Every item is added, even without an icon. This keeps list indexes aligned
                     // with group.Items, which GetSelectData relies on.
-                    temp.Items.Add(tmpItem);
+                    view.Items.Add(listItem);
                 }
             }
             groups.First().ViewCtrl.BringToFront();
@@ -113,30 +113,30 @@ namespace ZenleVio.UserCtrl
         }
         private ListView NewItemView(NavGroup group)
         {
-            ListView temp = new ListView();
-            temp.Visible = false;
-            temp.Tag = group.No;
-            temp.Dock = DockStyle.Fill;
-            temp.BorderStyle = BorderStyle.None;
-            temp.View = View.SmallIcon;
-            if (menuStrip != null) temp.ContextMenuStrip = menuStrip;
-            temp.MultiSelect = false;
-            temp.MouseUp += ItemView_MouseUp;
-            return temp;
+            ListView view = new ListView();
+            view.Visible = false;
+            view.Tag = group.No;
+            view.Dock = DockStyle.Fill;
+            view.BorderStyle = BorderStyle.None;
+            view.View = View.SmallIcon;
+            if (menuStrip != null) view.ContextMenuStrip = menuStrip;
+            view.MultiSelect = false;
+            view.MouseUp += ItemView_MouseUp;
+            return view;
         }
 
         private void ItemView_MouseUp(object sender, MouseEventArgs e)
         {
-            ListView temp = (ListView)sender;
+            ListView view = (ListView)sender;
             // In edit mode, clicks only select items and raise no command.
             if (!IsEdit)
             { 
-                if (temp.SelectedItems == null || temp.SelectedItems.Count == 0) return;
+                if (view.SelectedItems == null || view.SelectedItems.Count == 0) return;
                 if (OnToolCommandExec == null) return;
-                if (temp.SelectedItems[0].Tag == null) return;
+                if (view.SelectedItems[0].Tag == null) return;
                 // The command string comes from the selected item's Tag, which holds
                 // NavItem.Command.
-                OnToolCommandExec(temp.SelectedItems[0].Tag.ToString(), e);
+                OnToolCommandExec(view.SelectedItems[0].Tag.ToString(), e);
             }
         }
 
@@ -148,14 +148,14 @@ namespace ZenleVio.UserCtrl
         private void GroupButton_Click(object sender, EventArgs e)
         {
             Button btn = (Button)sender;
-            DockStyle temp = DockStyle.Top;
+            DockStyle dock = DockStyle.Top;
             List<Button> topBtns = new List<Button>();
             List<Button> bottomBtns = new List<Button>();
             foreach (NavGroup item in groups)
             {
                 // Dock is read only after the switch at the clicked group, so the clicked button
                 // itself stays on Top.
-                if (item.GroupBtn.Dock != temp) item.GroupBtn.Dock = temp;
+                if (item.GroupBtn.Dock != dock) item.GroupBtn.Dock = dock;
                 if (item.GroupBtn.Dock == DockStyle.Top) topBtns.Add(item.GroupBtn);
                 else bottomBtns.Add(item.GroupBtn);
                 if (btn.Equals(item.GroupBtn))
@@ -165,7 +165,7 @@ namespace ZenleVio.UserCtrl
                     item.ViewCtrl.BringToFront();
                     item.ViewCtrl.Visible = true;
                     CurrentGroup = item;
-                    temp = DockStyle.Bottom;
+                    dock = DockStyle.Bottom;
                 }
                 else
                 {
