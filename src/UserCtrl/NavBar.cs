@@ -86,7 +86,6 @@ namespace ZenleVio.UserCtrl
                 view.SmallImageList = this.imageList;
                 gItem.ViewCtrl = view;
                 this.Controls.Add(view);
-                gItem.ViewCtrl = view;
                 if (gItem.Items == null || gItem.Items.Count == 0) continue;
                 foreach (NavItem item in gItem.Items)
                 {
