@@ -45,7 +45,7 @@ namespace ZenleVio.Property
                 {
                     string SQL = string.Empty;
                     //弹窗的表格显示列
-                    List<DataGridViewTextBoxColumn> gridViews = new List<DataGridViewTextBoxColumn>();
+                    List<DataGridViewTextBoxColumn> columns = new List<DataGridViewTextBoxColumn>();
 
                     //查询条件
                     List<string> listWhereName = null;
@@ -64,19 +64,19 @@ namespace ZenleVio.Property
                         dataGridViewTextBoxColumn.Name = "编码";
                         dataGridViewTextBoxColumn.DataPropertyName = "SUBJECTS_NO";
                         dataGridViewTextBoxColumn.Width = 80;
-                        gridViews.Add(dataGridViewTextBoxColumn);
+                        columns.Add(dataGridViewTextBoxColumn);
 
                         dataGridViewTextBoxColumn = new DataGridViewTextBoxColumn();
                         dataGridViewTextBoxColumn.Name = "科目名称(CN)";
                         dataGridViewTextBoxColumn.DataPropertyName = "FI_ZH_CN";
                         dataGridViewTextBoxColumn.Width = 200;
-                        gridViews.Add(dataGridViewTextBoxColumn);
+                        columns.Add(dataGridViewTextBoxColumn);
 
                         dataGridViewTextBoxColumn = new DataGridViewTextBoxColumn();
                         dataGridViewTextBoxColumn.Name = "科目名称(EN)";
                         dataGridViewTextBoxColumn.DataPropertyName = "FI_EN_US";
                         dataGridViewTextBoxColumn.Width = 200;
-                        gridViews.Add(dataGridViewTextBoxColumn);
+                        columns.Add(dataGridViewTextBoxColumn);
 
                         // Only the Chinese and English name columns are searchable; the code
                         // column is shown but not filtered on.
@@ -84,7 +84,7 @@ namespace ZenleVio.Property
                         listWhereName.Add("FI_ZH_CN");
                         listWhereName.Add("FI_EN_US");
 
-                        frmSelectData = new FrmCustomSelectData(FSCommon.emDBSearchType.SQL, SQL, gridViews, listWhereName, null, null, null, null, false);
+                        frmSelectData = new FrmCustomSelectData(FSCommon.emDBSearchType.SQL, SQL, columns, listWhereName, null, null, null, null, false);
                     }
                     //获取用户选择后的值并返回
                     if (frmSelectData?.ShowDialog() == DialogResult.OK && frmSelectData.ReturnRow != null)

@@ -375,14 +375,14 @@ namespace ZenleVio.Model.DB
                 else
                 {
                     if (item.Tag == null || item.Tag.ToString().Length == 0) continue;
-                    var test = mapInfo.Where(q => q.Key.Name == item.Tag.ToString());
-                    if (test == null || test.Count() == 0) continue;
+                    var matches = mapInfo.Where(q => q.Key.Name == item.Tag.ToString());
+                    if (matches == null || matches.Count() == 0) continue;
                     object value = null;
                     switch (item.GetType().Name)
                     {
                         case "TextBox":
                             //文本转换为属性的类型，非文本属性的空文本取默认值
-                            value = item.Text.Length == 0 && test.First().Key.PropertyType != typeof(string) ? null : Convert.ChangeType(item.Text, test.First().Key.PropertyType);
+                            value = item.Text.Length == 0 && matches.First().Key.PropertyType != typeof(string) ? null : Convert.ChangeType(item.Text, matches.First().Key.PropertyType);
                             break;
                         case "ComboBox":
                             value = (item as ComboBox).SelectedValue;
@@ -390,7 +390,7 @@ namespace ZenleVio.Model.DB
                         default:
                             continue;
                     }
-                    test.First().Key.SetValue(attr, value, null);
+                    matches.First().Key.SetValue(attr, value, null);
                 }
             }
         }
