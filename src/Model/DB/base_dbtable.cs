@@ -250,14 +250,14 @@ namespace ZenleVio.Model.DB
                             break;
                         case "Int64":
                         case "Long":
-                            item1.SetValue(model, item[item1.Name] != DBNull.Value ? long.Parse(item[item1.Name].ToString()) : (long)0, null);
+                            item1.SetValue(model, item[item1.Name] != DBNull.Value ? long.Parse(item[item1.Name].ToString()) : 0, null);
                             break;
                         case "Single":
                         case "Float":
-                            item1.SetValue(model, item[item1.Name] != DBNull.Value ? float.Parse(item[item1.Name].ToString()) : (float)0, null);
+                            item1.SetValue(model, item[item1.Name] != DBNull.Value ? float.Parse(item[item1.Name].ToString()) : 0, null);
                             break;
                         case "Double":
-                            item1.SetValue(model, item[item1.Name] != DBNull.Value ? double.Parse(item[item1.Name].ToString()) : (double)0, null);
+                            item1.SetValue(model, item[item1.Name] != DBNull.Value ? double.Parse(item[item1.Name].ToString()) : 0, null);
                             break;
                         case "Decimal":
                         case "DateTime":
