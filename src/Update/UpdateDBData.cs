@@ -26,7 +26,7 @@ namespace ZenleVio.Update
                 return;
             try
             {
-                (new Thread(BeginSqleteUpdate)).Start();
+                (new Thread(BeginSqliteUpdate)).Start();
             }
             catch (Exception ex)
             {
@@ -38,13 +38,13 @@ namespace ZenleVio.Update
         /// Runs on a worker thread. A missing local timestamp or any fetch failure ends the run
         /// before anything is written locally.
         /// </summary>
-        private void BeginSqleteUpdate()
+        private void BeginSqliteUpdate()
         {
             try
             {
                 DataSet _temp = null;
                 string sel_version = "select DatabaseVer from VERSION";
-                DateTimeOffset product_newTime;
+                DateTimeOffset lastSyncTime;
                 if (!cadDBHandle.OpenDataBase())
                 {
                     MessageBox.Show("本地数据库打开失败！");
@@ -64,12 +64,12 @@ namespace ZenleVio.Update
                 else
                 {
                     // Only the first VERSION row is used as the last sync time.
-                    product_newTime = DateTimeOffset.Parse(_dt.Rows[0][0].ToString());
+                    lastSyncTime = DateTimeOffset.Parse(_dt.Rows[0][0].ToString());
                 }
 
                 // This holds the fallback sync time. It is replaced by the server clock when the
                 // server query at the end succeeds.
-                DateTimeOffset PlatformProductdatabase_UpdatetimesTemp = DateTimeOffset.Now;
+                DateTimeOffset syncTime = DateTimeOffset.Now;
                 if (!srvDBHandle.OpenDataBase())
                 {
                     Utilities.MsgBox("远程数据库打开失败！");
@@ -87,7 +87,7 @@ namespace ZenleVio.Update
                 int n = 0;
                 foreach (Tables item in table_list)
                 {
-                    if (!GetSqliteData(product_newTime, item))
+                    if (!GetServerChanges(lastSyncTime, item))
                     {
                         Utilities.MsgBox("获取远程数据库数据失败!");
                         return;
@@ -121,23 +121,23 @@ namespace ZenleVio.Update
                     int i = 1;
                     foreach (Tables item in table_list)
                     {
-                        Init(item.Table, item.TableName, process);
+                        UpdateLocalTable(item.Table, item.TableName, process);
                         SetProgress(1, i++, table_list.Count);
                     }
 
                     string sql = "select SYSTIMESTAMP as VALUE from dual";
                     _temp=null;
                     if (srvDBHandle.dbobj.ExecuteSQL(sql, ref _temp, null))//更新数据库时间戳
-                        PlatformProductdatabase_UpdatetimesTemp = new DateTimeOffset(DateTime.Parse(_temp.Tables[0].Rows[0]["VALUE"].ToString()));
+                        syncTime = new DateTimeOffset(DateTime.Parse(_temp.Tables[0].Rows[0]["VALUE"].ToString()));
                     // The new sync time is written inside the same transaction, so it advances
                     // only if every table applied.
-                    cadDBHandle.dbobj.ExecuteSQL("update version set DatabaseVer = '" + PlatformProductdatabase_UpdatetimesTemp.ToString("yyyy-MM-dd HH:mm:ss") + "'");
+                    cadDBHandle.dbobj.ExecuteSQL("update version set DatabaseVer = '" + syncTime.ToString("yyyy-MM-dd HH:mm:ss") + "'");
                     cadDBHandle.dbobj.Commit();
                 }
                 catch (Exception ex)
                 {
-                    // Any exception from Init or the version update undoes all local changes made
-                    // in this run.
+                    // Any exception from UpdateLocalTable or the version update undoes all local
+                    // changes made in this run.
                     cadDBHandle.dbobj.Rollback();
                     Utilities.MsgBox("更新失败\r\n" + ex.Message);
                 }
@@ -161,7 +161,7 @@ namespace ZenleVio.Update
         /// are not fetched again. On failure it shows the error with the SQL, closes the server
         /// connection and returns false.
         /// </summary>
-        private bool GetSqliteData(DateTimeOffset ts, Tables table)
+        private bool GetServerChanges(DateTimeOffset ts, Tables table)
         {
             string sql = "select * from " + table.TableName + " where TIME_STAMP > TO_TIMESTAMP_TZ('" + ts.ToString("yyyy-MM-dd HH:mm:ss") + "','YYYY-MM-DD HH24:MI:SS')";
             // The material filter limits materials to those referenced by product, perform or
@@ -200,7 +200,7 @@ namespace ZenleVio.Update
         /// local column set decides what is written. Any failure throws, which makes the caller
         /// roll back every table.
         /// </summary>
-        private void Init(DataTable table, string item, FrmUpdateProcess process)
+        private void UpdateLocalTable(DataTable table, string item, FrmUpdateProcess process)
         {
             // If the progress form is missing or already closed by the user, the sync stops here
             // and the caller rolls back every table, so the sync time is not advanced.
@@ -208,7 +208,7 @@ namespace ZenleVio.Update
                 throw new Exception(item + ":更新已取消");
 
             List<string> primaryKeys = new List<string>();
-            List<Feild> feilds = new List<Feild>();
+            List<Field> fields = new List<Field>();
 
             string sql = "pragma table_info([" + item + "])";
             DataSet ds = null;
@@ -220,7 +220,7 @@ namespace ZenleVio.Update
             {
                 if (int.Parse(row["pk"].ToString()) > 0)
                     primaryKeys.Add(row["name"].ToString());
-                feilds.Add(new Feild { FeildName = row["name"].ToString(), FeildType = row["type"].ToString(), isKey = int.Parse(row["pk"].ToString()) > 0 ? true : false });
+                fields.Add(new Field { FieldName = row["name"].ToString(), FieldType = row["type"].ToString(), IsKey = int.Parse(row["pk"].ToString()) > 0 });
             }
             // Update and delete both need a key to target a single row, so a keyless table aborts
             // the sync.
@@ -228,19 +228,19 @@ namespace ZenleVio.Update
                 throw new Exception(item + ":没有主键");
 
             string sql_insert = "insert into " + item + " values(";
-            foreach (Feild feild in feilds)
-                sql_insert += "@" + feild.FeildName + ",";
+            foreach (Field field in fields)
+                sql_insert += "@" + field.FieldName + ",";
             sql_insert = sql_insert.TrimEnd(',');
             sql_insert += ")";
 
             string sql_update = "update " + item + " set ";
-            foreach (Feild feild in feilds)
+            foreach (Field field in fields)
             {
-                if (feild.isKey)
+                if (field.IsKey)
                 {
                     continue;
                 }
-                sql_update += feild.FeildName + "=@" + feild.FeildName + ",";
+                sql_update += field.FieldName + "=@" + field.FieldName + ",";
             }
             sql_update = sql_update.TrimEnd(',');
             // Key values are filled into the {0}, {1}, … placeholders by string.Format in
@@ -273,24 +273,24 @@ namespace ZenleVio.Update
                 {
                     List<CZStudio.CommonLibrary.DataBaseService.DBSPParamater> params_list = new List<CZStudio.CommonLibrary.DataBaseService.DBSPParamater>();
                     string sql_exec = string.Format(sql_update, keyValues.ToArray());
-                    foreach (Feild feild in feilds)
+                    foreach (Field field in fields)
                     {
-                        if (feild.isKey) continue;
+                        if (field.IsKey) continue;
                         // Types are matched by substring and each check is independent. VARCHAR
                         // matches "CHAR" and INTEGER matches "INT". A column whose type matches
                         // none of these gets no parameter at all.
-                        if (feild.FeildType.Contains("CHAR"))
+                        if (field.FieldType.Contains("CHAR"))
                         {
                             CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                            para.Name = "@" + feild.FeildName;
-                            para.Value = dr[feild.FeildName].ToString();
+                            para.Name = "@" + field.FieldName;
+                            para.Value = dr[field.FieldName].ToString();
                             params_list.Add(para);
                         }
-                        if (feild.FeildType.Contains("NUMBER") || feild.FeildType.Contains("NUMERIC"))
+                        if (field.FieldType.Contains("NUMBER") || field.FieldType.Contains("NUMERIC"))
                         {
                             CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                            para.Name = "@" + feild.FeildName;
-                            string value = dr[feild.FeildName].ToString();
+                            para.Name = "@" + field.FieldName;
+                            string value = dr[field.FieldName].ToString();
                             // An empty string here means a null source value, so it is stored as
                             // DBNULL rather than parsed. Any other text that fails to parse throws
                             // and aborts the whole sync.
@@ -300,40 +300,40 @@ namespace ZenleVio.Update
                                 para.Value = decimal.Parse(value);
                             params_list.Add(para);
                         }
-                        if (feild.FeildType.Contains("INT"))
+                        if (field.FieldType.Contains("INT"))
                         {
                             CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                            para.Name = "@" + feild.FeildName;
-                            string value = dr[feild.FeildName].ToString();
+                            para.Name = "@" + field.FieldName;
+                            string value = dr[field.FieldName].ToString();
                             if (value == "")
                                 para.Value = DBNull.Value;
                             else
                                 para.Value = int.Parse(value);
                             params_list.Add(para);
                         }
-                        if (feild.FeildType.Contains("DOUBLE"))
+                        if (field.FieldType.Contains("DOUBLE"))
                         {
                             CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                            para.Name = "@" + feild.FeildName;
-                            string value = dr[feild.FeildName].ToString();
+                            para.Name = "@" + field.FieldName;
+                            string value = dr[field.FieldName].ToString();
                             if (value == "")
                                 para.Value = DBNull.Value;
                             else
                                 para.Value = double.Parse(value);
                             params_list.Add(para);
                         }
-                        if (feild.FeildType.Contains("BLOB"))
+                        if (field.FieldType.Contains("BLOB"))
                         {
                             CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                            para.Name = "@" + feild.FeildName;
-                            para.Value = dr[feild.FeildName] as byte[];
+                            para.Name = "@" + field.FieldName;
+                            para.Value = dr[field.FieldName] as byte[];
                             params_list.Add(para);
                         }
-                        if (feild.FeildType.Contains("TEXT") || feild.FeildType.Contains("CLOB"))
+                        if (field.FieldType.Contains("TEXT") || field.FieldType.Contains("CLOB"))
                         {
                             CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                            para.Name = "@" + feild.FeildName;
-                            para.Value = dr[feild.FeildName];
+                            para.Name = "@" + field.FieldName;
+                            para.Value = dr[field.FieldName];
                             params_list.Add(para);
                         }
                     }
@@ -344,60 +344,60 @@ namespace ZenleVio.Update
                     {
                         sql_exec = sql_insert;
                         params_list.Clear();
-                        foreach (Feild feild in feilds)
+                        foreach (Field field in fields)
                         {
-                            if (feild.FeildType.Contains("CHAR"))
+                            if (field.FieldType.Contains("CHAR"))
                             {
                                 CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                                para.Name = "@" + feild.FeildName;
-                                para.Value = dr[feild.FeildName].ToString();
+                                para.Name = "@" + field.FieldName;
+                                para.Value = dr[field.FieldName].ToString();
                                 params_list.Add(para);
                             }
-                            if (feild.FeildType.Contains("NUMBER") || feild.FeildType.Contains("NUMERIC"))
+                            if (field.FieldType.Contains("NUMBER") || field.FieldType.Contains("NUMERIC"))
                             {
                                 CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                                para.Name = "@" + feild.FeildName;
-                                string value = dr[feild.FeildName].ToString();
+                                para.Name = "@" + field.FieldName;
+                                string value = dr[field.FieldName].ToString();
                                 if (value == "")
                                     para.Value = DBNull.Value;
                                 else
                                     para.Value = decimal.Parse(value);
                                 params_list.Add(para);
                             }
-                            if (feild.FeildType.Contains("INT"))
+                            if (field.FieldType.Contains("INT"))
                             {
                                 CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                                para.Name = "@" + feild.FeildName;
-                                string value = dr[feild.FeildName].ToString();
+                                para.Name = "@" + field.FieldName;
+                                string value = dr[field.FieldName].ToString();
                                 if (value == "")
                                     para.Value = DBNull.Value;
                                 else
                                     para.Value = int.Parse(value);
                                 params_list.Add(para);
                             }
-                            if (feild.FeildType.Contains("DOUBLE"))
+                            if (field.FieldType.Contains("DOUBLE"))
                             {
                                 CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                                para.Name = "@" + feild.FeildName;
-                                string value = dr[feild.FeildName].ToString();
+                                para.Name = "@" + field.FieldName;
+                                string value = dr[field.FieldName].ToString();
                                 if (value == "")
                                     para.Value = DBNull.Value;
                                 else
                                     para.Value = double.Parse(value);
                                 params_list.Add(para);
                             }
-                            if (feild.FeildType.Contains("BLOB"))
+                            if (field.FieldType.Contains("BLOB"))
                             {
                                 CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                                para.Name = "@" + feild.FeildName;
-                                para.Value = dr[feild.FeildName] as byte[];
+                                para.Name = "@" + field.FieldName;
+                                para.Value = dr[field.FieldName] as byte[];
                                 params_list.Add(para);
                             }
-                            if (feild.FeildType.Contains("TEXT") || feild.FeildType.Contains("CLOB"))
+                            if (field.FieldType.Contains("TEXT") || field.FieldType.Contains("CLOB"))
                             {
                                 CZStudio.CommonLibrary.DataBaseService.DBSPParamater para = new CZStudio.CommonLibrary.DataBaseService.DBSPParamater();
-                                para.Name = "@" + feild.FeildName;
-                                para.Value = dr[feild.FeildName];
+                                para.Name = "@" + field.FieldName;
+                                para.Value = dr[field.FieldName];
                                 params_list.Add(para);
                             }
                         }
@@ -409,8 +409,8 @@ namespace ZenleVio.Update
                 // it is written, so only current versions stay locally.
                 if (item == "COBASE_COST_TEMPLATE" || item == "DSBASE_PRODUCT_DRAWING")
                 {
-                    string draftilVer = dr["ISCURVER"].ToString();
-                    if (draftilVer == "N")//更新时处理造价模板图纸的存储版
+                    string isCurVer = dr["ISCURVER"].ToString();
+                    if (isCurVer == "N")//更新时处理造价模板图纸的存储版
                     {
                         string ex_sql = string.Format(sql_ex, keyValues.ToArray());
                         if (!cadDBHandle.dbobj.ExecuteSQL(ex_sql))
@@ -457,11 +457,11 @@ namespace ZenleVio.Update
             {
                 while (process == null) { }
                 while (!process.IsHandleCreated && !process.IsDisposed) { }
-                Action setprogress = delegate ()
+                Action close = delegate ()
                 {
                     process.Close();
                 };
-                process.BeginInvoke(setprogress);
+                process.BeginInvoke(close);
             }
             catch (Exception ex)
             {

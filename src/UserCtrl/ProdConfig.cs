@@ -35,7 +35,7 @@ namespace ZenleVio.UserCtrl
             this.OnConfigComplete = null;
         }
         #region 事件处理
-        private void toolWhere_Click(object sender, EventArgs e)
+        private void btnOK_Click(object sender, EventArgs e)
         {
             // The export runs before the event, so subscribers receive the finished configuration,
             // which may be null.
@@ -88,7 +88,7 @@ namespace ZenleVio.UserCtrl
         }
         public void LoadConfig(EntityAttr attr)
         {
-            string str, tmp, productId;
+            string str, templateItemId, productId;
             FSConfig.Config.ProductConfig data;
             FSConfig.Config.emPriceShowPolicy policy;
             bool isAuthPrice, isEmpty, isFail;
@@ -138,12 +138,12 @@ namespace ZenleVio.UserCtrl
             }
             // Only the first matching template item is used. The DataSet is released once its ID
             // has been read.
-            tmp = ds.Tables[0].Rows[0]["COST_TEMPLATE_ITEM_ID"].ToString();
+            templateItemId = ds.Tables[0].Rows[0]["COST_TEMPLATE_ITEM_ID"].ToString();
             ds.Dispose();
 
             // If the picker cannot be initialised, the method returns with no configuration loaded
             // and raises no error.
-            isFail = !this.picker.InitControl(FSCommon.AppInstance.localdb, tmp, productId, policy, FSConfig.Config.emGetDataType.ID, true, isAuthPrice, ref str, false, false, null, FSCommon.AppInstance.IsEnglish);
+            isFail = !this.picker.InitControl(FSCommon.AppInstance.localdb, templateItemId, productId, policy, FSConfig.Config.emGetDataType.ID, true, isAuthPrice, ref str, false, false, null, FSCommon.AppInstance.IsEnglish);
             if (isFail)
             {
                 return;
@@ -161,7 +161,7 @@ namespace ZenleVio.UserCtrl
             // reaches the picker.
             if (attr.ConfigInfo != null && (attr.ConfigInfo.Length > 0))
             {
-                priceConfig = (PriceConfig)PriceConfig.ToObject(attr.ConfigInfo);
+                priceConfig = PriceConfig.ToObject(attr.ConfigInfo);
                 if (priceConfig != null)
                 {
                     data.TotalPower = attr.Power;
@@ -207,7 +207,7 @@ namespace ZenleVio.UserCtrl
             {
                 return;
             }
-            priceConfig = (PriceConfig)PriceConfig.ToObject(this.m_EntityAttr.ConfigInfo);
+            priceConfig = PriceConfig.ToObject(this.m_EntityAttr.ConfigInfo);
             if (priceConfig != null)
             {
                 this.m_totalPrice = priceConfig.StandardPrice;
@@ -219,7 +219,7 @@ namespace ZenleVio.UserCtrl
             prodPrice = null;
             if (!string.IsNullOrEmpty(this.m_EntityAttr.ConfigData))
             {
-                prodPrice = (ProductConfig)ProductConfig.ToObject(this.m_EntityAttr.ConfigData);
+                prodPrice = ProductConfig.ToObject(this.m_EntityAttr.ConfigData);
             }
             hasSpecial = prodPrice != null && prodPrice.SpecialConfig != null && prodPrice.SpecialConfig.Rows.Count > 0;
             if (!hasSpecial)
@@ -313,7 +313,7 @@ namespace ZenleVio.UserCtrl
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new System.Drawing.Size(60, 28);
             this.btnOK.Text = "确认";
-            this.btnOK.Click += new System.EventHandler(this.toolWhere_Click);
+            this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
             // 
             // btnReset
             // 

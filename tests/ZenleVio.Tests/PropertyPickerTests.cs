@@ -116,7 +116,7 @@ namespace ZenleVio.Tests
             Assert.Equal("消防设备", Edit(new PropertyGridDataSelector(), attr, "SubjectsName"));
             Assert.Equal("S002", attr.SubjectsNo);
 
-            OnNextDialog<FrmSelDictioany>(form =>
+            OnNextDialog<FrmSelDictionary>(form =>
             {
                 DataGridView grid = Get<DataGridView>(form, "dataGridView1");
                 grid.CurrentCell = grid.Rows[1].Cells[0];
@@ -144,7 +144,7 @@ namespace ZenleVio.Tests
             using (FrmGrid form = new FrmGrid(new List<int> { 3000, 6000 }, null, 0, false, "Top", "Right"))
             {
                 form.Show();
-                ListBox bays = Get<ListBox>(form, "listBox_CZizeList");
+                ListBox bays = Get<ListBox>(form, "listBox_GridList");
                 Get<RadioButton>(form, "radioButton_GridType_Depth").Checked = true;
                 Get<TextBox>(form, "textBox_Count").Text = "2";
                 Get<TextBox>(form, "textBox_Size").Text = "4500";
@@ -157,7 +157,7 @@ namespace ZenleVio.Tests
                 bays.SelectedIndex = 1;
                 Get<Button>(form, "button_Del").PerformClick();
                 Get<TextBox>(form, "tbPillarWidth").Text = "600";
-                Get<RadioButton>(form, "rbSteel1").Checked = true;
+                Get<RadioButton>(form, "rbSteel").Checked = true;
                 Get<Button>(form, "button_OK").PerformClick();
 
                 Assert.Equal(DialogResult.OK, form.DialogResult);

@@ -250,14 +250,14 @@ namespace ZenleVio.Model.DB
                             break;
                         case "Int64":
                         case "Long":
-                            item1.SetValue(model, item[item1.Name] != DBNull.Value ? long.Parse(item[item1.Name].ToString()) : (long)0, null);
+                            item1.SetValue(model, item[item1.Name] != DBNull.Value ? long.Parse(item[item1.Name].ToString()) : 0, null);
                             break;
                         case "Single":
                         case "Float":
-                            item1.SetValue(model, item[item1.Name] != DBNull.Value ? float.Parse(item[item1.Name].ToString()) : (float)0, null);
+                            item1.SetValue(model, item[item1.Name] != DBNull.Value ? float.Parse(item[item1.Name].ToString()) : 0, null);
                             break;
                         case "Double":
-                            item1.SetValue(model, item[item1.Name] != DBNull.Value ? double.Parse(item[item1.Name].ToString()) : (double)0, null);
+                            item1.SetValue(model, item[item1.Name] != DBNull.Value ? double.Parse(item[item1.Name].ToString()) : 0, null);
                             break;
                         case "Decimal":
                         case "DateTime":
@@ -375,14 +375,14 @@ namespace ZenleVio.Model.DB
                 else
                 {
                     if (item.Tag == null || item.Tag.ToString().Length == 0) continue;
-                    var test = mapInfo.Where(q => q.Key.Name == item.Tag.ToString());
-                    if (test == null || test.Count() == 0) continue;
+                    var matches = mapInfo.Where(q => q.Key.Name == item.Tag.ToString());
+                    if (matches == null || matches.Count() == 0) continue;
                     object value = null;
                     switch (item.GetType().Name)
                     {
                         case "TextBox":
                             //文本转换为属性的类型，非文本属性的空文本取默认值
-                            value = item.Text.Length == 0 && test.First().Key.PropertyType != typeof(string) ? null : Convert.ChangeType(item.Text, test.First().Key.PropertyType);
+                            value = item.Text.Length == 0 && matches.First().Key.PropertyType != typeof(string) ? null : Convert.ChangeType(item.Text, matches.First().Key.PropertyType);
                             break;
                         case "ComboBox":
                             value = (item as ComboBox).SelectedValue;
@@ -390,7 +390,7 @@ namespace ZenleVio.Model.DB
                         default:
                             continue;
                     }
-                    test.First().Key.SetValue(attr, value, null);
+                    matches.First().Key.SetValue(attr, value, null);
                 }
             }
         }
