@@ -236,8 +236,8 @@ namespace ZenleVio.CAD
                 propTypeCode = dbp.PropertyTypeCode;
                 // The codes match Real, Short and Long in DynBlockPropTypeCode, and the value is
                 // converted to that exact CLR type (double, short, long) before assignment. A
-                // boxed value of another numeric type, such as an int for a Real parameter, is not
-                // converted for those codes.
+                // boxed value of another numeric type, such as an int for a Real parameter, is
+                // converted too.
                 if (propTypeCode == (int)DynBlockPropTypeCode.Real)
                 {
                     dbp.Value = Convert.ToDouble(value);
